@@ -1,0 +1,14 @@
+namespace evranex.com.magic.enums
+{
+    /// <summary>
+    /// Enumeration to hold product mode types
+    /// </summary>
+    public enum ProductMode
+    {
+        /// <summary>
+        /// Values start at 1, so the default 0 is neither mode.
+        /// </summary>
+        SELECT = 1,
+        DOWNLOAD_AND_LAUNCH = 2
+    }
+}

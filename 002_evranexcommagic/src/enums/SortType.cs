@@ -1,0 +1,17 @@
+namespace evranex.com.magic.enums
+{
+    /// <summary>
+    /// Enumeration to hold different sorting types
+    /// </summary>
+    public enum SortType
+    {
+        /// <summary>
+        /// Values count up from 1: TITLE is 2, AUTHOR 3, RECENT 4 and LEXILE 5. 0 matches none.
+        /// </summary>
+        PRODUCT_ORDER = 1,
+        TITLE,
+        AUTHOR,
+        RECENT,
+        LEXILE
+    }
+}

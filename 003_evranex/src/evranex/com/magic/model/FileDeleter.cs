@@ -1,0 +1,70 @@
+using System;
+using Newtonsoft.Json;
+using evranex.com.magic.events;
+using evranex.com.magic.config;
+using evranex.com.magic.extra;
+using evranex.com.utils;
+
+namespace evranex.com.magic.model
+{
+    /// <summary>
+    /// Deletes one product resource through the shared ServiceManager and reports the outcome only
+    /// through DeleteComplete or DeleteError.
+    /// </summary>
+    public class FileDeleter
+    {
+        public string URL { get; private set; }
+        public string ObjectID { get; private set; }
+        public string HotSpotID { get; private set; }
+        public string ResourceType { get; private set; }
+        public string FilePath { get; private set; }
+        public string ProductID { get; private set; }
+
+        public event EventHandler DeleteComplete;
+        public event EventHandler DeleteError;
+
+        public FileDeleter(string strURL, string strObjectID, string strHotSpotID, string strResourceType, string strFilePath, string strProductID)
+        {
+            this.URL = strURL;
+            this.ObjectID = strObjectID;
+            this.HotSpotID = strHotSpotID;
+            this.ResourceType = strResourceType;
+            this.FilePath = strFilePath;
+            this.ProductID = strProductID;
+
+            ServiceManager.Instance.OnProducteResoureceDelete += OnProducteResoureceDelete;
+        }
+
+        private void OnProducteResoureceDelete(object sender, RestServiceResponseEventArgs e)
+        {
+            dynamic dynRes = e.Response;
+            int nResCode;
+            try
+            {
+                // A code that does not parse leaves nResCode at 0, so only an exact 200 counts as
+                // success. Any exception while reading the response also ends in DeleteError.
+                int.TryParse(dynRes.code.ToString(), out nResCode);
+
+                if (nResCode == 200)
+                {
+                    if (this.DeleteComplete != null) this.DeleteComplete(this, new EventArgs());
+                }
+                else
+                {
+                    if (this.DeleteError != null) this.DeleteError(this, new EventArgs());
+                }
+            }
+            catch (Exception)
+            {
+                if (this.DeleteError != null) this.DeleteError(this, new EventArgs());
+            }
+        }
+
+        public void DeleteFile()
+        {
+            // Nothing is returned here. The result arrives later through
+            // OnProducteResoureceDelete.
+            ServiceManager.Instance.DeleteProductResourceFromServer(this.URL);
+        }
+    }
+}

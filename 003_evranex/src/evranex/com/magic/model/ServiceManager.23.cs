@@ -1,0 +1,53 @@
+using System;
+using System.Windows;
+using evranex.com.magic.config;
+using evranex.com.magic.controller;
+using evranex.com.magic.home.view;
+using evranex.com.magic.login.view;
+using evranex.com.magic.manager;
+using evranex.com.magic.reports.view;
+using evranex.com.magic.vo;
+using evranex.com.utilities.magic.objMgr;
+using evranex.com.utils;
+
+namespace evranex.com.magic.model
+{
+    public partial class ServiceManager
+    {
+        private void OnExploreProductsResponse(dynamic dynObj, string strUserName)
+        {
+            try
+            {
+                if (dynObj != null && !string.IsNullOrEmpty(Convert.ToString(dynObj)))
+                {
+                    if (Convert.ToInt32(dynObj.response.responseCode.Value) == 200)
+                    {
+                        if (dynObj.data != null)
+                        {
+                            // A zero count leaves the previous browse list and total untouched,
+                            // and nothing is handed on for display.
+                            if (dynObj.totalCount > 0)
+                            {
+                                CommonUtil.ExploreProductsTotalCount = dynObj.totalCount;
+                                // Cleared first so the list holds only this reply's products.
+                                _objExploreProductsList.Clear();
+
+                                AddProductsToExploreList(dynObj);
+                               
+                                ExploreProductResponse(dynObj, strUserName);
+                            }
+                        }
+                    }
+                }
+                
+            }
+            catch (Exception ex)
+            {
+                // Any failure while reading the reply is logged here and not passed back, so the
+                // caller gets no signal.
+                HandleException.ExceptionLogging(Config.LogFile, "ServiceManager :: OnExploreProductsResponse() " + ex.Message,
+                                                    ex.StackTrace, Config.WriteLog);
+            }
+        }
+    }
+}

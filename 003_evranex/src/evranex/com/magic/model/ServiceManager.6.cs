@@ -1,0 +1,60 @@
+using evranex.com.magic.vo;
+using System;
+using Newtonsoft.Json;
+using evranex.com.magic.enums;
+using System.Windows;
+
+namespace evranex.com.magic.model
+{
+    public partial class ServiceManager
+    {
+        /// <summary>
+        /// "1" or "true" in any letter case marks a replay; null, empty and every other value mark
+        /// the resource as other.
+        /// </summary>
+        private void UpdateResourceType(string str, Product objProduct)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                objProduct.ResourceType = ResourceType.OTHER;
+            }
+            else
+            {
+                if(str.Equals("1") || str.ToLower().Equals("true"))
+                {
+                    objProduct.ResourceType = ResourceType.REPLAY;
+                }
+                else
+                {
+                    objProduct.ResourceType = ResourceType.OTHER;
+                }
+            }           
+        }
+
+        /// <summary>
+        /// A date that is null or absent in data leaves the product's existing value unchanged.
+        /// </summary>
+        private void UpdateDateTime(Product objProduct, dynamic data)
+        {
+            if (data.sysDate != null)
+            {
+                // The conversion from dynamic to DateTime happens at run time and throws if the
+                // value cannot convert.
+                DateTime dt = data.sysDate;
+                objProduct.SysDate = string.IsNullOrEmpty(dt.ToString()) ? "" : GetFormatedDateTimeString( dt);
+                // A null sysDate leaves _strSysDate at its earlier value.
+                _strSysDate = objProduct.SysDate;
+            }
+            if (data.subStartDate != null)
+            {
+                DateTime dt = data.subStartDate;
+                objProduct.SubStartDate = string.IsNullOrEmpty(dt.ToString()) ? "" : GetFormatedDateTimeString(dt);
+            }
+            if (data.subExpiryDate != null)
+            {
+                DateTime dt = data.subExpiryDate;
+                objProduct.SubExpiryDate = string.IsNullOrEmpty(dt.ToString()) ? "" : GetFormatedDateTimeString(dt);
+            }
+        }
+    }
+}

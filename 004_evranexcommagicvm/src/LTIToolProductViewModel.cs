@@ -1,0 +1,29 @@
+using evranex.com.magic.vo;
+
+namespace evranex.com.magic.vm
+{
+    /// <summary>
+    /// ViewModel for Lti Tool Type product
+    /// </summary>
+    public class LTIToolProductViewModel : ProductViewModel
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="LTIToolProductViewModel" /> class.
+        /// </summary>
+        /// <param name="objProduct">The obj product.</param>
+        public LTIToolProductViewModel(Product objProduct) : base(objProduct)
+        {
+            // LTI tool products have no archive to fetch, so they start out in the finished state:
+            // downloaded, extracted and not archivable.
+            objProduct.IsProductExtracted = true;
+            objProduct.IsArchivable = false;
+            objProduct.DownloadedPercentage = 100;
+            // A size of 1 of 1 keeps the sizes in step with the 100 percent shown above.
+            objProduct.DownloadedSize = 1;
+            objProduct.TotalSize = 1;
+            objProduct.IsDownloaded = true;
+            objProduct.IsDownloading = false;
+        }
+
+    }
+}
