@@ -21,7 +21,7 @@ namespace evranex.com.magic.config
         private static string _strServer = "";
         private static string _strStaticContentServer = "";
         private static string _strNucleiServer = "";
-        private static string _strAppName = "Northwind Reader";
+        private static string _strAppName = "LANLARIA Press Trove";
         private static string _strConsumerKey = "";
         private static string _strDeviceType = "desktop";
         private static int _iWriteLog = 1;
