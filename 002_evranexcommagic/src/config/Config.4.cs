@@ -1,7 +1,5 @@
 using System;
 using System.Dynamic;
-using evranex.com.magic.factory;
-using evranex.com.magic.managers;
 using evranex.com.magic.vo;
 using evranex.com.utils;
 using Newtonsoft.Json.Linq;

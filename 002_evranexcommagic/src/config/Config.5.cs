@@ -9,7 +9,6 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Xml.Serialization;
-using windows_utils.com.csharp.utils;
 
 namespace evranex.com.magic.config
 {
