@@ -107,6 +107,25 @@ namespace evranex.com.magic.constants
         public const int ERROR_404_LOGIN = 29;
 
         /// <summary>
+        /// The licensing codes of the product activation reply (COD784, COD783, COD781, COD780,
+        /// COD779, COD1104, COD405/500). Each takes the value, and so the message, of the constant
+        /// above that shows the text of the same code.
+        /// </summary>
+        public const int ERROR_GK_SYSTEM_ERROR = LICENSE_DEACTIVATED_ON_DEVICE;
+        public const int ERROR_DEVICE_NOT_ALLOWED = NO_ACCESS_CODE_ASSIGNED;
+        public const int ERROR_TRIAL_EXPIRED = INACTIVE_LICENSE_ERROR;
+        public const int ERROR_CANT_CHANGE_PASSWORD = INVALID_DEVICE_APP_CODE_FOR_TENANT_ERROR;
+        public const int ERROR_PRODUCT_NOT_AVAILABLE = PRODUCT_ACTIVATION_EXHAUSTED;
+        public const int ERROR_LOGGED_INTO_TOO_MANY_DEVICES = LEARNER_PRODUCT_EMPTY;
+        public const int ERROR_PROBLEM_IN_SERVICE_RESPONSE = APPLICATION_ERROR;
+
+        /// <summary>
+        /// COD3005 and COD404 have no text of their own and show the general error message.
+        /// </summary>
+        public const int ERROR_USER_NOT_ACTIVE = SOME_ERROR_OCCURRED;
+        public const int ERROR_PRODUCT_ACTIVATION_KEY_NOT_VALID = SOME_ERROR_OCCURRED;
+
+        /// <summary>
         /// Helper function to get correct error string
         /// </summary>
         public static string GetMessage(int iError, UserType objType)

@@ -1,4 +1,3 @@
-using evranex.com.magic.vm;
 using System;
 
 namespace evranex.com.magic.events

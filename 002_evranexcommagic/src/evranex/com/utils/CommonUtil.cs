@@ -640,7 +640,7 @@ namespace evranex.com.utils
         {
             try
             {
-                Process prs = Process.Start(@"C:\Program Files\Common Files\Microsoft Shared\ink\TabTip.exe");
+                Process prs = StartWithShell(@"C:\Program Files\Common Files\Microsoft Shared\ink\TabTip.exe");
                 prs.CloseMainWindow();
                 prs.Close();
             }
@@ -648,6 +648,15 @@ namespace evranex.com.utils
             {
                 HandleException.ExceptionLogging(Config.LogFile, "CommonUtil.cs :: DisplayKeyBoard() " + functionException.Message, functionException.StackTrace, Config.WriteLog);
             }
+        }
+
+        /// <summary>
+        /// Opens a URL, a document or a program through the shell; a plain Process.Start does not
+        /// use the shell on .NET.
+        /// </summary>
+        public static Process StartWithShell(string strPath)
+        {
+            return Process.Start(new ProcessStartInfo(strPath) { UseShellExecute = true });
         }
 
         /// <summary>
@@ -1071,6 +1080,21 @@ namespace evranex.com.utils
         /// USE IN OPEN LINK JAVASCRIPT FOR GARLETIX
         /// </summary>
         public static string _strGarletixResponseData { get; set; } = string.Empty;
+
+        /// <summary>
+        /// USE IN OPEN LINK JAVASCRIPT FOR CAMPION
+        /// </summary>
+        public static string _strCampionResponseData { get; set; } = string.Empty;
+
+        /// <summary>
+        /// USE IN OPEN LINK JAVASCRIPT FOR DRA ROVO CLEVER
+        /// </summary>
+        public static string _strDRAROVOCleverResponseData { get; set; } = string.Empty;
+
+        /// <summary>
+        /// True for a service user
+        /// </summary>
+        public static bool IsUserService { get; set; }
 
         /// <summary>
         /// USE IN OPEN LINK JAVASCRIPT FOR GOOGLE
