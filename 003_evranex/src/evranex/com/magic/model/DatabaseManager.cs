@@ -2594,7 +2594,7 @@ namespace evranex.com.magic.model
         /// </summary>
         /// <param name="strData">Data which should be decrypted</param>
         /// <returns>decrypted data</returns>
-        private string DecodeData(string strData)
+        public string DecodeData(string strData)
         {
             if (_objContentSecurer == null)
             {
