@@ -385,7 +385,7 @@ namespace evranex.com.magic.vm
                 DatabaseManager.Instance.InsertDataInProductsInfoTable(objProductData);
 
                 //Send back the response to Annotator.js
-                SendAnnoReponse(objProductData.TransactionID, objProductData.ResponseFunction, JSPropertyType.Save);
+                SendAnnoReponse(objProductData.TransactionID, objProductData.ResponseFunction, JSPropertyType.STRING);
             }
                 
             catch (Exception ex)
@@ -471,7 +471,7 @@ namespace evranex.com.magic.vm
                     result.Append("]");
                 }
                 //Send back the response to Annotator.js
-                SendAnnoReponse(result.ToString(), objProductData.ResponseFunction, JSPropertyType.Fetch);
+                SendAnnoReponse(result.ToString(), objProductData.ResponseFunction, JSPropertyType.ARRAY);
 
             }
             catch (Exception ex)

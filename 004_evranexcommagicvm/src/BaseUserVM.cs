@@ -239,9 +239,9 @@ namespace evranex.com.magic.vm
                     objProduct.Type = (ProductType)Convert.ToInt32(DecodeData(objRow["ProductType"].ToString()));
                     FetchLaunchToolIdAndType(objProduct, objRow);
 
-                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.PSS) ? true : false;
-                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.READER) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility == true ? true : false;
-                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.READER) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility == true ? true : false;
+                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.SSO_APP) ? true : false;
+                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility == true ? true : false;
+                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility == true ? true : false;
                     objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
 
                     objProduct.IsArchivable = true;
@@ -262,7 +262,7 @@ namespace evranex.com.magic.vm
                     // notifications enabled in Config.
                     objProduct.OptionalUpdate = (DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true ? true : false;
                     objProduct.ForceUpdate = (DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true ? true : false;
-                    objProduct.UpdateType = ContentUpdateType.BOTH;
+                    objProduct.UpdateType = ContentUpdateType.NONE;
                     objProduct.Version = objRow["Version"].ToString();
 
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());

@@ -1217,7 +1217,7 @@ namespace evranex.com.magic.vm
                     case ProductType.VIDEO:
                         ReadBtnText = GetTextForVideo(resume);
                         break;
-                    case ProductType.WEBLINK:
+                    case ProductType.WEB_LINK:
                     case ProductType.EBOOK_WEBSITE:
                     case ProductType.DIGITAL_CONTENT_CONTAINER:
                     case ProductType.COURSE:
@@ -1225,10 +1225,10 @@ namespace evranex.com.magic.vm
                         break;
                     case ProductType.WORD:
                     case ProductType.EPUB3:
-                    case ProductType.EBOOK:
+                    case ProductType.BOOK:
                     case ProductType.PDF:
                     case ProductType.FLIPBOOK:
-                    case ProductType.POWERPOINT:
+                    case ProductType.PPT:
                     case ProductType.MODULE:
                     case ProductType.HANDWRITING:
                     case ProductType.EXCEL:
@@ -1342,7 +1342,7 @@ namespace evranex.com.magic.vm
                     {
                         // In the disabled state, any update type other than Download shows the
                         // cancel label.
-                        if (this.ProductVM.UpdateType != ContentUpdateType.Download)
+                        if (this.ProductVM.UpdateType != ContentUpdateType.NONE)
                         {
                             this.ReadBtnText = GetActualText("PRODUCT_DOWNLOAD_CANCEL_TEXT");
                         }

@@ -598,7 +598,7 @@ namespace evranex.com.magic.vm
                     objFilter.UpdateView = false;
                     objFilter.DeselectAll.Execute(null);
                 }
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.Filter);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }
         }
 

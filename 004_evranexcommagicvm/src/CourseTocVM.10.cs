@@ -132,7 +132,7 @@ namespace evranex.com.magic.vm
             // LaunchToolType must be assigned above this line or ToLower throws. Because it is
             // empty here, the "sso tile" test never excludes anything, and the result depends only
             // on the Launchpad type.
-            product.PssUpdatePswdVisibility = product.Type.Equals(ProductType.Launchpad) &&
+            product.PssUpdatePswdVisibility = product.Type.Equals(ProductType.SSO_APP) &&
                                                        !product.LaunchToolType.ToLower().Equals("sso tile");
             product.ReadingLevel = string.Empty;
             // ReadingLevel was just set to empty, so this is always false here.
@@ -149,9 +149,9 @@ namespace evranex.com.magic.vm
             product.SubExpiryDate = string.Empty;
             product.ProductOrder = "0";
             product.OptionalUpdate = false;
-            product.BookInfoAnalyticsVisbility = product.Type.Equals(ProductType.Book) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
-            product.BookInfoAnnotationVisbility = product.Type.Equals(ProductType.Book) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
-            product.UpdateType = ContentUpdateType.AWS3;
+            product.BookInfoAnalyticsVisbility = product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
+            product.BookInfoAnnotationVisbility = product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
+            product.UpdateType = ContentUpdateType.NONE;
             product.KeyWords = string.Empty;
             product.ResourceType = ResourceType.Product;
             product.Folder = false;
@@ -196,12 +196,12 @@ namespace evranex.com.magic.vm
 
         private string GetProductServerPath(Product objProduct, CourseToc item)
         {
-            if (objProduct.Type == ProductType.Hyperlink ||
+            if (objProduct.Type == ProductType.LINK ||
                 objProduct.Type == ProductType.BrightcoveVideo)
             {
                 objProduct.ProductServerPath = item.LinkURL;
             }
-            else if (objProduct.Type == ProductType.Assessment)
+            else if (objProduct.Type == ProductType.ASSESSMENT)
             {
                 // With no ServerURL, an assessment keeps its path unchanged. A ServerURL that is
                 // not an absolute URI makes the Uri constructor throw.
@@ -282,7 +282,7 @@ namespace evranex.com.magic.vm
         {
             // For other types, or when the web viewer is off, the previously built parameters and
             // URL stay as they were.
-            if ((type == ProductType.Document || type == ProductType.Media || type == ProductType.Pdf || type == ProductType.Image) && Config.PDFTRONWebViewerEnabled)
+            if ((type == ProductType.Document || type == ProductType.Media || type == ProductType.PDF || type == ProductType.IMAGE) && Config.PDFTRONWebViewerEnabled)
             {
                 // Only the first asset is used, and AssetCourse must contain at least one entry.
                 AssetCourse linkData = toc.AssetCourse[0];
@@ -324,7 +324,7 @@ namespace evranex.com.magic.vm
             // LinkURL is cleared first so that a non-matching type or an empty link never leaves a
             // previous item's link in place.
             LinkURL = string.Empty;
-            if ((type == ProductType.Scorm || type == ProductType.Activity || type == ProductType.Swf || type == ProductType.SwfScorm))
+            if ((type == ProductType.SCORM || type == ProductType.ACTIVITY || type == ProductType.Swf || type == ProductType.SwfScorm))
             {
                 AssetCourse linkData = toc.AssetCourse[0];
                 if (!string.IsNullOrEmpty(linkData.LinkURL))

@@ -73,7 +73,7 @@ namespace evranex.com.magic.vm
                 case "books":
                 case "ebook":
                 case "epub":
-                    return ProductType.EBOOK;
+                    return ProductType.BOOK;
 
                 case "audio":
                     return ProductType.AUDIO;
@@ -88,7 +88,7 @@ namespace evranex.com.magic.vm
                     return ProductType.SIMULATION;
 
                 case "scorm":
-                    return ProductType.SCORM_PACKAGE;
+                    return ProductType.SCORM;
 
                 case "pdf":
                     return ProductType.PDF;
@@ -128,9 +128,9 @@ namespace evranex.com.magic.vm
                 case "activity":
                     return ProductType.ACTIVITY;
                 case "web_link":
-                    return ProductType.WEBSITE;
+                    return ProductType.WEB_LINK;
                 default:
-                    return ProductType.UNKNOWN;
+                    return ProductType.INVALID;
             }
         }
 

@@ -258,7 +258,7 @@ namespace evranex.com.magic.vm
             oldProduct.ReaderThemeID = newProduct.ReaderThemeID;
             oldProduct.ReaderThemeVersion = newProduct.ReaderThemeVersion;
 
-            if (oldProduct.Type == ProductType.ExternalLink || oldProduct.Type == ProductType.CommandLink || oldProduct.Type == ProductType.IWB)
+            if (oldProduct.Type == ProductType.WEB_LINK || oldProduct.Type == ProductType.LINK || oldProduct.Type == ProductType.IWB)
                 oldProduct.ProductServerPath = newProduct.ProductServerPath; // For link having {uid} we are getting from TOC API for every time on launch so updating in catalog
 
             // The library-wide entry gets the same theme ID and version as the stored product.
@@ -357,14 +357,14 @@ namespace evranex.com.magic.vm
         {
             switch (objProductInfo.Type)
             {
-                case ProductType.Audio:
+                case ProductType.AUDIO:
                     return new AudioProductViewModel(objProductInfo);
-                case ProductType.WebLink:
+                case ProductType.EXT_RESOURCE:
                     return new ExternalResourceProductViewModel(objProductInfo);
-                case ProductType.CommandLink:
-                case ProductType.ExternalLink:
+                case ProductType.LINK:
+                case ProductType.WEB_LINK:
                     return new LinkTypeProductViewModel(objProductInfo);
-                case ProductType.LTITool:
+                case ProductType.LTI_TOOL:
                     return new LTIToolProductViewModel(objProductInfo);
             }
 

@@ -22,7 +22,7 @@ namespace evranex.com.magic.vm
         #endregion
 
         #region constructor
-        private DocumentManager() : base(Component.PDFViewer)
+        private DocumentManager() : base(Component.DOCUMENT)
         {
             if (_objInstance != null)
             {
@@ -67,11 +67,11 @@ namespace evranex.com.magic.vm
                     {
                         case "xls":
                         case "xlsx":
-                            PType = ProductType.Sheet;
+                            PType = ProductType.EXCEL;
                             break;
                         case "ppt":
                         case "pptx":
-                            PType = ProductType.Presentation;
+                            PType = ProductType.PPT;
                             break;
                         default:
                             PType = ProductType.PDF;

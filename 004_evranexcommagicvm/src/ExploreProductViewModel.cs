@@ -1379,7 +1379,7 @@ namespace evranex.com.magic.vm
             {
                 return;
             }
-            if (ExploreProductsViewModel.Instance.Mode == ProductMode.EDIT)
+            if (ExploreProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 ToggleSelection();
             }
@@ -1425,7 +1425,7 @@ namespace evranex.com.magic.vm
                                 // percentage to 0 avoids the side effects of 100.
                                 // ForceUpdateOnArchiveComplete starts the new download when called
                                 // without an error, since UpdateType here is not Themed.
-                                UpdateType = ContentUpdateType.FORCE_UPDATE;
+                                UpdateType = ContentUpdateType.OPTIONAL;
                                 ForceUpdate = false;
                                 IsDownloading = true;
                                 DownloadedPercentage = 0;
@@ -1447,7 +1447,7 @@ namespace evranex.com.magic.vm
             {
                 return;
             }
-            if (ProductsViewModel.Instance.Mode == ProductMode.EDIT)
+            if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 ToggleSelection();
             }
@@ -1460,7 +1460,7 @@ namespace evranex.com.magic.vm
                     // ForceUpdateOnArchiveComplete reads to restore OptionalUpdate if archiving
                     // fails.
                     Archiving = true;
-                    UpdateType = ContentUpdateType.UPGRADE_UPDATE;
+                    UpdateType = ContentUpdateType.FORCE;
                     OptionalUpdate = false;
                     ProductMenuVisibility = false;
                     ArchiveVM.Instance.ArchiveProduct(this);
@@ -1556,7 +1556,7 @@ namespace evranex.com.magic.vm
 
                 string strFilePath = string.Empty;
 
-                if (_objProduct.ResourceType == ResourceType.MyResource)
+                if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                 {
                     // For MyResource items the path stays empty when the server path is missing,
                     // is not an absolute URI, or has no file extension.
@@ -1583,7 +1583,7 @@ namespace evranex.com.magic.vm
                    strArg = "&downloadStatus=INPROGRESS";
                 }
 
-                if (_objProduct.ResourceType != ResourceType.MyResource)
+                if (_objProduct.ResourceType != ResourceType.MY_RESOURCE)
                 {
                     // One-shot: UpdateEncryption stops and unhooks the timer on its first tick,
                     // about 100 ms later, then fetches the product key. A DispatcherTimer belongs
@@ -2186,9 +2186,9 @@ namespace evranex.com.magic.vm
                 //Whichever it is if the product downloaded is completed, 
                 //we have to unzip the product,
 
-                if (_objProduct.ResourceType == ResourceType.MyResource)
+                if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                 {
-                    UpdateType = ContentUpdateType.Themed;
+                    UpdateType = ContentUpdateType.NONE;
                     DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed".ToLower());
                     if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
                     {
@@ -2239,7 +2239,7 @@ namespace evranex.com.magic.vm
                     if (objProduct != null)
                     {
                         //Update newly fetched Product to DB
-                        if(objProduct.ResourceType != ResourceType.MyResource)
+                        if(objProduct.ResourceType != ResourceType.MY_RESOURCE)
                         {
                             _objDatabaseManager.UpdateProductEncryptionKey(objProduct);
                         }
@@ -2594,7 +2594,7 @@ namespace evranex.com.magic.vm
         {
             // With UpdateType set to Themed, ForceUpdateOnArchiveComplete does not start another
             // download after this archive finishes without error.
-            UpdateType = ContentUpdateType.Themed;
+            UpdateType = ContentUpdateType.NONE;
             if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
             {
                 ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsPreProcessing = false;
@@ -2829,7 +2829,7 @@ namespace evranex.com.magic.vm
             {
                 if (!ProductsViewModel.Instance.SearchFilterApplied)
                 {
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ANY_UNSPECIFIED);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                 }
             }
         }
@@ -3236,7 +3236,7 @@ namespace evranex.com.magic.vm
             {
                 IsArchived = true;
             }
-            ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ANY_UNSPECIFIED);
+            ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
         }
 
         /// <summary>
@@ -3330,12 +3330,12 @@ namespace evranex.com.magic.vm
                 // reaches 100. The flags below must therefore be set after it, or they would be
                 // lost at once.
                 DownloadedPercentage = 100;
-                if (UpdateType == ContentUpdateType.FORCE_UPDATE)
+                if (UpdateType == ContentUpdateType.OPTIONAL)
                 {
                     OptionalUpdate = false;
                     ForceUpdate = true;
                 }
-                else if (UpdateType == ContentUpdateType.UPGRADE_UPDATE)
+                else if (UpdateType == ContentUpdateType.FORCE)
                 {
                     OptionalUpdate = true;
                     ForceUpdate = false;
@@ -3344,7 +3344,7 @@ namespace evranex.com.magic.vm
             }
             else
             {
-                if (!UpdateType.Equals(ContentUpdateType.Themed))
+                if (!UpdateType.Equals(ContentUpdateType.NONE))
                 {
                     Download();
                 }
@@ -3418,7 +3418,7 @@ namespace evranex.com.magic.vm
         protected virtual void OnUnzipComplete()
         {
             PopupViewModel.Instance.PopupOpacity = 0;
-            UpdateType = ContentUpdateType.Themed;
+            UpdateType = ContentUpdateType.NONE;
             double dlSize = 0;
             double tSize = 0;
             if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)

@@ -90,7 +90,7 @@ namespace evranex.com.magic.vm
             {
                 throw new InvalidOperationException("ExploreProductsViewModel can only be instantiated once");
             }
-            Mode = ProductMode.EXPLORE;
+            Mode = ProductMode.DOWNLOAD_AND_LAUNCH;
             StartIndex = INITIAL_START_INDEX;
             EndIndex = INITIAL_END_INDEX;
             // These are static events, so this singleton stays subscribed for as long as the
@@ -324,7 +324,7 @@ namespace evranex.com.magic.vm
         public void AddProduct(Product objProductInfo)
         {
             //if type equals external resources, AND external resources not allowed as per LMS settings Resources section: selling resources, thumbnail and other permissions settings; then this product wont be added for listing
-            if (objProductInfo.Type.Equals(ProductType.EXTERNAL_RESOURCES) && !evranex.com.magic.config.ComponentVisibilityManager.Instance.ShowExternalResources)
+            if (objProductInfo.Type.Equals(ProductType.EXT_RESOURCE) && !evranex.com.magic.config.ComponentVisibilityManager.Instance.ShowExternalResources)
                 return;
 
             //adding new product other than the existing products
@@ -359,7 +359,7 @@ namespace evranex.com.magic.vm
             try
             {
                 //if type equals external resources, AND external resources not allowed as per LMS settings Resources section: selling resources, thumbnail and other permissions settings; then this product wont be added for listing
-                if (objProductInfo.Type.Equals(ProductType.EXTERNAL_RESOURCES) && !evranex.com.magic.config.ComponentVisibilityManager.Instance.ShowExternalResources)
+                if (objProductInfo.Type.Equals(ProductType.EXT_RESOURCE) && !evranex.com.magic.config.ComponentVisibilityManager.Instance.ShowExternalResources)
                     return;
 
                 //adding new product other than the existing products
@@ -658,7 +658,7 @@ namespace evranex.com.magic.vm
                 // update pending.
                 if (product.Selected)
                 {
-                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower()) && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.READER_RESOURCE_FILE)))
+                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower()) && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.NONE)))
                         lstSelectedProducts.Add(product);
                     else
                         product.Selected = false;
@@ -698,10 +698,10 @@ namespace evranex.com.magic.vm
                     //Executing Filters only for the filter required to sort the data.
                     switch (viewUpdatePoint)
                     {
-                        case ViewUpdateBeginPoint.COLLECTION_CHANGED:
+                        case ViewUpdateBeginPoint.COLELCTIONS:
                             CollectionsViewModel.Instance.ExploreFilterList(_objAllProducts);
                             break;
-                        case ViewUpdateBeginPoint.SEARCH_USED:
+                        case ViewUpdateBeginPoint.VIEW_FILTER:
                             foreach (FilterViewModel filter in FiltersViewModel.Instance.Filters)
                             {
                                 filter.ApplyFilterOnUpdateView(this, new EventArgs());
@@ -712,7 +712,7 @@ namespace evranex.com.magic.vm
                             // stage receives this flag.
                             reachLastPoint = true;
                             break;
-                        case ViewUpdateBeginPoint.RESOURCE_FILTER_USED:
+                        case ViewUpdateBeginPoint.RESOURCE:
                             // The collection is passed by ref, so the filter may replace
                             // _objAllProducts, and with it the collection returned by Products.
                             ResourceVM.Instance.ApplyResourceFilter(ref _objAllProducts, reachLastPoint);
@@ -882,20 +882,20 @@ namespace evranex.com.magic.vm
             // name, and unmapped types give an empty string.
             switch (Type)
             {
-                case ProductType.Book:
+                case ProductType.BOOK:
                     return "epub".ToLower();
-                case ProductType.Audio:
+                case ProductType.AUDIO:
                     return "audio".ToLower();
-                case ProductType.Video:
+                case ProductType.VIDEO:
                     return "video".ToLower();
-                case ProductType.TwoD_Game:
+                case ProductType.GAME:
                     return "game".ToLower();
-                case ProductType.Simulation:
+                case ProductType.SIMULATION:
                 case ProductType.Simulation_online:
                     return "simulation".ToLower();
                 case ProductType.PDF:
                     return "pdf";
-                case ProductType.ELEARNING_COURSE:
+                case ProductType.SCORM_COURSE:
                     return "scorm_course";
                 case ProductType.SCORM:
                     return "scorm".ToLower();
@@ -917,7 +917,7 @@ namespace evranex.com.magic.vm
         {
             // Only downloaded items take part; external resources, web links, link resources, LTI
             // tools and folders are left out.
-            foreach (ExploreProductViewModel objProduct in _lstAllProducts.FindAll(objTemp => (objTemp.IsDownloaded && !objTemp.Type.Equals(ProductType.EXTERNAL_RESOURCES) && !objTemp.Type.Equals(ProductType.WEB_LINK) && !objTemp.Type.Equals(ProductType.LINK_RESOURCE) && !objTemp.Type.Equals(ProductType.LTI_TOOL) && !objTemp.ResourceType.Equals(ResourceType.FOLDER))))
+            foreach (ExploreProductViewModel objProduct in _lstAllProducts.FindAll(objTemp => (objTemp.IsDownloaded && !objTemp.Type.Equals(ProductType.EXT_RESOURCE) && !objTemp.Type.Equals(ProductType.WEB_LINK) && !objTemp.Type.Equals(ProductType.LINK) && !objTemp.Type.Equals(ProductType.LTI_TOOL) && !objTemp.ResourceType.Equals(ResourceType.FOLDER))))
             {
                 AddReaderThemesToList(objProduct);
             }
@@ -1062,7 +1062,7 @@ namespace evranex.com.magic.vm
 
                     // A book opens only when its reader theme is present. A book not yet themed
                     // whose theme is found is marked complete first.
-                    if (exploreProduct.Type.Equals(ProductType.Book) && !exploreProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (exploreProduct.Type.Equals(ProductType.BOOK) && !exploreProduct.ProductPath.ToLower().Equals("themed".ToLower()))
                     {
                         if (!exploreProduct.CheckTheme())
                         {
@@ -1176,7 +1176,7 @@ namespace evranex.com.magic.vm
                 // their book info instead.
                 if (objProduct.IsDownloaded && objProduct.IsProductExtracted)
                 {
-                    Mode = ProductMode.EXPLORE;
+                    Mode = ProductMode.DOWNLOAD_AND_LAUNCH;
                     objProduct.SelectProduct.Execute(null);
                 }
                 else
@@ -1229,7 +1229,7 @@ namespace evranex.com.magic.vm
             bool bProductLaunched = true;
             switch (product.Type)
             {
-                case ProductType.Book:
+                case ProductType.BOOK:
                     _objBookReader = GetLauncher(product);
                     _objBookReader.Open(product.ID, product.Name, GetProductType(product.Type), product.Key, product.ManageSessionData, product.ReaderThemeID, null, null);
                     ExploreProductResourcesManager.Instance.SyncProductResources(product.ID, product);
@@ -1260,17 +1260,17 @@ namespace evranex.com.magic.vm
                     /* Add product in my library on product launch */
                     AddProductToMyLibrary(product);
                     break;
-                case ProductType.Video:
+                case ProductType.VIDEO:
 
                     bProductLaunched = LaunchVideo(product);
                     break;
-                case ProductType.Audio:
+                case ProductType.AUDIO:
 
                     LaunchAudio(product);
                     break;
-                case ProductType.TwoD_Game:
+                case ProductType.GAME:
                 case ProductType.SCORM:
-                case ProductType.ELEARNING_COURSE:
+                case ProductType.SCORM_COURSE:
                     if (!evranex.com.utils.Network.IsAvailable)
                     {
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
@@ -1286,7 +1286,7 @@ namespace evranex.com.magic.vm
                     LaunchGameAndScorm(product);
                     break;
 
-                case ProductType.Simulation:
+                case ProductType.SIMULATION:
                 case ProductType.Simulation_online:
 
                     StringBuilder HtmlURL = new StringBuilder();
@@ -1312,7 +1312,7 @@ namespace evranex.com.magic.vm
                     /* Add product in my library on product launch */
                     AddProductToMyLibrary(product);
                     break;
-                case ProductType.EXTERNAL_RESOURCES:
+                case ProductType.EXT_RESOURCE:
                     if (!evranex.com.utils.Network.IsAvailable)
                     {
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
@@ -1331,7 +1331,7 @@ namespace evranex.com.magic.vm
                     }
                     LaunchLink(product);
                     break;
-                case ProductType.LINK_RESOURCE:
+                case ProductType.LINK:
                     if (!evranex.com.utils.Network.IsAvailable)
                     {
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
@@ -1370,7 +1370,7 @@ namespace evranex.com.magic.vm
         {
             // Under the Recent sort, the launched product moves to the front. The help item stays
             // where it is, and a video whose player reports failure is not moved.
-            if (SortingVM.Instance.SelectedSortType == SortType.Recent && objProduct.ID != "help" && bProductLaunched)
+            if (SortingVM.Instance.SelectedSortType == SortType.RECENT && objProduct.ID != "help" && bProductLaunched)
             {
                 int iSelectedIndex = _objAllProducts.IndexOf(objProduct);
                 _objAllProducts.Move(iSelectedIndex, 0);
@@ -1395,7 +1395,7 @@ namespace evranex.com.magic.vm
             HtmlURL.Append(objProduct.ID);
 
             // Games start from index.html; SCORM and e-learning courses start from indexmb.html.
-            if (objProduct.Type == ProductType.TwoD_Game)
+            if (objProduct.Type == ProductType.GAME)
                 HtmlURL.Append("/index.html");
             else
                 HtmlURL.Append("/indexmb.html");
@@ -1431,7 +1431,7 @@ namespace evranex.com.magic.vm
                 objProduct.Type, Verb);
 
             // Non-game content hides the internal browser after opening.
-            if (objProduct.Type != ProductType.TwoD_Game)
+            if (objProduct.Type != ProductType.GAME)
                 evranex.com.magic.vm.externalComponents.InternalBrowserManager.Instance.Visible = false;
             /* Add product in my library on product launch */
             AddProductToMyLibrary(objProduct);
@@ -1647,7 +1647,7 @@ namespace evranex.com.magic.vm
                         {
                             this.CurrentFolderProductId = string.Empty;
                             ExploreViewVisibility();
-                            UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+                            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                         }
                     }
                 }
@@ -1678,7 +1678,7 @@ namespace evranex.com.magic.vm
                             {
                                 this.CurrentFolderProductId = string.Empty;
                                 LibraryViewVisibility();
-                                UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+                                UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                             }
                         }
                     }
@@ -1687,7 +1687,7 @@ namespace evranex.com.magic.vm
             else
             {
                 LibraryViewVisibility();
-                UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+                UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
             }
         }
 
@@ -1714,7 +1714,7 @@ namespace evranex.com.magic.vm
                             {
                                 this.CurrentFolderProductId = string.Empty;
                                 LibraryViewVisibility();
-                                UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+                                UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                             }
                         }
                     }
@@ -1744,7 +1744,7 @@ namespace evranex.com.magic.vm
                             {
                                 this.CurrentFolderProductId = string.Empty;
                                 LibraryViewVisibility();
-                                UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+                                UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                             }
                         }
                     }
@@ -1753,7 +1753,7 @@ namespace evranex.com.magic.vm
             else
             {
                 LibraryViewVisibility();
-                UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+                UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
             }
         }
 
@@ -1761,12 +1761,12 @@ namespace evranex.com.magic.vm
         {
             switch (objProductInfo.Type)
             {
-                case ProductType.Audio:
+                case ProductType.AUDIO:
                     return new ExploreAudioProductViewModel(objProductInfo);
-                case ProductType.EXTERNAL_RESOURCES:
+                case ProductType.EXT_RESOURCE:
                     return new ExploreExternalResourceProductViewModel(objProductInfo);
                 case ProductType.WEB_LINK:
-                case ProductType.LINK_RESOURCE:
+                case ProductType.LINK:
                     return new ExploreLinkTypeProductViewModel(objProductInfo);
                 case ProductType.LTI_TOOL:
                     return new ExploreLTIToolProductViewModel(objProductInfo);
@@ -1791,7 +1791,7 @@ namespace evranex.com.magic.vm
         private BaseReaderManager GetLauncher(ExploreProductViewModel objProduct)
         {
             // Only books have a reader component; every other type gets null.
-            if (objProduct.Type == ProductType.Book)
+            if (objProduct.Type == ProductType.BOOK)
                 return evranex.com.magic.vm.externalComponents.MReadManager.Instance;
             return null;
         }
@@ -1808,12 +1808,12 @@ namespace evranex.com.magic.vm
                 DeselectAll();
             }
 
-            UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
         private void OnSearchCancel()
         {
             CollectionsViewModel.Instance.CollectionSelected(CollectionsViewModel.Instance.CollectionItems.First(), false);
-            UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
 
@@ -1889,7 +1889,7 @@ namespace evranex.com.magic.vm
                 DeselectAll();
             }
 
-            UpdateView(ViewUpdateBeginPoint.SEARCH_USED);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
         public void AssignedProduct()
@@ -2086,7 +2086,7 @@ namespace evranex.com.magic.vm
             {
                 foreach (ExploreProductViewModel objProduct in Products)
                 {
-                    if (objProduct.Type.Equals(ProductType.Book) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.Type.Equals(ProductType.BOOK) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
                     {
                         objProduct.PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
                         objProduct.ValidateAndDownloadReaderTheme();
@@ -2376,9 +2376,9 @@ namespace evranex.com.magic.vm
 
                         UpdateLaunchToolIdAndType(objProduct, objRow);
 
-                        objProduct.PssUpdatePswdVisibility = (objProduct.Type.Equals(ProductType.EXTERNAL_RESOURCES) && objProduct.LaunchToolType.ToLower().Equals("sso tile"));
-                        objProduct.BookInfoAnalyticsVisbility = (objProduct.Type.Equals(ProductType.Book) && evranex.com.magic.config.ComponentVisibilityManager.Instance.AnalyticsButtonVisibility);
-                        objProduct.BookInfoAnnotationVisbility = (objProduct.Type.Equals(ProductType.Book) && evranex.com.magic.config.ComponentVisibilityManager.Instance.AnnotationStatsVisibility);
+                        objProduct.PssUpdatePswdVisibility = (objProduct.Type.Equals(ProductType.EXT_RESOURCE) && objProduct.LaunchToolType.ToLower().Equals("sso tile"));
+                        objProduct.BookInfoAnalyticsVisbility = (objProduct.Type.Equals(ProductType.BOOK) && evranex.com.magic.config.ComponentVisibilityManager.Instance.AnalyticsButtonVisibility);
+                        objProduct.BookInfoAnnotationVisbility = (objProduct.Type.Equals(ProductType.BOOK) && evranex.com.magic.config.ComponentVisibilityManager.Instance.AnnotationStatsVisibility);
 
                         objProduct.ModifiedDate = (DecodeData(objRow["modified_date"].ToString()));
 
@@ -2402,7 +2402,7 @@ namespace evranex.com.magic.vm
                         // case, and content update notification is enabled in Config.
                         objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == true.ToString().ToLower() && Config.ContentUpdateNotification == true;
                         objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == true.ToString().ToLower() && Config.ContentUpdateNotification == true;
-                        objProduct.UpdateType = ContentUpdateType.READER_RESOURCE_FILE;
+                        objProduct.UpdateType = ContentUpdateType.NONE;
                         objProduct.Version = objRow["Version"].ToString();
                         objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
 
@@ -2500,9 +2500,9 @@ namespace evranex.com.magic.vm
         {
             // The stored text is matched against the enum member names. Any other value leaves
             // ResourceType at whatever the Product already had.
-            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHERS_RESOURCE.ToString()))
+            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.TEACHERS_RESOURCE;
+                objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
             }
             else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.STUDENTS_RESOURCE.ToString()))
             {

@@ -105,15 +105,15 @@ namespace evranex.com.magic.vm
                 string name = string.Empty;
                 switch (objResourceType)
                 {
-                    case evranex.com.magic.enums.ResourceType.ClassResources:
+                    case evranex.com.magic.enums.ResourceType.CLASS_RESOURCE:
                         addToResourceList = this.CanAddClassResource();
                         name = CommonUtil.GetActualText("FILTER_CLASS_RESOURCES_TEXT");
                         break;
-                    case evranex.com.magic.enums.ResourceType.TeacherResources:
+                    case evranex.com.magic.enums.ResourceType.TEACHER_RESOURCE:
                         addToResourceList = this.CanAddTeacherResource();
                         name = CommonUtil.GetActualText("FILTER_TEACHER_RESOURCES_TEXT");
                         break;
-                    case evranex.com.magic.enums.ResourceType.MyResources:
+                    case evranex.com.magic.enums.ResourceType.MY_RESOURCE:
                         // Only teacher roles get My Resources. For any other role the name stays
                         // empty, but the item is never added.
                         if (this.userType == "TEACHER" || this.userType == "IND_TEACHER")
@@ -239,7 +239,7 @@ namespace evranex.com.magic.vm
                 if (bUpdateView)
                 {
                     _bResourceChanged = true;
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ResourceTypeClicked);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.RESOURCE);
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace evranex.com.magic.vm
             if (this.CheckVisibilityForResourceType(this._objSelectedResource))
             {
                 //My Resources     
-                if (_objSelectedResource == ResourceType.MyResources)
+                if (_objSelectedResource == ResourceType.MY_RESOURCE)
                 {
                     //In case of search in my resource tab, the titles of the child products which are opend in list view not showing correctly.
                     if (string.IsNullOrEmpty(ProductsViewModel.Instance.SearchText))
@@ -264,16 +264,16 @@ namespace evranex.com.magic.vm
                         // too. Otherwise only top-level products (empty Parent) are kept.
                         if (FiltersViewModel.Instance.SelectedFilters > 0)
                         {
-                            objTemp = objList.ToList().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MyResources));
+                            objTemp = objList.ToList().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MY_RESOURCE));
                         }
                         else
                         {
-                            objTemp = objList.ToList().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MyResources) && (objProduct.Parent == string.Empty));
+                            objTemp = objList.ToList().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MY_RESOURCE) && (objProduct.Parent == string.Empty));
                         }
                     }
                     else
                     {
-                        objTemp = objList.ToList().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MyResources));
+                        objTemp = objList.ToList().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MY_RESOURCE));
                     }
                 }
                 else
@@ -290,7 +290,7 @@ namespace evranex.com.magic.vm
         private bool CheckVisibilityForResourceType(ResourceType resourceType)
         {
             bool isVisible = false;
-            if (resourceType == ResourceType.ClassResources)
+            if (resourceType == ResourceType.CLASS_RESOURCE)
             {
                 isVisible = ComponentVisibilityManager.Instance.ClassResourceVisibility;
                 if (this.userType == "LEARNER" || this.userType == "IND_LEARNER")
@@ -298,11 +298,11 @@ namespace evranex.com.magic.vm
                     isVisible = true;
                 }
             }
-            else if (resourceType == ResourceType.TeacherResources)
+            else if (resourceType == ResourceType.TEACHER_RESOURCE)
             {
                 isVisible = ComponentVisibilityManager.Instance.TeacherResourceVisibility;
             }
-            else if (resourceType == ResourceType.MyResources)
+            else if (resourceType == ResourceType.MY_RESOURCE)
             {
                 isVisible = ComponentVisibilityManager.Instance.MyResourceVisibility;
             }

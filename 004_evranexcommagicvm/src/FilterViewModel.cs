@@ -280,7 +280,7 @@ namespace evranex.com.magic.vm
             Visibility downloadFilter;
             // Ebook, Html, Epub, Pdf and Web products are never shown under the download filter,
             // whatever their IsDownloaded state.
-            if (objProduct.Type == ProductType.Ebook || objProduct.Type == ProductType.Html || objProduct.Type == ProductType.Epub || objProduct.Type == ProductType.Pdf || objProduct.Type == ProductType.Web)
+            if (objProduct.Type == ProductType.BOOK || objProduct.Type == ProductType.HTML || objProduct.Type == ProductType.BOOK || objProduct.Type == ProductType.PDF || objProduct.Type == ProductType.WEB_LINK)
             {
                 downloadFilter = Visibility.Collapsed;
             }
@@ -304,7 +304,7 @@ namespace evranex.com.magic.vm
         private Visibility FilterUndownload(ProductViewModel objProduct, bool bDownloadFilterApplied)
         {
             Visibility undownloadFilter;
-            if (objProduct.Type == ProductType.Ebook || objProduct.Type == ProductType.Html || objProduct.Type == ProductType.Epub || objProduct.Type == ProductType.Pdf || objProduct.Type == ProductType.Web)
+            if (objProduct.Type == ProductType.BOOK || objProduct.Type == ProductType.HTML || objProduct.Type == ProductType.BOOK || objProduct.Type == ProductType.PDF || objProduct.Type == ProductType.WEB_LINK)
             {
                 undownloadFilter = Visibility.Collapsed;
             }
@@ -327,7 +327,7 @@ namespace evranex.com.magic.vm
         private Visibility FilterClassResource(ProductViewModel objProduct)
         {
             Visibility result;
-            if (objProduct.ResourceType == ResourceType.Class)
+            if (objProduct.ResourceType == ResourceType.CLASS_RESOURCE)
             {
                 result = Visibility.Visible;
             }
@@ -357,7 +357,7 @@ namespace evranex.com.magic.vm
         private Visibility FilterBothResource(ProductViewModel objProduct)
         {
             Visibility result;
-            if (objProduct.ResourceType == ResourceType.Class || objProduct.ResourceType == ResourceType.Shared)
+            if (objProduct.ResourceType == ResourceType.CLASS_RESOURCE || objProduct.ResourceType == ResourceType.Shared)
             {
                 result = Visibility.Visible;
             }
@@ -462,7 +462,7 @@ namespace evranex.com.magic.vm
             else
             {
                 MainViewModel.Instance.BaseUserManager.GetOfflineProducts();
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ClearFilter);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
 
                 if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
                 {
@@ -491,7 +491,7 @@ namespace evranex.com.magic.vm
         private void ApplyFilterLogic()
         {
             FilterList();
-            ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ClearFilter);
+            ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
             GetProductsPostMainFilter();
 
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
@@ -538,7 +538,7 @@ namespace evranex.com.magic.vm
             if (!Config.LibraryOptimizationEnable)
             {
                 FilterList();
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ClearFilter);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                 GetProductsPostMainFilter();
             }
         }

@@ -205,7 +205,7 @@ namespace evranex.com.magic.vm
                 else
                 {
                     MainViewModel.Instance.BaseUserManager.GetOfflineProducts();
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.FILTER_FLOW);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                 }
             }
 

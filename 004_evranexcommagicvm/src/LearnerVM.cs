@@ -261,7 +261,7 @@ namespace evranex.com.magic.vm
                 if (BaseUserVM.SynchronizeComplete)
                 {
                     base.OnSynchronizeComplete(sender, e);
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.WithoutDownload);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                 }
                 else
                 {

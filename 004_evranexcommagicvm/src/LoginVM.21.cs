@@ -123,7 +123,7 @@ namespace evranex.com.magic.vm
                 // Downloads are cancelled before the product list is reset.
                 ProductsViewModel.Instance.CancelAllDownloads(false);
                 ProductsViewModel.Instance.Reset();
-                ComponentViewManager.ShowComponent(Component.LoginScreen);
+                ComponentViewManager.ShowComponent(Component.LOGIN);
                 AccountPanelManager.Instance.ResetValues();
                 // Disposed and nulled, so a second sign-out skips this block.
                 if (MainViewModel.Instance.BaseUserManager != null)

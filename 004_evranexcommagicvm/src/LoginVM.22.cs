@@ -165,7 +165,7 @@ namespace evranex.com.magic.vm
 
         private void AppendAssessmentAssignmentCount(StringBuilder objStringBuilder)
         {
-            if (LoginVM.Instance.UserInfo.Type == UserType.STUDENT || LoginVM.Instance.UserTypeInJSON == "IND_USER")
+            if (LoginVM.Instance.UserInfo.Type == UserType.LEARNER || LoginVM.Instance.UserTypeInJSON == "IND_USER")
             {
                 objStringBuilder.Append("\n\t" + "<AssessmentAssignmentCount>");
                 CommonUtil._strAssessmentAssignmentCountResponse = string.IsNullOrEmpty(CommonUtil._strAssessmentAssignmentCountResponse) ? "{\"notificationcount\": 0,\"pendingAssessmentCount\": 0,\"pendingAssignmentCount\": 0}" : CommonUtil._strAssessmentAssignmentCountResponse;

@@ -113,67 +113,67 @@ namespace evranex.com.magic.vm
                     string strLanguageDescription = string.Empty;
                     switch (objLanguage)
                     {
-                        case Languages.ARABIC:
+                        case Languages.Arebic:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.ArebicLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("AREBIC_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.CHINESE:
+                        case Languages.Chinese:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.ChineseLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("CHINESE_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.DUTCH:
+                        case Languages.Dutch:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.DutchLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("DUTCH_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.GERMAN:
+                        case Languages.German:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.GermanLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("GERMAN_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.HINDI:
+                        case Languages.Hindi:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.HindiLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("HINDI_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.ITALIAN:
+                        case Languages.Italian:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.ItalianLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("ITALIAN_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.JAPANESE:
+                        case Languages.Japanese:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.JapaneseLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("JAPANESE_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.KOREAN:
+                        case Languages.Korean:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.KoreanLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("KOREAN_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.URDU:
+                        case Languages.Urdu:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.UrduLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("URDU_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.FRENCH:
+                        case Languages.French:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.FrechLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("FRENCH_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.SPANISH:
+                        case Languages.Spanish:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.SpanishLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("SPANISH_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.ALBANIAN:
+                        case Languages.Albanian:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.AlbanianLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("ALBANIAN_LANGUAGE_TEXT");
                             break;
 
-                        case Languages.FILIPINO:
+                        case Languages.Filipino:
                             bIsLanguageVisible = ComponentVisibilityManager.Instance.FilipinoLanguageVisibility;
                             strLanguageDescription = CommonUtil.GetActualText("FILIPINO_LANGUAGE_TEXT");
                             break;

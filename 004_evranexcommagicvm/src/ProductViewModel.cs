@@ -1473,7 +1473,7 @@ namespace evranex.com.magic.vm
                 }
             }
 
-            if (ProductsViewModel.Instance.Mode == ProductMode.EDIT)
+            if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 ToggleSelection();
                 return;
@@ -1531,7 +1531,7 @@ namespace evranex.com.magic.vm
                 }
             }
 
-            if (ProductsViewModel.Instance.Mode == ProductMode.EDIT)
+            if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 ToggleSelection();
                 return;
@@ -1589,7 +1589,7 @@ namespace evranex.com.magic.vm
                 }
             }
 
-            if (ProductsViewModel.Instance.Mode == ProductMode.EDIT)
+            if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 ToggleSelection();
                 return;
@@ -1598,7 +1598,7 @@ namespace evranex.com.magic.vm
             if(IsDownloaded)
             {
                 Archiving = true;
-                UpdateType = ContentUpdateType.MANDATORY;
+                UpdateType = ContentUpdateType.FORCE;
                 OptionalUpdate = false;
                 ProductMenuVisibility = false;
                 ArchiveVM.Instance.ArchiveProduct(this);
@@ -2301,7 +2301,7 @@ namespace evranex.com.magic.vm
             {
                 if (_objProduct.ResourceType == ResourceType.COURSE)
                 {
-                    UpdateType = ContentUpdateType.THEME;
+                    UpdateType = ContentUpdateType.NONE;
                     DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed");
 
                     if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
@@ -2620,7 +2620,7 @@ namespace evranex.com.magic.vm
             PreProcessingMsg = "";
             // THEME makes ForceUpdateOnArchiveComplete skip the automatic re-download once this
             // archive finishes.
-            UpdateType = ContentUpdateType.THEME;  
+            UpdateType = ContentUpdateType.NONE;  
             ShowAnimation = false;
 
             if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
@@ -3297,7 +3297,7 @@ namespace evranex.com.magic.vm
                     OptionalUpdate = false;
                     ForceUpdate = true;
                 }
-                else if (UpdateType == ContentUpdateType.MANDATORY)
+                else if (UpdateType == ContentUpdateType.FORCE)
                 {
                     OptionalUpdate = true;
                     ForceUpdate = false;
@@ -3305,7 +3305,7 @@ namespace evranex.com.magic.vm
                 ProductMenuVisibility = true;
                 return;
             }
-            if(!UpdateType.Equals(ContentUpdateType.THEME))
+            if(!UpdateType.Equals(ContentUpdateType.NONE))
             {
                 if (!string.IsNullOrEmpty(artifactID))
                 {
@@ -3375,7 +3375,7 @@ namespace evranex.com.magic.vm
             PopupViewModel.Instance.PopupOpacity = 0;
             PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
 
-            UpdateType = ContentUpdateType.THEME;
+            UpdateType = ContentUpdateType.NONE;
             OptionalUpdate = false;
             ForceUpdate = false;
 

@@ -164,7 +164,7 @@ namespace evranex.com.magic.vm
                 throw new InvalidOperationException("ProductsViewModel can only be instantiated once");
             }
             // The mode starts as Django. Open sets it back to Django before a scan launch.
-            Mode = ProductMode.Django;
+            Mode = ProductMode.DOWNLOAD_AND_LAUNCH;
 
 
             // These handlers are attached to static events and service singletons. Nothing in this
@@ -548,9 +548,9 @@ namespace evranex.com.magic.vm
         /// <param name="objProductInfo">The product to be added.</param>
         public void AddProduct(Product objProductInfo)
         {
-            if ((objProductInfo.Type == ProductType.EXTERNAL && !ComponentVisibilityManager.Instance.ShowExternalResources)
+            if ((objProductInfo.Type == ProductType.EXT_RESOURCE && !ComponentVisibilityManager.Instance.ShowExternalResources)
                 && ((objProductInfo.Type == ProductType.LINK)
-                && (objProductInfo.Type == ProductType.LTI)))
+                && (objProductInfo.Type == ProductType.LTI_TOOL)))
             {
 
                 return;
@@ -631,7 +631,7 @@ namespace evranex.com.magic.vm
         private void SendCallToUnzip(ProductViewModel objProduct)
         {
             // Class resources are never unzipped here.
-            if (objProduct.ResourceType != ResourceType.Class)
+            if (objProduct.ResourceType != ResourceType.CLASS_RESOURCE)
             {
                 UnzipProduct(objProduct);
             }
@@ -659,9 +659,9 @@ namespace evranex.com.magic.vm
         /// <param name="objProductInfo">The product to be added.</param>
         public void AddExploreProduct(Product objProductInfo, DataSet libraryProducts)
         {
-            if ((objProductInfo.Type == ProductType.EXTERNAL && !ComponentVisibilityManager.Instance.ShowExternalResources)
+            if ((objProductInfo.Type == ProductType.EXT_RESOURCE && !ComponentVisibilityManager.Instance.ShowExternalResources)
                 && ((objProductInfo.Type == ProductType.LINK)
-                && (objProductInfo.Type == ProductType.LTI)))
+                && (objProductInfo.Type == ProductType.LTI_TOOL)))
             {
 
                 return;
@@ -681,7 +681,7 @@ namespace evranex.com.magic.vm
                 CollectionsViewModel.Instance.AddProductToAllProductsCollection(objProduct.ID);
 
 
-                if (objProduct.ResourceType != ResourceType.Class)
+                if (objProduct.ResourceType != ResourceType.CLASS_RESOURCE)
                 {
                     UnzipProduct(objProduct);
                 }
@@ -774,7 +774,7 @@ namespace evranex.com.magic.vm
                     // Only downloaded, archivable, unzipped products can be archived, and not
                     // while a forced normal update is pending.
                     if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower())
-                        && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.Normal)))
+                        && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.NONE)))
                     {
                         products.Add(product);
                     }
@@ -844,17 +844,17 @@ namespace evranex.com.magic.vm
                 {
                     switch (e)
                     {
-                        case ViewUpdateBeginPoint.Filter:
+                        case ViewUpdateBeginPoint.COLELCTIONS:
                             CollectionsViewModel.Instance.FilterList(_objAllProducts);
                             break;
 
-                        case ViewUpdateBeginPoint.GoBackClick:
+                        case ViewUpdateBeginPoint.VIEW_FILTER:
                             UpdateFilterView();
                             CollectionsViewModel.Instance.DoneEditCollectionClick.Execute(null);
                             isGoBackButtonClicked = true;
                             break;
 
-                        case ViewUpdateBeginPoint.Sorting:
+                        case ViewUpdateBeginPoint.SORTING:
                             // Sorting runs only when the order has changed. The list goes by ref,
                             // so the sorter can reorder it or hand back a different collection
                             // instance.
@@ -864,7 +864,7 @@ namespace evranex.com.magic.vm
                             }
                             break;
 
-                        case ViewUpdateBeginPoint.Resources:
+                        case ViewUpdateBeginPoint.RESOURCE:
                             // The resource filter also takes the collection by ref. Afterwards the
                             // grid's filter is rebuilt so that only products marked Visible stay
                             // on screen.
@@ -1074,7 +1074,7 @@ namespace evranex.com.magic.vm
         {
             switch (Type)
             {
-                case ProductType.EPUB:
+                case ProductType.BOOK:
                     {
                         return "epub".ToLower();
                     }
@@ -1147,11 +1147,11 @@ namespace evranex.com.magic.vm
                 {
                     // Link, web-link, external and LTI products and class resources have no reader
                     // theme, so they are never queued.
-                    return (objTemp.IsDownloaded && !(objTemp.Type.Equals(ProductType.EXTERNAL) ||
+                    return (objTemp.IsDownloaded && !(objTemp.Type.Equals(ProductType.EXT_RESOURCE) ||
                                                     (objTemp.Type.Equals(ProductType.LINK)) ||
-                                                    (objTemp.Type.Equals(ProductType.WEBLINK)) ||
-                                                    (objTemp.Type.Equals(ProductType.LTI)) ||
-                                                    objTemp.ResourceType.Equals(ResourceType.Class)));
+                                                    (objTemp.Type.Equals(ProductType.WEB_LINK)) ||
+                                                    (objTemp.Type.Equals(ProductType.LTI_TOOL)) ||
+                                                    objTemp.ResourceType.Equals(ResourceType.CLASS_RESOURCE)));
                 }
             );
             AddToReaderThemeList(lstDownloadedProducts);
@@ -1313,7 +1313,7 @@ namespace evranex.com.magic.vm
                 }
                 // An EPUB that is not themed yet must have its theme available. Otherwise the
                 // launch stops with an alert.
-                if (product.Type.Equals(ProductType.EPUB) && !product.ProductPath.ToLower().Equals("themed".ToLower()))
+                if (product.Type.Equals(ProductType.BOOK) && !product.ProductPath.ToLower().Equals("themed".ToLower()))
                 {
                     if (!product.CheckTheme())
                     {
@@ -1462,7 +1462,7 @@ namespace evranex.com.magic.vm
                 // info screen opens.
                 if (_objProduct.IsDownloaded && _objProduct.IsProductExtracted)
                 {
-                    this.Mode = ProductMode.Django;
+                    this.Mode = ProductMode.DOWNLOAD_AND_LAUNCH;
                     _objProduct.SelectProduct.Execute(null);
                 }
                 else
@@ -1588,7 +1588,7 @@ namespace evranex.com.magic.vm
             CheckPDFTronAnnotationsInSync();
             switch (product.Type)
             {
-                case ProductType.EPUB:
+                case ProductType.BOOK:
                     {
                         isLaunched = true;
                         _objBookReader = GetLauncher(product);
@@ -1900,7 +1900,7 @@ namespace evranex.com.magic.vm
                         AnalyticsEnabledInternalBrowserManager.Instance.Open(url.ToString(), product.ID, product.Name, product.Type, verb_type);
                         break;
                     }
-                case ProductType.EXTERNAL:
+                case ProductType.EXT_RESOURCE:
                     {
                         if (!Network.IsAvailable)
                         {
@@ -1914,7 +1914,7 @@ namespace evranex.com.magic.vm
                         break;
                     }
                 case ProductType.LINK:
-                case ProductType.WEBLINK:
+                case ProductType.WEB_LINK:
                     {
                         if (!Network.IsAvailable)
                         {
@@ -1947,7 +1947,7 @@ namespace evranex.com.magic.vm
                         }
                         break;
                     }
-                case ProductType.LTI:
+                case ProductType.LTI_TOOL:
                     {
                         if (!Network.IsAvailable)
                         {
@@ -2136,7 +2136,7 @@ namespace evranex.com.magic.vm
                         }
                         break;
                     }
-                case ProductType.NONE:
+                case ProductType.INVALID:
                     {
                         SendProductLaunchingEvent(false);
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("FEATURE_AVAILABILITY_TEXT"));
@@ -2192,7 +2192,7 @@ namespace evranex.com.magic.vm
             {
                 // With the last-opened sort, a launched product moves to the top of the list. The
                 // help product keeps its place.
-                if (SortingVM.Instance.SelectedSortType == SortType.LastOpened && product.ID != "help" && isLaunched)
+                if (SortingVM.Instance.SelectedSortType == SortType.RECENT && product.ID != "help" && isLaunched)
                 {
                     int _iIndex = _objAllProducts.IndexOf(product);
                     _objAllProducts.Move(_iIndex, 0);
@@ -2267,7 +2267,7 @@ namespace evranex.com.magic.vm
             // visible, and every other product is collapsed.
             if (_objAllProducts != null && _objAllProducts.Count > 0)
             {
-                List<ProductViewModel> _products = _objAllProducts.ToList<ProductViewModel>().FindAll(delegate (ProductViewModel objProduct) { return (objProduct.ResourceType == ResourceType.Class && objProduct.Parent == parentID); });
+                List<ProductViewModel> _products = _objAllProducts.ToList<ProductViewModel>().FindAll(delegate (ProductViewModel objProduct) { return (objProduct.ResourceType == ResourceType.CLASS_RESOURCE && objProduct.Parent == parentID); });
                 if (_products != null && _products.Count > 0)
                 {
                     foreach (ProductViewModel objProductTemp in _objAllProducts)
@@ -2336,7 +2336,7 @@ namespace evranex.com.magic.vm
                         {
                             LibraryViewVisibility();
                         }
-                        UpdateView(ViewUpdateBeginPoint.GoBackClick);
+                        UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                     }
                 }
             }
@@ -2366,7 +2366,7 @@ namespace evranex.com.magic.vm
                         {
                             CurrentFolderProductId = string.Empty;
                             LibraryViewVisibility();
-                            UpdateView(ViewUpdateBeginPoint.GoBackClick);
+                            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                         }
                     }
                 }
@@ -2374,7 +2374,7 @@ namespace evranex.com.magic.vm
             else
             {
                 LibraryViewVisibility();
-                UpdateView(ViewUpdateBeginPoint.GoBackClick);
+                UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
             }
         }
         public void GetProductsOnArchieve()
@@ -2446,12 +2446,12 @@ namespace evranex.com.magic.vm
             {
                 case ProductType.AUDIO:
                     return new AudioProductViewModel(objProductInfo);
-                case ProductType.EXTERNAL:
+                case ProductType.EXT_RESOURCE:
                     return new ExternalResourceProductViewModel(objProductInfo);
                 case ProductType.LINK:
-                case ProductType.WEBLINK:
+                case ProductType.WEB_LINK:
                     return new LinkTypeProductViewModel(objProductInfo);
-                case ProductType.LTI:
+                case ProductType.LTI_TOOL:
                     return new LTIToolProductViewModel(objProductInfo);
                 default:
                     return new ProductViewModel(objProductInfo);
@@ -2478,7 +2478,7 @@ namespace evranex.com.magic.vm
         {
             // Only EPUB has a reader manager, and every other type gets null. LaunchProduct calls
             // this only in the EPUB case.
-            if (objProduct.Type == ProductType.EPUB)
+            if (objProduct.Type == ProductType.BOOK)
             {
                 return MReadManager.Instance;
             }
@@ -2498,7 +2498,7 @@ namespace evranex.com.magic.vm
             {
                 if (CollectionsViewModel.Instance.AllProductsCollectionSelected)
                 {
-                    Instance.UpdateView(ViewUpdateBeginPoint.GoBackClick);
+                    Instance.UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
                 }
                 else
                 {
@@ -2535,7 +2535,7 @@ namespace evranex.com.magic.vm
             }
             // Starting at GoBackClick reapplies the filters and then runs sorting and resource
             // filtering.
-            UpdateView(ViewUpdateBeginPoint.GoBackClick);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
         /// <summary>
@@ -2548,7 +2548,7 @@ namespace evranex.com.magic.vm
             CollectionsViewModel.Instance.CollectionSelected(CollectionsViewModel.Instance.CollectionItems.First(), false);
             SearchFilterApplied = false;
 
-            UpdateView(ViewUpdateBeginPoint.GoBackClick);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
         /// <summary>
@@ -2603,7 +2603,7 @@ namespace evranex.com.magic.vm
             {
                 FavoriteFilterApplied = false;
             }
-            UpdateView(ViewUpdateBeginPoint.GoBackClick);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
         /// <summary>
@@ -2645,7 +2645,7 @@ namespace evranex.com.magic.vm
             {
                 AssignedFilterApplied = false;
             }
-            UpdateView(ViewUpdateBeginPoint.GoBackClick);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
         /// <summary>
@@ -2688,7 +2688,7 @@ namespace evranex.com.magic.vm
             {
                 ExploreLibraryFilterApplied = false;
             }
-            UpdateView(ViewUpdateBeginPoint.GoBackClick);
+            UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
 
         /// <summary>
@@ -2883,7 +2883,7 @@ namespace evranex.com.magic.vm
             {
                 foreach (ProductViewModel objProduct in Products)
                 {
-                    if (objProduct.Type.Equals(ProductType.EPUB) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.Type.Equals(ProductType.BOOK) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
                     {
                         //(Rostering UAT Changes)
                         objProduct.PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
@@ -2959,7 +2959,7 @@ namespace evranex.com.magic.vm
             }
             // The admin button is withheld from individual learners, IND_USER and ECOM_USER, and
             // requires the configuration flag.
-            if (!admin_check && !LoginVM.Instance.UserTypeInJSON.Equals(UserType.IND_LEARNER) && LoginVM.Instance.UserTypeInJSON != "IND_USER" && LoginVM.Instance.UserTypeInJSON != "ECOM_USER" && Config.AdminButtonVisible)
+            if (!admin_check && !LoginVM.Instance.UserTypeInJSON.Equals(UserType.LEARNER) && LoginVM.Instance.UserTypeInJSON != "IND_USER" && LoginVM.Instance.UserTypeInJSON != "ECOM_USER" && Config.AdminButtonVisible)
             {
                 admin_check = true;
                 ComponentVisibilityManager.Instance.AdminButtonVisible = true;
@@ -3009,7 +3009,7 @@ namespace evranex.com.magic.vm
                 Assessment_Check = true;
                 ComponentVisibilityManager.Instance.AssessmentButtonVisibility = true;
             }
-            if (!admin_check && !LoginVM.Instance.UserTypeInJSON.Equals(UserType.IND_LEARNER))
+            if (!admin_check && !LoginVM.Instance.UserTypeInJSON.Equals(UserType.LEARNER))
             {
                 admin_check = true;
                 ComponentVisibilityManager.Instance.AdminButtonVisible = true;
@@ -3285,9 +3285,9 @@ namespace evranex.com.magic.vm
             }
             // The password-update option appears only for external products whose tool type is
             // "sso tile", in any case.
-            objProduct.PssUpdatePswdVisibility = (objProduct.Type.Equals(ProductType.EXTERNAL) && objProduct.LaunchToolType.ToLower().Equals("sso tile"));
-            objProduct.BookInfoAnalyticsVisbility = (objProduct.Type.Equals(ProductType.EPUB)) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
-            objProduct.BookInfoAnnotationVisbility = (objProduct.Type.Equals(ProductType.EPUB)) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
+            objProduct.PssUpdatePswdVisibility = (objProduct.Type.Equals(ProductType.EXT_RESOURCE) && objProduct.LaunchToolType.ToLower().Equals("sso tile"));
+            objProduct.BookInfoAnalyticsVisbility = (objProduct.Type.Equals(ProductType.BOOK)) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
+            objProduct.BookInfoAnnotationVisbility = (objProduct.Type.Equals(ProductType.BOOK)) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
             objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
             objProduct.IsArchivable = true;
             objProduct.ManageSessionData = true;
@@ -3308,7 +3308,7 @@ namespace evranex.com.magic.vm
             // enabled.
             objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
             objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-            objProduct.UpdateType = ContentUpdateType.Normal;
+            objProduct.UpdateType = ContentUpdateType.NONE;
             objProduct.Version = objRow["Version"].ToString();
             objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
 
@@ -3361,9 +3361,9 @@ namespace evranex.com.magic.vm
         {
             // The decoded value is compared with the enum names TEACHER, LINK and Class,
             // case-sensitively. Anything else leaves the default resource type.
-            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER.ToString()))
+            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.TEACHER;
+                objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
 
             }
             else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.LINK.ToString()))
@@ -3371,9 +3371,9 @@ namespace evranex.com.magic.vm
                 objProduct.ResourceType = ResourceType.LINK;
 
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.Class.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.Class;
+                objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
 
             }
         }
@@ -3462,9 +3462,9 @@ namespace evranex.com.magic.vm
                         objProduct.LaunchToolId = "0";
                         objProduct.LaunchToolType = "0";
                     }
-                    objProduct.PssUpdatePswdVisibility = (objProduct.Type.Equals(ProductType.EXTERNAL) && objProduct.LaunchToolType.ToLower().Equals("sso tile"));
-                    objProduct.BookInfoAnalyticsVisbility = (objProduct.Type.Equals(ProductType.EPUB)) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
-                    objProduct.BookInfoAnnotationVisbility = (objProduct.Type.Equals(ProductType.EPUB)) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
+                    objProduct.PssUpdatePswdVisibility = (objProduct.Type.Equals(ProductType.EXT_RESOURCE) && objProduct.LaunchToolType.ToLower().Equals("sso tile"));
+                    objProduct.BookInfoAnalyticsVisbility = (objProduct.Type.Equals(ProductType.BOOK)) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
+                    objProduct.BookInfoAnnotationVisbility = (objProduct.Type.Equals(ProductType.BOOK)) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
                     objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
                     objProduct.IsArchivable = true;
                     objProduct.ManageSessionData = true;
@@ -3477,7 +3477,7 @@ namespace evranex.com.magic.vm
                     objProduct.ProductOrder = objRow["ProductOrder"].ToString();
                     objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                     objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-                    objProduct.UpdateType = ContentUpdateType.Normal;
+                    objProduct.UpdateType = ContentUpdateType.NONE;
                     objProduct.Version = objRow["Version"].ToString();
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
 

@@ -19,7 +19,7 @@ namespace evranex.com.magic.vm
     {
         #region Private Attributes
         private static ResourceVM _objInstance;
-        private ResourceType _objSelectedResource = ResourceType.CLASS;
+        private ResourceType _objSelectedResource = ResourceType.CLASS_RESOURCE;
         private List<ResourceItemVM> _objItems;
         private bool _bResourceChanged;
         private bool _bExtendedViewVisibility;
@@ -107,15 +107,15 @@ namespace evranex.com.magic.vm
 
                 switch (resType)
                 {
-                    case ResourceType.CLASS:
+                    case ResourceType.CLASS_RESOURCE:
                         addItem = CanAddClassResource();
                         resourceText = CommonUtil.GetActualText("FILTER_CLASS_RESOURCES_TEXT");
                         break;
-                    case ResourceType.TEACHER:
+                    case ResourceType.TEACHER_RESOURCE:
                         addItem = CanAddTeacherResource();
                         resourceText = CommonUtil.GetActualText("FILTER_TEACHER_RESOURCES_TEXT");
                         break;
-                    case ResourceType.MY:
+                    case ResourceType.MY_RESOURCE:
                         // MY uploads are offered to teacher roles only, and then only if
                         // MyResourceVisibility is on.
                         if (userType == "TEACHER" || userType == "IND_TEACHER")
@@ -157,7 +157,7 @@ namespace evranex.com.magic.vm
                 // With no filters available the resource button is hidden and the library view is
                 // still refreshed from the start.
                 ComponentVisibilityManager.Instance.ResourceButtonVisbility = false;
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ONE);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }
 
         }
@@ -293,11 +293,11 @@ namespace evranex.com.magic.vm
                     // "explore" (case-insensitive). Otherwise the library view is refreshed.
                     if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower().Equals("explore"))
                     {
-                        ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ONE);
+                        ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                     }
                     else
                     {
-                        ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.ONE);
+                        ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                     }
                     
                 }
@@ -310,12 +310,12 @@ namespace evranex.com.magic.vm
             // ApplyResourceFilter collapse every item.
             if (CheckVisibilityForResourceType(_objSelectedResource))
             {
-                if (_objSelectedResource == ResourceType.MY)
+                if (_objSelectedResource == ResourceType.MY_RESOURCE)
                 {
                     objProductList = objList.ToList().FindAll(delegate(ProductViewModel objProduct)
                     {
                         // In the library view MY shows only top-level items (empty Parent).
-                        return objProduct.ResourceType == ResourceType.MY && objProduct.Parent == string.Empty;
+                        return objProduct.ResourceType == ResourceType.MY_RESOURCE && objProduct.Parent == string.Empty;
                     });
                 }
                 else
@@ -333,7 +333,7 @@ namespace evranex.com.magic.vm
             List<ExploreProductViewModel> objProductList = new List<ExploreProductViewModel>();
             if (CheckVisibilityForResourceType(_objSelectedResource))
             {
-                if (_objSelectedResource == ResourceType.MY)
+                if (_objSelectedResource == ResourceType.MY_RESOURCE)
                 {
                     // In the explore view child MY items are included while a search is active or
                     // any filter is selected. Otherwise only top-level ones are shown.
@@ -343,14 +343,14 @@ namespace evranex.com.magic.vm
                         {
                             objProductList = objList.ToList().FindAll(delegate (ExploreProductViewModel objProduct)
                             {
-                                return objProduct.ResourceType == ResourceType.MY;
+                                return objProduct.ResourceType == ResourceType.MY_RESOURCE;
                             });
                         }
                         else
                         {
                             objProductList = objList.ToList().FindAll(delegate (ExploreProductViewModel objProduct)
                             {
-                                return objProduct.ResourceType == ResourceType.MY && objProduct.Parent == string.Empty;
+                                return objProduct.ResourceType == ResourceType.MY_RESOURCE && objProduct.Parent == string.Empty;
                             });
                         }
                     }
@@ -358,7 +358,7 @@ namespace evranex.com.magic.vm
                     {
                         objProductList = objList.ToList().FindAll(delegate (ExploreProductViewModel objProduct)
                         {
-                            return objProduct.ResourceType == ResourceType.MY;
+                            return objProduct.ResourceType == ResourceType.MY_RESOURCE;
                         });
                     }
                 }
@@ -377,15 +377,15 @@ namespace evranex.com.magic.vm
         private bool CheckVisibilityForResourceType(ResourceType resourceType)
         {
             bool ret = false;
-            if (resourceType == ResourceType.CLASS)
+            if (resourceType == ResourceType.CLASS_RESOURCE)
             {
                 ret = ComponentVisibilityManager.Instance.ClassResourceVisibility;
             }
-            else if (resourceType == ResourceType.TEACHER)
+            else if (resourceType == ResourceType.TEACHER_RESOURCE)
             {
                 ret = ComponentVisibilityManager.Instance.TeacherResourceVisibility;
             }
-            else if (resourceType == ResourceType.MY)
+            else if (resourceType == ResourceType.MY_RESOURCE)
             {
                 ret = ComponentVisibilityManager.Instance.MyResourceVisibility;
             }
@@ -460,7 +460,7 @@ namespace evranex.com.magic.vm
         /// </summary>
         public void ResetSelectedResource()
         {
-            _objSelectedResource = ResourceType.CLASS;
+            _objSelectedResource = ResourceType.CLASS_RESOURCE;
         }
 
     }

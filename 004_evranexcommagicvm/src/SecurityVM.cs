@@ -451,7 +451,7 @@ namespace evranex.com.magic.vm
                 }
                 // Shown only for learning content whose launch tool type is not "sso tile",
                 // compared without case.
-                objPeekboard.PssUpdatePswdVisibility = objPeekboard.Type.Equals(ProductType.LearningContent) && (!objPeekboard.LaunchToolType.ToLower().Equals("sso tile"));
+                objPeekboard.PssUpdatePswdVisibility = objPeekboard.Type.Equals(ProductType.SSO_APP) && (!objPeekboard.LaunchToolType.ToLower().Equals("sso tile"));
                 objPeekboard.ModifiedDate = DecodeData(dataRow["modified_date"].ToString());
                 objPeekboard.Key = DecodeData(dataRow["ProductAuth"].ToString());
                 objPeekboard.SysDate = DecodeData(dataRow["SysDate"].ToString());

@@ -108,7 +108,7 @@ namespace evranex.com.magic.vm
                 {
                     // Theme (Order) sort is left out entirely whenever the explore view is
                     // visible.
-                    case SortType.Order:
+                    case SortType.PRODUCT_ORDER:
                         if (!ComponentVisibilityManager.Instance.ExploreViewVisibility)
                         {
                             bCreate = ComponentVisibilityManager.Instance.ProductOrderSortVisibility;
@@ -116,15 +116,15 @@ namespace evranex.com.magic.vm
                         }
                         break;
 
-                    case SortType.Title:
+                    case SortType.TITLE:
                         bCreate = ComponentVisibilityManager.Instance.TitleSortVisible;
                         strName = CommonUtil.GetActualText("OPTION_TITLE_LABEL");
                         break;
-                    case SortType.Recent:
+                    case SortType.RECENT:
                         bCreate = ComponentVisibilityManager.Instance.RecentSortVisible;
                         strName = CommonUtil.GetActualText("OPTION_RECENT_LABEL");
                         break;
-                    case SortType.Author:
+                    case SortType.AUTHOR:
                         // Author needs both AuthorSortVisbility and AuthorSortVisible to be true.
                         if (ComponentVisibilityManager.Instance.AuthorSortVisbility)
                         {
@@ -132,7 +132,7 @@ namespace evranex.com.magic.vm
                             strName = CommonUtil.GetActualText("OPTION_AUTHOR_LABEL");
                         }
                         break;
-                    case SortType.ReadingLevel:
+                    case SortType.LEXILE:
                         break;
                 }
                 
@@ -214,7 +214,7 @@ namespace evranex.com.magic.vm
                 {
                     // Read through OrderChanged. Only SortList(ref …, true) clears it again.
                     _bSortOrderChanged = true;
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.Sort);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.SORTING);
                 }
             }
 
@@ -264,16 +264,16 @@ namespace evranex.com.magic.vm
         {
             switch (SelectedSortType)
             {
-                case SortType.Order:
+                case SortType.PRODUCT_ORDER:
                     objList = objList.OrderBy(obj => obj.ProductOrderAsInteger).ToList();
                     break;
-                case SortType.Title:
+                case SortType.TITLE:
                     objList = objList.OrderBy(obj => obj.Name).ToList();
                     break;
-                case SortType.Author:
+                case SortType.AUTHOR:
                     objList = objList.OrderBy(obj => obj.Author).ToList();
                     break;
-                case SortType.Recent:
+                case SortType.RECENT:
                     // Title order first, then a stable descending date sort. Items with equal
                     // ModifiedDate keep title order, e.g. A(Mon), C(Tue), B(Tue) gives B, C, A.
                     if (Config.LibraryOptimizationEnable)
@@ -283,7 +283,7 @@ namespace evranex.com.magic.vm
 
                     objList = objList.OrderByDescending(obj => obj.ModifiedDate).ToList();
                     break;
-                case SortType.ReadingLevel:
+                case SortType.LEXILE:
                     objList = objList.OrderBy(obj => obj.ReadingLevelAsInteger).ToList();
                     break;
             }

@@ -158,7 +158,7 @@ namespace evranex.com.magic.vm
                     BaseUserVM.SynchronizeComplete = false;
                     // This is the default. SetSortType overwrites it with the user's selected
                     // sort, if any.
-                    SelectedSortTypeOnSync = SortType.Date;
+                    SelectedSortTypeOnSync = SortType.RECENT;
                     FiltersViewModel.Instance.SelectedFitersCountMessage = string.Empty;
                     SetSortType();
                     SetResourceType();
@@ -241,7 +241,7 @@ namespace evranex.com.magic.vm
             }
             else
             {
-                SelectedSortTypeOnSync = SortType.Date;
+                SelectedSortTypeOnSync = SortType.RECENT;
             }
         }
 

@@ -249,7 +249,7 @@ namespace evranex.com.magic.vm
                 {
                     base.OnSynchronizeComplete(sender, e);
 
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.MySlingshots);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                 }
                 else
                 {
@@ -369,15 +369,15 @@ namespace evranex.com.magic.vm
             {
                 if (ComponentVisibilityManager.Instance.ClassResourceVisibility)
                 {
-                    ResourceVM.Instance.SetResource(ResourceType.Class, true);
+                    ResourceVM.Instance.SetResource(ResourceType.CLASS_RESOURCE, true);
                 }
                 else if (ComponentVisibilityManager.Instance.TeacherResourceVisibility)
                 {
-                    ResourceVM.Instance.SetResource(ResourceType.Teacher, true);
+                    ResourceVM.Instance.SetResource(ResourceType.TEACHER_RESOURCE, true);
                 }
                 else if (ComponentVisibilityManager.Instance.MyResourceVisibility)
                 {
-                    ResourceVM.Instance.SetResource(ResourceType.My, true);
+                    ResourceVM.Instance.SetResource(ResourceType.MY_RESOURCE, true);
                 }
             }
             else

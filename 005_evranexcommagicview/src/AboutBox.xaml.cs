@@ -71,9 +71,9 @@ namespace evranex.com.magic.view
                     Value_True = Visibility.Visible
                 };
                 lblPoweredByLinkVisibilty.SetBinding(Label.VisibilityProperty
-                            , CommonUtil.GetBinding("PoweredByLinkVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.Label));
+                            , CommonUtil.GetBinding("PoweredByLinkVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
                 CopyrightInfo.SetBinding(Label.VisibilityProperty
-                            , CommonUtil.GetBinding("CopyrightVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.Label));
+                            , CommonUtil.GetBinding("CopyrightVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             }
             catch (Exception ex)
             {

@@ -160,7 +160,7 @@ namespace evranex.com.magic.view
                 string CourseAliasIdOrKeaCourseId = string.Empty;
                 // KEA course types use the TOC item's own Id. Other types use the Id of its first
                 // asset course.
-                if (objProduct.Type == ProductType.KEACOURSE || objProduct.Type == ProductType.TEACHERKEACOURSE || objProduct.Type == ProductType.HIGHSCHOOLKEACOURSE)
+                if (objProduct.Type == ProductType.KEA_COURSE || objProduct.Type == ProductType.TEACHERKEACOURSE || objProduct.Type == ProductType.HIGHSCHOOLKEACOURSE)
                 {
 
                     CourseAliasIdOrKeaCourseId = selectedTocItem.Item1.Id;
@@ -370,7 +370,7 @@ namespace evranex.com.magic.view
                             toggleVideos.IsEnabled = false;
                         else if (!toggleOverview.IsEnabled)
                             toggleVideos.IsChecked = true;
-                        if (fetureTypes.Contains(ProductType.EBOOK))
+                        if (fetureTypes.Contains(ProductType.BOOK))
                             toggleBooks.IsEnabled = true;
                         else
                             toggleBooks.IsEnabled = false;

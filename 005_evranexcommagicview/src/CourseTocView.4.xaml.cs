@@ -319,7 +319,7 @@ namespace evranex.com.magic.view
                 case ProductType.AUDIO: SendTincanForAudio(artifactId); break;
                 case ProductType.VIDEO: SendTincanForVideo(artifactId); break;
                 case ProductType.BOOK: SendTincanForBook(artifactId, timeSpent, pageNo, verb); break;
-                case ProductType.ANSWER_KEY:
+                case ProductType.IMAGE:
                 case ProductType.TEMPLATE: SendTincanForImageOrTemplate(artifactId, timeSpent, product.Type); break;
                 default:
                     // Other types always get the given verb and then "completed", both with the

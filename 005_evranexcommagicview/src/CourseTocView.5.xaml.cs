@@ -183,7 +183,7 @@ namespace evranex.com.magic.view
         {
             // A forced update is started only for products with a pending update type and when
             // error arguments are present. It then reports progress through this view.
-            if (!product.UpdateType.Equals(ContentUpdateType.None) && args != null)
+            if (!product.UpdateType.Equals(ContentUpdateType.NONE) && args != null)
             {
                 product.ProgressChanged += Product_ProgressChanged;
                 product.ForceUpdateOnArchiveComplete(args.error, artifactID);
@@ -194,7 +194,7 @@ namespace evranex.com.magic.view
         {
             // Only PDF and Office types are shown in PDFTron, so the viewer is closed only for
             // those types.
-            if (ComponentVisibilityManager.Instance.PdfTronViewVisibility && (type == ProductType.PDF || type == ProductType.Word || type == ProductType.PowerPoint || type == ProductType.Excel) && PdfTronView != null)
+            if (ComponentVisibilityManager.Instance.PdfTronViewVisibility && (type == ProductType.PDF || type == ProductType.WORD || type == ProductType.PPT || type == ProductType.EXCEL) && PdfTronView != null)
             {
                 PdfTronView.CloseViewer();
             }
@@ -476,7 +476,7 @@ namespace evranex.com.magic.view
 
         private void PerformActionOnDownloadComplete(ProductViewModel product)
         {
-            if (product.Type == ProductType.DOC || product.Type == ProductType.Word || product.Type == ProductType.PowerPoint || product.Type == ProductType.Excel || product.Type == ProductType.Audio)
+            if (product.Type == ProductType.WORD || product.Type == ProductType.WORD || product.Type == ProductType.PPT || product.Type == ProductType.EXCEL || product.Type == ProductType.AUDIO)
             {
                 OpenInternalOrExternalViewPage(product);
             }
@@ -540,7 +540,7 @@ namespace evranex.com.magic.view
 
         private bool IsDocType(ProductType type)
         {
-            return type == ProductType.Word || type == ProductType.Excel || type == ProductType.PowerPoint;
+            return type == ProductType.WORD || type == ProductType.EXCEL || type == ProductType.PPT;
         }
 
         /// <summary>

@@ -973,7 +973,7 @@ namespace evranex.com.magic.view
             int index = toc.ContentIndex;
 
             // if file is HTML
-            if (product.Type == ProductType.HTML || product.Type == ProductType.Microsite || product.Type == ProductType.Document || product.Type == ProductType.Video || product.Type == ProductType.Audio || product.Type == ProductType.Executable)
+            if (product.Type == ProductType.HTML || product.Type == ProductType.Microsite || product.Type == ProductType.Document || product.Type == ProductType.VIDEO || product.Type == ProductType.AUDIO || product.Type == ProductType.Executable)
             {
                 // Document types open in the page view whatever their LinkURL.
                 if (IsDocType(product.Type))
@@ -1016,7 +1016,7 @@ namespace evranex.com.magic.view
                 HighlightLaunchedProduct();
                 product.OpenProduct();
             }
-            else if (product.Type == ProductType.Assessment)
+            else if (product.Type == ProductType.ASSESSMENT)
             {
                 courseInfoGrid.Visibility = Visibility.Collapsed;
                 reviewScreenGrid.Visibility = Visibility.Collapsed;

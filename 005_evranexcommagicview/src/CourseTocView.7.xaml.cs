@@ -129,13 +129,13 @@ namespace evranex.com.magic.view
                     return;
                 }
 
-                objProductViewModel.UpdateType = ContentUpdateType.FORCE_RELOAD;
+                objProductViewModel.UpdateType = ContentUpdateType.OPTIONAL;
                 objProductViewModel.ForceUpdate = false; // to avoid continuos loop due to network if update failed
                 ClosePDFTronFileIfOpen(objProductViewModel.Type);
                 ArchiveVM.Instance.ArchiveProduct(objProductViewModel);
             };
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Preview)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                 MessageBoxManagerEN.Register();
@@ -174,7 +174,7 @@ namespace evranex.com.magic.view
                 ManageNavigationImagesVisibility();
             };
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Preview)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                 MessageBoxManagerEN.Register();
@@ -504,10 +504,10 @@ namespace evranex.com.magic.view
                 switch (product.Type)
                 {
                     case ProductType.SCORM: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_scorm.png", UriKind.Absolute)); break;
-                    case ProductType.ACTIVITYTEMPLATE: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_scorm.png", UriKind.Absolute)); break;
+                    case ProductType.ACTIVITY: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_scorm.png", UriKind.Absolute)); break;
                     case ProductType.WORD: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_word.png", UriKind.Absolute)); break;
                     case ProductType.EXCEL: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_excel.png", UriKind.Absolute)); break;
-                    case ProductType.POWERPOINT: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_ppt.png", UriKind.Absolute)); break;
+                    case ProductType.PPT: externalContent.Source = new BitmapImage(new Uri(ImagePath + "launch_ppt.png", UriKind.Absolute)); break;
                 }
             }
         }

@@ -332,32 +332,32 @@ namespace evranex.com.magic.view
                 new KeyValuePair<string, IValueConverter>("Downloading", null),
                 new KeyValuePair<string, IValueConverter>("Downloaded", null)
             };
-            LblPercentage.SetBinding(ContentControl.ContentProperty, CommonUtil.GetMultiBinding(bindableElementsBookInfo, this.Resources["DownloadInfoConverter"] as DownloadInfoConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OneWay));
-            viewAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ShowAnimation", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            ProductCircularProgressbar.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Downloading", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            GrdOptionalUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("OptionalUpdate ", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            GrdForceUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ForceUpdate ", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            GrdAssignedProduct.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Assigned ", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
+            LblPercentage.SetBinding(ContentControl.ContentProperty, CommonUtil.GetMultiBinding(bindableElementsBookInfo, this.Resources["DownloadInfoConverter"] as DownloadInfoConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            viewAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ShowAnimation", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            ProductCircularProgressbar.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Downloading", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdOptionalUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("OptionalUpdate ", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdForceUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ForceUpdate ", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdAssignedProduct.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Assigned ", boolToVisibilityConverterExploreProduct, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
             IntValueToVisibilityConverter intValueToVisibilityConverter = new IntValueToVisibilityConverter();
             intValueToVisibilityConverter.SetValues("-1", true);
-            Download.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", intValueToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
+            Download.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", intValueToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
 
             IntValueToVisibilityConverter intValueToVisibilityConverter2 = new IntValueToVisibilityConverter();
             intValueToVisibilityConverter2.SetValues("-1,100", false);
-            ResumeDownload.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", intValueToVisibilityConverter2, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
+            ResumeDownload.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", intValueToVisibilityConverter2, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
 
             // The animations use the inverse converter and the counts use the normal one, so
             // exactly one of each pair is visible.
-            BookmarksAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            HighlightsAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            NotesAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
+            BookmarksAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            HighlightsAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            NotesAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
 
-            txtBookmarksValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            txtHighlightsValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            txtNotesValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            GrdAnnotation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            GrdAnalytics.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
-            ReadStatus.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.Default));
+            txtBookmarksValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            txtHighlightsValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            txtNotesValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdAnnotation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdAnalytics.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            ReadStatus.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
 
             ExploreBookInfoViewModel.Instance.PopulateWrapPanelDynamically += PopulateWrapPanelDynamically;
             // The tooltip is copied from Title once here and does not follow later title changes
@@ -409,7 +409,7 @@ namespace evranex.com.magic.view
                 // The dialog appears only when no animation is showing and the mode is not
                 // Upgrade. In Upgrade mode the title opens directly, and in every other case
                 // nothing happens.
-                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.Upgrade)
+                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.SELECT)
                 {
                     CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                     // Register before and Unregister after, so the renamed Yes/No captions apply
@@ -419,7 +419,7 @@ namespace evranex.com.magic.view
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.YesNo, yesAction, noAction);
                     System.Windows.Forms.MessageBoxManager.Unregister();
                 }
-                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.Upgrade)
+                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.SELECT)
                 {
                     objProductViewModel.SelectProduct.Execute(null);
                 }
@@ -468,7 +468,7 @@ namespace evranex.com.magic.view
                     objProductViewModel.SelectProduct.Execute(null);
                 };
 
-                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.Upgrade)
+                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.SELECT)
                 {
                     CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                     // Same Register/Unregister pairing as the optional update, here with only the
@@ -477,7 +477,7 @@ namespace evranex.com.magic.view
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.OKCancel, yesAction, null);
                     System.Windows.Forms.MessageBoxManager.Unregister();
                 }
-                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.Upgrade)
+                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.SELECT)
                 {
                     objProductViewModel.SelectProduct.Execute(null);
                 }
@@ -591,7 +591,7 @@ namespace evranex.com.magic.view
 
                 // An EEBOOK whose ProductPath is not "themed" (compared without case) needs a
                 // reader theme, and opening stops with an alert when CheckTheme fails.
-                if (ExploreBookInfoViewModel.Instance.ProductVM.Type.Equals(ProductType.EEBOOK) && !ExploreBookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed".ToLower()))
+                if (ExploreBookInfoViewModel.Instance.ProductVM.Type.Equals(ProductType.BOOK) && !ExploreBookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed".ToLower()))
                 {
                     if (!ExploreBookInfoViewModel.Instance.ProductVM.CheckTheme())
                     {

@@ -240,14 +240,14 @@ namespace evranex.com.magic.view
 
                 // Guests get only the favourite-visibility binding. The archive button's binding
                 // to ProductMenuVisibility is made only for other user types.
-                if (LoginVM.Instance.UserInfo.Type == UserType.GUEST)
+                if (LoginVM.Instance.UserInfo.Type == UserType.ANONYMOUS)
                 {
-                    BtnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FavouriteVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, PropertyType.SOURCE_DEFAULT));
+                    BtnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FavouriteVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
                 }
                 else
                 {
-                    BtnArchive.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ProductMenuVisibility", objBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
-                    BtnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FavouriteVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, PropertyType.SOURCE_DEFAULT));
+                    BtnArchive.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ProductMenuVisibility", objBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
+                    BtnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FavouriteVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
                 }
 
                 // The clickable overlay is 9 wider and 11 taller than the 136×176 image area, so
@@ -262,7 +262,7 @@ namespace evranex.com.magic.view
                 // resource is given different values ("-1,100", false) below.
                 IntValueToVisibilityConverter _objIntValueToVisibilityConverterForVisibilityDownloadButton = new IntValueToVisibilityConverter();
                 _objIntValueToVisibilityConverterForVisibilityDownloadButton.SetValues("-1", true);
-                BtnDownload.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", _objIntValueToVisibilityConverterForVisibilityDownloadButton, objProduct, PropertyType.SOURCE_DEFAULT));
+                BtnDownload.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", _objIntValueToVisibilityConverterForVisibilityDownloadButton, objProduct, PropertyType.OBJECT));
 
                 _objForceUpdateVisibilityConverter = new ForceUpdateVisibilityConverter();
                 _objForceUpdateVisibilityConverter.SetValues("-1", true);
@@ -275,13 +275,13 @@ namespace evranex.com.magic.view
                 // further down, so changing these values changes the resume button and the
                 // progress ring together.
                 objIntValueToVisibilityConverter.SetValues("-1,100", false);
-                BtnResume.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", objIntValueToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
-                BtnResume.SetBinding(UIElement.FocusableProperty, CommonUtil.GetBinding("DownloadedPercentage", objIntValueToVisibilityConverter, objProduct, PropertyType.EXTENSION));
+                BtnResume.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", objIntValueToVisibilityConverter, objProduct, PropertyType.OBJECT));
+                BtnResume.SetBinding(UIElement.FocusableProperty, CommonUtil.GetBinding("DownloadedPercentage", objIntValueToVisibilityConverter, objProduct, PropertyType.OBJECT));
 
                     // The "as" cast leaves Source null when the resource is missing or is not a
                     // BitmapImage.
                     ImgGridThumbNailSelect.Source = Resources["SelectDownloadedProduct"] as BitmapImage;
-                    ImgGridThumbNailSelect.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("Selected", objBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
+                    ImgGridThumbNailSelect.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("Selected", objBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
 
                 ListThumbnailTitle.Text = objProduct.Name;
                 ListThumbnailTitle.ToolTip = CommonUtil.GetActualText("BOOK_TITLE_TOOLTIP") + ": " + objProduct.Name;
@@ -308,7 +308,7 @@ namespace evranex.com.magic.view
 
                 // LaunchToolType is lowered before comparing, so a null value throws here and
                 // lands in the catch that hides the tile.
-                if (objProduct.Type == ProductType.EXTERNAL_CONTENT || objProduct.Type == ProductType.LINK || objProduct.Type == ProductType.LTI_TOOL || objProduct.LaunchToolType.ToLower().Equals("sso tile"))
+                if (objProduct.Type == ProductType.EXT_RESOURCE || objProduct.Type == ProductType.LINK || objProduct.Type == ProductType.LTI_TOOL || objProduct.LaunchToolType.ToLower().Equals("sso tile"))
                 {
                     LinkGrid.Visibility = Visibility.Visible;
                     LinkGrid.Focusable = true;
@@ -319,7 +319,7 @@ namespace evranex.com.magic.view
                 // These assignments come after the bindings made above, so they set BtnDownload
                 // and BtnFavorite directly. BtnFavorite may be bound again near the end of this
                 // method when FavouriteVisibility is true.
-                if (objProduct.Type == ProductType.FOLDER || objProduct.Type == ProductType.EXTERNAL_CONTENT || objProduct.Type == ProductType.LINK || objProduct.Type == ProductType.LTI_TOOL || objProduct.LaunchToolType.ToLower().Equals("sso tile"))
+                if (objProduct.Type == ProductType.FOLDER || objProduct.Type == ProductType.EXT_RESOURCE || objProduct.Type == ProductType.LINK || objProduct.Type == ProductType.LTI_TOOL || objProduct.LaunchToolType.ToLower().Equals("sso tile"))
                 {
                     ProductFooterGrid.Visibility = Visibility.Visible;
                     KeyboardNavigation.SetTabIndex(LinkText, 14);
@@ -350,7 +350,7 @@ namespace evranex.com.magic.view
                 ImgGridThumbNail.Width = 136;
                 ImgGridThumbNail.Height = 176;
 
-                viewAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ShowAnimation", objBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
+                viewAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ShowAnimation", objBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
 
                 // PSS tiles take the archive and info buttons out of keyboard focus and turn on
                 // password-update visibility.
@@ -378,24 +378,24 @@ namespace evranex.com.magic.view
                 {
                     GrdAssignedProduct.Visibility = System.Windows.Visibility.Hidden;
                 }
-                GrdPauseDownload.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("IsDownloading", objBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
-                ImgPausePreProcessing.SetBinding(Image.VisibilityProperty, CommonUtil.GetBinding("IsPreProcessing", objBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
-                ProductCircularProgressbar.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", objIntValueToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
-                LblPercentage.SetBinding(TextBlock.TextProperty, CommonUtil.GetMultiBinding(lstSourceBinding, (DownloadInfoConverter)this.Resources["DownloadInfoConverter"], objProduct, PropertyType.TARGET_DEFAULT));
-                wpTitleAuthor.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("TitleAuthorVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, PropertyType.EXTENSION));
+                GrdPauseDownload.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("IsDownloading", objBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
+                ImgPausePreProcessing.SetBinding(Image.VisibilityProperty, CommonUtil.GetBinding("IsPreProcessing", objBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
+                ProductCircularProgressbar.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", objIntValueToVisibilityConverter, objProduct, PropertyType.OBJECT));
+                LblPercentage.SetBinding(TextBlock.TextProperty, CommonUtil.GetMultiBinding(lstSourceBinding, (DownloadInfoConverter)this.Resources["DownloadInfoConverter"], objProduct, PropertyType.OBJECT));
+                wpTitleAuthor.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("TitleAuthorVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, PropertyType.OBJECT));
 
                 // Its own converter maps false to Hidden instead of Collapsed. A hidden expiry
                 // line keeps its layout space, so the footer does not move up.
                 BoolToVisibilityConverter objBoolToVisibilityConverterCollapsed = new BoolToVisibilityConverter();
                 objBoolToVisibilityConverterCollapsed.Value_False = System.Windows.Visibility.Hidden;
                 objBoolToVisibilityConverterCollapsed.Value_True = System.Windows.Visibility.Visible;
-                TxtProductExpiry.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("ExpiryPeriod", null, objProduct, PropertyType.TARGET_DEFAULT));
-                TxtProductExpiry.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExpiryPeriodVisibility", objBoolToVisibilityConverterCollapsed, objProduct, PropertyType.TARGET_DEFAULT));
+                TxtProductExpiry.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("ExpiryPeriod", null, objProduct, PropertyType.OBJECT));
+                TxtProductExpiry.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExpiryPeriodVisibility", objBoolToVisibilityConverterCollapsed, objProduct, PropertyType.OBJECT));
 
                 if (ComponentVisibilityManager.Instance.FavouriteVisibility)
                 {
-                    BtnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("Favourite", objBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
-                    BtnUnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("Favourite", objInverseBoolToVisibilityConverter, objProduct, PropertyType.SOURCE_DEFAULT));
+                    BtnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("Favourite", objBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
+                    BtnUnFavorite.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("Favourite", objInverseBoolToVisibilityConverter, objProduct, PropertyType.OBJECT));
                 }
             }
             catch (Exception)
@@ -562,14 +562,14 @@ namespace evranex.com.magic.view
             // The prompt is shown only when no animation is running and the mode is not NORMAL. In
             // NORMAL mode the product opens straight away, and in the remaining case nothing
             // happens.
-            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.NORMAL)
+            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"),CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                 System.Windows.Forms.MessageBoxManager.Register();
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.YesNo, YesClickAction, NoClickAction);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if (ProductsViewModel.Instance.Mode == ProductMode.NORMAL)
+            else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 objExploreProductViewModel.SelectProduct.Execute(null);
             }
@@ -602,14 +602,14 @@ namespace evranex.com.magic.view
 
             // There is no cancel action. Only OK continues, and it needs a network before
             // SelectProduct runs.
-            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.NORMAL)
+            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                 System.Windows.Forms.MessageBoxManager.Register();
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.OKCancel, YesClickAction, null);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if (ProductsViewModel.Instance.Mode == ProductMode.NORMAL)
+            else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             {
                 objExploreProductViewModel.SelectProduct.Execute(null);
             }

@@ -197,14 +197,14 @@ namespace evranex.com.magic.view
             };
             // True shows the element and false collapses it. The same converter serves all the
             // bindings below.
-            BtnCloseFilterView.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", converter, FiltersViewModel.Instance, PropertyType.PropertyChanged));
-            BrdrFilterButton.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", converter, FiltersViewModel.Instance, PropertyType.PropertyChanged));
-            GridScrollableFilterClearAll.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.PropertyChanged));
-            FilterScrollViewer.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.PropertyChanged));
+            BtnCloseFilterView.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
+            BrdrFilterButton.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
+            GridScrollableFilterClearAll.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
+            FilterScrollViewer.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
             BtnFilterButton.DataContext = (MainViewModel.Instance.FiltersVM);
             SortingVM.RepopulateSortView += new EventHandler(SortingVM_RepopulateSortView);
-            BtnSeartchCancel.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", converter, ExploreProductsViewModel.Instance, PropertyType.PropertyChanged));
-            HeaderFilterBtnSearchCancel.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", converter, ExploreProductsViewModel.Instance, PropertyType.PropertyChanged));
+            BtnSeartchCancel.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", converter, ExploreProductsViewModel.Instance, PropertyType.OBJECT));
+            HeaderFilterBtnSearchCancel.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", converter, ExploreProductsViewModel.Instance, PropertyType.OBJECT));
             ShelfView.ShowSearch += ShowSearch;
             ShelfView.HideSearch += HideSearch;
             ExploreProductsViewModel.Instance.ProductOptionalUpdate += Instance_ProductOptionalUpdate;
@@ -421,7 +421,7 @@ namespace evranex.com.magic.view
         private void SetBindingToSortView(ItemsControl objElement)
         {
             SortingVM objSortingVM = MainViewModel.Instance.SortManager;
-            Binding bindingPath = CommonUtil.GetBinding("ExploreItems", objSortingVM, PropertyType.Collection);
+            Binding bindingPath = CommonUtil.GetBinding("ExploreItems", objSortingVM, PropertyType.OBJECT);
             objElement.SetBinding(ItemsControl.ItemsSourceProperty, bindingPath);
         }
 
@@ -468,7 +468,7 @@ namespace evranex.com.magic.view
                     }
                 }
 
-                Binding bindingPath = CommonUtil.GetBinding("AllFilterButtons", fbCol, PropertyType.Collection);
+                Binding bindingPath = CommonUtil.GetBinding("AllFilterButtons", fbCol, PropertyType.OBJECT);
                 ScrollableFilterItemsControl.SetBinding(ItemsControl.ItemsSourceProperty, bindingPath);
             }
         }
@@ -489,7 +489,7 @@ namespace evranex.com.magic.view
                         // inline.
                         Dispatcher.Invoke(new Action(() =>
                         {
-                            Binding bindingPath = CommonUtil.GetBinding("AllFilterButtons", fbCol, PropertyType.Collection);
+                            Binding bindingPath = CommonUtil.GetBinding("AllFilterButtons", fbCol, PropertyType.OBJECT);
                             ScrollableFilterItemsControl.SetBinding(ItemsControl.ItemsSourceProperty, bindingPath);
                         }));
                     }
@@ -525,7 +525,7 @@ namespace evranex.com.magic.view
         private void SetBindingToView(ItemsControl objElement)
         {
             ExploreProductsViewModel objExploreProductsViewModel = MainViewModel.Instance.ExploreProductsVM;
-            Binding bindingPath = CommonUtil.GetBinding("Products", objExploreProductsViewModel, PropertyType.Collection);
+            Binding bindingPath = CommonUtil.GetBinding("Products", objExploreProductsViewModel, PropertyType.OBJECT);
             objElement.SetBinding(ItemsControl.ItemsSourceProperty, bindingPath);
         }
 
@@ -1180,7 +1180,7 @@ namespace evranex.com.magic.view
             {
                 txtSearch.IsReadOnly = false;
                 ExploreProductsViewModel.Instance.SearchClick.Execute(null);
-                ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.Scroll);
+                ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }
         }
 
@@ -1203,7 +1203,7 @@ namespace evranex.com.magic.view
                 // rather than the box. An empty box searches with an empty string.
                 CommonUtil.SearchText = String.IsNullOrEmpty(txtHeaderFilterSearch.Text) ? string.Empty : txtHeaderFilterSearch.Text;
                 GetExploreProducts();
-                ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.Scroll);
+                ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }
         }
 
@@ -1331,7 +1331,7 @@ namespace evranex.com.magic.view
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
                 BoolToVisibilityConverter converter = new BoolToVisibilityConverter();
-                GridScrollableFilterClearAll.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.PropertyChanged));
+                GridScrollableFilterClearAll.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
             }
         }
 
@@ -1592,7 +1592,7 @@ namespace evranex.com.magic.view
             ProductsViewModel.Instance.AssignedFilterApplied = false;
             ProductsViewModel.Instance.FavoriteFilterApplied = false;
             ProductsViewModel.Instance.ExploreLibraryFilterApplied = false;
-            ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.Scroll);
+            ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
         }
 
         private void MyFavoritesToggleBtn_Click(object sender, RoutedEventArgs e)

@@ -66,7 +66,7 @@ namespace evranex.com.magic.view
                 {
                     this.FilterParentGrid.Visibility = Visibility.Collapsed;
                 }
-                txtFilterName.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("FilterBy", null, _objFilterViewModel, PropertyType.ChangeOfValue));
+                txtFilterName.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("FilterBy", null, _objFilterViewModel, PropertyType.OBJECT));
                 Filters.BindFilterItemsToView += new EventHandler(SetScrollableFilterItemBindingToView);
                 Filters.Dispose += new EventHandler(Dispose);
                 SetBindingToView();
@@ -103,7 +103,7 @@ namespace evranex.com.magic.view
             if (MainViewModel.Instance.FiltersVM.Filters.Count <= iIndex)
                 SetiIndexToZero();
             FilterViewModel objFilterViewModel = GetFilterViewModel();
-            Binding bFilterSource = CommonUtil.GetBinding("FilterButtons", objFilterViewModel, PropertyType.CollectionChanged);
+            Binding bFilterSource = CommonUtil.GetBinding("FilterButtons", objFilterViewModel, PropertyType.OBJECT);
             this.IcFilterItems.SetBinding(ItemsControl.ItemsSourceProperty, bFilterSource);
             // Raised with a null sender so listeners rebind their filter buttons after this
             // control's item source changes.

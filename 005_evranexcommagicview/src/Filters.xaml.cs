@@ -83,7 +83,7 @@ namespace evranex.com.magic.view
                     Value_True = System.Windows.Visibility.Visible
                 };
                 this.ResourcesView.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ResourceButtonVisbility",
-                    ResourceViewConverter, ComponentVisibilityManager.Instance, PropertyType.IsSet));
+                    ResourceViewConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             }
             else
             {
@@ -167,7 +167,7 @@ namespace evranex.com.magic.view
             if (FiltersViewModel.Instance.Filters.Any() && !_bLoaded)
             {
                 FiltersViewModel objFilterViewModel = MainViewModel.Instance.FiltersVM;
-                Binding objFilterSourceBinding = CommonUtil.GetBinding("Filters", objFilterViewModel, PropertyType.CollectionChanged);
+                Binding objFilterSourceBinding = CommonUtil.GetBinding("Filters", objFilterViewModel, PropertyType.OBJECT);
                 this.IcFilter.SetBinding(ItemsControl.ItemsSourceProperty, objFilterSourceBinding);
                 ExploreSection.MoveToFilter += new EventHandler(LibrarySection_moveToFilter);
                 LibrarySection.MoveToFilter += new EventHandler(LibrarySection_moveToFilter);

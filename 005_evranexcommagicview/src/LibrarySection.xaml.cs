@@ -144,8 +144,8 @@ namespace evranex.com.magic.view
             SyncVM.ExploreLibrarySyncProductsInfo += SyncVM_ExploreLibrarySyncProductsInfo;
             ServiceManager.HidePopUp += ServiceManager_HidePopUp;
             // In the explore view, only learners and students keep the assigned-books tab.
-            if (ComponentVisibilityManager.Instance.ExploreViewVisibility && LoginVM.Instance.UserInfo.Type != enums.UserType.Learner
-                && LoginVM.Instance.UserInfo.Type != enums.UserType.Student)
+            if (ComponentVisibilityManager.Instance.ExploreViewVisibility && LoginVM.Instance.UserInfo.Type != enums.UserType.LEARNER
+                && LoginVM.Instance.UserInfo.Type != enums.UserType.LEARNER)
             {
                 // Removing column 1 leaves two columns. WPF places an element whose Grid.Column
                 // index is past the last column into the last one, so the favourites toggle moves
@@ -366,7 +366,7 @@ namespace evranex.com.magic.view
                         // This handler removes itself on its first call, so the content check runs
                         // once.
                         ServiceManager.Instance.OnExploreLibraryProductsInfoReceived += OnExploreLibraryProductsInfoReceived;
-                        ProductsViewModel.Instance.UpdateView(enums.ViewUpdateBeginPoint.LibLoad);
+                        ProductsViewModel.Instance.UpdateView(enums.ViewUpdateBeginPoint.COLELCTIONS);
                     }
 
                     //create delay for timer so load products will not get overridden should not be in sec=0
@@ -395,16 +395,16 @@ namespace evranex.com.magic.view
                     // it when it is false.
                     BoolToVisibilityConverter objBoolToVisibilityConverter = new BoolToVisibilityConverter() { Value_True = Visibility.Visible, Value_False = Visibility.Collapsed };
 
-                    BtnCloseFilterView.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.ObjectInstance));
-                    BrdrFilterButton.SetBinding(Border.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.ObjectInstance));
-                    GridScrollableFilterClearAll.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.ObjectInstance));
-                    FilterScrollViewer.SetBinding(ScrollViewer.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.ObjectInstance));
+                    BtnCloseFilterView.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
+                    BrdrFilterButton.SetBinding(Border.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
+                    GridScrollableFilterClearAll.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
+                    FilterScrollViewer.SetBinding(ScrollViewer.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
                     BtnFilterButton.DataContext = MainViewModel.Instance.FiltersVM;
-                    LblNoContent.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("NoContent", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.ObjectInstance));
+                    LblNoContent.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("NoContent", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     BaseUserVM.SetSelectedSortText += SortingVM_SetSelectedSortText;
                     SortingVM.RepopulateSortView += SortingVM_RepopulateSortView;
-                    BtnSeartchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.ObjectInstance));
-                    HeaderFilterBtnSearchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.ObjectInstance));
+                    BtnSeartchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
+                    HeaderFilterBtnSearchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     ShelfView.ShowSearch += ShowSearch;
                     ShelfView.HideSearch += HideSearch;
                     ProductsViewModel.Instance.ProductOptionalUpdate += Instance_ProductOptionalUpdate;
@@ -650,7 +650,7 @@ namespace evranex.com.magic.view
         private void SetBindingToSortView(ItemsControl objElement)
         {
             SortingVM objSortingVM = MainViewModel.Instance.SortManager;
-            Binding objBinding = CommonUtil.GetBinding("Items", objSortingVM, enums.PropertyType.ObservableCollectionStringInt);
+            Binding objBinding = CommonUtil.GetBinding("Items", objSortingVM, enums.PropertyType.OBJECT);
             objElement.SetBinding(ComboBox.ItemsSourceProperty, objBinding);
         }
 
@@ -715,7 +715,7 @@ namespace evranex.com.magic.view
             {
                 FiltersViewModel objFilterVM = MainViewModel.Instance.FiltersVM;
 
-                Binding objBinding = CommonUtil.GetBinding("Filters", objFilterVM, enums.PropertyType.ObservableCollectionStringInt);
+                Binding objBinding = CommonUtil.GetBinding("Filters", objFilterVM, enums.PropertyType.OBJECT);
                 ScrollableFilterItemsControl.SetBinding(ItemsControl.ItemsSourceProperty, objBinding);
             }
         }
@@ -765,7 +765,7 @@ namespace evranex.com.magic.view
             if (filterButtons.AllFilterButtons.Count > 0)
             {
                 Binding objBinding = CommonUtil.GetBinding("AllFilterButtons",
-                    filterButtons, enums.PropertyType.ObservableCollectionStringInt);
+                    filterButtons, enums.PropertyType.OBJECT);
                 ScrollableFilterItemsControl.SetBinding(ItemsControl.ItemsSourceProperty, objBinding);
             }
         }
@@ -1192,7 +1192,7 @@ namespace evranex.com.magic.view
                         MainViewModel.Instance.BaseUserManager.GetOfflineProducts();
                         ProductsViewModel.Instance.SearchClick.Execute(null);
                         selItem.ItemSelect.Execute(null);
-                        ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                        ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                     }
                     else if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.Offline && !DownloadFilterEnable())
                     {
@@ -1324,7 +1324,7 @@ namespace evranex.com.magic.view
                 else
                 {
                     ProductsViewModel.Instance.SearchClick.Execute(null);
-                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                    ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                 }
             }
         }
@@ -1362,7 +1362,7 @@ namespace evranex.com.magic.view
             {
                 txtHeaderFilterSearch.IsReadOnly = false;
                 ProductsViewModel.Instance.SearchClick.Execute(null);
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }
         }
 
@@ -1446,7 +1446,7 @@ namespace evranex.com.magic.view
             else
             {
                 ProductsViewModel.Instance.SearchClick.Execute(null);
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }
         }
 
@@ -1508,7 +1508,7 @@ namespace evranex.com.magic.view
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
                 BoolToVisibilityConverter objBoolToVisibilityConverter = new BoolToVisibilityConverter();
-                GridScrollableFilterClearAll.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.ObjectInstance));
+                GridScrollableFilterClearAll.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
             }
         }
 
@@ -1732,7 +1732,7 @@ namespace evranex.com.magic.view
                 // Exactly one of the three tab filters is set. "All books" also reopens the filter
                 // panel and hides the message popup.
                 ProductsViewModel.Instance.ExploreLibraryFilterApplied = true;
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                 MessagePopUp.Visibility = Visibility.Collapsed;
                 FiltersViewModel.Instance.FilterViewVisibility = true;
             }));
@@ -1754,7 +1754,7 @@ namespace evranex.com.magic.view
                 ProductsViewModel.Instance.FavoriteFilterApplied = false;
                 ProductsViewModel.Instance.ExploreLibraryFilterApplied = false;
                 ProductsViewModel.Instance.AssignedClick.Execute(null);
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }));
         }
 
@@ -1779,7 +1779,7 @@ namespace evranex.com.magic.view
                 ProductsViewModel.Instance.FavoriteFilterApplied = true;
                 ProductsViewModel.Instance.ExploreLibraryFilterApplied = false;
                 ProductsViewModel.Instance.FavoriteClick.Execute(null);
-                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.LibLoad);
+                ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             }));
         }
 

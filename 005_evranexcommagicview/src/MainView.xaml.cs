@@ -303,13 +303,13 @@ namespace evranex.com.magic.view
             _objSplashScreen.AllowClosing(true);
             _objSplashScreen.Close();
             _objSplashScreen = null;
-            MessagePopUp.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DisplayMessagePopup", new BoolToVisibilityConverter(), MainViewModel.Instance.PopupManager, PropertyType.OneWay));
+            MessagePopUp.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DisplayMessagePopup", new BoolToVisibilityConverter(), MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
 
-            GrdPssView.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("PssPopupVisibility", new BoolToVisibilityConverter(), PssViewModel.Instance, PropertyType.OneWay));
+            GrdPssView.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("PssPopupVisibility", new BoolToVisibilityConverter(), PssViewModel.Instance, PropertyType.OBJECT));
 
-            GrdPssxView.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("PssxPopupVisibility", new BoolToVisibilityConverter(), PssViewModel.Instance, PropertyType.OneWay));
+            GrdPssxView.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("PssxPopupVisibility", new BoolToVisibilityConverter(), PssViewModel.Instance, PropertyType.OBJECT));
 
-            pbReaderDownloadSatus.SetBinding(ProgressBar.ValueProperty, CommonUtil.GetBinding("ProgressBarValue", MainViewModel.Instance.PopupManager, PropertyType.TwoWay));
+            pbReaderDownloadSatus.SetBinding(ProgressBar.ValueProperty, CommonUtil.GetBinding("ProgressBarValue", MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
             DispatcherTimer objTimer = new DispatcherTimer
             {
                 Interval = new TimeSpan(0, 0, 1),

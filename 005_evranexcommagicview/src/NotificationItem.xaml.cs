@@ -234,7 +234,7 @@ namespace evranex.com.magic.view
                         {
                             // Courses open directly and raise DisplayCourseToc with the product as
                             // Data. The return skips PerformAction.
-                            if (objPVM.Type == ProductType.Course)
+                            if (objPVM.Type == ProductType.COURSE)
                             {
                                 objPVM.OpenProduct();
                                 ObjectDataEventArgs objEventArgs = new ObjectDataEventArgs();
@@ -407,7 +407,7 @@ namespace evranex.com.magic.view
 
                 // No dialog is shown while the product is animating or in Mobi mode, yet the
                 // caller still treats the click as handled.
-                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Mobi)
+                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
                 {
                     CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                     // Register and Unregister bracket the dialog so the custom button captions set
@@ -447,7 +447,7 @@ namespace evranex.com.magic.view
                     product.SelectProduct.Execute(null);
                 };
 
-                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Mobi)
+                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
                 {
                     CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                     MessageBoxManager.Register();
@@ -475,7 +475,7 @@ namespace evranex.com.magic.view
                 NotificationItemVM notoficationItemVM = (NotificationItemVM)DataContext;
 
                 txtTitle.SizeChanged += TxtTitle_SizeChanged;
-                txtTitle.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("Title", notoficationItemVM, PropertyType.Text));
+                txtTitle.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("Title", notoficationItemVM, PropertyType.STRING));
                 // Checked right after binding, so an item whose Title is empty at load time keeps
                 // its title row collapsed.
                 if(string.IsNullOrEmpty(txtTitle.Text))
@@ -483,11 +483,11 @@ namespace evranex.com.magic.view
                     txtTitle.Visibility = Visibility.Collapsed;
                 }
                 BoolToVisibilityConverter boolToVisibilityConverter = new BoolToVisibilityConverter() { Value_False = Visibility.Collapsed, Value_True = Visibility.Visible };
-                ImgAction.SetBinding(Image.VisibilityProperty, CommonUtil.GetBinding("ActionVisibility", boolToVisibilityConverter, notoficationItemVM, PropertyType.Visibility));
-                GrdDate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DateVisibility", boolToVisibilityConverter, notoficationItemVM, PropertyType.Visibility));
+                ImgAction.SetBinding(Image.VisibilityProperty, CommonUtil.GetBinding("ActionVisibility", boolToVisibilityConverter, notoficationItemVM, PropertyType.VISIBILITY));
+                GrdDate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DateVisibility", boolToVisibilityConverter, notoficationItemVM, PropertyType.VISIBILITY));
 
-                txtMessage.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("Message", notoficationItemVM, PropertyType.Text));
-                txtDescription.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("Description", notoficationItemVM, PropertyType.Text));
+                txtMessage.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("Message", notoficationItemVM, PropertyType.STRING));
+                txtDescription.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("Description", notoficationItemVM, PropertyType.STRING));
 
                 // Both branches attach the same click handlers, so read items stay clickable. Only
                 // unread items get the hand cursor and the unread background, and raise

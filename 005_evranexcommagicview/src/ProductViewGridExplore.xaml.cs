@@ -87,7 +87,7 @@ namespace evranex.com.magic.view
                 this.LoadProduct();
             }
             // Bind the visibility to the view model.
-            this.SetBinding(UserControl.VisibilityProperty, CommonUtil.GetBinding("Visible", _objProductVM, PropertyType.BOTH_WAY));
+            this.SetBinding(UserControl.VisibilityProperty, CommonUtil.GetBinding("Visible", _objProductVM, PropertyType.OBJECT));
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace evranex.com.magic.view
             }
 
             FilterViewModel filterVM = GetFilterViewModel();
-            var bindingObjForSelectedFilterButton = CommonUtil.GetBinding("FilterButtons", filterVM, PropertyType.Lazy);
+            var bindingObjForSelectedFilterButton = CommonUtil.GetBinding("FilterButtons", filterVM, PropertyType.OBJECT);
             ScrollableFilterItemsControl.SetBinding(ItemsControl.ItemsSourceProperty, bindingObjForSelectedFilterButton);
         }
 

@@ -122,7 +122,7 @@ namespace evranex.com.magic.view
             txtLibraryTeacherTitle.Text = CommonUtil.GetActualText("LIBRARY_ICON_TEXT");
             // Book info is shown and hidden by toggling BookInfoVisibility on the manager, not by
             // setting the control's Visibility.
-            this.ViewBookInfo.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoVisibility", new BoolToVisibilityConverter(), ComponentVisibilityManager.Instance, PropertyType.OneWay));
+            this.ViewBookInfo.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoVisibility", new BoolToVisibilityConverter(), ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             // Both home buttons stay hidden until the admin panel opens; see
             // CommonEventHandler_ShowComponentEvent.
             HomeButton.Visibility = Visibility.Hidden;
@@ -143,9 +143,9 @@ namespace evranex.com.magic.view
             ExploreHomeButton.ToolTip = CommonUtil.GetActualText("HOME_ICON_TOOLTIP");
             Library.ToolTip = CommonUtil.GetActualText("LIBRARY_TOOLTIP");
             Branding.ToolTip = Config.ApplicationName;
-            LanConfigurationInfo.SetBinding(LanConfigurationInfo.VisibilityProperty, CommonUtil.GetBinding("Visibility", new BoolToVisibilityConverter(), LanConfigurationInfoViewModel.Instance, PropertyType.OneWay));
-            MultiLanguageView.SetBinding(Multilanguage_popup.VisibilityProperty, CommonUtil.GetBinding("Visibility", new BoolToVisibilityConverter(), MultiLanguageViewModel.Instance, PropertyType.OneWay));
-            CourseTocView.SetBinding(CourseTocView.VisibilityProperty, CommonUtil.GetBinding("CourseTocViewVisibility", new BoolToVisibilityConverter(), ComponentVisibilityManager.Instance, PropertyType.OneWay));     
+            LanConfigurationInfo.SetBinding(LanConfigurationInfo.VisibilityProperty, CommonUtil.GetBinding("Visibility", new BoolToVisibilityConverter(), LanConfigurationInfoViewModel.Instance, PropertyType.OBJECT));
+            MultiLanguageView.SetBinding(Multilanguage_popup.VisibilityProperty, CommonUtil.GetBinding("Visibility", new BoolToVisibilityConverter(), MultiLanguageViewModel.Instance, PropertyType.OBJECT));
+            CourseTocView.SetBinding(CourseTocView.VisibilityProperty, CommonUtil.GetBinding("CourseTocViewVisibility", new BoolToVisibilityConverter(), ComponentVisibilityManager.Instance, PropertyType.OBJECT));     
 
             System.Windows.Input.Keyboard.Focus(Logo_img);
             // Read-only mode skips the sign-in; otherwise a stored sign-in is tried.
@@ -162,16 +162,16 @@ namespace evranex.com.magic.view
             }
 
 
-            ExploreViewBookInfo.SetBinding(ExploreBookInfo.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoVisibility", new BoolToVisibilityConverter(), ComponentVisibilityManager.Instance, PropertyType.OneWay));
+            ExploreViewBookInfo.SetBinding(ExploreBookInfo.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoVisibility", new BoolToVisibilityConverter(), ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             // Collapsed rather than Hidden, so a tab that is turned off frees its space in the
             // horizontal StackPanel. The one converter instance serves all three bindings.
             BoolToVisibilityConverter objConverter = new BoolToVisibilityConverter { Value_False = Visibility.Collapsed, Value_True = Visibility.Visible };
-            ExploreLibrary.SetBinding(ToggleButton.VisibilityProperty, CommonUtil.GetBinding("ExploreLibraryVisibility", objConverter, ComponentVisibilityManager.Instance, PropertyType.OneWay));
-            MobyRead.SetBinding(ToggleButton.VisibilityProperty, CommonUtil.GetBinding("MobyReadVisibility", objConverter, ComponentVisibilityManager.Instance, PropertyType.OneWay));
+            ExploreLibrary.SetBinding(ToggleButton.VisibilityProperty, CommonUtil.GetBinding("ExploreLibraryVisibility", objConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
+            MobyRead.SetBinding(ToggleButton.VisibilityProperty, CommonUtil.GetBinding("MobyReadVisibility", objConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             // Any direct assignment to Visibility later, as many handlers here make to Library,
             // replaces this one-way binding with a local value. From then on the flag no longer
             // drives the button.
-            Library.SetBinding(ToggleButton.VisibilityProperty, CommonUtil.GetBinding("LibraryVisibility", objConverter, ComponentVisibilityManager.Instance, PropertyType.OneWay));
+            Library.SetBinding(ToggleButton.VisibilityProperty, CommonUtil.GetBinding("LibraryVisibility", objConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             Explore.ToolTip = CommonUtil.GetActualText("TAB_BAR_EXPLORE_LABEL_TEXT");
             txtExplore.Text = CommonUtil.GetActualText("TAB_BAR_EXPLORE_LABEL_TEXT");
             txtMyLibraryTitle.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
@@ -649,7 +649,7 @@ namespace evranex.com.magic.view
                         }
                     // Only the browser keeps the user view visible; every other component hides
                     // it.
-                    case Component.BROWSER:
+                    case Component.WEB:
                         {
                             UserViewGrid.Visibility = Visibility.Visible;
                             break;
@@ -838,7 +838,7 @@ namespace evranex.com.magic.view
             {
                 // Snapshot of the product list. An empty list, or no ASM product, hides the button
                 // even when Config allows it.
-                if (ProductsViewModel.Instance.Products.ToList().Find((objProductViewModel) => objProductViewModel.Type.Equals(ProductType.ASM)) != null && Config.AssessmentButtonVisibility)
+                if (ProductsViewModel.Instance.Products.ToList().Find((objProductViewModel) => objProductViewModel.Type.Equals(ProductType.ASSESSMENT)) != null && Config.AssessmentButtonVisibility)
                 {
                     ComponentVisibilityManager.Instance.AssessmentButtonVisibility = true;
                 }
@@ -995,7 +995,7 @@ namespace evranex.com.magic.view
                         MainViewModel.Instance.AssignmentsManager.AssignmentViewerVisible = true;
                         break;
                     }
-                case Component.BROWSER:
+                case Component.WEB:
                     {
                         MainViewModel.Instance.InternalBrowserManager.Visible = true;
                         break;
@@ -1284,7 +1284,7 @@ namespace evranex.com.magic.view
             ProductsViewModel.Instance.FavoriteFilterApplied = false;
             ProductsViewModel.Instance.ExploreLibraryFilterApplied = false;
 
-            ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.FirstFetchForTheSubTabAfterLogin);
+            ExploreProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
             ScrollableFilters.ResetIFilterVM();
 
             LaunchExplorerOrLibraryOnlyPrimaryView();

@@ -48,9 +48,9 @@ namespace evranex.com.magic.view
 
         private void SetBindings()
         {
-            MessagePopUp.SetBinding(VisibilityProperty, CommonUtil.GetBinding("DisplaySplashScreenMessagePopup", new BoolToVisibilityConverter(), MainViewModel.Instance.PopupManager, PropertyType.Notify));
-            pbReaderDownloadSatus.SetBinding(ProgressBar.ValueProperty, CommonUtil.GetBinding("SplashScreenProgressBarValue", MainViewModel.Instance.PopupManager, PropertyType.Regular));
-            TxtMessage.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("SplashScreenPopupMessage", MainViewModel.Instance.PopupManager, PropertyType.Normal));
+            MessagePopUp.SetBinding(VisibilityProperty, CommonUtil.GetBinding("DisplaySplashScreenMessagePopup", new BoolToVisibilityConverter(), MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
+            pbReaderDownloadSatus.SetBinding(ProgressBar.ValueProperty, CommonUtil.GetBinding("SplashScreenProgressBarValue", MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
+            TxtMessage.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("SplashScreenPopupMessage", MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
         }
 
         /// <summary>

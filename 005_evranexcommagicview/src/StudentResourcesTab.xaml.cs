@@ -68,23 +68,23 @@ namespace evranex.com.magic.view
                     CommonUtil.Offset = 2;
 
                     // SetResource gets false on the online path and true on every other path.
-                    ResourceVM.Instance.SetResource(ResourceType.ClassFiles, false);
+                    ResourceVM.Instance.SetResource(ResourceType.CLASS_RESOURCE, false);
                     // Products are cleared before the service request so the list is refilled only
                     // by the new results.
                     ProductsViewModel.Instance.ClearAllProducts();
 
-                    ServiceManager.Instance.ProcessLibraryOptimizationFlow(LoginVM.Instance.Token, 1, ResourceType.ClassFiles, SortingVM.Instance.SelectedSortType, null);
+                    ServiceManager.Instance.ProcessLibraryOptimizationFlow(LoginVM.Instance.Token, 1, ResourceType.CLASS_RESOURCE, SortingVM.Instance.SelectedSortType, null);
                 }
                 else
                 {
-                    ResourceVM.Instance.SetResource(ResourceType.ClassFiles, true);
+                    ResourceVM.Instance.SetResource(ResourceType.CLASS_RESOURCE, true);
                     MainViewModel.Instance.BaseUserManager.GetOfflineProducts();
                     SortingVM.Instance.SetSorting(SortingVM.Instance.SelectedSortType, true);
                 }
             }
             else
             {
-                ResourceVM.Instance.SetResource(ResourceType.ClassFiles, true);
+                ResourceVM.Instance.SetResource(ResourceType.CLASS_RESOURCE, true);
             }
         }
 
@@ -115,7 +115,7 @@ namespace evranex.com.magic.view
         {
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
-                ResourceVM.Instance.SetResource(ResourceType.ClassFiles, true);
+                ResourceVM.Instance.SetResource(ResourceType.CLASS_RESOURCE, true);
                 classaa.IsChecked = true;
             }
         }

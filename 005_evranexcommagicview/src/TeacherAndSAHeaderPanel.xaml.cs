@@ -55,14 +55,14 @@ namespace evranex.com.magic.view
             BoolToVisibilityConverter converter = new BoolToVisibilityConverter { Value_False = Visibility.Collapsed };
 
             //To make sure it is not bypassed.
-            SyncGrid.SetBinding(VisibilityProperty, CommonUtil.GetBinding("SyncVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.PROPERTY));
+            SyncGrid.SetBinding(VisibilityProperty, CommonUtil.GetBinding("SyncVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
 
             // These are static events, so they hold this instance until ClearViewData removes the
             // handlers on Unloaded.
             ComponentViewManager.ShowComponentEvent += OnShowComponentEvent;
             ShelfView.DeselectAllIcons += DeselectAllIcons;
             CustomValueConverter customValueConverter = new CustomValueConverter();
-            BindingBase binding = CommonUtil.GetBinding("FirstName", customValueConverter, LoginVM.Instance.UserInfo, PropertyType.CONTROL);
+            BindingBase binding = CommonUtil.GetBinding("FirstName", customValueConverter, LoginVM.Instance.UserInfo, PropertyType.OBJECT);
             GrdUserProfile.SetBinding(ToolTipProperty, binding);
             userInfo = new TeacherAndSAUserInfo
             {
@@ -76,9 +76,9 @@ namespace evranex.com.magic.view
             if (!ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
                 this.ExploreAdminButton.Visibility = Visibility.Collapsed;
-                this.NtfcnIcon.SetBinding(VisibilityProperty, CommonUtil.GetBinding("TeacherNotificationVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.PROPERTY));
+                this.NtfcnIcon.SetBinding(VisibilityProperty, CommonUtil.GetBinding("TeacherNotificationVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
 
-                this.AdminButton.SetBinding(VisibilityProperty, CommonUtil.GetBinding("AdminButtonVisible", converter, ComponentVisibilityManager.Instance, PropertyType.PROPERTY));
+                this.AdminButton.SetBinding(VisibilityProperty, CommonUtil.GetBinding("AdminButtonVisible", converter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             }
             else
             {
@@ -117,7 +117,7 @@ namespace evranex.com.magic.view
             // The admin button is shown only on the homework shelf, only when the user type is
             // neither IND_USER nor ECOM_USER, and only when Config.AdminButtonVisible is set.
             // Every other component hides it.
-            if (e.Type == evranex.com.magic.enums.Component.HOMEWORK_SHELF)
+            if (e.Type == evranex.com.magic.enums.Component.ASSIGNMENT_VIEW)
             {
                 ComponentVisibilityManager.Instance.AdminButtonVisible = LoginVM.Instance.UserTypeInJSON != "IND_USER" &&
                                                                             LoginVM.Instance.UserTypeInJSON != "ECOM_USER" &&
@@ -147,13 +147,13 @@ namespace evranex.com.magic.view
             IValueConverter converter = this.Resources["IntValueToVisibilityConverter"] as IValueConverter;
             (converter as IntValueToVisibilityConverter).SetValues("0", false);
             BoolToVisibilityConverter boolToVisibility = new BoolToVisibilityConverter();
-            lblAssessmentUnreadCount.SetBinding(ContentProperty, CommonUtil.GetBinding("UnreadAssessmentCount", null, MainViewModel.Instance.AssessmentManager, PropertyType.CONTROL));
-            lblAssessmentUnreadCount.SetBinding(VisibilityProperty, CommonUtil.GetBinding("UnreadAssessments", converter, MainViewModel.Instance.AssessmentManager, PropertyType.PROPERTY));
-            BrdrAssessmentUnreadCount.SetBinding(VisibilityProperty, CommonUtil.GetBinding("UnreadAssessments", converter, MainViewModel.Instance.AssessmentManager, PropertyType.PROPERTY));
+            lblAssessmentUnreadCount.SetBinding(ContentProperty, CommonUtil.GetBinding("UnreadAssessmentCount", null, MainViewModel.Instance.AssessmentManager, PropertyType.OBJECT));
+            lblAssessmentUnreadCount.SetBinding(VisibilityProperty, CommonUtil.GetBinding("UnreadAssessments", converter, MainViewModel.Instance.AssessmentManager, PropertyType.OBJECT));
+            BrdrAssessmentUnreadCount.SetBinding(VisibilityProperty, CommonUtil.GetBinding("UnreadAssessments", converter, MainViewModel.Instance.AssessmentManager, PropertyType.OBJECT));
 
             boolToVisibility.Value_False = Visibility.Collapsed;
             boolToVisibility.Value_True = Visibility.Visible;
-            this.GrdAssessmentButton.SetBinding(VisibilityProperty, CommonUtil.GetBinding("AssessmentButtonVisibility", boolToVisibility, ComponentVisibilityManager.Instance, PropertyType.PROPERTY));
+            this.GrdAssessmentButton.SetBinding(VisibilityProperty, CommonUtil.GetBinding("AssessmentButtonVisibility", boolToVisibility, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
 
             this.txtSyncTitle.Visibility = ComponentVisibilityManager.Instance.ExploreViewVisibility ? Visibility.Collapsed : Visibility.Visible;
             // In the Explore view the sync title is hidden. Both sync images get the same size and

@@ -423,7 +423,7 @@ namespace evranex.com.magic.view
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            var binding = CommonUtil.GetBinding("FirstName", LoginVM.Instance.UserInfo, PropertyType.ViewModel);
+            var binding = CommonUtil.GetBinding("FirstName", LoginVM.Instance.UserInfo, PropertyType.OBJECT);
             HelloUser.SetBinding(TextBlock.TextProperty, binding);
             UserNameTxt.SetBinding(TextBlock.TextProperty, binding);
             Point point = new Point();
@@ -1002,7 +1002,7 @@ namespace evranex.com.magic.view
             }
         }
         /// <summary>
-        /// Alt+T is ignored for UserType.ST, and also while a browser dialog is open or within one
+        /// Alt+T is ignored for UserType.LEARNER, and also while a browser dialog is open or within one
         /// second of it closing.
         /// </summary>
         private void Support_AccessKeyPressed(object sender, AccessKeyPressedEventArgs e)
@@ -1017,7 +1017,7 @@ namespace evranex.com.magic.view
                         {
                             CloseOpenedPopups();
                             LogoutPopup.IsOpen = false;
-                            if (!LoginVM.Instance.UserInfo.Type.Equals(UserType.ST) && !_isSupportWindowOpened)
+                            if (!LoginVM.Instance.UserInfo.Type.Equals(UserType.LEARNER) && !_isSupportWindowOpened)
                             {
                                 DisplaySupportPopUp();
                             }
@@ -1050,7 +1050,7 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// Alt+B opens the About box only for UserType.SA. For any other type the key is cancelled.
+        /// Alt+B opens the About box only for UserType.SCHOOL_ADMIN. For any other type the key is cancelled.
         /// </summary>
         private void AboutBox_AccessKeyPressed(object sender, AccessKeyPressedEventArgs e)
         {
@@ -1062,7 +1062,7 @@ namespace evranex.com.magic.view
                     {
                         if (VerifyConditions())
                         {
-                            if (LoginVM.Instance.UserInfo.Type.Equals(UserType.SA))
+                            if (LoginVM.Instance.UserInfo.Type.Equals(UserType.SCHOOL_ADMIN))
                             {
                                 OnAboutBoxOpen();
                             }

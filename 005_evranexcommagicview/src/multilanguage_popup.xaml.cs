@@ -22,7 +22,7 @@ namespace evranex.com.magic.view
         {
             InitializeComponent();
             BoolToVisibilityConverter visibilityConverter = new BoolToVisibilityConverter() { Value_False = Visibility.Collapsed, Value_True = Visibility.Visible };
-            SetBinding(VisibilityProperty, CommonUtil.GetBinding("Visibility", visibilityConverter, MultiLanguageViewModel.Instance, PropertyType.Instance));
+            SetBinding(VisibilityProperty, CommonUtil.GetBinding("Visibility", visibilityConverter, MultiLanguageViewModel.Instance, PropertyType.OBJECT));
             LearnerLogoutPopup.LoadLanguages += Instance_LoadLanguages;
             TeacherAndSAUserInfo.LoadLanguages += Instance_LoadLanguages;
             LibrarySection.LoadLanguages += Instance_LoadLanguages;

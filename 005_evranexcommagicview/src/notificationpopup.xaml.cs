@@ -68,7 +68,7 @@ namespace evranex.com.magic.view
             NotificationItem.DisableMarkAllAsRead += NotificationItemVM_DisableMarkAllAsRead;
             BoolToVisibilityConverter newConverter = new BoolToVisibilityConverter();
 
-            LblNotifications.SetBinding(VisibilityProperty, CommonUtil.GetBinding("ExploreViewVisibility", newConverter, ComponentVisibilityManager.Instance, PropertyType.Config));
+            LblNotifications.SetBinding(VisibilityProperty, CommonUtil.GetBinding("ExploreViewVisibility", newConverter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
             if (!_flag)
             {
                 // The result is a zero-size rectangle at the origin.

@@ -71,7 +71,7 @@ namespace evranex.com.magic.view
         private void OnDonwloadClick()
         {
             ProductViewModel objProduct = (this.DataContext as ProductViewModel);
-            if (objProduct.Type == ProductType.EBOOK)
+            if (objProduct.Type == ProductType.BOOK)
             {
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("FEATURE_AVAILABILITY_TEXT"));
                 return;
@@ -134,7 +134,7 @@ namespace evranex.com.magic.view
                     {
                         objProduct = ProductsViewModel.Instance.UpdateDownloadedProduct(objProduct, objProduct.ID);
                     }
-                    if (objProduct.IsDownloaded && objProduct.Type.Equals(ProductType.MAGAZINE) && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.IsDownloaded && objProduct.Type.Equals(ProductType.BOOK) && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
                     {
                         if (!objProduct.CheckTheme())
                         {
@@ -230,14 +230,14 @@ namespace evranex.com.magic.view
                     CommonUtil.GetBinding("FavouriteVisibility",
                     conBoolVisibility,
                     ComponentVisibilityManager.Instance,
-                    PropertyType.ONEWAY));
+                    PropertyType.OBJECT));
 
                 // Replaced by the Favourite binding further down when favourites are shown.
                 BtnFavorite.SetBinding(Button.VisibilityProperty,
                     CommonUtil.GetBinding("FavouriteVisibility",
                     conBoolVisibility,
                     ComponentVisibilityManager.Instance,
-                    PropertyType.ONEWAY));
+                    PropertyType.OBJECT));
 
                 // Outside the explore view, the info and download buttons swap sides.
                 if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
@@ -261,7 +261,7 @@ namespace evranex.com.magic.view
                    CommonUtil.GetBinding("DownloadedPercentage",
                    conIntVisibilityMinus1,
                    objProduct,
-                   PropertyType.ONEWAY));
+                   PropertyType.OBJECT));
 
                 ForceUpdateVisibilityConverter conForceUpdateVisibilityMinus1 = new ForceUpdateVisibilityConverter();
                 conForceUpdateVisibilityMinus1.SetValues("-1", true);
@@ -280,7 +280,7 @@ namespace evranex.com.magic.view
                     CommonUtil.GetBinding("DownloadedPercentage",
                     conIntVisibility,
                     objProduct,
-                    PropertyType.ONEWAY));
+                    PropertyType.OBJECT));
 
                 // This is a one-time binding, so focusability is read once at load. The download,
                 // pause and resume handlers set Focusable directly after that.
@@ -288,13 +288,13 @@ namespace evranex.com.magic.view
                     CommonUtil.GetBinding("DownloadedPercentage",
                     conIntVisibility,
                     objProduct,
-                    PropertyType.ONETIME));
+                    PropertyType.OBJECT));
 
                 ImgGridThumbNailSelect.SetBinding(Image.VisibilityProperty,
                     CommonUtil.GetBinding("Selected",
                     conBoolVisibility,
                     objProduct,
-                    PropertyType.ONEWAY));
+                    PropertyType.OBJECT));
                 TxtGuidedReadingLevel.Text = objProduct.GuidedReadingLevel;
                 TxtReadingLevel.Text = $"Lexile {objProduct.ReadingLevel}";
 
@@ -352,19 +352,19 @@ namespace evranex.com.magic.view
                     CommonUtil.GetBinding("DownloadedPercentage",
                     conIntVisibility,
                     objProduct,
-                    PropertyType.ONEWAY));
+                    PropertyType.OBJECT));
 
                 LblPercentage.SetBinding(TextBlock.TextProperty,
                     CommonUtil.GetMultiBinding(multiBindings,
                     (this.Resources["DownloadInfoConverter"] as DownloadInfoConverter),
                     objProduct,
-                    PropertyType.TWOWAY));
+                    PropertyType.OBJECT));
 
                 wpTitleAuthor.SetBinding(WrapPanel.VisibilityProperty,
                     CommonUtil.GetBinding("TitleAuthorVisibility",
                     conBoolVisibility,
                     ProductsViewModel.Instance,
-                    PropertyType.ONEWAY));
+                    PropertyType.OBJECT));
 
                 // When favourites are enabled, the two buttons are bound to opposite sides of
                 // Favourite, so exactly one of them is visible.
@@ -372,10 +372,10 @@ namespace evranex.com.magic.view
                 {
 
                     BtnFavorite.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("Favourite",
-                        conBoolVisibility, objProduct, PropertyType.ONEWAY));
+                        conBoolVisibility, objProduct, PropertyType.OBJECT));
 
                     BtnUnFavorite.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("Favourite",
-                        conInvBoolVisibility, objProduct, PropertyType.ONEWAY));
+                        conInvBoolVisibility, objProduct, PropertyType.OBJECT));
                 }
             }
             catch (Exception)
@@ -526,7 +526,7 @@ namespace evranex.com.magic.view
                 objProductViewModel.SelectProduct.Execute(null);
             });
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.ONLINE)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"),
                                              CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
@@ -535,7 +535,7 @@ namespace evranex.com.magic.view
                     MessageBoxButton.YesNo, upgradeProduct, notNow);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if(ProductsViewModel.Instance.Mode== ProductMode.ONLINE)
+            else if(ProductsViewModel.Instance.Mode== ProductMode.SELECT)
             {
                 objProductViewModel.SelectProduct.Execute(null);
             }
@@ -567,7 +567,7 @@ namespace evranex.com.magic.view
                 objProductViewModel.SelectProduct.Execute(null);
             });
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.ONLINE)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                 System.Windows.Forms.MessageBoxManager.Register();
@@ -575,7 +575,7 @@ namespace evranex.com.magic.view
                     MessageBoxButton.OKCancel, UpgradeProduct, null);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if (ProductsViewModel.Instance.Mode == ProductMode.ONLINE)
+            else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
             { 
                 objProductViewModel.SelectProduct.Execute(null);
             }

@@ -50,10 +50,10 @@ namespace evranex.com.magic.view
                 Resource.Visibility = Visibility.Collapsed;
             }
             
-            ImgDownArrow.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExtendedViewVisibility", converter, _resourceVM, PropertyType.Control));
-            ImgUpArrow.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExtendedViewVisibility", dvconverter, _resourceVM, PropertyType.Control));
+            ImgDownArrow.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExtendedViewVisibility", converter, _resourceVM, PropertyType.OBJECT));
+            ImgUpArrow.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExtendedViewVisibility", dvconverter, _resourceVM, PropertyType.OBJECT));
 
-            GrdResourceItems.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExtendedViewVisibility", dvconverter, _resourceVM, PropertyType.Control));
+            GrdResourceItems.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ExtendedViewVisibility", dvconverter, _resourceVM, PropertyType.OBJECT));
 
             PopulateElements();
         }
@@ -74,7 +74,7 @@ namespace evranex.com.magic.view
             this.Dispatcher.Invoke((Action)(() =>
             {
                 ResourceVM filtersVM = MainViewModel.Instance.ResourceViewModel;
-                Binding filterBinding = CommonUtil.GetBinding("Items", filtersVM, PropertyType.Notify);
+                Binding filterBinding = CommonUtil.GetBinding("Items", filtersVM, PropertyType.OBJECT);
                 objElement.SetBinding(ItemsControl.ItemsSourceProperty, filterBinding);
 
                 // Expand toggles, so each repopulation flips the panel: a collapsed panel expands

@@ -47,6 +47,20 @@ namespace evranex.com.magic.enums
         /// </summary>
         DOCUMENT,
 
-        LINK
+        LINK,
+        // Values callers name that no value above means.
+        LOGIN = 9,
+        LockScreen = 10,
+        NONE = 11,
+        INITIALIZATION = 12,
+        SYNC = 13,
+        STUDENTVIEW = 14,
+        TEACHERANDSAPRIMARYVIEW = 15,
+        NOTIFICATION = 16,
+        PRIMARY_VIEW = 17,
+        KIOSKUSERVIEW = 18,
+        ANONYMOUSUSERRVIEW = 19,
+        ASSESSMENT_SHELF = 20,
+        Menu = 21
     }
 }

@@ -12,6 +12,9 @@ namespace evranex.com.magic.enums
         STRING = 1,
         INT,
         BOOL,
-        OBJECT
+        OBJECT,
+        // Values callers name that no value above means.
+        ARRAY = 5,
+        NULL = 6
     }
 }

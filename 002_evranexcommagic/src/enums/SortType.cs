@@ -12,6 +12,14 @@ namespace evranex.com.magic.enums
         TITLE,
         AUTHOR,
         RECENT,
-        LEXILE
+        LEXILE,
+        // Values callers name that no value above means.
+        SortedByPrompt = 6,
+        NameReverse = 7,
+        RecentlyAssigned = 8,
+        FRESH = 9,
+        MyBooks_Asc = 10,
+        Download = 11,
+        DateAsc = 12
     }
 }

@@ -14,6 +14,15 @@ namespace evranex.com.magic.enums
         AUTHOR,
         SCHOOL_ADMIN,
         DISTRICT_ADMIN,
-        ANONYMOUS
+        ANONYMOUS,
+        // Values callers name that no value above means.
+        Parent = 8,
+        All = 9,
+        PAID_USER = 10,
+        ADMINISTRATOR = 11,
+        INDIVIDUAL = 12,
+        Evaluator = 13,
+        NONE = 14,
+        KIOSKUSER = 15
     }
 }

@@ -22,11 +22,11 @@ namespace evranex.com.magic.vm.externalComponents
         #region CTOR
 
         /// <summary>
-        /// This registers as Component.InternalBrowser, the same type InternalBrowserManager
+        /// This registers as Component.WEB, the same type InternalBrowserManager
         /// announces. The NavigateToURL call in Open therefore does not end this session; only
         /// showing a component of another type does.
         /// </summary>
-        private AnalyticsEnabledInternalBrowserManager() : base(Component.InternalBrowser)
+        private AnalyticsEnabledInternalBrowserManager() : base(Component.WEB)
         {
             //don't allow external call. if the global instance is already created, throw exception
             if (_objInstance != null)

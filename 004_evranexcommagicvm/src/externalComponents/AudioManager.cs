@@ -99,7 +99,7 @@ namespace evranex.com.magic.vm.externalComponents
 
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
                     {
-                        AnalyticsEnabledInternalBrowserManager.Instance.Open(sbAudioPageURL.ToString(), strProductID, strProductName, magic.enums.ProductType.Audio,Verbs.Heard);
+                        AnalyticsEnabledInternalBrowserManager.Instance.Open(sbAudioPageURL.ToString(), strProductID, strProductName, magic.enums.ProductType.AUDIO,Verbs.Heard);
                         PopupViewModel.Instance.DisplayMessagePopup = false;
 
                     }));

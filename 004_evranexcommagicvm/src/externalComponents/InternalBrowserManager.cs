@@ -35,7 +35,7 @@ namespace evranex.com.magic.vm.externalComponents
         #region CTOR
 
         private InternalBrowserManager()
-            : base(Component.InternalBrowser)
+            : base(Component.WEB)
         {
             //don't allow external call. if the global instance is already created, throw exception
             if (_objInstance != null)

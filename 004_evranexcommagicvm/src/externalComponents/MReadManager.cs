@@ -20,7 +20,7 @@ namespace evranex.com.magic.vm.externalComponents
         #region CTOR
 
         private MReadManager()
-            : base(magic.enums.Component.MRead)
+            : base(magic.enums.Component.MREAD_READER)
         {
             //don't allow external call. if the global instance is already created, throw exception
             if (_objInstance != null)

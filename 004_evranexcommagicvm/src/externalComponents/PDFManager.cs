@@ -38,7 +38,7 @@ namespace evranex.com.magic.vm.externalComponents
             }
             // PType is fixed here because Open never sets it, and every statement from this class
             // uses it.
-            PType = ProductType.Pdf;
+            PType = ProductType.PDF;
         }
 
         #endregion

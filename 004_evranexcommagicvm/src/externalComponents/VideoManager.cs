@@ -13,7 +13,7 @@ using Microsoft.Win32;
 namespace evranex.com.magic.vm.externalComponents
 {
     /// <summary>
-    /// Video is shown inside the app. Open announces Component.Video and sets Visible, so the hide
+    /// Video is shown inside the app. Open announces Component.VIDEO and sets Visible, so the hide
     /// handler later reports time spent.
     /// </summary>
     public class VideoManager : ExternalComponent
@@ -26,7 +26,7 @@ namespace evranex.com.magic.vm.externalComponents
 
         #region CTOR
 
-        private VideoManager() : base(Component.Video)
+        private VideoManager() : base(Component.VIDEO)
         {
             //don't allow external call. if the global instance is already created, throw exception
             if (_objInstance != null)
@@ -34,7 +34,7 @@ namespace evranex.com.magic.vm.externalComponents
                 throw new InvalidOperationException("VideoManager can be instantiated only once");
             }
             // PType is fixed once because Open never sets it.
-            PType = ProductType.Video;
+            PType = ProductType.VIDEO;
         }
 
         #endregion

@@ -70,7 +70,7 @@ namespace evranex.com.magic.backgroundTasks
         {
             try
             {
-                if (_requestMethod == HttpRequestMethods.GetMethod)
+                if (_requestMethod == HttpRequestMethods.GET)
                 {
                     CallServiceWithGetMethod();
                 }

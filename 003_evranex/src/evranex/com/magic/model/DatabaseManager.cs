@@ -255,9 +255,9 @@ namespace evranex.com.magic.model
                     objProduct.TotalSize = Convert.ToDouble(objRow["totalSize"]);
                     objProduct.Type = (ProductType)Convert.ToInt32(DecodeData(objRow["ProductType"].ToString()));
                     UpdateLaunchToolIdAndType(objProduct, objRow);
-                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.ProductTypePersonalStudySpace) && (!objProduct.LaunchToolType.ToLower().Equals("sso tile"));
-                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.ProductTypeEBook) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
-                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.ProductTypeEBook) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
+                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.SSO_APP) && (!objProduct.LaunchToolType.ToLower().Equals("sso tile"));
+                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
+                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
                     objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
                     objProduct.IsArchivable = true;
                     objProduct.ManageSessionData = true;
@@ -270,7 +270,7 @@ namespace evranex.com.magic.model
                     objProduct.ProductOrder = objRow["ProductOrder"].ToString();
                     objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                     objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-                    objProduct.UpdateType = ContentUpdateType.UPDATE_VERIFICATION;  
+                    objProduct.UpdateType = ContentUpdateType.NONE;  
                     
                     objProduct.Version = objRow["Version"].ToString();
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());

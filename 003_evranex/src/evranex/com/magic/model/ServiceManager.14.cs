@@ -72,35 +72,35 @@ namespace evranex.com.magic.model
                 case "books":
                 case "ebook":
                 case "epub":
-                    return ProductType.EBook;
+                    return ProductType.BOOK;
                 case "audio":
-                    return ProductType.eBookAudio;
+                    return ProductType.AUDIO;
                 case "video":
-                    return ProductType.eBookVideo;
+                    return ProductType.VIDEO;
                 case "game":
-                    return ProductType.Game;
+                    return ProductType.GAME;
                 case "simulation":
-                    return ProductType.Simulation;
+                    return ProductType.SIMULATION;
                 case "pdf":
                     return ProductType.PDF;
                 case "scorm":
                     return ProductType.SCORM;
                 case "scorm_course":
-                    return ProductType.SCORM_COURSE_MARKER;
+                    return ProductType.SCORM_COURSE;
                 case "ext_resource":
                     return ProductType.EXT_RESOURCE;
                 case "doc":
                 case "docx":
                 case "word":
-                    return ProductType.DOCUMENT_DOC;
+                    return ProductType.WORD;
                 case "xls":
                 case "xlsx":
                 case "excel":
-                    return ProductType.DOCUMENT_XLS;
+                    return ProductType.EXCEL;
                 case "ppt":
                 case "pptx":
                 case "power_point":
-                    return ProductType.DOCUMENT_PPT;
+                    return ProductType.PPT;
                 case "course":
                     return ProductType.COURSE;
                 case "assessment":
@@ -116,7 +116,7 @@ namespace evranex.com.magic.model
                 case "kea_course":
                     return ProductType.KEA_COURSE;
                 default:
-                    return ProductType.ALL;
+                    return ProductType.INVALID;
             }
         }
 
@@ -127,22 +127,22 @@ namespace evranex.com.magic.model
             switch (strSubject.ToLower())
             {
                 case "language arts":
-                    return SubjectType.LanguageArts;
+                    return SubjectType.LANGUAGE_ARTS;
                 case "science":
-                    return SubjectType.Science;
+                    return SubjectType.SCIENCE;
                 case "general knowledge":
-                    return SubjectType.GeneralKnowledge;
+                    return SubjectType.GENERAL_STUDIES;
                 case "social studies":
-                    return SubjectType.SocialStudies;
+                    return SubjectType.SOCIAL_STUDIES;
                 case "health & sports":
-                    return SubjectType.HealthSports;
+                    return SubjectType.HEALTH_SPORTS;
                 case "math":
                 case "maths":
                 case "mathematic":
                 case "mathematics":
-                    return SubjectType.Math;
+                    return SubjectType.MATH;
                 default:
-                    return SubjectType.Miscellaneous;
+                    return SubjectType.BLANK;
             }
         }
         private void OnJSONReceived(bool bHasServiceError)
@@ -533,8 +533,8 @@ namespace evranex.com.magic.model
                     // This must run before the next line, which reads LaunchToolType.
                     UpdateLaunchToolIdAndType(objProduct, objRow);
                     objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.EXT_RESOURCE) && !objProduct.LaunchToolType.ToLower().Equals("sso tile") ? true : false;
-                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.EBook) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility ? true : false;
-                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.EBook) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility ? true : false;
+                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility ? true : false;
+                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility ? true : false;
                     objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
                     objProduct.IsArchivable = true;
                     objProduct.ManageSessionData = true;
@@ -550,7 +550,7 @@ namespace evranex.com.magic.model
                     // whatever the row says.
                     objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                     objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-                    objProduct.UpdateType = ContentUpdateType.DOWNLOADED;
+                    objProduct.UpdateType = ContentUpdateType.NONE;
                     objProduct.Version = objRow["Version"].ToString();
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
                     objProduct.ReaderThemeID = objRow["ReaderThemeID"].ToString();

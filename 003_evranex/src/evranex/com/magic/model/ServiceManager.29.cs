@@ -329,7 +329,7 @@ namespace evranex.com.magic.model
                 // The orderBy string is left open above. Every branch must write its closing quote
                 // exactly once, either directly or as the start of the next key, or the body stops
                 // being valid JSON.
-                if (_objUserType == UserType.Student || _objUserType == UserType.Parent)
+                if (_objUserType == UserType.LEARNER || _objUserType == UserType.Parent)
                 {
                     // Only students and parents who are not fetching notifications send
                     // isAvlToTeachers, as a bare number.
@@ -380,11 +380,11 @@ namespace evranex.com.magic.model
         {
             // Any sort type other than the three listed falls back to "title".
             string strResult = "title";
-            if (sortType == SortType.Title)
+            if (sortType == SortType.TITLE)
                 strResult = "title";
-            else if (sortType == SortType.Author)
+            else if (sortType == SortType.AUTHOR)
                 strResult = "author";
-            else if (sortType == SortType.Theme)
+            else if (sortType == SortType.PRODUCT_ORDER)
                 strResult = "theme";
             return strResult;
         }

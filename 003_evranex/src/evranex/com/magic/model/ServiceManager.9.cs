@@ -58,7 +58,7 @@ namespace evranex.com.magic.model
 			product.LaunchToolType = (string.IsNullOrEmpty(text) ? "" : text);
 			// The password option shows only for SSOApp products whose launch tool type is not
 			// "sso tile", compared without regard to case.
-			product.PssUpdatePswdVisibility = (product.Type.Equals(ProductType.SSOApp) && !product.LaunchToolType.ToLower().Equals("sso tile"));
+			product.PssUpdatePswdVisibility = (product.Type.Equals(ProductType.SSO_APP) && !product.LaunchToolType.ToLower().Equals("sso tile"));
 			text = data.readingLevel;
 			product.ReadingLevel = (string.IsNullOrEmpty(text) ? string.Empty : text);
 			product.ShowReadingLevelInfo = (product.ReadingLevel != null && product.ReadingLevel.Trim() != string.Empty);
@@ -66,11 +66,11 @@ namespace evranex.com.magic.model
 			text = ((data.downloadPath != null) ? data.downloadPath.Value : string.Empty);
 			// These types get no server file path. WebLink uses its own URL. Every other type
 			// needs a valid download URL or the entry is rejected.
-			if (product.Type == ProductType.SSOApp || product.Type == ProductType.StudyTrail || product.Type == ProductType.Archive || product.Type == ProductType.Media)
+			if (product.Type == ProductType.SSO_APP || product.Type == ProductType.StudyTrail || product.Type == ProductType.Archive || product.Type == ProductType.Media)
 			{
 				product.ProductServerPath = string.Empty;
 			}
-			else if (product.Type == ProductType.WebLink)
+			else if (product.Type == ProductType.WEB_LINK)
 			{
 				// A WebLink entry without webLinkProduct leaves ProductServerPath unset.
 				if (data.webLinkProduct != null)
@@ -208,9 +208,9 @@ namespace evranex.com.magic.model
 				product.IsDownloaded = (dataSet.Tables["Products"].Rows[0]["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
 				product.ModifiedDate = dataSet.Tables["Products"].Rows[0]["modified_date"].ToString();
 			}
-			product.BookInfoAnalyticsVisbility = (product.Type.Equals(ProductType.DigitalBook) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility);
-			product.BookInfoAnnotationVisbility = (product.Type.Equals(ProductType.DigitalBook) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility);
-			product.UpdateType = ContentUpdateType.FILEREFRESH;
+			product.BookInfoAnalyticsVisbility = (product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility);
+			product.BookInfoAnnotationVisbility = (product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility);
+			product.UpdateType = ContentUpdateType.NONE;
 			text = data.contentVersion;
 			text = (string.IsNullOrEmpty(text) ? string.Empty : text);
 			product.Version = text;
@@ -236,7 +236,7 @@ namespace evranex.com.magic.model
 			text = data.isAvlToTeachers;
 			if (string.IsNullOrEmpty(text))
 			{
-				product.ResourceType = ResourceType.Teacher;
+				product.ResourceType = ResourceType.TEACHER_RESOURCE;
 			}
 			else if (text.Equals("1") || text.ToLower().Equals("true"))
 			{
@@ -244,7 +244,7 @@ namespace evranex.com.magic.model
 			}
 			else
 			{
-				product.ResourceType = ResourceType.Teacher;
+				product.ResourceType = ResourceType.TEACHER_RESOURCE;
 			}
 			text = data.thumbnailVersion;
 			product.ThumbnailVersion = (string.IsNullOrEmpty(text) ? "0" : text);

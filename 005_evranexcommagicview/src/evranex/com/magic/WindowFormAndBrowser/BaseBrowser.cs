@@ -165,7 +165,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
       else
       {
         ProductsViewModel.Instance.LockScreenMsg = CommonUtil.GetActualText("PRODUCT_RESOURCES_SYNCING_MSG");
-        ComponentViewManager.ShowComponent(Component.ProductList);
+        ComponentViewManager.ShowComponent(Component.SHELF);
       }
     }
     

@@ -58,7 +58,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
         /// </summary>
         protected override void OpenFile(bool bReadSessionData)
         {
-            if (LoginVM.Instance.UserInfo.Type != UserType.Anonymous && Config.MReadOfflineEnabled && Network.IsAvailable)
+            if (LoginVM.Instance.UserInfo.Type != UserType.ANONYMOUS && Config.MReadOfflineEnabled && Network.IsAvailable)
             {
                 var functionInvokeOnComplete = new Action(OnSyncAtProductLaunchComplete);
                 AnnotationsManager.Instance.UpdateProductDataOnServer(_strID, functionInvokeOnComplete);
@@ -404,7 +404,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
         /// </summary>
         private void AddUserRelatedDetails(StringBuilder sbProductPath)
         {
-            if (LoginVM.Instance.UserInfo.Type != UserType.Anonymous)
+            if (LoginVM.Instance.UserInfo.Type != UserType.ANONYMOUS)
             {
                 sbProductPath.Append("&username=");
                 sbProductPath.Append(LoginVM.Instance.UserInfo.LoginID);
