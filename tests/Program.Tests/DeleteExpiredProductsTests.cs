@@ -1,0 +1,55 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using evranex.com.magic.backgroundTasks;
+using evranex.com.magic.config;
+using evranex.com.magic.model;
+using evranex.com.magic.vo.backgroundTasks;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class DeleteExpiredProductsTests
+    {
+        [Fact]
+        public void RemovesOnlyTheExpiredProductsContentAndThumbnail()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "expiry-" + Guid.NewGuid().ToString("N"));
+            string content = Path.Combine(dir, "content") + Path.DirectorySeparatorChar;
+            string thumbs = Path.Combine(dir, "thumbs") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(thumbs);
+            foreach (string id in new[] { "1", "2", "3" })
+            {
+                Directory.CreateDirectory(content + id);
+                File.WriteAllText(Path.Combine(content + id, "book.html"), "x");
+                File.WriteAllText(thumbs + id + ".png", "x");
+            }
+            string db = Path.Combine(dir, "db.sqlite");
+            using (SQLiteConnection c = new SQLiteConnection("Data Source=" + db))
+            {
+                c.Open();
+                // The expired product is the last row, so once its thumbnail is gone the task
+                // has been past the others.
+                new SQLiteCommand("create table Products (ProductId, SubExpiryDate);" +
+                    "insert into Products values ('2', '01-01-2099 00:00:00'), ('3', ''), ('1', '01-31-2020 10:00:00');", c).ExecuteNonQuery();
+            }
+            typeof(Config).GetField("_strDatabasePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
+            DatabaseManager.Instance.OpenConnection();
+            try
+            {
+                DeleteExpiredProducts.Instance.StartTask(new DeleteExpiredProductsTaskVO { SystemDate = "06-01-2024 00:00:00", ProductPath = content, ThumbnailPath = thumbs }, null);
+
+                Assert.True(SpinWait.SpinUntil(() => !File.Exists(thumbs + "1.png"), 20000));
+                Assert.False(Directory.Exists(content + "1"));
+                Assert.True(File.Exists(Path.Combine(content + "2", "book.html")) && File.Exists(thumbs + "2.png"));
+                Assert.True(File.Exists(Path.Combine(content + "3", "book.html")) && File.Exists(thumbs + "3.png"));
+            }
+            finally
+            {
+                DatabaseManager.Instance.CloseConnection();
+            }
+        }
+    }
+}
