@@ -20,6 +20,12 @@ namespace evranex.com.magic.vm
 {
     public partial class LoginVM : ObservableObject, IFocusMover
     {
+        /// <summary>
+        /// Key and IV of PersistentLogIn.xml, for writing it here and reading it in MainViewModel.
+        /// </summary>
+        public const string PERSISTENT_LOGIN_KEY = "<PASSPHRASE>";
+        public const string PERSISTENT_LOGIN_IV = "<ENCRYPTION_KEY>";
+
         #region private methods
         /// <summary>
         /// Called to nullify the persistent response data values
@@ -206,7 +212,7 @@ namespace evranex.com.magic.vm
                 {
                     File.Delete(Config.PersistentLogIn);
                 }
-                string encryptData = CommonUtil.EncryptString(objStringBuilder.ToString(), "<PASSPHRASE>", "<ENCRYPTION_KEY>");
+                string encryptData = CommonUtil.EncryptString(objStringBuilder.ToString(), PERSISTENT_LOGIN_KEY, PERSISTENT_LOGIN_IV);
                 using (FileStream fs = File.Create(Config.PersistentLogIn))
                 {
                     // GetBytes never writes the byte-order mark, so the file holds only the

@@ -959,7 +959,7 @@ namespace evranex.com.magic.vm
                 {
                     // On failure the error is logged and an empty string comes back, which
                     // ParsePersistText treats as no saved login.
-                    persistText = CommonUtil.DecryptString(decrypt_text, "<RIJNDAEL_PASSWORD>", "<SALT_VALUE>");
+                    persistText = CommonUtil.DecryptString(decrypt_text, LoginVM.PERSISTENT_LOGIN_KEY, LoginVM.PERSISTENT_LOGIN_IV);
                 }
                 catch (Exception objIOException)
                 {

@@ -545,7 +545,7 @@ namespace evranex.com.magic.view
                     if (drow != null)
                     {
                         //decrypt value
-                        DateTime dtLoginTime = CommonUtil.GetFormatedDateTime(StringCipher.Decrypt(drow["LoginTime"].ToString(), "<CRYPTOGRAPHY_KEY>"));
+                        DateTime dtLoginTime = CommonUtil.GetFormatedDateTime(StringCipher.Decrypt(drow["LoginTime"].ToString(), DatabaseManager.ENCRYPT_DECRYPT_KEY));
                         // Only whole days count. For example, 30 days and 23 hours gives Days = 30
                         // and keeps the session, while 31 days forces logout.
                         if (dtCurrTime.Subtract(dtLoginTime).Days > 30)

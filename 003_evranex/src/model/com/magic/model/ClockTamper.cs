@@ -7,7 +7,8 @@ namespace model.com.magic.model
 {
     public static class ClockTamper
     {
-        private const string EncryptionKey = "<ENCRYPTION_KEY>";
+        // The key AutoLogoutInfo is written with.
+        private const string EncryptionKey = DatabaseManager.ENCRYPT_DECRYPT_KEY;
 
         /// <summary>
         /// Returns true when the clock looks set back, and also when there are no stored times to
