@@ -1,0 +1,7 @@
+namespace evranex.com.utils
+{
+    public static class MagicConstants
+    {
+        public const string PDF_EXTENSION = "pdf";
+    }
+}
