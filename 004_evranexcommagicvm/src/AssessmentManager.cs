@@ -6,13 +6,8 @@ using MvvmFoundation.Wpf;
 using evranex.com.magic.model;
 using evranex.com.magic.events;
 using evranex.com.magic.interfaces;
-using evranex.com.magic.vm.transactionObjects;
-using evranex.com.magic.model.transactionObjects;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.magic.collaborate.vm;
-using evranex.com.csecure;
 using System.Text;
-using evranex.com.magic.model.Datastore;
 
 namespace evranex.com.magic.vm
 {

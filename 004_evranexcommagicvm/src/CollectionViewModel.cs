@@ -14,7 +14,6 @@ using System.Collections.ObjectModel;
 using MvvmFoundation.Wpf;
 using FocusVMLib;
 using System.Windows.Threading;
-using evranex.com.magic.utils;
 
 namespace evranex.com.magic.vm
 {

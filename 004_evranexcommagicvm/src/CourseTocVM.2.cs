@@ -1,13 +1,7 @@
 using MvvmFoundation.Wpf;
-using sharedlib;
-using evranex.com.data;
-using evranex.com.extension;
-using evranex.com.hmac;
 using evranex.com.magic.config;
 using evranex.com.utils;
 using evranex.com.magic.vm;
-using evranex.com.bll;
-using evranex.com.csecure;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
 using System;
@@ -17,7 +11,6 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using BitmapImage = System.Windows.Media.Imaging.BitmapImage;
-using TinCan;
 
 namespace evranex.com.magic.vm
 {

@@ -1,10 +1,8 @@
 using MvvmFoundation.Wpf;
-using sharedlib;
 using System;
 using System.Collections.Generic;
 using evranex.com.magic.vm;
 using Ionic.Zip;
-using sharedlib.tincanapi;
 using System.Windows;
 
 namespace evranex.com.magic.vm

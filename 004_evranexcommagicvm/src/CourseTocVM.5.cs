@@ -2,12 +2,8 @@ using System;
 using System.Text;
 using MvvmFoundation.Wpf;
 using evranex.com.magic.config;
-using evranex.com.magic.controls;
 using evranex.com.utils;
-using evranex.com.cache;
 using System.Windows;
-using static evranex.com.utils.LogUtil;
-using static evranex.com.cache.CacheController;
 
 namespace evranex.com.magic.vm
 {

@@ -7,9 +7,7 @@ namespace evranex.com.magic.vm
     using Ionic.Zip;
     using MvvmFoundation.Wpf;
     using Newtonsoft.Json;
-    using InfoStrings = evranex.com.magic.loc.InfoStrings;
     using model = evranex.com.magic.model;
-    using SensitiveStrings = evranex.com.magic.loc.SensitiveStrings;
     using vm = evranex.com.magic.vm;
 
     public partial class CourseTocVM : ObservableObject

@@ -11,16 +11,9 @@ using evranex.com.magic.enums;
 using MvvmFoundation.Wpf;
 using System.Windows.Input;
 
-using evranex.com.managers;
 using evranex.com.magic.vm;
 using evranex.com.magic.config;
-using CustomDialogManager;
-using evranex.com.csecure;
 using evranex.com.utils;
-using TinCanAPI;
-using MessageBoxManager;
-using evranex.com.magic.vo.helper;
-using evranex.com.pss.vm;
 
 
 namespace evranex.com.magic.vm

@@ -1,11 +1,4 @@
-using MessageBoxManager;
-using evranex.com.magic.security;
-using evranex.com.magic.vm.domain;
-using evranex.com.magic.vm.security;
 using MvvmFoundation.Wpf;
-using sharedlib;
-using sharedlib.indexing;
-using sharedlib.monitoring;
 using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -16,14 +9,10 @@ using System.Xml.XPath;
 using System.Windows;
 using System.Windows.Xps.Packaging;
 using System.Web;
-using VMEncryptHandler;
 using FocusVMLib;
 using NAudio.Wave;
 using Ionic.Zip;
-using TinCanAPI;
-using evranex.com.magic.vm.log;
 using Newtonsoft.Json;
-using evranex.com.magic.vm.web;
 using System.ComponentModel;
 
 

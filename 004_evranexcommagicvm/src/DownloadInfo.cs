@@ -5,8 +5,6 @@ using System;
 using System.Linq;
 using evranex.com.magic.interfaces;
 using System.Windows;
-using evranex.com.magic.notification;
-using scorm.model.core.utils;
 
 namespace evranex.com.magic.vm
 {

@@ -6,7 +6,6 @@ using System.Speech.Recognition;
 using System.Speech.Recognition.SrgsGrammar;
 using System.Windows;
 using System.Windows.Threading;
-using static evranex.com.magic.events.UserNotificationEventArgs;
 
 
 namespace evranex.com.magic.vm

@@ -1,6 +1,5 @@
 using evranex.com.magic.config;
 using evranex.com.magic.model;
-using evranex.com.magic.utility;
 using System;
 using System.Data;
 using System.IO;

@@ -3,7 +3,6 @@
 using evranex.com.magic.config;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.transformationobject;
 using evranex.com.magic.vm;
 using evranex.com.utils;
 

@@ -1,13 +1,8 @@
 namespace evranex.com.magic.vm {
     using evranex;
     using evranex.com.magic.config;
-    using evranex.com.magic.jso;
     using evranex.com.magic.model;
-    using evranex.com.model.sqlite;
     using evranex.com.utils;
-    using evranex.com.utils.email;
-    using evranex.com.utils.resource;
-    using MessageBoxManager;
     using MvvmFoundation.Wpf;
     using Newtonsoft.Json;
     using System;

@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using evranex.com.magic.utility;
-using evranex.com.magic.commons;
 using evranex.com.magic.model;
 using Newtonsoft.Json;
 using evranex.com.magic.events;

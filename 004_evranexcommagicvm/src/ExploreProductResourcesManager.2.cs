@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using static evranex.com.magic.config.Config;
-using static evranex.com.magic.util.Util;
 
 namespace evranex.com.magic.vm
 {

@@ -1,26 +1,12 @@
-using evranex.com.cms;
 using evranex.com.magic.vo;
-using evranex.com.magic.util;
-using familyvm.com.magic.vm;
-using familymodel.com.magic.data;
 using evranex.com.magic.config;
 using Newtonsoft.Json;
-using evranex.com.magic.vm.command;
-using evranex.com.magic.vm.manager;
-using sharedlib.com.magic.util.managers;
-using sharedlibrary.com.whiteboard;
-using sharedlibrary.com.locator.service;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Path = System.IO.Path;
-using sharedlib.com.magic.util;
-using evranex.com.magic.vm.rest;
-using evranex.com.magic.command;
-using static evranex.com.magic.util.Constants;
-using evranex.com.cms.db;
 
 
 namespace evranex.com.magic.vm

@@ -16,17 +16,9 @@ using Ionic.Zip;
 using System;
 using System.Text;
 using System.IO;
-using System.Web.Security;
 using System.Security.Cryptography;
 using System.IO.Compression;
-using evranex.com.Common;
-using evranex.com.dbaccess;
-using FocusAPILib;
-using MessageBoxManager;
-using evranex.com.TinCanAPI;
 using evranex.com.magic.model;
-using evranex.vm;
-using evranex.tw.model;
 using System.Linq;
 
 namespace evranex.com.magic.vm

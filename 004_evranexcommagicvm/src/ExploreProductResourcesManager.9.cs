@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using evranex.com.magic.model;
-using csmessaging;
-using csLTI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

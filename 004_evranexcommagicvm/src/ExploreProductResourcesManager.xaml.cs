@@ -6,7 +6,6 @@ using evranex.com.magic.model;
 using evranex.com.utils;
 using evranex.com.magic.config;
 using evranex.com.magic.vm;
-using evranex.com.magic.csecure;
 using System.IO;
 using NAudio;
 using NAudio.Wave;
@@ -18,7 +17,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 
-using evranex.com.magic.xapi;
 
 using System.Net.NetworkInformation;
 

@@ -23,9 +23,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Threading;
 using Ionic.Zip;
-using evranex.com.zipform;
 using RusticiSoftware.TinCanAPILibrary.Model;
-using System.ComponentModel;
 
 namespace evranex.com.magic.vm
 {

@@ -11,7 +11,6 @@ using evranex.com.magic.commands;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.model;
-using evranex.com.magic.utils;
 using evranex.com.magic.vo;
 using evranex.com.utils;
 #endregion

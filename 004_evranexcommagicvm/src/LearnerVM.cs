@@ -1,7 +1,6 @@
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
-using evranex.com.magic.utils;
 using evranex.com.utils;
 using evranex.com.magic.vm.Analytics;
 using System;
@@ -10,11 +9,8 @@ using System.Linq;
 using System.Text;
 using evranex.com.magic.model;
 using System.Data;
-using evranex.com.magic.presenter;
 using evranex.com.magic.vo;
 using Newtonsoft.Json;
-using evranex.com.magic.vm.EventTracking;
-using evranex.com.magic.dao;
 namespace evranex.com.magic.vm
 {
     public class LearnerVM : BaseUserVM

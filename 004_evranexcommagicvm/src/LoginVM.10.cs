@@ -11,9 +11,6 @@ using FocusVMLib;
 using System.Windows.Controls;
 using System.Windows.Automation;
 using Newtonsoft.Json.Linq;
-using evranex.com.csecurevm;
-using evranex.com.magic.threadManager;
-using evranex.com.magic.engine;
 using System.Linq;
 
 namespace evranex.com.magic.vm

@@ -1,13 +1,6 @@
 using FocusVMLib;
-using evranex.com.db;
-using evranex.com.magic.bl;
 using evranex.com.magic.model;
 using evranex.com.utils;
-using evranex.com.wpfutils;
-using evranex.magic.vm;
-using evranex.vm;
-using evranex.wpfdata.utils;
-using evranex.wpfview;
 using MvvmFoundation.Wpf;
 using Newtonsoft.Json;
 using System.Dynamic;

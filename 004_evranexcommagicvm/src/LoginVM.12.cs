@@ -1,11 +1,8 @@
 #region NameSpaces
-using com.towel.media;
 using Ionic.Zip;
 using evranex.com.magic.config;
 using evranex.com.magic.model;
-using evranex.com.magic.view;
 using evranex.com.magic.vo;
-using evranex.com.onscreen.scriptprocessor;
 using evranex.com.utils;
 using MvvmFoundation.Wpf;
 using NAudio.Wave;

@@ -2,22 +2,13 @@ using MvvmFoundation.Wpf;
 using System;
 using System.Collections.Generic;
 using evranex.com.magic.model;
-using evranex.com.security;
 using System.Windows;
-using evranex.com.magic.sqlcipher;
 using evranex.com.utils;
 using evranex.com.magic.config;
-using evranex.com.magic.webService;
-using evranex.com.magic.util;
 using Ionic.Zip;
-using evranex.com.magic.exceptions;
-using TinCanAPILibrary;
-using log4net;
 using System.Diagnostics;
-using evranex.com.magic.languageManager;
 using FocusVMLib;
 using System.Reflection.Emit;
-using evranex.com.magic.db;
 using Newtonsoft.Json;
 
 namespace evranex.com.magic.vm

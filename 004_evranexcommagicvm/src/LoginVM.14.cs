@@ -12,9 +12,7 @@ using evranex.com.magic.config;
 using evranex.com.magic.vm.Analytics;
 using evranex.com.magic.model;
 using evranex.com.magic.enums;
-using evranex.com.db;
 
-using TinCanLibrary;
 using FocusVMLib;
 using System.Web;
 

@@ -5,19 +5,13 @@ using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.util;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.evranex.util.textloader;
 using evranex.com.utils;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using evranex.com.magic.language;
 using MessageBox = System.Windows.MessageBox;
 using System.Windows.Forms;
 using MessageBoxButton = System.Windows.MessageBoxButton;
-using evranex.com.magic.log;
-using evranex.com.magic.ef.models;
-using Edulib.engine.business;
 using System.Web;
 namespace evranex.com.magic.vm
 {

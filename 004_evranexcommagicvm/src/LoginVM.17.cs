@@ -6,8 +6,6 @@ using evranex.com.magic.config;
 using evranex.com.magic.events;
 using System.Windows;
 using evranex.com.magic.vm.Analytics;
-using evranex.com.models.config.model;
-using evranex.com.models.analytics;
 using RusticiSoftware.TinCanAPILibrary.Model;
 using evranex.com.utils;
 using Newtonsoft.Json;

@@ -7,14 +7,11 @@ using Newtonsoft.Json;
 using evranex.com.magic.config;
 using evranex.com.magic.constants;
 using evranex.com.magic.enums;
-using evranex.com.magic.eventargs;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
 using evranex.com.utils;
-using evranex.com.ViewModels;
 using FocusVMLib;
 using System.Text;
-using evranex.com.sharedlib.vo;
 
 namespace evranex.com.magic.vm
 {

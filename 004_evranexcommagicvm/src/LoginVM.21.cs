@@ -1,4 +1,3 @@
-using com.evranex.eventlogger;
 using evranex.com.magic.commands;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
@@ -6,8 +5,6 @@ using evranex.com.magic.events;
 using evranex.com.magic.model;
 using evranex.com.magic.vm.Analytics;
 using evranex.com.utils;
-using EvraNexWin.com.evranex.webservice_wrapper;
-using EvraNexWin.utils;
 using MvvmFoundation.Wpf;
 using Newtonsoft.Json;
 using System;

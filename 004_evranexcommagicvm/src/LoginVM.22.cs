@@ -12,16 +12,12 @@ using FocusVMLib;
 using evranex.com.utils;
 using System.Timers;
 using System.ServiceModel;
-using vmci;
 using System.Runtime.CompilerServices;
 using System.Net.Security;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using evranex.com.magic.vm.external;
 using Newtonsoft.Json;
-using evranex.com.magic.model.externals;
-using evranex.com.magic.vm.navigation;
 
 namespace evranex.com.magic.vm
 {

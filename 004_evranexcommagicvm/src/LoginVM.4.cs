@@ -8,20 +8,10 @@ using Newtonsoft.Json.Linq;
 using evranex.com.utils;
 using evranex.com.magic.config;
 using FocusVMLib;
-using evranex.com.magic.config.Licensing;
 using NAudio.Wave;
-using evranex.com.magic.model.Media;
 using System.Windows.Controls;
-using evranex.com.magic.vm.Gradebook;
-using MessageBoxManager;
-using evranex.com.csecure.cryptography;
-using evranex.com.magic.model.net;
-using evranex.com.magic.console;
 using System.Net.Mail;
-using evranex.com.magic.console.singleview;
 using System.Net.NetworkInformation;
-using evranex.com.magic.vm.Registration;
-using evranex.com.magic.vm.ContentManager;
 
 namespace evranex.com.magic.vm
 {

@@ -1,10 +1,5 @@
 using csecure;
-using evranex.com.enums;
-using evranex.com.model;
-using evranex.com.svc;
-using evranex.com.svclib;
 using evranex.com.utils;
-using evranex.com.ioutil;
 using MvvmFoundation.Wpf;
 using System.Windows;
 using System.Windows.Threading;

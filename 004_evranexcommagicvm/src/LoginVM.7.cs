@@ -2,8 +2,6 @@ using FocusVMLib;
 using evranex.com.magic.config;
 using Microsoft.Win32;
 using MvvmFoundation.Wpf;
-using evranex.com.magic.share.interfaces;
-using evranex.com.magic.model.config;
 
 namespace evranex.com.magic.vm
 {

@@ -1,10 +1,6 @@
 using evranex.com.magic.config;
-using evranex.com.magic.core;
 using evranex.com.magic.model;
-using evranex.com.magic.service;
-using evranex.com.magic.view;
 using evranex.com.utils;
-using evranex.csecure;
 using MvvmFoundation.Wpf;
 using System;
 using System.Runtime.CompilerServices;
@@ -13,7 +9,6 @@ using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Net.NetworkInformation;
 using Microsoft.CSharp.RuntimeBinder;
-using sharedlib;
 using FocusVMLib;
 
 namespace evranex.com.magic.vm

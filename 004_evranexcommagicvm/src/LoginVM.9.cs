@@ -1,20 +1,13 @@
-using adb.com;
 using evranex.com.magic.config;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.system;
 using evranex.com.utils;
-using evranex.com.managers;
-using evranex.com.microsoft.util;
-using evranex.magic;
 using MvvmFoundation.Wpf;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using FocusVMLib;
-using evranex.com.controls;
-using evranex.com.clients;
 using Newtonsoft.Json;
 
 namespace evranex.com.magic.vm

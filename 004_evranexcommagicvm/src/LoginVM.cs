@@ -11,7 +11,6 @@ using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.vo;
 using evranex.com.magic.config;
 using evranex.com.magic.model;
-using evranex.com.magic.utils;
 using evranex.com.utils;
 namespace evranex.com.magic.vm
 {

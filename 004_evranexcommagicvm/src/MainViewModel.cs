@@ -14,7 +14,6 @@ using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.config;
 using evranex.com.magic.vo;
 using evranex.com.magic.enums;
-using evranex.com.magic.model.response;
 using evranex.com.magic.constants;
 using evranex.com.magic.model;
 using evranex.com.magic.vo.backgroundTasks;
@@ -28,13 +27,11 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Xml;
 
-using evranex.com.magic.vo.analytics;
 using evranex.com.magic.vm.Analytics;
 using Newtonsoft.Json;
 
 using evranex.com.utils;
 using System.Security.Cryptography;
-using evranex.com.csecure;
 using System.Net.NetworkInformation;
 using System.Web;
 using System.Net;

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using evranex.com.magic.config;
-using evranex.com.magic.view;
-using evranex.com.magic.view.common;
 using evranex.com.utils;
 using MvvmFoundation.Wpf;
 

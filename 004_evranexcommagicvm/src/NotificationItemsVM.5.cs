@@ -2,15 +2,11 @@ using MvvmFoundation.Wpf;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using evranex.com.magic.proxy.Main;
-using evranex.com.magic.model.Main;
 using evranex.com.magic.config;
 using evranex.com.magic.model;
 using evranex.com.utils;
 using System.Globalization;
 using System.Windows;
-using evranex.com.magic.proxy.Localization;
-using evranex.com.magic.model.Rules;
 
 namespace evranex.com.magic.vm
 {

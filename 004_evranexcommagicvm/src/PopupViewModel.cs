@@ -1,12 +1,10 @@
 using evranex.com.magic.config;
-using evranex.com.magic.Models;
 using evranex.com.magic.commands;
 using MvvmFoundation.Wpf;
 using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using evranex.com.magic.sync;
 using evranex.com.utils;
 
 namespace evranex.com.magic.vm

@@ -1,9 +1,6 @@
 using System;
 using evranex.com.magic.model;
-using evranex.com.magic.vm.business;
-using evranex.com.magic.vm.model;
 using evranex.com.utils;
-using evranex.com.vm;
 
 namespace evranex.com.magic.vm
 {

@@ -13,8 +13,6 @@ using Newtonsoft.Json.Linq;
 using WMPLib;
 using FocusVMLib;
 using System.Windows.Controls;
-using evranex.com.magic.view.pages;
-using Excel = Microsoft.Office.Interop.Excel;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using System.Security.Cryptography;
 using Ionic.Zip;

@@ -1,6 +1,4 @@
-using evranex.com.magic.issueLogger;
 using evranex.com.magic.model;
-using evranex.com.magic.vm.Helpers;
 using Newtonsoft.Json;
 using System;
 using System.Data;

@@ -11,11 +11,8 @@ using System.Windows;
 using evranex.com.magic.model;
 using NAudio.Wave;
 using Newtonsoft.Json;
-using sharedlib.com.monster.codegen;
 using System.Windows.Threading;
-using evranex.com.magic.focusvm;
 using Ionic.Zip;
-using evranex.com.magic.shared;
 
 #endregion
 

@@ -1,9 +1,6 @@
 using System;
-using evranex.com.csecure.cryptonite;
-using evranex.com.magic.controller;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.view;
 using WMPLib;
 
 namespace evranex.com.magic.vm

@@ -4,14 +4,11 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using System.Collections;
-using evranex.com.controller;
 using evranex.com.magic.model;
-using evranex.com.magic.viewmanager;
 using static evranex.com.utils.CommonUtil;
 using evranex.com.magic.config;
 using System.Linq;
 
-using evranex.com.magic.utils;
 using System.Data;
 using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.vo;

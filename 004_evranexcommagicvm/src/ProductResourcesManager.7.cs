@@ -4,10 +4,7 @@ using evranex.com.utils;
 using evranex.com.magic.model;
 using System.IO;
 using evranex.com.magic.config;
-using evranex.com.resourceManager;
 using System.Net.NetworkInformation;
-using evranex.com.csecure;
-using evranex.com.magic.util;
 using System.Windows;
 
 namespace evranex.com.magic.vm

@@ -9,9 +9,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using TinCanAPILibrary;
 using evranex.com.magic.config;
-using evranex.com.magic.dal;
 using evranex.com.magic.model;
 using evranex.com.utils;
 

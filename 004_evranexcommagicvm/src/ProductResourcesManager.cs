@@ -12,13 +12,10 @@ using Newtonsoft.Json;
 using MessageBox = System.Windows.MessageBox;
 
 using evranex.com.utils;
-using evranex.com.magic.csecure;
 using evranex.com.magic.events;
-using evranex.com.magic.page;
 using evranex.com.magic.model;
 using evranex.com.magic.config;
 using evranex.com.magic.vo;
-using evranex.com.magic.models;
 
 namespace evranex.com.magic.vm
 {

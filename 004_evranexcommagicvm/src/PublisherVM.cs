@@ -5,13 +5,10 @@ using evranex.com.magic.model;
 using model.com.magic.model;
 using evranex.com.magic.vo;
 using evranex.com.utils;
-using evranex.com.magic.model.dao;
 using Microsoft.Win32;
 using evranex.com.magic.vo.backgroundTasks;
 using evranex.com.magic.backgroundTasks;
 using System.Windows.Controls;
-using MessageBoxManager;
-using evranex.com.magic.backgroundTasks.AdobeDRMUtility;
 using csecure;
 
 namespace evranex.com.magic.vm

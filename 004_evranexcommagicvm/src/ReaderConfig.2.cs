@@ -6,7 +6,6 @@ using System.Windows;
 
 using evranex.com.magic.config;
 using evranex.com.utils;
-using evranex.com.update;
 
 namespace evranex.com.magic.vm
 {

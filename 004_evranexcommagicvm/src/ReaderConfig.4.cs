@@ -1,12 +1,7 @@
 namespace evranex.com.magic.vm
 {
-    using evranex.com.csecure;
     using evranex.com.magic.config;
-    using evranex.com.magic.mm;
-    using evranex.com.magic.view;
-    using evranex.com.sharedlib;
     using evranex.com.utils;
-    using MessageBoxManager;
     using Microsoft.Win32;
     using MvvmFoundation.Wpf;
     using Newtonsoft.Json;

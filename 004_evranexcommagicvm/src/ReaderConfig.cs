@@ -1,7 +1,5 @@
 using evranex.com.magic.config;
-using evranex.com.magic.dto;
 using evranex.com.magic.model;
-using evranex.com.magic.pfl;
 using evranex.com.utils;
 using Newtonsoft.Json;
 using System;

@@ -12,7 +12,6 @@ using System.Text;
 using System.ComponentModel;
 using System.IO;
 using Newtonsoft.Json;
-using TinCanLibrary.Lib;
 
 namespace evranex.com.magic.backgroundTasks
 {
