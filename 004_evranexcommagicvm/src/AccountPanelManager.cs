@@ -52,7 +52,7 @@ namespace evranex.com.magic.vm
             MainViewModel.Instance.HeaderTitle = evranex.com.utils.CommonUtil.GetActualText("MENU_ACCOUNT_OPTION_TEXT");
             // When any login screen is showing, every login-in-progress flag is cleared before the
             // account page opens.
-            if(ComponentVisibilityManager.Instance.GarletixLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility || ComponentVisibilityManager.Instance.SAMLSSOLogInVisibility || ComponentVisibilityManager.Instance.LTISSOLogInVisibility || ComponentVisibilityManager.Instance.ClassLinkLogInVisibility)
+            if(ComponentVisibilityManager.Instance.CampionLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility || ComponentVisibilityManager.Instance.SAMLSSOLogInVisibility || ComponentVisibilityManager.Instance.LTISSOLogInVisibility || ComponentVisibilityManager.Instance.ClassLinkLogInVisibility)
             {
                 LoginVM.Instance.processingGarletixSSO = false;
                 LoginVM.Instance.ProcessingGoogleLogIn = false;

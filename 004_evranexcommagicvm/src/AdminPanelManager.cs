@@ -78,7 +78,7 @@ namespace evranex.com.magic.vm
                 ComponentVisibilityManager.Instance.TeacherNotificationVisibility = false;
 
             // Same login-flag reset as the account page, so no login stays marked as in progress.
-            if (ComponentVisibilityManager.Instance.GarletixLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility || ComponentVisibilityManager.Instance.SAMLSSOLogInVisibility || ComponentVisibilityManager.Instance.ClassLinkLogInVisibility || ComponentVisibilityManager.Instance.LTISSOLogInVisibility)
+            if (ComponentVisibilityManager.Instance.CampionLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility || ComponentVisibilityManager.Instance.SAMLSSOLogInVisibility || ComponentVisibilityManager.Instance.ClassLinkLogInVisibility || ComponentVisibilityManager.Instance.LTISSOLogInVisibility)
             {
                 LoginVM.Instance.processingGarletixSSO = false;
                 LoginVM.Instance.ProcessingGoogleLogIn = false;

@@ -300,7 +300,7 @@ namespace evranex.com.magic.vm
 
         private void UpdateVisibilities()
         {
-            if (ComponentVisibilityManager.Instance.GarletixLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility ||
+            if (ComponentVisibilityManager.Instance.CampionLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility ||
                 ComponentVisibilityManager.Instance.SAMLSSOLogInVisibility || ComponentVisibilityManager.Instance.ClassLinkLogInVisibility ||
                 ComponentVisibilityManager.Instance.LTISSOLogInVisibility)
             {
@@ -485,7 +485,7 @@ namespace evranex.com.magic.vm
             {
                 try
                 {
-                    var response = e.Response;
+                    dynamic response = e.Response;
                     if (response != null)
                     {
                         if (response.code == "200")
@@ -520,7 +520,7 @@ namespace evranex.com.magic.vm
         {
             try
             {
-                var response = e.Response;
+                dynamic response = e.Response;
                 if (response != null && response.code == "200")
                 {
                     string status = response.status.ToString();

@@ -135,7 +135,7 @@ namespace evranex.com.magic.vm
             // Focus goes to the Campion field, then the company field, then the plain user name
             // field.
             if (ComponentVisibilityManager.Instance.CampionLogInVisibility)
-                RaiseMoveFocus("CampionUserName");
+                RaiseMoveFocus("GarletixUserName");
             else if(ComponentVisibilityManager.Instance.CompanyScreenVisibility)
                 RaiseMoveFocus("CompanyName");
             else

@@ -349,13 +349,13 @@ namespace evranex.com.magic.vm
         }
         private void OnCampionLogin()
         {
-            // An empty or null CampionUserName does nothing and shows no message.
-            if (!string.IsNullOrEmpty(CampionUserName))
+            // An empty or null GarletixUserName does nothing and shows no message.
+            if (!string.IsNullOrEmpty(GarletixUserName))
             {
                 // The user name is URL-encoded so characters like "&" or "+" cannot break the
                 // query; "a&b" is sent as "a%26b". DomainURL must end with "/" because the path is
                 // appended directly.
-                string campionServiceURL = Config.DomainURL + "api/campionsso/security/usercheck.json?username=" + HttpUtility.UrlEncode(CampionUserName) + "&isDevice=true&version=2.0";
+                string campionServiceURL = Config.DomainURL + "api/campionsso/security/usercheck.json?username=" + HttpUtility.UrlEncode(GarletixUserName) + "&isDevice=true&version=2.0";
                 if (Network.IsAvailable)
                 {
                     ServiceManager.Instance.GetCampionFirstCheck(campionServiceURL);

@@ -68,7 +68,7 @@ namespace evranex.com.magic.vm
                 // Codes 3 and 4 share one path back to the normal login form.
                 case 3:
                 case 4:
-                    ComponentVisibilityManager.Instance.GarletixLogInVisibility = false;
+                    ComponentVisibilityManager.Instance.CampionLogInVisibility = false;
                     GarletixErrorvsibility = true;
                     if (Garletixcodefour != null)
                         Garletixcodefour(this, new EventArgs());

@@ -125,7 +125,7 @@ namespace evranex.com.magic.vm
             _strErrorCode = "COD" + iResponseCode.ToString() + ": ";
 
             // This error is shown in the Campion user-name area, and focus moves to that field.
-            UserErrorCampionVisibililty = true;
+            UserErrorGarletixVisibililty = true;
             ForgotPasswordErrorMsg = CommonUtil.GetActualText("FORGOT_PASSWORD_ERROR_MSG");
             AllowLogin = true;
 
@@ -137,14 +137,14 @@ namespace evranex.com.magic.vm
             }
             else
             {
-                UserErrorCampionVisibililty = true;
+                UserErrorGarletixVisibililty = true;
             }
 
-            CampionUserName = string.Empty;
+            GarletixUserName = string.Empty;
             Password = string.Empty;
             UserName = string.Empty;
 
-            RaiseMoveFocus("CampionUserName");
+            RaiseMoveFocus("GarletixUserName");
         }
 
         private void HandleCase3005(int iResponseCode)

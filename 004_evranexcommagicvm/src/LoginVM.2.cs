@@ -36,7 +36,7 @@ namespace evranex.com.magic.vm
             {
                 MainViewModel.Instance.PopupManager.PopupMessage = string.Empty;
                 MainViewModel.Instance.PopupManager.DisplayMessagePopup = false;
-                if (ComponentVisibilityManager.Instance.GarletixLogInVisibility)
+                if (ComponentVisibilityManager.Instance.CampionLogInVisibility)
                     RaiseMoveFocus("GarletixUserName");
                 else
                     RaiseMoveFocus("UserName");

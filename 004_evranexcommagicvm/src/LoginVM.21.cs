@@ -93,9 +93,9 @@ namespace evranex.com.magic.vm
 
                 // Only ever turns the panel on here. Focus() further down reads this flag, so it
                 // must be set first.
-                if (Config.GarletixLogInVisibility)
+                if (Config.CampionLogInVisibility)
                 {
-                    ComponentVisibilityManager.Instance.GarletixLogInVisibility = true;
+                    ComponentVisibilityManager.Instance.CampionLogInVisibility = true;
                 }
                 Instance.GarletixUserName = string.Empty;
                 GarletixErrorvsibility = false;
@@ -207,7 +207,7 @@ namespace evranex.com.magic.vm
         /// </summary>
         private void Focus()
         {
-            if (ComponentVisibilityManager.Instance.GarletixLogInVisibility)
+            if (ComponentVisibilityManager.Instance.CampionLogInVisibility)
             {
                 RaiseMoveFocus("GarletixUserName");
             }

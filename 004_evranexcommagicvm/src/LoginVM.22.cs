@@ -128,9 +128,9 @@ namespace evranex.com.magic.vm
             {
                 objStringBuilder.Append("\n\t" + "<CleverData>" + CommonUtil._strCleverResponseData + "</CleverData>");
             }
-            if (!string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strCampionResponseData + "</CampionData>");
+                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strGarletixResponseData + "</CampionData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strGoogleResponseData))
             {
@@ -144,9 +144,9 @@ namespace evranex.com.magic.vm
             {
                 objStringBuilder.Append("\n\t" + "<LTIData>" + CommonUtil._strLTIResponseData + "</LTIData>");
             }
-            if (!string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strCampionResponseData + "</CampionData>");
+                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strGarletixResponseData + "</CampionData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strSalesForceSSOResponseData))
             {
@@ -235,8 +235,8 @@ namespace evranex.com.magic.vm
         public void OnCampionCodeReceived(string strResponse)
         {
             HideCleverLogInScreen();
-            CampionAccessCode = strResponse;
-            CommonUtil._strCampionResponseData = strResponse;
+            GarletixAccessCode = strResponse;
+            CommonUtil._strGarletixResponseData = strResponse;
             AllowLogin = false;
             GetTenantModuleConfigInfo();
         }
@@ -320,7 +320,7 @@ namespace evranex.com.magic.vm
         public void OnTallyCodeReceived(string strResponse)
         {
             HideCleverLogInScreen();
-            CampionAccessCode = strResponse;
+            GarletixAccessCode = strResponse;
             CommonUtil._strTallySSOResponseData = strResponse;
             AllowLogin = false;
             GetTenantModuleConfigInfo();

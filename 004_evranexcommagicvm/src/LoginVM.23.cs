@@ -36,13 +36,13 @@ namespace evranex.com.magic.vm
 
             // Each flag needs both the tenant switch and a matching role. Role names are compared
             // exactly.
-            AssessmentVisibility = appObject.visibilty.AssessmentVisibilty.Value && (UserTypeInJSON.Equals("LEARNER") || UserTypeInJSON.Equals("IND_USER") || UserTypeInJSON.Equals("IND_LEARNER"));
+            AssessmentVisibility = appObject.AssessmentVisibilty.visibilty.Value && (UserTypeInJSON.Equals("LEARNER") || UserTypeInJSON.Equals("IND_USER") || UserTypeInJSON.Equals("IND_LEARNER"));
 
-            var get = appObject.visibilty.AssignmentViewVisibilty.Value;
+            var get = appObject.AssignmentViewVisibilty.visibilty.Value;
             AssignmentVisibility = get && (UserTypeInJSON.Equals("LEARNER") || UserTypeInJSON.Equals("IND_LEARNER"));
             // Either notification switch is enough. Admin roles never see notifications.
-            var NotificationVis = appObject.visibilty.NotificationsVisibilty.Value ||
-                appObject.visibilty.TeacherNotificationsVisibilty.Value;
+            var NotificationVis = appObject.NotificationsVisibilty.visibilty.Value ||
+                appObject.TeacherNotificationsVisibilty.visibilty.Value;
             NotificationVisibility = NotificationVis && (UserTypeInJSON.Equals("TEACHER") || UserTypeInJSON.Equals("IND_TEACHER") || UserTypeInJSON.Equals("LEARNER") || UserTypeInJSON.Equals("IND_LEARNER"));
             // No tenant switch here: administration depends on role alone.
             AdminVisibility = UserTypeInJSON.Equals("IND_TEACHER") || UserTypeInJSON.Equals("TEACHER") || UserTypeInJSON.Equals("SCHOOL_ADMIN") || UserTypeInJSON.Equals("DISTRICT_ADMIN");

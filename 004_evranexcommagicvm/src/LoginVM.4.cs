@@ -81,7 +81,7 @@ namespace evranex.com.magic.vm
                 {
                     // Any SSO flag sends the login to CallGetToken. If a flag is set but every
                     // stored provider response is empty, no token request is sent at all.
-                    if (ProcessingCleverLogIn == true || ProcessingSalesForceSSOLogIn == true || processingCampionSSO == true || ProcessingGoogleLogIn == true || ProcessingSAMLLogIn == true || ProcessingClassLinkLogIn == true || ProcessingTallySSOLogIn == true || ProcessingLTILogIn == true || ProcessingGG4LLogIn == true || ProcessingPluralLogIn == true)
+                    if (ProcessingCleverLogIn == true || ProcessingSalesForceSSOLogIn == true || processingGarletixSSO == true || ProcessingGoogleLogIn == true || ProcessingSAMLLogIn == true || ProcessingClassLinkLogIn == true || ProcessingTallySSOLogIn == true || ProcessingLTILogIn == true || ProcessingGG4LLogIn == true || ProcessingPluralLogIn == true)
                     {
                         CallGetToken();
                     }
@@ -126,10 +126,10 @@ namespace evranex.com.magic.vm
                 ServiceManager.Instance.GetToken(CleverAccessCode, CleverAccessCode, "", "", CommonUtil._strTCMCleverResponseData, "", "", "", "", "", "", "", "");
                 CommonUtil._strTCMCleverResponseData = "";
             }
-            else if (!string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            else if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                ServiceManager.Instance.GetToken(CampionAccessCode, CampionAccessCode, "", "", "", CommonUtil._strCampionResponseData, "", "", "", "", "", "", "");
-                CommonUtil._strCampionResponseData = "";
+                ServiceManager.Instance.GetToken(GarletixAccessCode, GarletixAccessCode, "", "", "", CommonUtil._strGarletixResponseData, "", "", "", "", "", "", "");
+                CommonUtil._strGarletixResponseData = "";
             }
             else if (!string.IsNullOrEmpty(CommonUtil._strGoogleResponseData))
             {

@@ -28,7 +28,7 @@ namespace evranex.com.magic.vm
 
                 // The Garletix sign-in field wins over the company field, and UserName is the
                 // fallback. ConfigurationError uses the same order, so keep the two in step.
-                if (ComponentVisibilityManager.Instance.GarletixLogInVisibility == true)
+                if (ComponentVisibilityManager.Instance.CampionLogInVisibility == true)
                 {
                     RaiseMoveFocus("GarletixUserName");
                 }
@@ -55,7 +55,7 @@ namespace evranex.com.magic.vm
             UserName = string.Empty;
             Password = string.Empty;
 
-            if (ComponentVisibilityManager.Instance.GarletixLogInVisibility == true)
+            if (ComponentVisibilityManager.Instance.CampionLogInVisibility == true)
             {
                 RaiseMoveFocus("GarletixUserName");
             }

@@ -650,7 +650,7 @@ namespace evranex.com.magic.vm
             {
                 LanConfigurationInfoViewModel.Instance.Visibility = false;
                 SyncVM.Instance.SaveSyncFile = true;
-                LanConfigurationInfoViewModel.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
+                LanConfigurationInfoViewModel.Instance.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
 
                 // Offline, no tenant request is made and message popups are turned off.
                 if (Network.IsAvailable)
@@ -798,7 +798,7 @@ namespace evranex.com.magic.vm
                                         CommonUtil._strLTIResponseData = elementValue;
                                         break;
                                     case "campiondata":
-                                        CommonUtil._strCampionResponseData = elementValue;
+                                        CommonUtil._strGarletixResponseData = elementValue;
                                         break;
                                     case "tallydata":
                                         CommonUtil._strTallySSOResponseData = elementValue;
@@ -890,7 +890,7 @@ namespace evranex.com.magic.vm
                 LoginVM.Instance.LogingInText = CommonUtil.GetActualText("PLEASE_WAIT_MSG");
                 ServiceManager.Instance.GetTenantDomainConfigInfo("");
                 
-                LanConfigurationInfoViewModel.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
+                LanConfigurationInfoViewModel.Instance.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
             }
         }
 

@@ -284,9 +284,9 @@ namespace evranex.com.magic.vm
                 LoginVM.Instance.ProcessingSAMLLogIn = true;
                 return;
             }
-            if (!string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                LoginVM.Instance.processingCampionSSO = true;
+                LoginVM.Instance.processingGarletixSSO = true;
                 return;
             }
             if (!string.IsNullOrEmpty(CommonUtil._strTallySSOResponseData))

@@ -264,16 +264,6 @@ namespace evranex.com.magic.config
             }
         }
 
-        public bool GarletixLogInVisibility
-        {
-            get { return _bGarletixLogInVisibility; }
-            set
-            {
-                _bGarletixLogInVisibility = value;
-                this.RaisePropertyChanged("GarletixLogInVisibility");
-            }
-        }
-
         public bool GoogleLogInVisibility
         {
             get { return _bGoogleLogInVisibility; }
@@ -1146,7 +1136,6 @@ namespace evranex.com.magic.config
         private bool _bAlbanianLanguageVisibility;
         private bool _bFilipinoLanguageVisibility;
         private bool _bCampionLogInVisibility;
-        private bool _bGarletixLogInVisibility;
         private bool _bGoogleLogInVisibility;
         private bool _bSAMLSSOLogInVisibility;
         private bool _bLTISSOLogInVisibility;

@@ -1082,11 +1082,6 @@ namespace evranex.com.utils
         public static string _strGarletixResponseData { get; set; } = string.Empty;
 
         /// <summary>
-        /// USE IN OPEN LINK JAVASCRIPT FOR CAMPION
-        /// </summary>
-        public static string _strCampionResponseData { get; set; } = string.Empty;
-
-        /// <summary>
         /// USE IN OPEN LINK JAVASCRIPT FOR DRA ROVO CLEVER
         /// </summary>
         public static string _strDRAROVOCleverResponseData { get; set; } = string.Empty;
