@@ -191,11 +191,11 @@ namespace evranex.com.magic.vm
                 PopupViewModel.Instance.DisplaySplashScreenMessagePopup = false;
                 if (bPackageDownloaded)
                 {
-                    Process.Start(LocalRootPath + "\\Installer\\installer.exe");
+                    CommonUtil.StartWithShell(LocalRootPath + "\\Installer\\installer.exe");
                 }
                 else
                 {
-                    Process.Start(LocalRootPath + @"\Setup.msi");
+                    CommonUtil.StartWithShell(LocalRootPath + @"\Setup.msi");
                 }
                 Thread.Sleep(1000);
 

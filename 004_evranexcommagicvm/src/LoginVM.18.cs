@@ -105,7 +105,7 @@ namespace evranex.com.magic.vm
             else
             {
                 // The page opens in the system default handler for the URL.
-                Process.Start(Config.ServerURL + "register.htm");
+                CommonUtil.StartWithShell(Config.ServerURL + "register.htm");
             }
         }
 

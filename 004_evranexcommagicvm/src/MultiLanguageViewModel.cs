@@ -304,8 +304,9 @@ namespace evranex.com.magic.vm
                     // reads it back in ApplyLanguage at startup.
                     UpdateSelectedLanguage(objMultiLanguageItemViewModel.Language.ToString());
                     // The executable is relaunched before this instance shuts down, so the
-                    // application reopens in the new language.
-                    Process.Start(Parent.Application.ResourceAssembly.Location);
+                    // application reopens in the new language. (On .NET the resource assembly is
+                    // the .dll, so the path of the running .exe is started.)
+                    Process.Start(Environment.ProcessPath);
                     Parent.Application.Current.Shutdown();
                 }
             }

@@ -626,7 +626,7 @@ namespace evranex.com.magic.vm
             // new Uri throws on a malformed address. Every caller of Launch catches this and shows
             // the error message. The address is handed to the shell, which opens it with the
             // default handler.
-            Process.Start(new Uri(strURL).ToString());
+            CommonUtil.StartWithShell(new Uri(strURL).ToString());
         }
 
         public void OnSave()

@@ -225,8 +225,9 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// The field is cleared so the next recording starts a fresh thread. Any exception from
-        /// Abort is ignored.
+        /// The field is cleared so the next recording starts a fresh thread. CurrentProcess is
+        /// cleared first, so the thread ends by itself within a second; Join waits for that
+        /// (Thread.Abort is not supported on .NET). Any exception is ignored.
         /// </summary>
         private void StopAudioRecordingThread()
         {
@@ -234,7 +235,7 @@ namespace evranex.com.magic.vm
             {
                 if (_objThread != null)
                 {
-                    _objThread.Abort();
+                    _objThread.Join();
                     _objThread = null;
                 }
             }

@@ -63,7 +63,7 @@ namespace evranex.com.magic.vm.externalComponents
 
             // The [PRODUCT_ID] and [TOKEN] placeholders in the configured template are replaced.
             // The Uri constructor throws if the result is not an absolute URI.
-            Process.Start(new Uri(config.Config.LTIToolURL.Replace("[PRODUCT_ID]", productID).Replace("[TOKEN]", LoginVM.Instance.Token)).ToString());
+            CommonUtil.StartWithShell(new Uri(config.Config.LTIToolURL.Replace("[PRODUCT_ID]", productID).Replace("[TOKEN]", LoginVM.Instance.Token)).ToString());
         }
 
         #endregion

@@ -69,7 +69,7 @@ namespace evranex.com.magic.vm.externalComponents
             }
 
             Uri uri = new Uri(linkTypeProductPath);
-            Process.Start(uri.ToString());
+            CommonUtil.StartWithShell(uri.ToString());
         }
 
         private void DisplayError(string strMsg)

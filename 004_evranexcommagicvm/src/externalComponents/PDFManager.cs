@@ -105,7 +105,7 @@ namespace evranex.com.magic.vm.externalComponents
                     // The shell picks the viewer registered for the file type.
                     // IsAdobeReaderInstalled and AskForReaderDownload let callers check before
                     // opening.
-                    Process.Start(Source);
+                    CommonUtil.StartWithShell(Source);
                     PopupViewModel.Instance.DisplayMessagePopup = false;
                 }));
             });
@@ -119,7 +119,7 @@ namespace evranex.com.magic.vm.externalComponents
         {
             Action objOKAction = new Action(() =>
             {
-                Process.Start("http://get.adobe.com/reader/");
+                CommonUtil.StartWithShell("http://get.adobe.com/reader/");
             });
 
             CommonUtil.ShowMessage(
