@@ -166,7 +166,7 @@ namespace evranex.com.magic.vm
                 || ComponentVisibilityManager.Instance.LTISSOLogInVisibility
                 )
             {
-                LoginVM.Instance.processingCampionSSO = false;
+                LoginVM.Instance.processingGarletixSSO = false;
                 LoginVM.Instance.ProcessingGoogleLogIn = false;
                 LoginVM.Instance.ProcessingSAMLLogIn = false;
                 LoginVM.Instance.ProcessingClassLinkLogIn = false;
@@ -206,7 +206,7 @@ namespace evranex.com.magic.vm
         {
             try
             {
-                var response = e.Response;
+                dynamic response = e.Response;
                 // A null or non-200 response opens nothing.
                 if (response != null && response.code == "200")
                 {
@@ -228,7 +228,7 @@ namespace evranex.com.magic.vm
         {
             try
             {
-                var response = e.Response;
+                dynamic response = e.Response;
                 if (response != null && response.code == "200")
                 {
                     // If the detail or its status is missing, the general assignment page opens

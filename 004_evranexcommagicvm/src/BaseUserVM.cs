@@ -617,7 +617,7 @@ namespace evranex.com.magic.vm
         /// </summary>
         private string DecodeData(string strData)
         {
-            evranex.com.csecure.com.security.SecurityManager objContentSecurer = SecurityVM.Instance.ContentSecurer;
+            csecure.com.security.SecurityManager objContentSecurer = SecurityVM.Instance.ContentSecurer;
             if (objContentSecurer == null)
             {
                 return strData;

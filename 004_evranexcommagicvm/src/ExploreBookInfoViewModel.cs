@@ -622,7 +622,7 @@ namespace evranex.com.magic.vm
         {
             get
             {
-                _drarovoReadingLevel = ProductVM == null ? "-" : ProductVM.DRAROVOReadingLevel;
+                _drarovoReadingLevel = ProductVM == null ? "-" : ProductVM.DraReadingLevel;
                 return _drarovoReadingLevel;
             }
             set
@@ -1254,7 +1254,7 @@ namespace evranex.com.magic.vm
                 Subject = ProductVM.Subject;
                 Subject2 = ProductVM.Subject2;
                 ReadingEarly = ProductVM.ReadingEarly;
-                DRAROVOReadingLevel = ProductVM.DRAROVOReadingLevel;
+                DRAROVOReadingLevel = ProductVM.DraReadingLevel;
                 AgeFrom = ProductVM.AgeFrom;
                 AgeTo = ProductVM.AgeTo;
 

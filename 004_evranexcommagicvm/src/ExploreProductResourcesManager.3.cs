@@ -60,15 +60,5 @@ namespace evranex.com.magic.vm
             }
             DownloadResources();
         }
-
-        private static bool IsSinglePathSegment(string name)
-        {
-            if (name.IndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) >= 0)
-            {
-                return false;
-            }
-            // An empty name passes, but "." or ".." fails.
-            return name.Length == 0 || name.Trim(' ', '.').Length > 0;
-        }
     }
 }

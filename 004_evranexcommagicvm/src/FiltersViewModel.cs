@@ -653,7 +653,7 @@ namespace evranex.com.magic.vm
             // Always fetches from offset 0 with the configured page size. SubTab is passed
             // lower-cased.
             ExploreProductsViewModel.Instance.GetFilterExploreProducts(0, CommonUtil.ExploreProductsPaginationCount,
-                CommonUtil.SearchText, Config.ExploreCurrentTab, Config.SubTab.ToLower(), userSelectedFilters, CommonUtil.SortBy);
+                CommonUtil.SearchText, Config.ExploreCurrentTab, Config.SubTab.ToLower(), userSelectedFilters, CommonUtil.SortBy, null, false);
         }
 
         public void UpdateFiltersToServerFromLibraryView()

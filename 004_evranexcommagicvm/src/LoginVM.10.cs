@@ -25,10 +25,11 @@ namespace evranex.com.magic.vm
         {
             // Without a response body nothing runs: no token is stored, no follow-up request is
             // sent and the popup stays shown.
-            if (e.Response != null && e.Response.data != null)
+            dynamic objResponse = e.Response;
+            if (objResponse != null && objResponse.data != null)
             {
                 // Stored first because every request below sends this token.
-                JWTToken = e.Response.data.token;
+                JWTToken = objResponse.data.token;
                 if (Config.AssignmentV2Enable)
                 {
                     _objServiceManager.GetAssignmentV2Count(UserName, Config.Tenant, JWTToken);
@@ -57,7 +58,7 @@ namespace evranex.com.magic.vm
                 int tryCode;
                 // A code that is not numeric leaves tryCode at 0, so it ends the session the same
                 // way as any code other than 200.
-                int.TryParse(e.Response.userTypeUrlLinkSrvRes.code.ToString(), out tryCode);
+                int.TryParse(((dynamic)e.Response).userTypeUrlLinkSrvRes.code.ToString(), out tryCode);
                 if (tryCode == 200)
                 {
                     ProcessExternalLinkInfo(e.Response);

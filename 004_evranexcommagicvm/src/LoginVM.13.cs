@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 
 namespace evranex.com.magic.vm
 {
-    public class LoginVM : ObservableObject, IFocusMover
+    public partial class LoginVM : ObservableObject, IFocusMover
     {
         private bool UpdateHotspotVisibleUserList(dynamic dynObj)
         {

@@ -19,7 +19,7 @@ namespace evranex.com.magic.vm
     {
         private void OnCompanyDetailsReceived(object sender, RestServiceResponseEventArgs e)
         {
-            var objResponse = e.Response;
+            dynamic objResponse = e.Response;
             // Serialized before the code check, so the shared string holds the latest response
             // even when it is a failure.
             CommonUtil._strDeviceConfigInfo = JsonConvert.SerializeObject(objResponse);
@@ -32,7 +32,7 @@ namespace evranex.com.magic.vm
                 Config.CompanyName = CompanyName;
                 ComponentVisibilityManager.Instance.CompanyScreenVisibility = false;
                 
-                this.CompanyRedirection?.Invoke(null, EventArgs.Empty);
+                CompanyRedirection?.Invoke(null, EventArgs.Empty);
                 RaiseMoveFocus("UserName");
                 // File.Create overwrites any earlier tenant file, and this runs only for code 200.
                 using (System.IO.FileStream fs = System.IO.File.Create(Config.TenantInfo))
@@ -54,7 +54,7 @@ namespace evranex.com.magic.vm
             if(objResponse.code.Value == 3505)
             {
                 this.UserErrorCompany = true;
-                this.InvalidCompanyName?.Invoke(null, EventArgs.Empty);
+                InvalidCompanyName?.Invoke(null, EventArgs.Empty);
             }
         }
        

@@ -43,7 +43,7 @@ namespace evranex.com.magic.vm
                 int responseCode;
                 // When the code is missing or not numeric, TryParse leaves 0, so the session is
                 // expired.
-                int.TryParse(e.Response.code.ToString(), out responseCode);
+                int.TryParse(((dynamic)e.Response).code.ToString(), out responseCode);
                 if (responseCode == 200)
                 {
                     OnValidToken(e.Response);
@@ -68,7 +68,7 @@ namespace evranex.com.magic.vm
             {
                 // A missing data field throws here, and the catch below then also requests a new
                 // token.
-                if (string.IsNullOrEmpty(e.Response.ToString()) || string.IsNullOrEmpty(e.Response.data.ToString()))
+                if (string.IsNullOrEmpty(e.Response.ToString()) || string.IsNullOrEmpty(((dynamic)e.Response).data.ToString()))
                 {
 					GetJWTToken();
 				}

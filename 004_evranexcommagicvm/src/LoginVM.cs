@@ -262,7 +262,7 @@ namespace evranex.com.magic.vm
             {
                 if (_cmdGarletixLogin == null)
                 {
-                    _cmdGarletixLogin = new DelegateCommand(OnGarletixLogin, () => { return _bAllowLogin; });
+                    _cmdGarletixLogin = new DelegateCommand(OnCampionLogin, () => { return _bAllowLogin; });
                 }
                 return _cmdGarletixLogin;
             }
@@ -801,7 +801,7 @@ namespace evranex.com.magic.vm
             if (ComponentVisibilityManager.Instance.ShowLoginScreen)
             {
                 AllowLogin = true;
-                if(ComponentVisibilityManager.Instance.GarletixLogInVisibility==true)
+                if(ComponentVisibilityManager.Instance.CampionLogInVisibility==true)
                  {                  
                     RaiseMoveFocus("GarletixUserName");                   
                  }

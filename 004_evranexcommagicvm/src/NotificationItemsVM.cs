@@ -54,7 +54,7 @@ namespace evranex.com.magic.vm
             {
                 // While a sync is running, the reply is cached only for codes 200 or 2019.
                 // Otherwise it is always cached.
-                if (SyncVM.Instance.SyncFlag == false || (SyncVM.Instance.SyncFlag == true && (e.Response.code.Value == 200 || e.Response.code.Value == 2019)))
+                if (SyncVM.Instance.SyncFlag == false || (SyncVM.Instance.SyncFlag == true && (((dynamic)e.Response).code.Value == 200 || ((dynamic)e.Response).code.Value == 2019)))
                 {
                     CommonUtil._strNotificationsResponse = Convert.ToString(str);
                     LoginVM.Instance.SavePersistenLogInData();

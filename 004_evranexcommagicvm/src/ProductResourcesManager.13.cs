@@ -13,9 +13,6 @@ namespace evranex.com.magic.vm
 {
     public partial class ProductResourcesManager
     {
-        private int _iPlayAudioResourceType = 0;
-        private MediaPlayer objMediaPlayer;
-
         #region FILE_OPERATIONS
         private void CopyFile(string sourceFileName, string destFileName)
         {

@@ -56,7 +56,7 @@ namespace evranex.com.magic.vm
         {
             dynamic dynData = JsonConvert.DeserializeObject(strData);
             this._iPlayAudioResourceType = dynData.resourceType;
-            PlayPauseAudio(this._iPlayAudioResourceType, dynData.file.Value.Replace("file:///", ""), dynData.action.Value, dynData.responseFunction.Value);
+            PlayPauseAudio(dynData.file.Value.Replace("file:///", ""), dynData.action.Value, dynData.responseFunction.Value);
         }
 
         public bool PlayPauseReplayStopAudioV2(string strFile, string strAction)

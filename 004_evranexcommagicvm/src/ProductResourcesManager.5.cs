@@ -575,11 +575,11 @@ namespace evranex.com.magic.vm
                 // A null or empty HotSpotID is handled as type "1" whatever ResourceType says.
                 if (string.IsNullOrEmpty(objFileDeleter.HotSpotID?.ToString()) || objFileDeleter.ResourceType.Equals("1"))
                 {
-                    DatabaseManager.Instance.DeleteProductResource(LoginVM.Instance.UserName, objFileDeleter.ProductID, objFileDeleter.ObjectID, objFileDeleter.ResourceType, firePerformCoreSync: true, fireSyncEvent: true);
+                    DatabaseManager.Instance.DeleteProductResource(LoginVM.Instance.UserName, objFileDeleter.ProductID, objFileDeleter.ObjectID, objFileDeleter.ResourceType, true, true);
                 }
                 else if (objFileDeleter.ResourceType.Equals("2"))
                 {
-                    DatabaseManager.Instance.DeleteProductResourceTeacherSubmission(LoginVM.Instance.UserName, objFileDeleter.ProductID, objFileDeleter.ObjectID, objFileDeleter.HotSpotID, objFileDeleter.ResourceType, firePerformCoreSync: true, fireSyncEvent: true);
+                    DatabaseManager.Instance.DeleteProductResourceTeacherSubmission(LoginVM.Instance.UserName, objFileDeleter.ProductID, objFileDeleter.ObjectID, objFileDeleter.HotSpotID, objFileDeleter.ResourceType, true, true);
                 }
             }
             catch (Exception ex)
@@ -682,7 +682,7 @@ namespace evranex.com.magic.vm
                 }
                 else
                 {
-                    DatabaseManager.Instance.DeleteProductResource(LoginVM.Instance.UserName, GetValidID(_objProductViewModel), objProductResource.ObjectID, objProductResource.ResourceType, firePerformCoreSync: false, fireSyncEvent: true);
+                    DatabaseManager.Instance.DeleteProductResource(LoginVM.Instance.UserName, GetValidID(_objProductViewModel), objProductResource.ObjectID, objProductResource.ResourceType, false, true);
                 }
             }
             else if (objProductResource.ResourceType.Equals("2"))
@@ -702,7 +702,7 @@ namespace evranex.com.magic.vm
                 else
                 {
                     DatabaseManager.Instance.DeleteProductResourceTeacherSubmission(LoginVM.Instance.UserName, GetValidID(_objProductViewModel),
-                        objProductResource.ObjectID, objProductResource.HotSpotID, objProductResource.ResourceType, firePerformCoreSync: false, fireSyncEvent: true);
+                        objProductResource.ObjectID, objProductResource.HotSpotID, objProductResource.ResourceType, false, true);
                 }
             }
 

@@ -98,7 +98,7 @@ namespace evranex.com.magic.vm
                 }
              }
 
-            ResourceVM.Instance.SetResource(Type);
+            ResourceVM.Instance.SetResource(Type, true);
          }
 
         /// <summary>
