@@ -1,0 +1,543 @@
+// Stands in for the publisher's REST server, which the reader cannot reach here. It serves the paths
+// Config composes (ServerURL, AuthServer, CoursePrimaryDomain, KeaTenantUrl, the explore and nuclei
+// hosts: all point back at this one host) with the replies the reader reads. The licence parts
+// always refuse. Start: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
+using Microsoft.Extensions.FileProviders;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Text.RegularExpressions;
+
+WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+{
+    builder.WebHost.UseUrls("http://127.0.0.1:5080");
+}
+WebApplication app = builder.Build();
+Store store = new Store();
+SemaphoreSlim gate = new SemaphoreSlim(1);
+
+// One request at a time, so the in-memory state needs no further locking.
+app.Use(async (c, next) =>
+{
+    await gate.WaitAsync();
+    try
+    {
+        // DomainURL ends with "/" and some paths start with one: "//api/..." reaches "/api/...".
+        c.Request.Path = new PathString(Regex.Replace(c.Request.Path.Value, "/{2,}", "/"));
+        await next();
+    }
+    finally
+    {
+        gate.Release();
+    }
+});
+app.UseRouting();
+app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(store.Dir, "static")), RequestPath = "/static" });
+
+IResult Json(object o, int iStatus = 200) => Results.Content(JsonConvert.SerializeObject(o), "application/json", null, iStatus);
+IResult Denied() => Json(new { code = 10000, diagMessage = "Token not valid" }, 401);
+// Calls that carry a token (query, header or body) are answered only for a token this server issued.
+IResult Auth(string strToken, Func<JObject, IResult> reply) => store.User(strToken) is JObject user ? reply(user) : Denied();
+string Q(HttpContext c, string strName) => c.Request.Query[strName];
+string Host(HttpContext c) => c.Request.Host.Value;
+string Header(HttpContext c, string strName) => c.Request.Headers[strName];
+async Task<JToken> Body(HttpContext c) => Store.Parse(await new StreamReader(c.Request.Body).ReadToEndAsync());
+JToken Tenant(HttpContext c) => store.Data("tenant.json", Host(c));
+JToken AppConfig() => store.Data("appConfig.json", "");
+JObject UserData(JObject u) => new JObject { ["userLanguages"] = u["languages"], ["userGrade"] = u["grades"], ["userSubjects"] = u["subjects"] };
+JArray Ids(string strIds) => new JArray(strIds.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(s => int.Parse(s.Trim())));
+string DecryptOrNull(JToken cipher, JToken iv)
+{
+    try
+    {
+        return Crypt.DecryptSignIn((string)cipher, (string)iv);
+    }
+    catch (Exception)
+    {
+        return null;
+    }
+}
+object KeaTokens(JObject u) => new { accessToken = store.Issue(u, "kea-"), refreshToken = store.Issue(u, "ref-") };
+object Hotspots() => new { teacherHotspotVisibility = false, hotspotUserList = new string[0] };
+// #27: the user's recordings of a product, of one resource type (1 own, 2 teacher submission).
+IResult Audio(JObject u, HttpContext c, string strType) => Json(new
+{
+    audio = new
+    {
+        code = 200,
+        diagMessage = "Success",
+        pageLevelResponseSOList = store.Recordings
+            .Where(r => (string)r["userName"] == (string)u["userName"] && (string)r["productId"] == Q(c, "productId") && (string)r["resourceType"] == strType)
+            .Select(r => new
+            {
+                audioPath = "http://" + Host(c) + "/services/productResource/file/" + r["file"],
+                checksum = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(store.Files[(string)r["file"]])).ToLower(),
+                object_id = r["objectId"], page_title = r["pageTitle"], product_id = r["productId"], userName = r["userName"], hotspotId = r["hotspotId"], status = r["status"]
+            })
+    }
+});
+IResult ContentZip(string strId) => store.Zips.ContainsKey(strId) ? Results.File(store.Zips[strId], "application/zip", strId + ".zip", enableRangeProcessing: true) : Results.NotFound();
+
+// #1, #3: tenant domain config, by appId or by company name.
+app.MapGet("/services/configuration/getDeviceConfigInfo.json", (HttpContext c) =>
+{
+    JToken tenant = Tenant(c);
+    string strCompany = Q(c, "companyName");
+    bool bKnown = strCompany == null || string.Equals(strCompany, (string)tenant["companyName"], StringComparison.OrdinalIgnoreCase) || string.Equals(strCompany, (string)tenant["tenatName"], StringComparison.OrdinalIgnoreCase);
+    return bKnown ? Json(tenant) : Json(new { code = 3505, diagMessage = "Company not found" });
+});
+// #2: tenant module config; configDeviceJson goes as a string of JSON.
+app.MapGet("/services/configuration/getDeviceConfigAppInfo.json", () =>
+{
+    JToken config = AppConfig();
+    return Json(new { code = 200, gdprEnabled = config["gdprEnabled"], ignore781and783 = config["ignore781and783"], configDeviceJson = config["configDeviceJson"].ToString(Formatting.None) });
+});
+// #4: no single sign-on user here.
+app.MapGet("/api/campionsso/security/usercheck.json", () => Json(new { Code = 2, diagMessage = "User not found" }));
+// #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key".
+app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
+{
+    JToken o = (await Body(c))["object"];
+    JObject user = store.FindUser(DecryptOrNull(o?["userName"], o?["key"]));
+    if (user == null)
+    {
+        return Json(new { code = 3003, diagMessage = "User name not found" });
+    }
+    if (DecryptOrNull(o["password"], o["key"]) != (string)user["password"])
+    {
+        return Json(new { code = 3004, diagMessage = "Password is not correct" });
+    }
+    return Json(new
+    {
+        code = 200,
+        token = store.Issue(user, "tok-"),
+        keaTokenVO = KeaTokens(user),
+        userdetail = new
+        {
+            firstName = user["firstName"], lastName = user["lastName"], title = user["title"], guid = user["guid"], tenantId = user["tenantId"],
+            otherSystemUserId = user["otherSystemUserId"], otherSystemUserRole = user["otherSystemUserRole"], type = user["type"],
+            userName = user["userName"], id = user["id"], userAttribute = new { deviceViewName = user["deviceViewName"] }
+        },
+        hotspotDetails = Hotspots()
+    });
+});
+// #6: anything but 200 makes the reader sign in again.
+app.MapGet("/services/user/validateToken.json", (HttpContext c) => store.User(Q(c, "token")) is JObject user
+    ? Json(new { code = 200, keaTokenVO = KeaTokens(user), hotspotDetails = Hotspots() })
+    : Json(new { code = 10000, diagMessage = "Session expired" }));
+// #7, #8: JWT for the user named in the body; an empty data means "not valid".
+app.MapPost("/api/jwt/token", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    JObject user = store.FindUser((string)b["userName"]);
+    return user != null && (string)user["guid"] == (string)b["userGuid"]
+        ? Json(new { code = 200, data = new { token = store.Issue(user, "jwt-") } })
+        : Json(new { code = 401, diagMessage = "Unknown user" });
+});
+app.MapGet("/api/jwt/validate", (HttpContext c) => Json(new { code = 200, data = store.User(Q(c, "token")) is JObject user ? (object)new { userName = user["userName"] } : "" }));
+// #9: no localization file is offered; the reader keeps its own strings.
+app.MapGet("/api/localization", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, data = new[] { new { localizationVersion = 0, resourcePath = "" } } })));
+// #10
+app.MapGet("/services/user/forgotPassword.json", (HttpContext c) => Json(new { userAccSrvRes = new { code = store.FindUser(Q(c, "userName")) != null ? 200 : 705 } }));
+// #11
+app.MapGet("/services/user/getExternalLinks.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { userTypeUrlLinkSrvRes = new { code = 200, menuNameAndUrl = new object[0] } })));
+// #12: the master key is this server's own data key; 7004 for another tenant or app.
+app.MapGet("/services/security/getMasterKey.json", (HttpContext c) =>
+{
+    JToken tenant = Tenant(c);
+    return Q(c, "tenant") == (string)tenant["tenatName"] && Q(c, "appId") == (string)tenant["appId"]
+        ? Json(new { code = 200, publicKey = (string)store.Data("security.json", "")["masterKey"] })
+        : Json(new { code = 7004, diagMessage = "No key" });
+});
+// #13: version 1 of the white list holds this host.
+app.MapGet("/services/configuration/getWhiteListUrls.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    data = new { code = 200, changed = Q(c, "tenantVersion") != "1" || Q(c, "schoolVersion") != "1", tenantVersion = "1", schoolVersion = "1" },
+    urlDetail = new { data = c.Request.Host.Host }
+})));
+
+// #14: product activation always refuses (779: licence suspended / product not available).
+app.MapPost("/services/licensing/activateProducts.json", () => Json(new { licensingSrvRes = new { code = 779, diagMessage = "The stand-in server grants no licences" } }));
+// #15: details of known products.
+app.MapGet("/services/product/getProductDetails.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, productdetail = store.Products(u, Host(c), (Q(c, "productIds") ?? "").Split(',')) })));
+// #16: the user has no uploads of their own.
+app.MapGet("/services/product/getMyResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { productLibraryServResponse = new { code = 200, products = new object[0] } })));
+// #17: the library list holds only the products asked for by id; no licence adds any.
+app.MapPost("/services/product/filterProductList.json", async (HttpContext c) =>
+{
+    JToken ids = (await Body(c))["object"]?["productIds"];
+    return Auth(Q(c, "token"), u =>
+    {
+        JArray products = ids == null ? new JArray() : store.Products(u, Host(c), ids.Select(i => (string)i));
+        return Json(new { response = new { code = 200, totalRecord = products.Count, productdetail = products } });
+    });
+});
+// #18: explore search over the catalogue (the "library" tab without ids lists nothing).
+app.MapPost("/api/explore/search", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    if (Q(c, "token") != (string)Tenant(c)["apiAccessToken"])
+    {
+        return Denied();
+    }
+    return Auth((string)b["userToken"], u =>
+    {
+        JArray ids = b["productIds"] as JArray;
+        IEnumerable<JToken> found = ids != null && ids.Count > 0 ? store.Products(u, Host(c), ids.Select(i => (string)i))
+            : (string)b["searchTab"] == "library" ? new JArray()
+            : store.Products(u, Host(c), null).Where(p => ((string)p["title"]).Contains((string)b["searchText"] ?? "", StringComparison.OrdinalIgnoreCase));
+        int iLimit = (int?)b["limit"] ?? 0;
+        IEnumerable<JToken> page = found.Skip((int?)b["offset"] ?? 0);
+        return Json(new { response = new { responseCode = 200 }, data = iLimit > 0 ? page.Take(iLimit) : page, totalCount = found.Count() });
+    });
+});
+// #19: the user's favourites (nothing is assigned here).
+app.MapPost("/api/explore/favouriteOrAssigned", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth((string)b["userToken"], u => Json(new { response = new { responseCode = 200, data = store.State(u).Favourites } }));
+});
+// #20, #21: the user's explore filters.
+app.MapGet("/api/explore/userFilter", (HttpContext c) => Auth(Q(c, "userToken"), u => Json(new { code = 200, data = store.State(u).UserFilters })));
+app.MapPost("/api/explore/saveUserFilter", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth((string)b["userToken"], u =>
+    {
+        store.State(u).UserFilters = b["userFilters"];
+        return Json(new { code = 200 });
+    });
+});
+// #22
+app.MapGet("/services/product/getContentFilters.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { userAccSrvRes = new { code = 200, contentFilter = store.Data("products.json", "")["contentFilter"] } })));
+// #23: persistent filters.
+app.MapGet("/services/product/getPersistentFilter.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, data = store.State(u).PersistentFilters })));
+app.MapPost("/services/product/savePersistentFilter.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        store.State(u).PersistentFilters = b["userFilters"];
+        return Json(new { code = 200 });
+    });
+});
+// #24: favourites.
+app.MapPost("/services/product/addUpdateFavourite.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        foreach (JToken activity in b["object"]["userProductActivities"].Where(a => string.Equals((string)a["action"], "FAVOURITE", StringComparison.OrdinalIgnoreCase)))
+        {
+            if ((bool)activity["actionValue"])
+            {
+                store.State(u).Favourites.Add((string)activity["productId"]);
+            }
+            else
+            {
+                store.State(u).Favourites.Remove((string)activity["productId"]);
+            }
+        }
+        return Json(new { code = 200 });
+    });
+});
+app.MapPost("/services/product/removeFavourite.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        store.State(u).Favourites.Remove((string)b["object"]["productId"]);
+        return Json(new { code = 200 });
+    });
+});
+
+// #25: product zips (token in the query), course artifacts, reader themes (none here).
+app.MapGet("/services/download/product", (HttpContext c) => Auth(Q(c, "token"), u => ContentZip(Q(c, "productId"))));
+app.MapGet("/api/course/artifact/{id}/download", (string id) => ContentZip(id));
+app.MapGet("/services/reader/downloadTheme.json", () => Results.NotFound());
+// #26
+app.MapPost("/services/download/updateStatus.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth((string)b["object"]?["token"], u => Json(new { code = 200 }));
+});
+// #27, #28: recordings (product resources).
+app.MapGet("/services/productResource/getResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Audio(u, c, "1")));
+app.MapGet("/services/productResource/getTeacherSubmissions.json", (HttpContext c) => Auth(Q(c, "token"), u => Audio(u, c, "2")));
+app.MapGet("/services/productResource/file/{name}", (string name) => store.Files.ContainsKey(name) ? Results.File(store.Files[name], "audio/x-wav") : Results.NotFound());
+foreach (string strUpload in new[] { "/services/productResource/upload.json", "/services/productResource/uploadTeacherSubmission.json" })
+{
+    app.MapPost(strUpload, async (HttpContext c) =>
+    {
+        IFormFileCollection files = (await c.Request.ReadFormAsync()).Files;
+        return Auth(Q(c, "token"), u =>
+        {
+            JObject recording = new JObject
+            {
+                ["userName"] = u["userName"], ["productId"] = Q(c, "productId"), ["objectId"] = Q(c, "objectId"), ["pageTitle"] = Q(c, "pageTitle"),
+                ["resourceType"] = Q(c, "resourceType"), ["hotspotId"] = Q(c, "hotspotId"), ["status"] = Q(c, "status")
+            };
+            using MemoryStream content = new MemoryStream();
+            files[0].CopyTo(content);
+            string strFile = store.AddRecording(recording, content.ToArray());
+            return Json(new { @object = new { code = 200, fileURL = "http://" + Host(c) + "/services/productResource/file/" + strFile } });
+        });
+    });
+}
+foreach (string strDelete in new[] { "/services/productResource/delete.json", "/services/productResource/deleteTeacherSubmission.json" })
+{
+    app.MapPost(strDelete, (HttpContext c) => Auth(Q(c, "token"), u =>
+    {
+        store.Recordings.RemoveAll(r => (string)r["userName"] == (string)u["userName"] && (string)r["productId"] == Q(c, "productId") && (string)r["objectId"] == Q(c, "objectId")
+            && (string)r["resourceType"] == Q(c, "resourceType") && (Q(c, "hotspotId") == null || (string)r["hotspotId"] == Q(c, "hotspotId")));
+        return Json(new { code = 200 });
+    }));
+}
+
+// #29, #30: no app update, no reader download.
+app.MapGet("/services/app/checkUpgrade.json", () => Json(new { status = new { code = 200 }, data = new { updaterequire = "false", downloadurl = "" } }));
+app.MapPost("/services/reader/getReader.json", () => Json(new { downloadServiceResponse = new { code = 200, isDownloadable = false, readerPath = "" } }));
+// #31, #32: reader and school config.
+app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
+app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));
+// #33: LRS details (none to give but the code).
+app.MapGet("/api/admin/scrom/getLRSDetails.json", (HttpContext c) => Auth(Q(c, "userToken"), u => Json(new { code = 200 })));
+app.MapGet("/api/course/lrsDetails", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200 })));
+// #34: no nuclei modules.
+app.MapGet("/nuclei/info.json", () => Json(new { version = "1", module = new object[0] }));
+// #35: no PDFTron web viewer here.
+app.MapGet("/services/pdftron/getProductWebDetails.json", (HttpContext c) => Auth(Header(c, "token"), u => Json(new { productWebDetailServiceResponse = new { code = "404", diagMessage = "No web viewer" } })));
+// #36: the course (JWT in Authorization, token in the query).
+app.MapGet("/api/course/{courseId}", (HttpContext c, string courseId) => Auth(Header(c, "Authorization"), u => Auth(Q(c, "token"), v =>
+{
+    JToken course = store.Data("course.json", Host(c));
+    return (string)course["courseId"] == courseId ? Json(new { code = 200, data = new { userCourseRender = course["userCourseRender"] } }) : Json(new { code = 404, data = new { } });
+})));
+
+// #37: notifications and read marks.
+app.MapGet("/services/notification/getNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
+{
+    JToken notifications = store.Data("notifications.json", Host(c));
+    foreach (JToken n in notifications)
+    {
+        n["isread"] = store.State(u).ReadNotifications.Contains((string)n["notificationId"]);
+    }
+    return Json(new { code = 200, notifications });
+}));
+app.MapPost("/services/notification/updateReadStatus.json", async (HttpContext c) =>
+{
+    JToken o = (await Body(c))["object"];
+    return Auth(Q(c, "token"), u =>
+    {
+        if ((string)o["isRead"] == "true")
+        {
+            store.State(u).ReadNotifications.Add((string)o["notificationId"]);
+        }
+        else
+        {
+            store.State(u).ReadNotifications.Remove((string)o["notificationId"]);
+        }
+        return Json(new { code = 200 });
+    });
+});
+app.MapPost("/services/notification/readAllNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
+{
+    store.State(u).ReadNotifications.UnionWith(store.Data("notifications.json", "").Select(n => (string)n["notificationId"]));
+    return Json(new { code = 200 });
+}));
+// #38, #39: no assignments or assessments here.
+app.MapGet("/services/assignment/getPendingCount.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, pendingAssessmentCount = 0, pendingAssignmentCount = 0 })));
+app.MapGet("/api/assignment/pendingCount", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, pendingCount = 0 })));
+app.MapPost("/services/assessment/v2/getPendingCount.json", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Json(new { code = 200, pendingAssessmentCount = 0 })));
+app.MapGet("/api/assignment/feedback", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, assignmentDetailVOList = new object[0] })));
+app.MapGet("/services/assignment/getFeedback.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, assignmentDetailVOList = new object[0] })));
+app.MapPost("/services/assessment/v2/getFeedback.json", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Json(new { code = "404", errorCode = "1", diagMessage = "No such assessment" })));
+app.MapPost("/services/assessment/saveAssessmentOrder.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = "200", status = "IN_PROGRESS", assessmentSummaryPageV2 = false })));
+// #40: the privacy choice.
+app.MapGet("/services/user/getUserPrivacy.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    code = 200,
+    gdprApproval = "pending",
+    userPrivacy = store.State(u).PrivacyAccepted ? new[] { new { accept = true, privacyType = "privacy" } } : new object[0]
+})));
+app.MapPost("/services/user/saveUserPrivacy.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        store.State(u).PrivacyAccepted = (bool?)b["accept"] ?? false;
+        return Json(new { code = 200 });
+    });
+});
+// #41: profile (Kea token as Bearer), password change (encrypted like sign-in), profile image.
+app.MapGet("/api/profile/{guid}", (HttpContext c, string guid) => Auth(Header(c, "Authorization"), u => (string)u["guid"] != guid ? Denied() : Json(new
+{
+    code = 200,
+    data = new
+    {
+        userGuid = u["guid"], firstName = u["firstName"], lastName = u["lastName"], userName = u["userName"], userData = UserData(u),
+        masterData = store.Users["masterData"], gradeRequired = false, subjectRequired = false, languageRequired = false
+    }
+})));
+app.MapPost("/api/profile/{guid}/update", async (HttpContext c, string guid) =>
+{
+    JToken b = await Body(c);
+    return Auth(Header(c, "Authorization"), u =>
+    {
+        if ((string)u["guid"] != guid)
+        {
+            return Denied();
+        }
+        u["firstName"] = b["firstName"];
+        u["lastName"] = b["lastName"];
+        u["grades"] = b["userGrade"] ?? u["grades"];
+        u["subjects"] = b["userSubject"] ?? u["subjects"];
+        u["languages"] = b["userLanguage"] ?? u["languages"];
+        return Json(new { code = 200, data = new { firstName = u["firstName"], lastName = u["lastName"] } });
+    });
+});
+app.MapPost("/api/profile/changePassword", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Header(c, "Authorization"), u =>
+    {
+        string strCurrent = DecryptOrNull(b["currentPassword"], b["key"]);
+        string strNew = DecryptOrNull(b["newPassword"], b["key"]);
+        if (strCurrent != (string)u["password"] || strNew == null)
+        {
+            return Json(new { code = 609, diagMessage = "Current password is not correct" });
+        }
+        if (strNew == strCurrent)
+        {
+            return Json(new { code = 3007, diagMessage = "New password is the old one" });
+        }
+        u["password"] = strNew;
+        return Json(new { code = 200 });
+    });
+});
+app.MapGet("/services/user/getProfileImage.json", () => Results.File(Path.Combine(store.Dir, "static", "blank.png"), "image/png"));
+// #42: auto-assign keeps the same grade, subject and language choices as the profile.
+app.MapGet("/services/autoAssign/getData.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, success = true, masterData = store.Users["masterData"], userData = UserData(u) })));
+app.MapPost("/services/autoAssign/saveProducts.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        u["grades"] = Ids((string)b["gradeIdString"] ?? "");
+        u["subjects"] = Ids((string)b["subjectIdString"] ?? "");
+        u["languages"] = Ids((string)b["languageIdString"] ?? "");
+        return Json(new { code = 200, success = true });
+    });
+});
+// #43: PDFTron annotations, user config and features (JWT in Authorization); no licence key anywhere.
+app.MapGet("/api/pdftron/annotations", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new
+{
+    code = 200,
+    data = new
+    {
+        annotations = store.State(u).PdfAnnotations.Values.Where(a => Q(c, "productId") != null ? (string)a["productId"] == Q(c, "productId")
+            : (string)a["courseId"] == Q(c, "courseId") && (string)a["courseArtifactId"] == Q(c, "courseArtifactId"))
+    }
+})));
+app.MapPost("/api/pdftron/annotations/sync", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Header(c, "Authorization"), u =>
+    {
+        foreach (JToken a in b["annotations"])
+        {
+            string strId = (string)a["annotationId"];
+            store.State(u).PdfAnnotations.Remove(strId);
+            if ((string)a["action"] != "DELETE")
+            {
+                store.State(u).PdfAnnotations[strId] = new JObject
+                {
+                    ["_id"] = strId, ["annotationObject"] = a["pdftronAnnotation"], ["annotationType"] = a["annotationType"], ["documentSource"] = a["documentSource"],
+                    ["pageNumber"] = a["pageNumber"], ["productId"] = a["productId"], ["courseId"] = a["courseId"], ["courseArtifactId"] = a["courseArtifactId"],
+                    ["createdAt"] = a["createdAt"], ["updatedAt"] = a["modifiedAt"]
+                };
+            }
+        }
+        return Json(new { code = 200, data = new { annotations = b["annotations"].Select(a => new { annotationId = a["annotationId"], isDirty = true }) } });
+    });
+});
+app.MapMethods("/api/pdftron/userConfig", new[] { "GET", "POST" }, async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Header(c, "Authorization"), u =>
+    {
+        store.State(u).PdfUserConfig = (string)b["userConfiguration"] ?? store.State(u).PdfUserConfig;
+        return Json(new { code = 200, data = new { userConfigurations = new { configurationObject = store.State(u).PdfUserConfig } } });
+    });
+});
+app.MapGet("/services/pdftron/getFeatures.json", () => Json(new { code = 200, enabledElements = new string[0] }));
+// #44: reader annotations, kept by transactionId.
+app.MapPost("/services/annotation/syncAnnotations.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        foreach (JToken a in b.Children())
+        {
+            store.State(u).Annotations[(string)a["transactionId"]] = a;
+        }
+        return Json(new { @object = b.Children().Select(a => new { code = 200, dirty = true, transactionId = a["transactionId"] }) });
+    });
+});
+app.MapGet("/services/annotation/getAnnotations.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    annotations = new { code = 200, @object = store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == Q(c, "contentId")) }
+})));
+// #45: analytics statements are kept; read status and counts are empty; heartbeat tells whether the token stands.
+app.MapPost("/services/analytics/saveStatements.json", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    return Auth(Q(c, "token"), u =>
+    {
+        store.State(u).Statements.Add(b);
+        return Json(new { @object = new { code = 200, diagMessage = "Statement saved" } });
+    });
+});
+app.MapGet("/services/analytics/getBookReadStatus.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    status = new { code = 200 },
+    data = new { productInfo = new[] { new { totalpagesread = 0, totalpages = 0, percentcompletion = 0, timespentonpages = 0 } } }
+})));
+app.MapGet("/services/analytics/getDetails.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    status = new { code = 200 },
+    data = new[] { new { productInfo = new { bookmarkcount = 0, highlightcount = 0, reflowablebookmarkcount = 0, stickynotecount = 0, tabnotecount = 0 } } }
+})));
+app.MapGet("/services/user/checkHeartbeat.json", (HttpContext c) => Json(new { checkHeartbeat = new { sessionAlive = store.User(Q(c, "token")) != null } }));
+// #46: redeem code and join class refuse every code.
+foreach (string strCode in new[] { "/services/licensing/redeemCode.json", "/services/licensing/joinClass.json" })
+{
+    app.MapPost(strCode, () => Json(new { licensingSrvRes = new { responseCode = 3006, message = "This access code is not valid." } }));
+}
+// #47: personal study space credentials, per tool.
+app.MapGet("/services/pss/validate.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { externalToolValueServiceRes = new { code = 200, infoAvailable = store.State(u).Pss.ContainsKey(Q(c, "toolId")) } })));
+app.MapGet("/services/pss/getUser.json", (HttpContext c) => Auth(Q(c, "token"), u =>
+{
+    JToken saved = store.State(u).Pss.GetValueOrDefault(Q(c, "toolId"));
+    return Json(new
+    {
+        externalToolValueServiceRes = new
+        {
+            code = 200,
+            thirdPartyUserInfoVO = new { providerUserName = (string)saved?["providerUserName"] ?? "", providerUserPassword = (string)saved?["providerUserPassword"] ?? "", tenantId = u["tenantId"], toolName = "", toolType = "" }
+        }
+    });
+}));
+app.MapPost("/services/pss/saveUser.json", async (HttpContext c) =>
+{
+    JToken d = (await Body(c))["data"];
+    return Auth((string)d?["token"], u =>
+    {
+        store.State(u).Pss[(string)d["toolId"]] = d;
+        return Json(new { externalToolValueServiceRes = new { code = 200 } });
+    });
+});
+// #48
+app.MapGet("/services/mobyRead/getMobyRead.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { mobyRead = new { code = 200, mobyReadEnabled = false, mobyReadLaunchURL = "" } })));
+
+app.Run();
