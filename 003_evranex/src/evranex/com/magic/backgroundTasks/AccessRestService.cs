@@ -9,7 +9,6 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using evranex.com.magic.vo;
 using Newtonsoft.Json;
 
 namespace evranex.com.magic.backgroundTasks

@@ -1,8 +1,5 @@
 using System;
-using Newtonsoft.Json;
 using evranex.com.magic.events;
-using evranex.com.magic.config;
-using evranex.com.magic.extra;
 using evranex.com.utils;
 
 namespace evranex.com.magic.model

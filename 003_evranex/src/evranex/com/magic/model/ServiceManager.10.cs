@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using System;
-using System.Linq;
 
 namespace evranex.com.magic.model
 {

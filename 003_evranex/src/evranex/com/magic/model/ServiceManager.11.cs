@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using evranex.com.lib;
 using Newtonsoft.Json;
 using csecure;
 using evranex.com.magic;
@@ -42,9 +40,12 @@ namespace evranex.com.magic.model
 
         private bool HasProperty(dynamic dynamicObj, string name)
         {
+            // A property counts as present when the object has it and it holds a value, as in
+            // HasJsonProperty; a missing property throws here and counts as absent.
             try
             {
-                return true;
+                object objData = dynamicObj;
+                return objData.GetType().GetProperty(name).GetValue(objData) != null;
             }
             catch (Exception e)
             {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using evranex.com.utils;
 using evranex.com.magic.vo;

@@ -5,17 +5,13 @@ using System.Windows;
 using evranex.com.magic.config;
 using System.Threading;
 using evranex.com.magic.vo;
-using System.Diagnostics;
 using evranex.com.magic.events;
-using Newtonsoft.Json.Linq;
 using System.Windows.Controls;
 using System.Text;
 using System.Globalization;
-using Newtonsoft.Json;
 using System.Linq;
 using evranex.com.magic.enums;
 using evranex.com.utils;
-using evranex.com.logger;
 
 namespace evranex.com.magic.model
 {
@@ -277,7 +273,7 @@ namespace evranex.com.magic.model
             // stops the ftk check from showing a second message.
             if (global::model.com.magic.model.ClockTamper.IsClockTampered())
             {
-                CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_CORRECT_CLOCK_MSG"), MessageBoxButton.OK);
+                CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_CORRECT_CLOCK_MSG"), MessageBoxButton.OK, null);
                 var args = new LogOutEventArgs();
                 LogOut?.Invoke(this, args);
                 return;
@@ -288,7 +284,7 @@ namespace evranex.com.magic.model
                 bool autoLogout = CheckForAutoLogout();
                 if (autoLogout)
                 {
-                    CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_APP_AGAIN_ALERT_MESSAGE"), MessageBoxButton.OK);
+                    CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_APP_AGAIN_ALERT_MESSAGE"), MessageBoxButton.OK, null);
                     var args = new LogOutEventArgs();
                     LogOut?.Invoke(this, args);
                     return;

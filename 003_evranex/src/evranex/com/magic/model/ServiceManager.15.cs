@@ -1,27 +1,16 @@
-using evranex.com.library.syncEngine;
 using evranex.com.magic.backgroundTasks;
 using evranex.com.magic.config;
-using evranex.com.magic.dao;
 using evranex.com.magic.enums;
-using evranex.com.magic.extract;
 using evranex.com.magic.vo;
 using evranex.com.magic.vo.backgroundTasks;
-using evranex.com.magic.vo.entities;
-using evranex.com.magic.vo.sync;
 using evranex.com.utils;
-using evranex.com.view.controller;
-using evranex.com.www.util.xmlparsers;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Threading;
 
-using csecure.com.security;
 
 namespace evranex.com.magic.model
 {

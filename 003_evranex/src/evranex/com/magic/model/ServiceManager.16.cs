@@ -1,18 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using evranex.com.magic.constants;
-using evranex.com.magic.enums;
 using evranex.com.magic.events;
 using System.Linq;
 using evranex.com.magic.config;
 using evranex.com.utils;
-using evranex.com.magic.vo;
 using System.Dynamic;
-using evranex.com.magic.helpers;
 using System.Diagnostics;
-using Cryptography;
-using evranex.com.dbcore.helpers;
-using evranex.com.dbcore.vo;
 using Newtonsoft.Json;
 using System.ComponentModel.Design;
 

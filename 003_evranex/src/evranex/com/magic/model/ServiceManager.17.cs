@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Net;
@@ -7,13 +6,9 @@ using System.Reflection;
 using evranex.com.magic.events;
 using evranex.com.magic.enums;
 using csecure.com.security;
-using evranex.com.magic.vo;
 using evranex.com.utils;
 using evranex.com.magic.config;
-using evranex.com.magic.dal;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Microsoft.Win32;
 
 namespace evranex.com.magic.model {
     public partial class ServiceManager {

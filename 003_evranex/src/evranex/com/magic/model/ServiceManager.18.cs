@@ -1,18 +1,12 @@
 using System;
 using System.IO;
-using System.Text;
 using System.Linq;
 using System.Net;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using System.Windows;
 using System.Windows.Threading;
 using System.Collections.Generic;
-using evranex.com.magic.service;
-using evranex.com.magic.vo;
 using evranex.com.magic.config;
 using evranex.com.utils;
-using sharedlib.com.magic.vo;
 
 namespace evranex.com.magic.model
 {

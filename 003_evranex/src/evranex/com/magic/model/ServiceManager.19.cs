@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using Newtonsoft.Json;
 using evranex.com.magic.config;
 using evranex.com.magic.vo;
 using evranex.com.utils;

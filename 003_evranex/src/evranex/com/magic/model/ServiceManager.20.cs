@@ -1,17 +1,10 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Diagnostics;
 
 using evranex.com.magic.config;
-using evranex.com.magic.controller.Repositories;
-using evranex.com.magic.controller.wpf;
-using evranex.com.magic.controller.wpf.ViewModels;
-using evranex.com.magic.vo;
 using evranex.com.utils;
 
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace evranex.com.magic.model

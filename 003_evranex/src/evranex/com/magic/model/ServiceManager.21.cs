@@ -1,4 +1,3 @@
-using evranex.com.magic.vo;
 
 namespace evranex.com.magic.model
 {

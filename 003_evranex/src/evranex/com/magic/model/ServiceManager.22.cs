@@ -36,7 +36,7 @@ namespace evranex.com.magic.model
         }
         public void GetCampionFirstCheck(string URL)
         {
-            GetResponseFromRESTServices(URL, OnResponseReceived(GetCampionCheckResponseReceived), null);
+            GetResponseFromRESTServices(URL, OnResponseReceived(GetGarletixCheckResponseReceived), null);
         }
 
         public void GetCompanyCheck(string URL)
@@ -81,7 +81,7 @@ namespace evranex.com.magic.model
             catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "AddUpdateFavoriteToProduct() " + ex.Message, ex.StackTrace, Config.WriteLog);
-                SendServiceError(ServicesManager.SystemStatus.Signup, "COD105: ", true);
+                SendServiceError((int)ServiceErrorCode.RUNTIME_ERROR, "COD105: ", true);
             }
         }
 
@@ -109,7 +109,7 @@ namespace evranex.com.magic.model
             catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "RemoveFavoriteFromProduct() " + ex.Message, ex.StackTrace, Config.WriteLog);
-                SendServiceError(ServicesManager.SystemStatus.Signup, "COD105: ", true);
+                SendServiceError((int)ServiceErrorCode.RUNTIME_ERROR, "COD105: ", true);
             }
         }
 

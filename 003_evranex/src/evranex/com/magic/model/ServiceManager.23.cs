@@ -1,13 +1,5 @@
 using System;
-using System.Windows;
 using evranex.com.magic.config;
-using evranex.com.magic.controller;
-using evranex.com.magic.home.view;
-using evranex.com.magic.login.view;
-using evranex.com.magic.manager;
-using evranex.com.magic.reports.view;
-using evranex.com.magic.vo;
-using evranex.com.utilities.magic.objMgr;
 using evranex.com.utils;
 
 namespace evranex.com.magic.model

@@ -1,16 +1,10 @@
 using evranex.com.magic.config;
-using evranex.com.magic.enums;
-using evranex.com.magic.integration;
-using evranex.com.magic.service;
 using evranex.com.utils;
 using System;
 using System.Text;
 using System.Linq;
-using evranex.com.magic.controller;
-using evranex.com.KioskMode;
 using evranex.com.magic.vo;
 using System.Collections.Generic;
-using evranex.com.magic.common;
 
 namespace evranex.com.magic.model
 {

@@ -1,10 +1,6 @@
-using evranex.com.data.view;
 using evranex.com.magic.config;
-using evranex.com.magic.database;
-using evranex.com.magic.enums;
 using evranex.com.magic.vo;
 using evranex.com.utils;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 

@@ -3,19 +3,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using evranex.com.utils;
-using evranex.com.magic.additional;
 using evranex.com.magic.config;
-using evranex.com.magic.view;
 using evranex.com.magic.vo;
-using evranex.com.magic.controller;
-using SQLitedatabase;
-using sharedlib.js;
-using System.Security.Cryptography;
-using evranex.com.magic.controller.utils;
 
 
 namespace evranex.com.magic.model

@@ -1,16 +1,8 @@
-using Newtonsoft.Json;
 using System;
-using System.Net.Sockets;
-using evranex.com.magic.factory;
 using evranex.com.magic.config;
 using evranex.com.magic.vo;
 using evranex.com.utils;
-using evranex.com.networking;
-using evranex.com.magic.view;
-using Newtonsoft.Json.Linq;
 using evranex.com.magic.enums;
-using evranex.com.magic.view.ViewModel;
-using evranex.com.magic.view.commonwindows.scanconfiguration;
 using System.Net.NetworkInformation;
 
 namespace evranex.com.magic.model

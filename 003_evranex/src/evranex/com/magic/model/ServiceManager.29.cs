@@ -6,12 +6,10 @@ using System.IO;
 #endregion
 
 #region Other References
-using evranex.com.magic.model;
 using evranex.com.magic.config;
 using evranex.com.utils;
 using Newtonsoft.Json;
 using evranex.com.magic.vo;
-using evranex.com.magic.data;
 using evranex.com.magic.enums;
 #endregion
 

@@ -1,6 +1,4 @@
-using evranex.com.csecure;
 using evranex.com.magic.config;
-using evranex.com.magic.event_trapper;
 using evranex.com.magic.vo;
 using evranex.com.utils;
 using System;

@@ -1,10 +1,8 @@
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
-using evranex.com.magic.vo;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Diagnostics;
 using System.Windows;
 using Newtonsoft.Json;
 using evranex.com.utils;

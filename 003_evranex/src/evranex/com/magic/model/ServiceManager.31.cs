@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using evranex.com.utils;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.vo;
 using System.Net;
-using evranex.com.csecure;
 
 namespace evranex.com.magic.model
 {

@@ -1,4 +1,3 @@
-using System;
 using evranex.com.magic.config;
 using evranex.com.magic.vo;
 using evranex.com.magic.enums;

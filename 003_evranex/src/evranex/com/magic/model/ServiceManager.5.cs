@@ -1,11 +1,8 @@
 #region References
 
-using System;
 using System.Text;
 using evranex.com.magic.vo;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using sharedlib.Common;
 
 #endregion
 

@@ -1,8 +1,6 @@
 using evranex.com.magic.vo;
 using System;
-using Newtonsoft.Json;
 using evranex.com.magic.enums;
-using System.Windows;
 
 namespace evranex.com.magic.model
 {

@@ -1,7 +1,4 @@
-using System.Resources;
-using evranex.com.magic.util;
 using evranex.com.magic.vo;
-using Newtonsoft.Json.Linq;
 
 namespace evranex.com.magic.model {
   public partial class ServiceManager {

@@ -1,4 +1,3 @@
-using evranex.com.magic.shared.csecure;
 
 namespace evranex.com.magic.model
 {

@@ -4,8 +4,6 @@ using evranex.com.magic.enums;
 using evranex.com.magic.events;
 using evranex.com.magic.vo;
 using model.com.magic.model;
-using Newtonsoft.Json;
-using sharedlib.com.sm;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -14,8 +12,6 @@ using System.Windows.Threading;
 using evranex.com.utils;
 using evranex.com.magic.constants;
 using System.Text;
-using evranex.com.magic.userExceptions;
-using Microsoft.Win32.SafeHandles;
 using Application = System.Windows.Application;
 
 namespace evranex.com.magic.model
@@ -35,7 +31,7 @@ namespace evranex.com.magic.model
         public event EventHandler<RestServiceResponseEventArgs> FetchProfileImageResponseReceived;
         public event EventHandler<RestServiceResponseEventArgs> OnMasterKeyReceived;
         public event EventHandler<SynchronizeErrorEventArgs> OnSynchronizeError;
-        public event EventHandler<RestServiceResponseEventArgs> GetCampionCheckResponseReceived;
+        public event EventHandler<RestServiceResponseEventArgs> GetGarletixCheckResponseReceived;
         public event EventHandler<RestServiceResponseEventArgs> GetCompanyResponseReceived;
 
 
@@ -323,7 +319,7 @@ namespace evranex.com.magic.model
             FilterOutDownloadedProducts(strIDs);
             // FilterOutDownloadedProducts has to run first: it deletes stale rows and sets
             // _strDownloadedProducts before the IDs are processed.
-            ProcessProductIDs(strIDs, strUserName, token);
+            ProcessProductIDs(strIDs, strUserName, token, 0);
         }
 
         private void StartDownload()
