@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Program.Tests
 {
+    [Collection("Database")]
     public class DeleteExpiredProductsTests
     {
         [Fact]

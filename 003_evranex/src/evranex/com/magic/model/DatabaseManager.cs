@@ -85,6 +85,9 @@ namespace evranex.com.magic.model
                 {
                     _objDBConnection = new SQLiteConnection(strConnection);
                     _objDBConnection.Open();
+                    // The SQLite library in use takes "..." as a name unless told otherwise; the
+                    // ExploreProductInfo statements give their values in double quotes.
+                    _objDBConnection.SetConfigurationOption(SQLiteConfigDbOpsEnum.SQLITE_DBCONFIG_DQS_DML, true);
                     _objOpenConnections.Add(_objDBConnection);
                 }
                 catch (Exception ex)
@@ -2703,6 +2706,7 @@ namespace evranex.com.magic.model
                 {
                     objDBConnection = new SQLiteConnection(strConnection);
                     objDBConnection.Open();
+                    objDBConnection.SetConfigurationOption(SQLiteConfigDbOpsEnum.SQLITE_DBCONFIG_DQS_DML, true);
                     _objOpenConnections.Add(objDBConnection);
                 }));
             }
