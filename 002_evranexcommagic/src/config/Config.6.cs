@@ -96,7 +96,6 @@ namespace evranex.com.magic.config
         public static bool ShowSync { get { return _bShowSync; } }
         public static bool ShowTermsOfUse { get { return _bShowTermsOfUse; } }
         public static bool ShowJoinClass { get; set; }
-        public static bool ZenreviaLtiSSOLogInVisibility { get; private set; }
         public static bool HideBasicAndPremiumContent { get; private set; }
         // This reader is the Trove build.
         public static bool IsTrove { get; private set; } = true;

@@ -114,7 +114,7 @@ namespace evranex.com.magic.model {
                 }
                 else if (!string.IsNullOrEmpty(strDRAROVOClever)) {
                     sbToken.Append("\","+strDRAROVOClever+"}}");
-                } else if(Config.ZenreviaLtiSSOLogInVisibility){
+                } else if(Config.KnimbusLtiSSOLogInVisibility){
                     Guid guid = Guid.NewGuid();
                     sbToken.Append("\",\"appLinkSO\": {\"code\":\"lti-device-token-" + guid.ToString() + "\"}}}");
                 }
