@@ -1,6 +1,7 @@
 using MvvmFoundation.Wpf;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using evranex.com.magic.vm;
 using Ionic.Zip;
 using System.Windows;
@@ -34,6 +35,7 @@ namespace evranex.com.magic.vm
                 cou.Locked = isCourseLocked;
                 cou.IsPrintable = Convert.ToBoolean(courseData.isPrintable);
                 cou.IsDownloadable = Convert.ToBoolean(courseData.isDownloadable);
+                int iFirstEntry = NavigationList.Count;
                 foreach (var itemToc in courseData.courseTocs)
                 {
                     if (CanAddTOC(itemToc))
@@ -45,6 +47,22 @@ namespace evranex.com.magic.vm
                         {
                             cou.CourseTocs.Add(toc);
                         }
+                    }
+                }
+                // Each entry that launches a product lists that product, and its feature (the
+                // view's Overview/Videos/Books/Assessments/Tools tabs) is the product's type.
+                for (int i = iFirstEntry; i < NavigationList.Count; i++)
+                {
+                    CourseToc toc = NavigationList[i].Item1;
+                    ProductViewModel objProduct = PVM.Find(x => x.ID == NavigationList[i].Item2);
+                    if (objProduct != null)
+                    {
+                        toc.FeatureTypeId = objProduct.Type;
+                        if (!cou.ProductList.ContainsKey(toc))
+                        {
+                            cou.ProductList[toc] = new ObservableCollection<ProductViewModel>();
+                        }
+                        cou.ProductList[toc].Add(objProduct);
                     }
                 }
             }
