@@ -16,8 +16,8 @@ namespace evranex.com.magic.vm
             {
 
                 // Other groups are skipped and never become previousEntry, so they do not affect
-                // date grouping.
-                if (item.notificationGroup.ToLower() == "external")
+                // date grouping. (The group is a JSON value, so it is read as text first.)
+                if (item.notificationGroup.ToString().ToLower() == "external")
                 {
                     NotificationItemVM notificationsItem = new NotificationItemVM
                     {
