@@ -213,8 +213,8 @@ namespace evranex.com.magic.vm
         /// </summary>
         private void StartAudioRecordingThread()
         {
-            var objThreadRecordAudio = new ThreadRecordAudio();
-            _objThread = new Thread(objThreadRecordAudio.Recording);
+            _objThreadRecordAudio = new ThreadRecordAudio();
+            _objThread = new Thread(_objThreadRecordAudio.Recording);
             try
             {
                 _objThread.Start();
@@ -225,9 +225,9 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// The field is cleared so the next recording starts a fresh thread. CurrentProcess is
-        /// cleared first, so the thread ends by itself within a second; Join waits for that
-        /// (Thread.Abort is not supported on .NET). Any exception is ignored.
+        /// The field is cleared so the next recording starts a fresh thread. The thread is told to
+        /// stop and ends by itself within a second (Thread.Abort is not supported on .NET), so it
+        /// cannot count into a recording started meanwhile. Any exception is ignored.
         /// </summary>
         private void StopAudioRecordingThread()
         {
@@ -235,7 +235,7 @@ namespace evranex.com.magic.vm
             {
                 if (_objThread != null)
                 {
-                    _objThread.Join();
+                    _objThreadRecordAudio.Stopped = true;
                     _objThread = null;
                 }
             }
@@ -707,6 +707,7 @@ namespace evranex.com.magic.vm
         private WaveIn _objWaveInSource;
         private WaveFileWriter _objWaveFile;
         private Thread _objThread;
+        private ThreadRecordAudio _objThreadRecordAudio;
         private int _iTimeElapsedInRecording;
         private string _iTimeElapsedInPlaying;
         private string _strAssignemtnID;

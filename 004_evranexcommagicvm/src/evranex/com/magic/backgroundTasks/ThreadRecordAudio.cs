@@ -6,16 +6,18 @@ namespace evranex.com.magic.backgroundTasks
     /// <summary>
     /// The thread RecordAudioVM runs beside a recording: it counts the recorded seconds into
     /// TimeElapsedInRecording and ends by itself once the recording stops (CurrentProcess is no
-    /// longer "record").
+    /// longer "record") or it is told to stop.
     /// </summary>
     public class ThreadRecordAudio
     {
+        public bool Stopped { get; set; }
+
         public void Recording()
         {
-            while (RecordAudioVM.Instance.CurrentProcess == "record")
+            while (!Stopped && RecordAudioVM.Instance.CurrentProcess == "record")
             {
                 Thread.Sleep(1000);
-                if (RecordAudioVM.Instance.CurrentProcess == "record")
+                if (!Stopped && RecordAudioVM.Instance.CurrentProcess == "record")
                 {
                     RecordAudioVM.Instance.TimeElapsedInRecording++;
                 }
