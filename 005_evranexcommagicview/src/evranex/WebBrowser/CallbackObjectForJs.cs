@@ -7,23 +7,34 @@ using evranex.com.magic.events;
 namespace evranex.WebBrowser
 {
     /// <summary>
-    /// The object the pages of the internal browser call back into (registered as
-    /// magicDeskTopObject). The page calls hand on to the DTChromeWebBrowser that shows Browser,
-    /// whose methods of the same name pass the work to the view models; backToLibrary and
-    /// backToCourseToc tell the views to go back.
+    /// The object the reader's and the internal browser's pages call back into (registered as
+    /// magicDeskTopObject). The page calls hand on to the DTChromeWebBrowser that shows the page
+    /// (the one given, or else the one showing Browser), whose methods of the same name pass the
+    /// work to the view models; backToLibrary and backToCourseToc tell the views to go back.
     /// </summary>
     public class CallbackObjectForJs
     {
+        private readonly DTChromeWebBrowser _objHost;
+
+        public CallbackObjectForJs(DTChromeWebBrowser objHost = null)
+        {
+            _objHost = objHost;
+        }
+
         public static event EventHandler BackToLibrary;
 
         public static event EventHandler BackToCourseToc;
 
         public static IWinFormsWebBrowser Browser { get; set; }
 
-        private static DTChromeWebBrowser Host
+        private DTChromeWebBrowser Host
         {
             get
             {
+                if (_objHost != null)
+                {
+                    return _objHost;
+                }
                 Control objControl = Browser as Control;
                 while (objControl != null && !(objControl is DTChromeWebBrowser))
                 {

@@ -1,0 +1,56 @@
+using System;
+using System.Windows;
+using System.Windows.Forms.Integration;
+using evranex.com.magic.config;
+using evranex.com.magic.events;
+using evranex.com.magic.vm.externalComponents;
+using evranex.com.magic.WindowFormAndBrowser;
+using evranex.com.utils;
+using evranex.WebBrowser;
+using CefSharp;
+
+namespace evranex.com.magic.view.externalComponents
+{
+    /// <summary>
+    /// Hosts the e-book reader (MReadBrowser): opens each book MReadManager launches, and is shown
+    /// while the reader is. The reader's pages call back through CallbackObjectForJs.
+    /// </summary>
+    public class MReadBrowserControl : ExternalComponent
+    {
+        private MReadBrowser _objBrowser;
+
+        public MReadBrowserControl()
+        {
+            ShowWhileVisible(MReadManager.Instance);
+            Loaded += OnLoaded;
+            MReadManager.Instance.LaunchBookEvent += OnLaunchBook;
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (CommonUtil.DesignMode || _objBrowser != null)
+            {
+                return;
+            }
+            try
+            {
+                _objBrowser = new MReadBrowser();
+                _objBrowser.Browser.JavascriptObjectRepository.Register("magicDeskTopObject", new CallbackObjectForJs(_objBrowser), true, BindingOptions.DefaultBinder);
+                Content = new WindowsFormsHost { Child = _objBrowser };
+            }
+            catch (Exception ex)
+            {
+                HandleException.ExceptionLogging(Config.LogFile, "MReadBrowserControl ==> OnLoaded() " + ex.Message, ex.StackTrace, Config.WriteLog);
+            }
+        }
+
+        private void OnLaunchBook(object sender, LaunchBookEventArgs e)
+        {
+            Dispatcher.Invoke(new Action(() =>
+            {
+                OnLoaded(null, null);
+                _objBrowser.Open(e.ID, e.Title, e.Type, e.Key, e.ReadSessionData, e.strReaderThemeID, e.MBID, e.LibraryType);
+            }));
+        }
+    }
+}
