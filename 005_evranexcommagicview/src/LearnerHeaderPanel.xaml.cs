@@ -1,0 +1,50 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using evranex.com.magic.vm;
+using evranex.com.utils;
+
+namespace evranex.com.magic.view
+{
+    /// <summary>
+    /// A learner's header: assessments, notifications, sync and the user menu.
+    /// </summary>
+    public partial class LearnerHeaderPanel : UserControl
+    {
+        public static event EventHandler BackToLibrary;
+        public static event EventHandler CloseOpenedPopUps;
+        public static event EventHandler DeselectLibraryIcon;
+
+        public LearnerHeaderPanel()
+        {
+            InitializeComponent();
+            BtnAssessment.Content = CommonUtil.GetActualText("TAB_BAR_ASSESSMENT_OPTION_TEXT");
+            BtnSync.Content = CommonUtil.GetActualText("SYNC_TOOLTIP");
+        }
+
+        private void BtnAssessment_Click(object sender, RoutedEventArgs e)
+        {
+            CloseOpenedPopUps?.Invoke(null, EventArgs.Empty);
+            if (!Network.IsAvailable)
+            {
+                CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
+                return;
+            }
+            DeselectLibraryIcon?.Invoke(null, EventArgs.Empty);
+            AssessmentManager.Instance.OpenAssessment();
+        }
+
+        private void BtnSync_Click(object sender, RoutedEventArgs e)
+        {
+            CloseOpenedPopUps?.Invoke(null, EventArgs.Empty);
+            if (!Network.IsAvailable)
+            {
+                CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
+            }
+            else if (CommonUtil.PerformActionForProfileView())
+            {
+                MainViewModel.Instance.SyncViewModel.Sync();
+            }
+        }
+    }
+}
