@@ -7,7 +7,7 @@ using evranex.com.utils;
 namespace evranex.com.magic.view
 {
     /// <summary>
-    /// A learner's header: assessments, notifications, sync and the user menu.
+    /// A learner's header: back to the library, assessments, notifications, sync and the user menu.
     /// </summary>
     public partial class LearnerHeaderPanel : UserControl
     {
@@ -31,7 +31,17 @@ namespace evranex.com.magic.view
                 return;
             }
             DeselectLibraryIcon?.Invoke(null, EventArgs.Empty);
+            BtnHome.Visibility = Visibility.Visible;
             AssessmentManager.Instance.OpenAssessment();
+        }
+
+        /// <summary>
+        /// Shown while the library's place is taken by an assessment; goes back to the library.
+        /// </summary>
+        private void BtnHome_Click(object sender, RoutedEventArgs e)
+        {
+            BtnHome.Visibility = Visibility.Collapsed;
+            BackToLibrary?.Invoke(null, EventArgs.Empty);
         }
 
         private void BtnSync_Click(object sender, RoutedEventArgs e)
