@@ -196,7 +196,7 @@ namespace evranex.com.magic.view
         {
             // Lets a long description scroll inside the control.
             var script = "document.body.style.overflow ='auto'";
-            ((WebBrowser)sender).InvokeScript("execScript", new Object[] { script, "JavaScript" });
+            ((System.Windows.Controls.WebBrowser)sender).InvokeScript("execScript", new Object[] { script, "JavaScript" });
         }
 
         /// <summary>
