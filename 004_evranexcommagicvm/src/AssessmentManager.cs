@@ -6,13 +6,8 @@ using MvvmFoundation.Wpf;
 using evranex.com.magic.model;
 using evranex.com.magic.events;
 using evranex.com.magic.interfaces;
-using evranex.com.magic.vm.transactionObjects;
-using evranex.com.magic.model.transactionObjects;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.magic.collaborate.vm;
-using evranex.com.csecure;
 using System.Text;
-using evranex.com.magic.model.Datastore;
 
 namespace evranex.com.magic.vm
 {
@@ -305,7 +300,7 @@ namespace evranex.com.magic.vm
 
         private void UpdateVisibilities()
         {
-            if (ComponentVisibilityManager.Instance.GarletixLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility ||
+            if (ComponentVisibilityManager.Instance.CampionLogInVisibility || ComponentVisibilityManager.Instance.GoogleLogInVisibility ||
                 ComponentVisibilityManager.Instance.SAMLSSOLogInVisibility || ComponentVisibilityManager.Instance.ClassLinkLogInVisibility ||
                 ComponentVisibilityManager.Instance.LTISSOLogInVisibility)
             {
@@ -490,7 +485,7 @@ namespace evranex.com.magic.vm
             {
                 try
                 {
-                    var response = e.Response;
+                    dynamic response = e.Response;
                     if (response != null)
                     {
                         if (response.code == "200")
@@ -525,7 +520,7 @@ namespace evranex.com.magic.vm
         {
             try
             {
-                var response = e.Response;
+                dynamic response = e.Response;
                 if (response != null && response.code == "200")
                 {
                     string status = response.status.ToString();

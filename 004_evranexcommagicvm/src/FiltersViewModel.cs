@@ -2,7 +2,6 @@ using Ionic.Zip;
 using evranex.com.magic.commands;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
-using evranex.com.magic.managers;
 using evranex.com.magic.model;
 using evranex.com.magic.vo;
 using evranex.com.utils;
@@ -18,7 +17,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Text;
-using TinCanAPILibrary;
 using HtmlAgilityPack;
 using evranex.com.magic;
 using evranex.com.magic.events;
@@ -655,7 +653,7 @@ namespace evranex.com.magic.vm
             // Always fetches from offset 0 with the configured page size. SubTab is passed
             // lower-cased.
             ExploreProductsViewModel.Instance.GetFilterExploreProducts(0, CommonUtil.ExploreProductsPaginationCount,
-                CommonUtil.SearchText, Config.ExploreCurrentTab, Config.SubTab.ToLower(), userSelectedFilters, CommonUtil.SortBy);
+                CommonUtil.SearchText, Config.ExploreCurrentTab, Config.SubTab.ToLower(), userSelectedFilters, CommonUtil.SortBy, null, false);
         }
 
         public void UpdateFiltersToServerFromLibraryView()

@@ -11,9 +11,6 @@ using FocusVMLib;
 using System.Windows.Controls;
 using System.Windows.Automation;
 using Newtonsoft.Json.Linq;
-using evranex.com.csecurevm;
-using evranex.com.magic.threadManager;
-using evranex.com.magic.engine;
 using System.Linq;
 
 namespace evranex.com.magic.vm
@@ -28,10 +25,11 @@ namespace evranex.com.magic.vm
         {
             // Without a response body nothing runs: no token is stored, no follow-up request is
             // sent and the popup stays shown.
-            if (e.Response != null && e.Response.data != null)
+            dynamic objResponse = e.Response;
+            if (objResponse != null && objResponse.data != null)
             {
                 // Stored first because every request below sends this token.
-                JWTToken = e.Response.data.token;
+                JWTToken = objResponse.data.token;
                 if (Config.AssignmentV2Enable)
                 {
                     _objServiceManager.GetAssignmentV2Count(UserName, Config.Tenant, JWTToken);
@@ -60,7 +58,7 @@ namespace evranex.com.magic.vm
                 int tryCode;
                 // A code that is not numeric leaves tryCode at 0, so it ends the session the same
                 // way as any code other than 200.
-                int.TryParse(e.Response.userTypeUrlLinkSrvRes.code.ToString(), out tryCode);
+                int.TryParse(((dynamic)e.Response).userTypeUrlLinkSrvRes.code.ToString(), out tryCode);
                 if (tryCode == 200)
                 {
                     ProcessExternalLinkInfo(e.Response);

@@ -12,9 +12,7 @@ using evranex.com.magic.config;
 using evranex.com.magic.vm.Analytics;
 using evranex.com.magic.model;
 using evranex.com.magic.enums;
-using evranex.com.db;
 
-using TinCanLibrary;
 using FocusVMLib;
 using System.Web;
 
@@ -137,7 +135,7 @@ namespace evranex.com.magic.vm
             // Focus goes to the Campion field, then the company field, then the plain user name
             // field.
             if (ComponentVisibilityManager.Instance.CampionLogInVisibility)
-                RaiseMoveFocus("CampionUserName");
+                RaiseMoveFocus("GarletixUserName");
             else if(ComponentVisibilityManager.Instance.CompanyScreenVisibility)
                 RaiseMoveFocus("CompanyName");
             else

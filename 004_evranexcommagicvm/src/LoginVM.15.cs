@@ -5,19 +5,13 @@ using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.util;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.evranex.util.textloader;
 using evranex.com.utils;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using evranex.com.magic.language;
 using MessageBox = System.Windows.MessageBox;
 using System.Windows.Forms;
 using MessageBoxButton = System.Windows.MessageBoxButton;
-using evranex.com.magic.log;
-using evranex.com.magic.ef.models;
-using Edulib.engine.business;
 using System.Web;
 namespace evranex.com.magic.vm
 {
@@ -355,13 +349,13 @@ namespace evranex.com.magic.vm
         }
         private void OnCampionLogin()
         {
-            // An empty or null CampionUserName does nothing and shows no message.
-            if (!string.IsNullOrEmpty(CampionUserName))
+            // An empty or null GarletixUserName does nothing and shows no message.
+            if (!string.IsNullOrEmpty(GarletixUserName))
             {
                 // The user name is URL-encoded so characters like "&" or "+" cannot break the
                 // query; "a&b" is sent as "a%26b". DomainURL must end with "/" because the path is
                 // appended directly.
-                string campionServiceURL = Config.DomainURL + "api/campionsso/security/usercheck.json?username=" + HttpUtility.UrlEncode(CampionUserName) + "&isDevice=true&version=2.0";
+                string campionServiceURL = Config.DomainURL + "api/campionsso/security/usercheck.json?username=" + HttpUtility.UrlEncode(GarletixUserName) + "&isDevice=true&version=2.0";
                 if (Network.IsAvailable)
                 {
                     ServiceManager.Instance.GetCampionFirstCheck(campionServiceURL);

@@ -1,41 +1,13 @@
 using System;
 using System.Net.Mail;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Messaging;
 using System.Windows;
-using evranex.com.clever.api.lrs.clients;
-using evranex.com.clever.api.task;
-using evranex.com.@event.message;
-using evranex.com.exceptions;
-using evranex.com.logger;
 using evranex.com.magic.config;
-using evranex.com.magic.controls;
-using evranex.com.magic.engine;
 using evranex.com.magic.events;
-using evranex.com.magic.vm.controls;
-using evranex.com.magic.vm.dndmanager;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.magic.vm.generic;
-using evranex.com.magic.vm.processqueue;
-using evranex.com.magic.vm.rest;
-using evranex.com.magic.vm.templates;
-using evranex.com.magic.vm.xapi;
-using evranex.com.tincan;
 using evranex.com.utils;
-using evranex.com.vm.dragdrop;
-using evranex.com.xapi.events;
-using evranex.com.xapi.model;
-using evranex.com.xml;
 using MvvmFoundation.Wpf;
 using Ionic.Zip;
-using System.Deployment.Application;
-using evranex.com.magic.vm.events;
-using evranex.com.magic.config.busConfig;
-using evranex.com.data;
-using evranex.com.magic.vm.controls.screenMessages;
-using evranex.com.magic.vm.registration;
-using evranex.com.magic.vm.dialog.msgBox;
-using evranex.com.magic.controls.csecure;
 using FocusVMLib;
 
 namespace evranex.com.magic.vm
@@ -96,7 +68,7 @@ namespace evranex.com.magic.vm
                 // Codes 3 and 4 share one path back to the normal login form.
                 case 3:
                 case 4:
-                    ComponentVisibilityManager.Instance.GarletixLogInVisibility = false;
+                    ComponentVisibilityManager.Instance.CampionLogInVisibility = false;
                     GarletixErrorvsibility = true;
                     if (Garletixcodefour != null)
                         Garletixcodefour(this, new EventArgs());

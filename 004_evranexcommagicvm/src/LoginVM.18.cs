@@ -7,14 +7,11 @@ using Newtonsoft.Json;
 using evranex.com.magic.config;
 using evranex.com.magic.constants;
 using evranex.com.magic.enums;
-using evranex.com.magic.eventargs;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
 using evranex.com.utils;
-using evranex.com.ViewModels;
 using FocusVMLib;
 using System.Text;
-using evranex.com.sharedlib.vo;
 
 namespace evranex.com.magic.vm
 {
@@ -108,7 +105,7 @@ namespace evranex.com.magic.vm
             else
             {
                 // The page opens in the system default handler for the URL.
-                Process.Start(Config.ServerURL + "register.htm");
+                CommonUtil.StartWithShell(Config.ServerURL + "register.htm");
             }
         }
 

@@ -1,4 +1,3 @@
-using com.evranex.eventlogger;
 using evranex.com.magic.commands;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
@@ -6,8 +5,6 @@ using evranex.com.magic.events;
 using evranex.com.magic.model;
 using evranex.com.magic.vm.Analytics;
 using evranex.com.utils;
-using EvraNexWin.com.evranex.webservice_wrapper;
-using EvraNexWin.utils;
 using MvvmFoundation.Wpf;
 using Newtonsoft.Json;
 using System;
@@ -96,9 +93,9 @@ namespace evranex.com.magic.vm
 
                 // Only ever turns the panel on here. Focus() further down reads this flag, so it
                 // must be set first.
-                if (Config.GarletixLogInVisibility)
+                if (Config.CampionLogInVisibility)
                 {
-                    ComponentVisibilityManager.Instance.GarletixLogInVisibility = true;
+                    ComponentVisibilityManager.Instance.CampionLogInVisibility = true;
                 }
                 Instance.GarletixUserName = string.Empty;
                 GarletixErrorvsibility = false;
@@ -210,7 +207,7 @@ namespace evranex.com.magic.vm
         /// </summary>
         private void Focus()
         {
-            if (ComponentVisibilityManager.Instance.GarletixLogInVisibility)
+            if (ComponentVisibilityManager.Instance.CampionLogInVisibility)
             {
                 RaiseMoveFocus("GarletixUserName");
             }

@@ -12,16 +12,12 @@ using FocusVMLib;
 using evranex.com.utils;
 using System.Timers;
 using System.ServiceModel;
-using vmci;
 using System.Runtime.CompilerServices;
 using System.Net.Security;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using evranex.com.magic.vm.external;
 using Newtonsoft.Json;
-using evranex.com.magic.model.externals;
-using evranex.com.magic.vm.navigation;
 
 namespace evranex.com.magic.vm
 {
@@ -132,9 +128,9 @@ namespace evranex.com.magic.vm
             {
                 objStringBuilder.Append("\n\t" + "<CleverData>" + CommonUtil._strCleverResponseData + "</CleverData>");
             }
-            if (!string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strCampionResponseData + "</CampionData>");
+                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strGarletixResponseData + "</CampionData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strGoogleResponseData))
             {
@@ -148,9 +144,9 @@ namespace evranex.com.magic.vm
             {
                 objStringBuilder.Append("\n\t" + "<LTIData>" + CommonUtil._strLTIResponseData + "</LTIData>");
             }
-            if (!string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strCampionResponseData + "</CampionData>");
+                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strGarletixResponseData + "</CampionData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strSalesForceSSOResponseData))
             {
@@ -239,8 +235,8 @@ namespace evranex.com.magic.vm
         public void OnCampionCodeReceived(string strResponse)
         {
             HideCleverLogInScreen();
-            CampionAccessCode = strResponse;
-            CommonUtil._strCampionResponseData = strResponse;
+            GarletixAccessCode = strResponse;
+            CommonUtil._strGarletixResponseData = strResponse;
             AllowLogin = false;
             GetTenantModuleConfigInfo();
         }
@@ -324,7 +320,7 @@ namespace evranex.com.magic.vm
         public void OnTallyCodeReceived(string strResponse)
         {
             HideCleverLogInScreen();
-            CampionAccessCode = strResponse;
+            GarletixAccessCode = strResponse;
             CommonUtil._strTallySSOResponseData = strResponse;
             AllowLogin = false;
             GetTenantModuleConfigInfo();

@@ -11,7 +11,6 @@ using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.vo;
 using evranex.com.magic.config;
 using evranex.com.magic.model;
-using evranex.com.magic.utils;
 using evranex.com.utils;
 namespace evranex.com.magic.vm
 {
@@ -263,7 +262,7 @@ namespace evranex.com.magic.vm
             {
                 if (_cmdGarletixLogin == null)
                 {
-                    _cmdGarletixLogin = new DelegateCommand(OnGarletixLogin, () => { return _bAllowLogin; });
+                    _cmdGarletixLogin = new DelegateCommand(OnCampionLogin, () => { return _bAllowLogin; });
                 }
                 return _cmdGarletixLogin;
             }
@@ -802,7 +801,7 @@ namespace evranex.com.magic.vm
             if (ComponentVisibilityManager.Instance.ShowLoginScreen)
             {
                 AllowLogin = true;
-                if(ComponentVisibilityManager.Instance.GarletixLogInVisibility==true)
+                if(ComponentVisibilityManager.Instance.CampionLogInVisibility==true)
                  {                  
                     RaiseMoveFocus("GarletixUserName");                   
                  }

@@ -14,7 +14,6 @@ using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.config;
 using evranex.com.magic.vo;
 using evranex.com.magic.enums;
-using evranex.com.magic.model.response;
 using evranex.com.magic.constants;
 using evranex.com.magic.model;
 using evranex.com.magic.vo.backgroundTasks;
@@ -28,13 +27,11 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Xml;
 
-using evranex.com.magic.vo.analytics;
 using evranex.com.magic.vm.Analytics;
 using Newtonsoft.Json;
 
 using evranex.com.utils;
 using System.Security.Cryptography;
-using evranex.com.csecure;
 using System.Net.NetworkInformation;
 using System.Web;
 using System.Net;
@@ -653,7 +650,7 @@ namespace evranex.com.magic.vm
             {
                 LanConfigurationInfoViewModel.Instance.Visibility = false;
                 SyncVM.Instance.SaveSyncFile = true;
-                LanConfigurationInfoViewModel.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
+                LanConfigurationInfoViewModel.Instance.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
 
                 // Offline, no tenant request is made and message popups are turned off.
                 if (Network.IsAvailable)
@@ -801,7 +798,7 @@ namespace evranex.com.magic.vm
                                         CommonUtil._strLTIResponseData = elementValue;
                                         break;
                                     case "campiondata":
-                                        CommonUtil._strCampionResponseData = elementValue;
+                                        CommonUtil._strGarletixResponseData = elementValue;
                                         break;
                                     case "tallydata":
                                         CommonUtil._strTallySSOResponseData = elementValue;
@@ -893,7 +890,7 @@ namespace evranex.com.magic.vm
                 LoginVM.Instance.LogingInText = CommonUtil.GetActualText("PLEASE_WAIT_MSG");
                 ServiceManager.Instance.GetTenantDomainConfigInfo("");
                 
-                LanConfigurationInfoViewModel.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
+                LanConfigurationInfoViewModel.Instance.CreateUpdatedUserLanConfigurationFile(LanConfigurationInfoViewModel.Instance);
             }
         }
 

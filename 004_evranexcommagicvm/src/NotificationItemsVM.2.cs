@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using evranex.com.magic.config;
-using evranex.com.magic.view;
-using evranex.com.magic.view.common;
 using evranex.com.utils;
 using MvvmFoundation.Wpf;
 
@@ -18,8 +16,8 @@ namespace evranex.com.magic.vm
             {
 
                 // Other groups are skipped and never become previousEntry, so they do not affect
-                // date grouping.
-                if (item.notificationGroup.ToLower() == "external")
+                // date grouping. (The group is a JSON value, so it is read as text first.)
+                if (item.notificationGroup.ToString().ToLower() == "external")
                 {
                     NotificationItemVM notificationsItem = new NotificationItemVM
                     {
