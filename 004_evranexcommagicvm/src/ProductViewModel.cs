@@ -31,7 +31,7 @@ using Ionic.Zip;
 
 namespace evranex.com.magic.vm
 {
-    public class ProductViewModel : ObservableObject
+    public partial class ProductViewModel : ObservableObject
     {
         #region PRIVATE_FIELDS_DECLARATIONS
         

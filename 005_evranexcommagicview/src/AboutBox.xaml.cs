@@ -141,7 +141,7 @@ namespace evranex.com.magic.view
                 }
                 else
 
-                    Process.Start("https://www.getevranex.example");
+                    CommonUtil.StartWithShell("https://www.getevranex.example");
 
             }
         }

@@ -203,36 +203,36 @@ namespace evranex.com.magic.view
                     new KeyValuePair<string, IValueConverter>("Downloaded", null)
                 };
 
-                LblPercentage.SetBinding(Label.ContentProperty, CommonUtil.GetMultiBinding(lstPercentage, Resources["DownloadInfoConverter"] as DownloadInfoConverter, MainViewModel.Instance.BookInfoVM));
-                viewAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("ShowAnimation", BoolConv, MainViewModel.Instance.BookInfoVM));
-                ProductCircularProgressbar.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Downloading", BoolConv, MainViewModel.Instance.BookInfoVM));
-                GrdOptionalUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("OptionalUpdate ", BoolConv, MainViewModel.Instance.BookInfoVM));
-                GrdForceUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ForceUpdate ", BoolConv, MainViewModel.Instance.BookInfoVM));
-                GrdAssignedProduct.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Assigned ", BoolConv, MainViewModel.Instance.BookInfoVM));
+                LblPercentage.SetBinding(Label.ContentProperty, CommonUtil.GetMultiBinding(lstPercentage, Resources["DownloadInfoConverter"] as DownloadInfoConverter, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                viewAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("ShowAnimation", BoolConv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                ProductCircularProgressbar.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Downloading", BoolConv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                GrdOptionalUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("OptionalUpdate ", BoolConv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                GrdForceUpdate.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ForceUpdate ", BoolConv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                GrdAssignedProduct.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("Assigned ", BoolConv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
                 IntValueToVisibilityConverter downloadVisibility = new IntValueToVisibilityConverter();
 
                 // Download and ResumeDownload both read DownloadedPercentage, with different value
                 // sets and flags, so one property drives the visibility of both grids.
                 downloadVisibility.SetValues("-1", true);
-                Download.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", downloadVisibility, MainViewModel.Instance.BookInfoVM));
+                Download.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", downloadVisibility, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
                 IntValueToVisibilityConverter circularBarVisibility = new IntValueToVisibilityConverter();
 
                 circularBarVisibility.SetValues("-1,100", false);
-                ResumeDownload.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", circularBarVisibility, MainViewModel.Instance.BookInfoVM));
+                ResumeDownload.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DownloadedPercentage", circularBarVisibility, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
 
                 // The animations use the inverse of the same flag as the count text blocks below,
                 // so at any time either the counts or the animations are shown, never both.
-                BookmarksAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", invBoolToVisibilityConverter, MainViewModel.Instance.BookInfoVM));
-                HighlightsAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", invBoolToVisibilityConverter, MainViewModel.Instance.BookInfoVM));
-                NotesAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", invBoolToVisibilityConverter, MainViewModel.Instance.BookInfoVM));
+                BookmarksAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", invBoolToVisibilityConverter, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                HighlightsAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", invBoolToVisibilityConverter, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                NotesAnimation.SetBinding(Viewbox.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", invBoolToVisibilityConverter, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
 
-                txtBookmarksValue.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM));
-                txtHighlightsValue.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM));
-                txtNotesValue.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM));
+                txtBookmarksValue.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                txtHighlightsValue.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                txtNotesValue.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
 
-                GrdAnnotation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM));
-                GrdAnalytics.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnalyticsVisbility", conv, MainViewModel.Instance.BookInfoVM));
-                ReadStatus.SetBinding(Label.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnalyticsVisbility", conv, MainViewModel.Instance.BookInfoVM));
+                GrdAnnotation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", conv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                GrdAnalytics.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnalyticsVisbility", conv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
+                ReadStatus.SetBinding(Label.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnalyticsVisbility", conv, MainViewModel.Instance.BookInfoVM, PropertyType.OBJECT));
                 // The wrap panel is refilled whenever the view model raises this event, after the
                 // bindings are in place.
                 BookInfoViewModel.Instance.PopulateWrapPanelDynamically += new EventHandler(PopulateWrapPanelDynamically);

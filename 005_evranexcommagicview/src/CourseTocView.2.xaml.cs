@@ -1,18 +1,14 @@
 namespace evranex.com.magic.view
 {
     using FocusVMLib;
-    using evranex.com.ergon.library;
     using evranex.com.magic.config;
     using evranex.com.magic.enums;
     using evranex.com.magic.events;
     using evranex.com.magic.model;
-    using evranex.com.magic.reporting;
     using evranex.com.magic.vm;
     using evranex.com.utils;
-    using evranex.com.view;
     using evranex.com.magic.view.externalComponents;
     using evranex.com.magic.view.PDFTron;
-    using Microsoft.AppCenter.Analytics;
     using Microsoft.AppCenter.Crashes;
     using Newtonsoft.Json.Linq;
     using System;
@@ -26,8 +22,6 @@ namespace evranex.com.magic.view
     using System.Windows.Media;
     using System.Windows.Threading;
     using System.Data;
-    using evranex.com.dataaccess;
-    using evranex.com.airhack;
     using System.Windows.Markup;
     using System.Diagnostics;
     using System.Collections.ObjectModel;
@@ -38,12 +32,6 @@ namespace evranex.com.magic.view
     /// </summary>
     public partial class CourseTocView : UserControl, IComponentConnector, IStyleConnector
     {
-        private static string courseId;
-        private static DateTime objStartDateTime;
-        private CustomMessageBox messageBox;
-        private string assessmentStatus;
-        private PDFTronView PdfTronView = null;
-
         /// <summary>
         /// Handles an assessment feedback response. Graded or submitted assessments show the review
         /// screen inside this view, and any other status opens the assessment itself.
@@ -238,8 +226,8 @@ namespace evranex.com.magic.view
                         {
                             // Other types close the browser instance first, then hide the
                             // navigation bar.
-                            if (this.CloseBrowserInstance != null)
-                                this.CloseBrowserInstance(null, EventArgs.Empty);
+                            if (CloseBrowserInstance != null)
+                                CloseBrowserInstance(null, EventArgs.Empty);
 
                             objProduct.OpenProduct();
                             this.ManageNavigationBarVisibility(false);
@@ -340,7 +328,6 @@ namespace evranex.com.magic.view
 
                         courseInfoGrid.Visibility = Visibility.Visible;
                         externalViewGrid.Visibility = Visibility.Collapsed;
-                        HomeScreen.Instance.btnHome.Visibility = Visibility.Hidden;
                         this.ManageNavigationBarVisibility(false);
 
                         toggleOverview.IsChecked = false;
@@ -399,7 +386,7 @@ namespace evranex.com.magic.view
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             // -1 is sent as the score when the window closes.
-            this.SendTinCanOnTerminate("terminated", (double)-1, "");
+            SendTinCanOnTerminate("terminated", (double)-1, "");
         }
         #endregion
     }

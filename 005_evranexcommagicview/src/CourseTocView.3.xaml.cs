@@ -1,18 +1,11 @@
 using evranex.com.magic.constants;
 using evranex.com.magic.enums;
-using evranex.com.magic.factory;
 using evranex.com.magic.interfaces;
-using evranex.com.magic.model.dataContracts.metafilter;
-using evranex.com.magic.view.common;
 using evranex.com.magic.view.PDFTron;
-using evranex.com.magic.view.popup;
 using evranex.com.magic.vm;
 using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.vo;
-using evranex.com.magic.vo.metafilter;
 using evranex.com.utils;
-using evranex.com.utils.customcontrols;
-using Microsoft.AppCenter.Analytics;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -182,7 +175,7 @@ namespace evranex.com.magic.view
                         || e.Uri.Scheme == Uri.UriSchemeHttps
                         || e.Uri.Scheme == Uri.UriSchemeMailto))
                 {
-                    Process.Start(e.Uri.ToString());
+                    CommonUtil.StartWithShell(e.Uri.ToString());
                 }
             }
         }

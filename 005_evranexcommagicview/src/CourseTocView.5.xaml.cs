@@ -1,7 +1,6 @@
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
-using evranex.com.magic.view.COURSETOCVIEW.Component;
 using evranex.com.magic.view.externalComponents;
 using evranex.com.magic.view.PDFTron;
 using evranex.com.magic.vm;

@@ -4,7 +4,6 @@ namespace evranex.com.magic.view
 
     using evranex.com.magic.config;
     using evranex.com.magic.enums;
-    using evranex.com.magic.util;
     using evranex.com.magic.vm;
     using evranex.com.utils;
     using System;
@@ -20,7 +19,7 @@ namespace evranex.com.magic.view
     using System.Windows.Input;
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
-    using model.com.magic.model;
+    using global::model.com.magic.model;
 
     #endregion NameSpaces
 

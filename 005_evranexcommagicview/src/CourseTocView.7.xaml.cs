@@ -14,29 +14,19 @@ using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using evranex.com.utils;
-using evranex.com.magic.controller;
 using evranex.com.magic.vm;
-using evranex.com.magic.pdftron;
-using evranex.com.magic.utils;
-using evranex.com.magic.log;
 using evranex.com.magic.view.externalComponents;
-using evranex.com.magic.view.consumableComponents;
 using MessageBoxManagerEN = System.Windows.Forms.MessageBoxManager;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.magic.view.usercontrols;
 using model.com.magic.model;
-using View = evranex.com.magic.pdftron.View;
-using Common = CefSharp.MinimalExample.WinForms.Common;
 using ExternalComponent = evranex.com.magic.view.externalComponents.ExternalComponent;
 using Config = evranex.com.magic.config.Config;
 using Color = System.Windows.Media.Color;
 using Brush = System.Windows.Media.Brush;
 using MessageBox = System.Windows.MessageBox;
-using evranex.com.magic.vm.start;
 using evranex.com.magic.enums;
 using evranex.com.magic.config;
 using ProductMode = evranex.com.magic.enums.ProductMode;
-using evranex.com.magic.idle;
 
 namespace evranex.com.magic.view
 {

@@ -12,39 +12,22 @@ using System.Xaml;
 using Airhack;
 using CefSharp;
 using CefSharp.WinForms;
-using evranex.com.download;
 using evranex.com.magic.events;
-using evranex.com.magic.customControl.viewer;
-using evranex.com.magic.webBrowser;
-using evranex.com.magic.communications;
 using evranex.com.magic.config;
 using evranex.com.magic.constants;
-using evranex.com.magic.customControl;
 using evranex.com.magic.model;
 using evranex.com.magic.view;
 using evranex.com.magic.view.externalComponents;
-using evranex.com.magic.view.viewer;
 using evranex.com.magic.vm;
 using evranex.com.utils;
 using evranex.WebBrowser;
 using MvvmFoundation.Wpf;
-using vm;
-using evranex.vm;
 using Window = System.Windows.Window;
 using evranex.com.magic.view.PDFTron;
-using evranex.com.viewer;
-using static evranex.com.download.DownloadHandler;
 using HtmlAgilityPack;
-using evranex.com.magic.notification;
 using model;
-using evranex.com.magic.animation;
 using System.Runtime.CompilerServices;
 using Microsoft.AppCenter.Crashes;
-using Microsoft.AppCenter.Analytics;
-using System.Web.UI.WebControls;
-using evranex.com.BAL;
-using evranex.com.utils.common;
-using evranex.com.viewer.PdfViewULWatermark;
 
 namespace evranex.com.magic.view
 {
@@ -79,6 +62,22 @@ namespace evranex.com.magic.view
         CustomMessageBox messageBox;
 
         private PDFTronView PdfTronView { get; set; }
+        private MReadBrowserControl ltct_mreadControl;
+        private WebBrowserControl ltct_webBrowserControl;
+        private VideoControl ltct_videoPlayer;
+
+        private string CourseProgressMessage
+        {
+            set { courseProgressTxtBlock.Text = value; }
+        }
+
+        /// <summary>
+        /// Hosts the shelf's reader, browser, video and PDF viewers in this view, each under its overlay.
+        /// </summary>
+        private void InitializeBrowserControls(MReadBrowserControl mRead, WebBrowserControl web, PDFTronView pdfTronView)
+        {
+            SetAirHack(mRead, web, ltct_videoPlayer, pdfTronView);
+        }
 
         public CourseTocView()
         {

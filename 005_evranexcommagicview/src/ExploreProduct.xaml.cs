@@ -1,6 +1,5 @@
 using evranex.com.magic.config;
 using evranex.com.magic.converter;
-using evranex.com.magic.logger;
 using evranex.com.magic.model;
 using evranex.com.magic.vm;
 using evranex.com.utils;

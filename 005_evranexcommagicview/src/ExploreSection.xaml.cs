@@ -862,7 +862,7 @@ namespace evranex.com.magic.view
                 CommonUtil.ExploreProductsPaginationCount,
                 txtHeaderFilterSearch.Text,
                 Config.ExploreCurrentTab.ToLower(),
-                Config.SubTab, selectedUserFilter, Convert.ToString(HeaderFilterCmbxSort.Text));
+                Config.SubTab, selectedUserFilter, Convert.ToString(HeaderFilterCmbxSort.Text), null, false);
 
             double dExtraHeight = ProductViewGridExplore.HEIGHT;
             if (ExploreProductsViewModel.Instance.TitleAuthorVisibility)
@@ -1160,7 +1160,7 @@ namespace evranex.com.magic.view
                 // GetExploreProducts because the fetch reads it.
                 CommonUtil.SortBy = String.IsNullOrEmpty(Convert.ToString(HeaderFilterCmbxSort.SelectedValue)) ? Convert.ToString(SortType.DateAsc) : Convert.ToString(HeaderFilterCmbxSort.SelectedValue);
                 GetExploreProducts();
-                SortingVM.Instance.SetSortingForExplore(objSortItemVM.Type);
+                SortingVM.Instance.SetSortingForExplore(objSortItemVM.Type, false);
                 Keyboard.Focus(HeaderFilterCmbxSort);
             }
             else
@@ -1696,7 +1696,7 @@ namespace evranex.com.magic.view
             // items.
             int count = CommonUtil.ExploreProductsPaginationCount;
             UserFilter[] selectedUserFilter = CommonUtil.UserSelectedFilters != null && CommonUtil.UserSelectedFilters.Count > 0 ? CommonUtil.UserSelectedFilters.ToArray() : null;
-            ExploreProductsViewModel.Instance.GetExploreProducts(offset, count, CommonUtil.SearchText, Config.ExploreCurrentTab, Config.SubTab.ToLower(), selectedUserFilter, CommonUtil.SortBy);
+            ExploreProductsViewModel.Instance.GetExploreProducts(offset, count, CommonUtil.SearchText, Config.ExploreCurrentTab, Config.SubTab.ToLower(), selectedUserFilter, CommonUtil.SortBy, null, false);
 
             // This handler removes itself on its first call, so each subscription clears the wait
             // popup for one response.

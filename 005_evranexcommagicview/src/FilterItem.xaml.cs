@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using evranex.com.magic.model.Response;
 using evranex.com.magic.vm;
 
 namespace evranex.com.magic.view

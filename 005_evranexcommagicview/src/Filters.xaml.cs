@@ -10,8 +10,6 @@ using evranex.com.magic.config;
 using evranex.com.magic.converter;
 using evranex.com.magic.enums;
 using evranex.com.magic.model;
-using evranex.com.magic.model.Request;
-using evranex.com.magic.signalr;
 using evranex.com.magic.vm;
 
 namespace evranex.com.magic.view

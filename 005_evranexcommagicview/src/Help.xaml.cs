@@ -1,10 +1,8 @@
 using System.Windows.Controls;
-using evranex.com.magic.delegates;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using evranex.com.magic.vm;
-using com.magic.view.vm;
 using evranex.com.utils;
 
 namespace evranex.com.magic.view

@@ -460,7 +460,7 @@ namespace evranex.com.magic.view
                         //We are checking this condition here
                         if (ClockTamper.IsClockTampered() && ProductsViewModel.Instance.Products.Count > 0)
                         {
-                            CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_CORRECT_CLOCK_MSG"), MessageBoxButton.OK);
+                            CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_CORRECT_CLOCK_MSG"), MessageBoxButton.OK, null);
                             LoginVM.Instance.Logout(false);
                             // A clock-tamper logout skips the auto-logout, upgrade and GDPR steps.
                             return;
@@ -469,7 +469,7 @@ namespace evranex.com.magic.view
                         // gets the 30-day forced logout.
                         if (Config.Tenant.ToLower() == "ftk" && CheckForAutoLogout())
                         {
-                            CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_APP_AGAIN_ALERT_MESSAGE"), MessageBoxButton.OK);
+                            CommonUtil.ShowMessage(CommonUtil.GetActualText("LOGIN_APP_AGAIN_ALERT_MESSAGE"), MessageBoxButton.OK, null);
                             LoginVM.Instance.Logout(false);
                         }
                         else
@@ -1370,7 +1370,7 @@ namespace evranex.com.magic.view
         {
             try
             {
-                Process p = Process.Start(@"C:\Program Files\Common Files\Microsoft Shared\ink\TabTip.exe");
+                Process p = CommonUtil.StartWithShell(@"C:\Program Files\Common Files\Microsoft Shared\ink\TabTip.exe");
                 p.CloseMainWindow();
                 p.Close();
             }

@@ -5,7 +5,6 @@ using evranex.com.magic.vo;
 using evranex.com.utils;
 using evranex.com.magic.config;
 
-using Microsoft.AppCenter.Analytics;
 
 using Newtonsoft.Json;
 using System;

@@ -119,7 +119,7 @@ namespace evranex.com.magic.view
         }
         private void hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
-            Process.Start(e.Uri.ToString());
+            CommonUtil.StartWithShell(e.Uri.ToString());
         }
         #endregion
         #region ** EVENTS **

@@ -963,7 +963,7 @@ namespace evranex.com.magic.view
                 LoginVM.Instance.ProcessingCleverLogIn = false;
                 LoginVM.Instance.ProcessingClassLinkLogIn = false;
                 LoginVM.Instance.ProcessingSalesForceSSOLogIn = false;
-                LoginVM.Instance.processingCampionSSO = false;
+                LoginVM.Instance.processingGarletixSSO = false;
                 LoginVM.Instance.ProcessingSAMLLogIn = false;
                 LoginVM.Instance.ProcessingLTILogIn = false;
                 LoginVM.Instance.ProcessingGG4LLogIn = false;
@@ -1238,7 +1238,7 @@ namespace evranex.com.magic.view
             {
                 ComponentViewManager.ShowComponent(Component.SHELF);
                 LoginVM.Instance.ScreenVisibility = Visibility.Visible;
-                LoginVM.Instance.processingCampionSSO = false;
+                LoginVM.Instance.processingGarletixSSO = false;
                 LoginVM.Instance.ProcessingGoogleLogIn = false;
                 LoginVM.Instance.ProcessingSAMLLogIn = false;
                 LoginVM.Instance.ProcessingClassLinkLogIn = false;

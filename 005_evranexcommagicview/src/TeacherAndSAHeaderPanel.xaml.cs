@@ -11,10 +11,8 @@ using evranex.com.magic.converter;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.SingleSignOnSamlEcom;
 using evranex.com.magic.vm;
 using evranex.com.magic.vm.externalComponents;
-using evranex.com.model;
 using evranex.com.utils;
 using HandleException = evranex.com.utils.HandleException;
 
@@ -42,7 +40,7 @@ namespace evranex.com.magic.view
             InitializeComponent();
 
             // This flag is reset to false every time a header panel is constructed.
-            LoginVM.Instance.processingCampionSSO = false;
+            LoginVM.Instance.processingGarletixSSO = false;
 
             TeacherAndSAUserInfo userInfo = new TeacherAndSAUserInfo();
             AccessKeyManager.Register("S", this.BtnSync);

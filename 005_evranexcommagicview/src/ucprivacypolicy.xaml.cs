@@ -114,7 +114,7 @@ namespace evranex.com.magic.view
             Hyperlink hyperLink = (Hyperlink)sender;
             if (hyperLink.NavigateUri.ToString().Contains("http://") || hyperLink.NavigateUri.ToString().Contains("https://"))
             {
-                Process.Start(hyperLink.NavigateUri.ToString());
+                CommonUtil.StartWithShell(hyperLink.NavigateUri.ToString());
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,8 +10,6 @@ using evranex.com.utils;
 using Newtonsoft.Json;
 using CefSharp;
 using System.Windows.Threading;
-using evranex.com.magic.viewmodel.PDFTron;
-using evranex.com.magic.vm.PDFTronVM;
 using Newtonsoft.Json.Linq;
 
 namespace evranex.com.magic.view.PDFTron

@@ -1,10 +1,6 @@
 using evranex.com.magic.model;
 using evranex.com.magic.vm;
-using evranex.com.magic.vm.libraryModeldata;
 using pdftron.FDF;
-using pdftron.PDF.Config;
-using pdftron.PDF.Controls;
-using PDFViewCtrl;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;

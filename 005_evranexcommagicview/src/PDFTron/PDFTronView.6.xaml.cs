@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using evranex.com.magic.config;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.util;
 using evranex.com.magic.vm;
 using Newtonsoft.Json;
 using System;
@@ -11,11 +10,7 @@ using System.Diagnostics;
 using System.Media;
 using System.Windows;
 using System.Windows.Controls;
-using evranex.com.magic.view.Browser;
 using evranex.com.utils;
-using evranex.com.magic.view.Common;
-using evranex.com.magic.util.Logger;
-using static evranex.com.magic.util.ExtensionMethods;
 
 namespace evranex.com.magic.view.PDFTron
 {

@@ -3,14 +3,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using evranex.com.magic.model;
-using evranex.com.magic.subview.model;
-using evranex.com.magic.viewmodel;
 using evranex.com.magic.vm;
 using evranex.com.magic.view;
 using Newtonsoft.Json;
 using evranex.com.magic.config;
 using evranex.com.utils;
-using evranex.com.magic.dao;
 
 namespace evranex.com.magic.view.PDFTron
 {
@@ -21,11 +18,12 @@ namespace evranex.com.magic.view.PDFTron
     {
         private void OnPDFTronUserConfigResponseReceived(object sender, evranex.com.magic.events.RestServiceResponseEventArgs e)
         {
-            if (e.Response != null && e.Response.data != null && e.Response.data.userConfigurations != null)
+            dynamic objResponse = e.Response;
+            if (objResponse != null && objResponse.data != null && objResponse.data.userConfigurations != null)
             {
                 // configurationObject holds JSON text, so it is parsed a second time; the untyped
                 // result is read dynamically.
-                var configData = JsonConvert.DeserializeObject(e.Response.data.userConfigurations.configurationObject.Value);
+                var configData = JsonConvert.DeserializeObject(objResponse.data.userConfigurations.configurationObject.Value);
                 Config.PDFTronLayoutMode = configData.layoutMode.Value;
                 SetLayoutMode();
             }

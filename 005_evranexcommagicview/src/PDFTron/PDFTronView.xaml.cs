@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Controls;
 using evranex.com.utils;
 using pdftron.PDF;
+using pdftron;
 using System.Data;
 using Newtonsoft.Json;
 using evranex.com.magic.config;

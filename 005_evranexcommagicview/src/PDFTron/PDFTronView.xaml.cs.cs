@@ -1,11 +1,6 @@
 using Airhack;
-using CefSharp.DevTools.Debugger;
-using evranex.com.magic.controller;
-using evranex.com.magic.eapboxes;
 using evranex.com.magic.events;
 using evranex.com.magic.model;
-using evranex.com.magic.rest.services;
-using evranex.com.magic.view.PDFTron.readingtools;
 using evranex.com.utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -20,7 +15,6 @@ namespace evranex.com.magic.view.PDFTron
 {
     public partial class PDFTronView : UserControl
     {    
-        private PDFTronFeatures features;
 
         private void OnPDFTronFeaturesResponseReceived(object sender, RestServiceResponseEventArgs e)
         {

@@ -230,16 +230,16 @@ namespace evranex.com.magic.view.externalComponents
             {
                 if (str.Contains("username=") && uri.LocalPath.ToString().Contains("campionsso"))
                 {
-                    LoginVM.Instance.processingCampionSSO = false;
-                    LoginVM.Instance.UserName = LoginVM.Instance.CampionUserName;
+                    LoginVM.Instance.processingGarletixSSO = false;
+                    LoginVM.Instance.UserName = LoginVM.Instance.GarletixUserName;
                     LoginVM.Instance.HideCleverLogInScreen();
-                    LoginVM.Instance.processingCampionSSO = false;
+                    LoginVM.Instance.processingGarletixSSO = false;
                     ComponentVisibilityManager.Instance.CampionLogInVisibility = false;
-                    LoginVM.Instance.CampionErrorvsibility = true;
+                    LoginVM.Instance.GarletixErrorvsibility = true;
                     Campioncodefour2?.Invoke(null, new EventArgs());
                     LoginVM.Instance.ReLogInVisibility = false;
                     LoginVM.Instance.UserName = str.Split('=')[1];
-                    LoginVM.Instance.CampionUserName = "";
+                    LoginVM.Instance.GarletixUserName = "";
                     LoginVM.Instance.RaiseMoveFocus("Password");
                     
                     
@@ -315,7 +315,7 @@ namespace evranex.com.magic.view.externalComponents
         }        
         private void LoginToCampion(string str)
         {
-            if (string.IsNullOrEmpty(CommonUtil._strCampionResponseData))
+            if (string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
                 LoginVM.Instance.OnCampionCodeReceived(str.Replace("?", "").Replace("code=", ""));
         }        
         private bool VerifyConditions(string str,Uri uri,string ssoName)

@@ -13,7 +13,6 @@ using evranex.com.magic.vm.Analytics;
 using evranex.com.magic.vm;
 using System.Windows;
 using evranex.com.magic.vm.externalComponents;
-using EvdaVo.Other;
 using evranex.com.magic.view;
 
 namespace EvdaVo.Wasp3D.Designer
@@ -783,6 +782,11 @@ namespace EvdaVo.Wasp3D.Designer
                 
                 HandleException.ExceptionLogging(Config.LogFile, "DTChromeWebBrowser :: BrowserTabUserControlDisposed() " + ex.Message, ex.StackTrace, Config.WriteLog);
             }
+        }
+
+        private void InvokeOnUiThreadIfRequired(Action action)
+        {
+            if (this.InvokeRequired) this.Invoke(action); else action();
         }
 
         private void OnBrowserTitleChanged(object sender, TitleChangedEventArgs args)

@@ -156,7 +156,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
       else
         try
         {
-          Process.Start(uri);
+          CommonUtil.StartWithShell(uri);
         }
         catch (Win32Exception ex)
         {

@@ -94,16 +94,16 @@ namespace evranex.com.magic.WindowFormAndBrowser
             {
                 if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
-                    ExploreProductResourcesManager.Instance.SyncProductResources(_strID);
+                    ExploreProductResourcesManager.Instance.SyncProductResources(_strID, null);
                 }
                 else
                 {
-                    ProductResourcesManager.Instance.SyncProductResources(_strID);
+                    ProductResourcesManager.Instance.SyncProductResources(_strID, null);
                 }
             }
             else
             {
-                ProductResourcesManager.Instance.SyncProductResources(_strID);
+                ProductResourcesManager.Instance.SyncProductResources(_strID, null);
             }
         }
 
@@ -136,7 +136,6 @@ namespace evranex.com.magic.WindowFormAndBrowser
 
                     MainViewModel.Instance.ShowProductResourcesLockedMessage(lstAppNames);
                     _bProductClosing = false;
-                    Thread.CurrentThread.Abort();
                 });
                 objCheckAppClosed.Start();
             }
@@ -330,7 +329,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
                 objLocation.Append(Config.HotspotUserList);
             }
 
-            base.OpenFileWithQueryString(objLocation.ToString());
+            base.OpenFileWithQueryString(objLocation.ToString(), null, false);
 
             // Cleared only after the URL has been handed to the browser.
             ProductsViewModel.Instance.ObjectID = string.Empty;
