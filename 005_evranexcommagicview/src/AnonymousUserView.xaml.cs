@@ -23,17 +23,20 @@ namespace evranex.com.magic.view
                 {
                     ExploreSectionGrid.Visibility = System.Windows.Visibility.Visible;
                     LibrarySectionGrid.Visibility = System.Windows.Visibility.Hidden;
+                    ExploreSectionGrid.Children.Add(new ExploreSection());
                 }
                 else
                 {
                     ExploreSectionGrid.Visibility = System.Windows.Visibility.Hidden;
                     LibrarySectionGrid.Visibility = System.Windows.Visibility.Visible;
+                    LibrarySectionGrid.Children.Add(new LibrarySection());
                 }
             }
             else
             {
                 ExploreSectionGrid.Visibility = System.Windows.Visibility.Hidden;
                 LibrarySectionGrid.Visibility = System.Windows.Visibility.Visible;
+                LibrarySectionGrid.Children.Add(new LibrarySection());
             }
         }
     }

@@ -24,17 +24,20 @@ namespace evranex.com.magic.view
                 {
                     ExploreSectionGrid.Visibility = Visibility.Visible;
                     LibrarySectionGrid.Visibility = Visibility.Collapsed;
+                    ExploreSectionGrid.Children.Add(new ExploreSection());
                 }
                 else
                 {
                     ExploreSectionGrid.Visibility = Visibility.Collapsed;
                     LibrarySectionGrid.Visibility = Visibility.Visible;
+                    LibrarySectionGrid.Children.Add(new LibrarySection());
                 }
             }
             else
             {
                 ExploreSectionGrid.Visibility = Visibility.Collapsed;
                 LibrarySectionGrid.Visibility = Visibility.Visible;
+                LibrarySectionGrid.Children.Add(new LibrarySection());
             }
         }
 
