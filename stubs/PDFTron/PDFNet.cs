@@ -1,10 +1,13 @@
 // Stand-in for PDFTron PDFNet (pdftron, pdftron.Common): the SDK's start-up and licence check and
 // its exception. The licence check stays in force: this stand-in accepts no key, so Initialize
-// always fails as for an invalid key.
+// always fails as for an invalid key, and nothing of the SDK works before it succeeds.
 namespace pdftron
 {
     public static class PDFNet
     {
+        // Set only by a successful Initialize, which this stand-in never has.
+        internal static bool IsInitialized { get; private set; }
+
         public static void Initialize(string licenseKey)
         {
             throw new pdftron.Common.PDFNetException("Invalid license key: PDFNet is not licensed in this build.");

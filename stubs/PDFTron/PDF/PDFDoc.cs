@@ -1,6 +1,7 @@
 // Stand-in for PDFTron PDFNet's document and page (pdftron.PDF.PDFDoc, Page): opens a PDF file and
 // reports its file name and page count, counted plainly from the page objects in the file's bytes
 // (no parsing, no rendering). Pages keep the annotations merged into the document as XFDF.
+// Like the SDK, it opens nothing while PDFNet is not initialized with a valid licence.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +22,10 @@ namespace pdftron.PDF
 
         public PDFDoc(string filename)
         {
+            if (!PDFNet.IsInitialized)
+            {
+                throw new pdftron.Common.PDFNetException("PDFNet is not initialized with a valid license.");
+            }
             _strFileName = filename;
             _bytes = File.ReadAllBytes(filename);
             // One page per "/Type /Page" object; "/Type /Pages" (the page tree) is not a page.
