@@ -36,14 +36,19 @@ namespace Program.Tests
             DatabaseManager.Instance.OpenConnection();
         }
 
-        private static void Execute(string strSql)
+        private static void Execute(string strSql, params object[] values)
         {
             using (SQLiteConnection c = new SQLiteConnection("Data Source=" + _strDb))
             {
                 c.Open();
                 // Double-quoted values allowed, as on DatabaseManager's connections.
                 c.SetConfigurationOption(SQLiteConfigDbOpsEnum.SQLITE_DBCONFIG_DQS_DML, true);
-                new SQLiteCommand(strSql, c).ExecuteNonQuery();
+                SQLiteCommand objCommand = new SQLiteCommand(strSql, c);
+                for (int i = 0; i < values.Length; i++)
+                {
+                    objCommand.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                objCommand.ExecuteNonQuery();
             }
         }
 
@@ -58,8 +63,8 @@ namespace Program.Tests
             try
             {
                 // As Add writes it: encoded text, 'NO', a bare TotalSize and ProductOrder, 'True'/'False'.
-                Execute("Insert into Products (ProductId, ProductType, Title, ThumbnailHeight, IsProductDownloaded, Downloaded, TotalSize, ProductOrder, SubExpiryDate, Folder, Favourite, Assigned, IsPrintable, IsDownloadable) Values ('7', '"
-                    + E("1") + "', '" + E("A book") + "', '" + E("240") + "', 'NO', '" + E("0") + "', 2048, 3, '" + E("01-31-2030 10:00:00") + "', 'False', 'True', 'False', '" + E("True") + "', '" + E("False") + "')");
+                Execute("Insert into Products (ProductId, ProductType, Title, ThumbnailHeight, IsProductDownloaded, Downloaded, TotalSize, ProductOrder, SubExpiryDate, Folder, Favourite, Assigned, IsPrintable, IsDownloadable) Values ('7', @p0, @p1, @p2, 'NO', @p3, 2048, 3, @p4, 'False', 'True', 'False', @p5, @p6)",
+                    E("1"), E("A book"), E("240"), E("0"), E("01-31-2030 10:00:00"), E("True"), E("False"));
                 Execute("insert into ProductFilters values('7', 'grade', '3-5'),('7', 'language', 'en');");
 
                 DataRow objRow = DatabaseManager.Instance.FetchProductInfo("7").Tables["Products"].Rows[0];
@@ -74,7 +79,7 @@ namespace Program.Tests
                 Assert.Equal("en", objFilters.Rows[0]["FilterRange"].ToString());
 
                 // Archived as UpdateIsProductDownloaded does it, then deleted as DeleteProduct does.
-                Execute("UPDATE Products set isProductDownloaded = 'NO', Downloaded = '" + E("0") + "', TotalSize = -1, ProductPath = '" + E("archived") + "', ProductAuth = '', isProductExtracted = 'NO' where ProductId = '7'");
+                Execute("UPDATE Products set isProductDownloaded = 'NO', Downloaded = @p0, TotalSize = -1, ProductPath = @p1, ProductAuth = '', isProductExtracted = 'NO' where ProductId = '7'", E("0"), E("archived"));
                 objRow = DatabaseManager.Instance.FetchProductInfo("7").Tables["Products"].Rows[0];
                 Assert.Equal(-1, Convert.ToDouble(objRow["totalSize"]));
                 Assert.Equal("archived", DatabaseManager.Instance.DecodeData(objRow["ProductPath"].ToString()));
@@ -127,7 +132,7 @@ namespace Program.Tests
                 {
                     // As InsertDataInAutoLogoutInfoTable writes them, hours from now.
                     Func<int, string> T = h => StringCipher.Encrypt(DateTime.Now.AddHours(h).ToString("MM-dd-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), DatabaseManager.ENCRYPT_DECRYPT_KEY);
-                    Execute("Insert into AutoLogoutInfo (LoginTime, LastAppUsedTime) Values ('" + T(iLoginHours.Value) + "' , '" + T(iLastUsedHours.Value) + "')");
+                    Execute("Insert into AutoLogoutInfo (LoginTime, LastAppUsedTime) Values (@p0, @p1)", T(iLoginHours.Value), T(iLastUsedHours.Value));
                 }
 
                 Assert.Equal(bTampered, ClockTamper.IsClockTampered());
