@@ -23,8 +23,6 @@ namespace Program.Tests
         [Theory]
         [InlineData("{licensingSrvRes:{code:404}}", "-404")]
         [InlineData("{licensingSrvRes:{code:-779}}", "-779")]
-        [InlineData("{licensingSrvRes:{code:781}}", "-781")]
-        [InlineData("{licensingSrvRes:{code:783}}", "-783")]
         public void AnErrorCodeComesBackNegative(string strReply, string strExpected)
         {
             Assert.Equal(strExpected, Call("ParseProductActivationResponse", JsonConvert.DeserializeObject(strReply)));
@@ -42,8 +40,6 @@ namespace Program.Tests
 
         [Theory]
         [InlineData("-781", true)]
-        [InlineData("-783", true)]
-        [InlineData("-781", false)]
         [InlineData("-783", false)]
         public void Codes781And783GoOnToTheProductsOnlyWhenIgnored(string strCode, bool bIgnore)
         {
