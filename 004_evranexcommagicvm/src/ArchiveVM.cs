@@ -351,7 +351,7 @@ namespace evranex.com.magic.vm
 
                 // The forced refresh is skipped for DELETE_CONTENT items and while the course
                 // table of contents is open.
-                if (objProduct.UpdateType.Equals(ContentUpdateType.NONE) == false
+                if (objProduct.UpdateType.Equals(ContentUpdateType.DELETE_CONTENT) == false
                     && Config.IsCourseTocOpen == false)
                 {
                     objProduct.ForceUpdateOnArchiveComplete(bErrorInArchiving, null);
@@ -480,7 +480,7 @@ namespace evranex.com.magic.vm
           
 
                 // The course table of contents is not checked on this path, unlike HandleLogic.
-                if (objProduct.UpdateType.Equals(ContentUpdateType.NONE) == false)
+                if (objProduct.UpdateType.Equals(ContentUpdateType.DELETE_CONTENT) == false)
                 {
                     objProduct.ForceUpdateOnArchiveComplete(bErrorInArchiving);
                 }

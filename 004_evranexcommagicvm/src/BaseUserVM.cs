@@ -262,7 +262,7 @@ namespace evranex.com.magic.vm
                     // notifications enabled in Config.
                     objProduct.OptionalUpdate = (DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true ? true : false;
                     objProduct.ForceUpdate = (DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true ? true : false;
-                    objProduct.UpdateType = ContentUpdateType.NONE;
+                    objProduct.UpdateType = ContentUpdateType.BOTH;
                     objProduct.Version = objRow["Version"].ToString();
 
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());

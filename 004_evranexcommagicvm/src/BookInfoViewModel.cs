@@ -1342,7 +1342,7 @@ namespace evranex.com.magic.vm
                     {
                         // In the disabled state, any update type other than Download shows the
                         // cancel label.
-                        if (this.ProductVM.UpdateType != ContentUpdateType.NONE)
+                        if (this.ProductVM.UpdateType != ContentUpdateType.Download)
                         {
                             this.ReadBtnText = GetActualText("PRODUCT_DOWNLOAD_CANCEL_TEXT");
                         }

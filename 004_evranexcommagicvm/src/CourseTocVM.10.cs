@@ -146,7 +146,7 @@ namespace evranex.com.magic.vm
             product.OptionalUpdate = false;
             product.BookInfoAnalyticsVisbility = product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
             product.BookInfoAnnotationVisbility = product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
-            product.UpdateType = ContentUpdateType.NONE;
+            product.UpdateType = ContentUpdateType.AWS3;
             product.KeyWords = string.Empty;
             product.ResourceType = ResourceType.Product;
             product.Folder = false;

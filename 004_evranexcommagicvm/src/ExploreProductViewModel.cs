@@ -1424,7 +1424,7 @@ namespace evranex.com.magic.vm
                                 // A forced update archives the installed copy first. Setting the
                                 // percentage to 0 avoids the side effects of 100.
                                 // ForceUpdateOnArchiveComplete starts the new download when called
-                                // without an error, since UpdateType here is not Themed.
+                                // without an error, since UpdateType here is not THEME.
                                 UpdateType = ContentUpdateType.OPTIONAL;
                                 ForceUpdate = false;
                                 IsDownloading = true;
@@ -1456,7 +1456,7 @@ namespace evranex.com.magic.vm
                 if (IsDownloaded)
                 {
                     // Archiving is raised before the archive call, so further clicks on this
-                    // product return at once until it is cleared. UPGRADE_UPDATE is what
+                    // product return at once until it is cleared. FORCE is what
                     // ForceUpdateOnArchiveComplete reads to restore OptionalUpdate if archiving
                     // fails.
                     Archiving = true;
@@ -2188,7 +2188,7 @@ namespace evranex.com.magic.vm
 
                 if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                 {
-                    UpdateType = ContentUpdateType.NONE;
+                    UpdateType = ContentUpdateType.THEME;
                     DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed".ToLower());
                     if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
                     {
@@ -2592,9 +2592,9 @@ namespace evranex.com.magic.vm
         /// </summary>
         private void OnInvalidZip()
         {
-            // With UpdateType set to Themed, ForceUpdateOnArchiveComplete does not start another
+            // With UpdateType set to THEME, ForceUpdateOnArchiveComplete does not start another
             // download after this archive finishes without error.
-            UpdateType = ContentUpdateType.NONE;
+            UpdateType = ContentUpdateType.THEME;
             if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
             {
                 ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsPreProcessing = false;
@@ -3322,7 +3322,7 @@ namespace evranex.com.magic.vm
         {
             // On an archive error, the product returns to its downloaded state and the update is
             // offered again. Without an error, a new download starts unless the update type is
-            // Themed.
+            // THEME.
             if (bErrorOnArchive)
             {
                 IsDownloading = false;
@@ -3344,7 +3344,7 @@ namespace evranex.com.magic.vm
             }
             else
             {
-                if (!UpdateType.Equals(ContentUpdateType.NONE))
+                if (!UpdateType.Equals(ContentUpdateType.THEME))
                 {
                     Download();
                 }
@@ -3418,7 +3418,7 @@ namespace evranex.com.magic.vm
         protected virtual void OnUnzipComplete()
         {
             PopupViewModel.Instance.PopupOpacity = 0;
-            UpdateType = ContentUpdateType.NONE;
+            UpdateType = ContentUpdateType.THEME;
             double dlSize = 0;
             double tSize = 0;
             if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)

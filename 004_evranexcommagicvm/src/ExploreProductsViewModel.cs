@@ -656,7 +656,7 @@ namespace evranex.com.magic.vm
                 // update pending.
                 if (product.Selected)
                 {
-                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower()) && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.NONE)))
+                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower()) && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.READER_RESOURCE_FILE)))
                         lstSelectedProducts.Add(product);
                     else
                         product.Selected = false;
@@ -2400,7 +2400,7 @@ namespace evranex.com.magic.vm
                         // case, and content update notification is enabled in Config.
                         objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == true.ToString().ToLower() && Config.ContentUpdateNotification == true;
                         objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == true.ToString().ToLower() && Config.ContentUpdateNotification == true;
-                        objProduct.UpdateType = ContentUpdateType.NONE;
+                        objProduct.UpdateType = ContentUpdateType.READER_RESOURCE_FILE;
                         objProduct.Version = objRow["Version"].ToString();
                         objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
 

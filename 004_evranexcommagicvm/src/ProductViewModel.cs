@@ -1573,7 +1573,7 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// A downloaded item is archived with MANDATORY so ForceUpdateOnArchiveComplete downloads
+        /// A downloaded item is archived with FORCE so ForceUpdateOnArchiveComplete downloads
         /// the new version afterwards. An item not yet downloaded is simply downloaded.
         /// </summary>
         private void OnUpgradeClick()
@@ -2301,7 +2301,7 @@ namespace evranex.com.magic.vm
             {
                 if (_objProduct.ResourceType == ResourceType.COURSE)
                 {
-                    UpdateType = ContentUpdateType.NONE;
+                    UpdateType = ContentUpdateType.THEME;
                     DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed");
 
                     if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
@@ -2620,7 +2620,7 @@ namespace evranex.com.magic.vm
             PreProcessingMsg = "";
             // THEME makes ForceUpdateOnArchiveComplete skip the automatic re-download once this
             // archive finishes.
-            UpdateType = ContentUpdateType.NONE;  
+            UpdateType = ContentUpdateType.THEME;  
             ShowAnimation = false;
 
             if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
@@ -3274,7 +3274,7 @@ namespace evranex.com.magic.vm
         /// <summary>
         /// After an archive error the item returns to downloaded and its update offer comes back.
         /// An archive started from a forced update (OPTIONAL) restores ForceUpdate; one started
-        /// from the upgrade button (MANDATORY) restores OptionalUpdate. After a successful archive,
+        /// from the upgrade button (FORCE) restores OptionalUpdate. After a successful archive,
         /// any type except THEME is downloaded again, with the artifact endpoint when an ID is
         /// given.
         /// </summary>
@@ -3305,7 +3305,7 @@ namespace evranex.com.magic.vm
                 ProductMenuVisibility = true;
                 return;
             }
-            if(!UpdateType.Equals(ContentUpdateType.NONE))
+            if(!UpdateType.Equals(ContentUpdateType.THEME))
             {
                 if (!string.IsNullOrEmpty(artifactID))
                 {
@@ -3375,7 +3375,7 @@ namespace evranex.com.magic.vm
             PopupViewModel.Instance.PopupOpacity = 0;
             PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
 
-            UpdateType = ContentUpdateType.NONE;
+            UpdateType = ContentUpdateType.THEME;
             OptionalUpdate = false;
             ForceUpdate = false;
 

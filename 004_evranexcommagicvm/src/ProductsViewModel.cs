@@ -163,7 +163,8 @@ namespace evranex.com.magic.vm
             {
                 throw new InvalidOperationException("ProductsViewModel can only be instantiated once");
             }
-            // The mode starts as Django. Open sets it back to Django before a scan launch.
+            // The mode starts as DOWNLOAD_AND_LAUNCH. Open sets it back to DOWNLOAD_AND_LAUNCH
+            // before a scan launch.
             Mode = ProductMode.DOWNLOAD_AND_LAUNCH;
 
 
@@ -774,7 +775,7 @@ namespace evranex.com.magic.vm
                     // Only downloaded, archivable, unzipped products can be archived, and not
                     // while a forced normal update is pending.
                     if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower())
-                        && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.NONE)))
+                        && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.Normal)))
                     {
                         products.Add(product);
                     }
@@ -828,15 +829,15 @@ namespace evranex.com.magic.vm
         {
             ViewUpdateBeginPoint case_passed = objPoint;
 
-            // Becomes true only when the GoBackClick step has run earlier in this same call. The
-            // Sorting and Resources steps receive it, so a call that starts at Sorting always
+            // Becomes true only when the VIEW_FILTER step has run earlier in this same call. The
+            // SORTING and RESOURCE steps receive it, so a call that starts at SORTING always
             // passes false.
             bool isGoBackButtonClicked = false;
 
             // Steps run in the numeric order of ViewUpdateBeginPoint. The call runs the step it is
             // given and then every later one in the same pass, because after each step case_passed
-            // moves to the next larger value, which this foreach reaches next. Starting at Filter
-            // therefore also runs GoBackClick, Sorting and Resources. Renumbering or reordering
+            // moves to the next larger value, which this foreach reaches next. Starting at COLELCTIONS
+            // therefore also runs VIEW_FILTER, RESOURCE and SORTING. Renumbering or reordering
             // the enum changes which steps follow a given starting point.
             foreach (ViewUpdateBeginPoint e in Enum.GetValues(typeof(ViewUpdateBeginPoint)))
             {
@@ -2315,7 +2316,7 @@ namespace evranex.com.magic.vm
         {
             // Going back moves up one level. A folder with a parent shows its parent's children,
             // and a top-level folder restores the library or explore view and reruns the view
-            // update from GoBackClick.
+            // update from VIEW_FILTER.
             if (!string.IsNullOrEmpty(CurrentFolderProductId) && _objAllProducts != null && _objAllProducts.Count > 0)
             {
                 ProductViewModel product = _objAllProducts.ToList<ProductViewModel>().Find(delegate (ProductViewModel objProduct) { return objProduct.ID == CurrentFolderProductId; });
@@ -2533,7 +2534,7 @@ namespace evranex.com.magic.vm
             {
                 SearchFilterApplied = false;
             }
-            // Starting at GoBackClick reapplies the filters and then runs sorting and resource
+            // Starting at VIEW_FILTER reapplies the filters and then runs sorting and resource
             // filtering.
             UpdateView(ViewUpdateBeginPoint.VIEW_FILTER);
         }
@@ -3308,7 +3309,7 @@ namespace evranex.com.magic.vm
             // enabled.
             objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
             objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-            objProduct.UpdateType = ContentUpdateType.NONE;
+            objProduct.UpdateType = ContentUpdateType.Normal;
             objProduct.Version = objRow["Version"].ToString();
             objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
 
@@ -3359,8 +3360,8 @@ namespace evranex.com.magic.vm
         /// <param name="objProduct"></param>
         private void UpdateRessourceType(DataRow objRow, Product objProduct)
         {
-            // The decoded value is compared with the enum names TEACHER, LINK and Class,
-            // case-sensitively. Anything else leaves the default resource type.
+            // The decoded value is compared with the enum names TEACHER_RESOURCE, LINK and
+            // CLASS_RESOURCE, case-sensitively. Anything else leaves the default resource type.
             if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
                 objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
@@ -3477,7 +3478,7 @@ namespace evranex.com.magic.vm
                     objProduct.ProductOrder = objRow["ProductOrder"].ToString();
                     objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                     objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-                    objProduct.UpdateType = ContentUpdateType.NONE;
+                    objProduct.UpdateType = ContentUpdateType.Normal;
                     objProduct.Version = objRow["Version"].ToString();
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
 

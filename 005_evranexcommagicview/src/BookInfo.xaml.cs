@@ -339,7 +339,7 @@ namespace evranex.com.magic.view
                 // In MyDownloads mode the book opens without a prompt. Outside that mode the
                 // prompt only appears while ShowAnimation is false; otherwise the click does
                 // nothing.
-                if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+                if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.MyDownloads)
                 {
                     CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                     // Register must come after the caption setup and wrap only this ShowMessage
@@ -350,7 +350,7 @@ namespace evranex.com.magic.view
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.YesNo, yesAction, noAction);
                     MessageBoxManager.Unregister();
                 }
-                else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
+                else if (ProductsViewModel.Instance.Mode == ProductMode.MyDownloads)
                 {
                     objProductViewModel.SelectProduct.Execute(null);
                 }
@@ -405,7 +405,7 @@ namespace evranex.com.magic.view
                     objProductViewModel.SelectProduct.Execute(null);
                 });
 
-                if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+                if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.MyDownloads)
                 {
                     CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                     // Same bracketing as in OptionalUpdate: the custom OK caption applies only to
@@ -414,7 +414,7 @@ namespace evranex.com.magic.view
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.OKCancel, yesAction, null);
                     MessageBoxManager.Unregister();
                 }
-                else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
+                else if (ProductsViewModel.Instance.Mode == ProductMode.MyDownloads)
                 {
                     objProductViewModel.SelectProduct.Execute(null);
                 }

@@ -119,13 +119,13 @@ namespace evranex.com.magic.view
                     return;
                 }
 
-                objProductViewModel.UpdateType = ContentUpdateType.OPTIONAL;
+                objProductViewModel.UpdateType = ContentUpdateType.FORCE_RELOAD;
                 objProductViewModel.ForceUpdate = false; // to avoid continuos loop due to network if update failed
                 ClosePDFTronFileIfOpen(objProductViewModel.Type);
                 ArchiveVM.Instance.ArchiveProduct(objProductViewModel);
             };
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Preview)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                 MessageBoxManagerEN.Register();
@@ -164,7 +164,7 @@ namespace evranex.com.magic.view
                 ManageNavigationImagesVisibility();
             };
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Preview)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                 MessageBoxManagerEN.Register();

@@ -409,7 +409,7 @@ namespace evranex.com.magic.view
                 // The dialog appears only when no animation is showing and the mode is not
                 // Upgrade. In Upgrade mode the title opens directly, and in every other case
                 // nothing happens.
-                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.SELECT)
+                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.Upgrade)
                 {
                     CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                     // Register before and Unregister after, so the renamed Yes/No captions apply
@@ -419,7 +419,7 @@ namespace evranex.com.magic.view
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.YesNo, yesAction, noAction);
                     System.Windows.Forms.MessageBoxManager.Unregister();
                 }
-                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.SELECT)
+                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.Upgrade)
                 {
                     objProductViewModel.SelectProduct.Execute(null);
                 }
@@ -468,7 +468,7 @@ namespace evranex.com.magic.view
                     objProductViewModel.SelectProduct.Execute(null);
                 };
 
-                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.SELECT)
+                if (objProductViewModel.ShowAnimation == false && ExploreProductsViewModel.Instance.Mode != ProductMode.Upgrade)
                 {
                     CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                     // Same Register/Unregister pairing as the optional update, here with only the
@@ -477,7 +477,7 @@ namespace evranex.com.magic.view
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.OKCancel, yesAction, null);
                     System.Windows.Forms.MessageBoxManager.Unregister();
                 }
-                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.SELECT)
+                else if (ExploreProductsViewModel.Instance.Mode == ProductMode.Upgrade)
                 {
                     objProductViewModel.SelectProduct.Execute(null);
                 }
@@ -589,7 +589,7 @@ namespace evranex.com.magic.view
                     return;
                 }
 
-                // An EEBOOK whose ProductPath is not "themed" (compared without case) needs a
+                // A BOOK whose ProductPath is not "themed" (compared without case) needs a
                 // reader theme, and opening stops with an alert when CheckTheme fails.
                 if (ExploreBookInfoViewModel.Instance.ProductVM.Type.Equals(ProductType.BOOK) && !ExploreBookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed".ToLower()))
                 {

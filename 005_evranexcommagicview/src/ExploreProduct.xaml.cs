@@ -561,14 +561,14 @@ namespace evranex.com.magic.view
             // The prompt is shown only when no animation is running and the mode is not NORMAL. In
             // NORMAL mode the product opens straight away, and in the remaining case nothing
             // happens.
-            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.NORMAL)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"),CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                 System.Windows.Forms.MessageBoxManager.Register();
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.YesNo, YesClickAction, NoClickAction);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
+            else if (ProductsViewModel.Instance.Mode == ProductMode.NORMAL)
             {
                 objExploreProductViewModel.SelectProduct.Execute(null);
             }
@@ -601,14 +601,14 @@ namespace evranex.com.magic.view
 
             // There is no cancel action. Only OK continues, and it needs a network before
             // SelectProduct runs.
-            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+            if (!objExploreProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.NORMAL)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                 System.Windows.Forms.MessageBoxManager.Register();
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.OKCancel, YesClickAction, null);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
+            else if (ProductsViewModel.Instance.Mode == ProductMode.NORMAL)
             {
                 objExploreProductViewModel.SelectProduct.Execute(null);
             }

@@ -407,7 +407,7 @@ namespace evranex.com.magic.view
 
                 // No dialog is shown while the product is animating or in Mobi mode, yet the
                 // caller still treats the click as handled.
-                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Mobi)
                 {
                     CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
                     // Register and Unregister bracket the dialog so the custom button captions set
@@ -447,7 +447,7 @@ namespace evranex.com.magic.view
                     product.SelectProduct.Execute(null);
                 };
 
-                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+                if (!product.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Mobi)
                 {
                     CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                     MessageBoxManager.Register();

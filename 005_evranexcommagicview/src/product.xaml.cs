@@ -526,7 +526,7 @@ namespace evranex.com.magic.view
                 objProductViewModel.SelectProduct.Execute(null);
             });
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.ONLINE)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"),
                                              CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
@@ -535,7 +535,7 @@ namespace evranex.com.magic.view
                     MessageBoxButton.YesNo, upgradeProduct, notNow);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if(ProductsViewModel.Instance.Mode== ProductMode.SELECT)
+            else if(ProductsViewModel.Instance.Mode== ProductMode.ONLINE)
             {
                 objProductViewModel.SelectProduct.Execute(null);
             }
@@ -567,7 +567,7 @@ namespace evranex.com.magic.view
                 objProductViewModel.SelectProduct.Execute(null);
             });
 
-            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.SELECT)
+            if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.ONLINE)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
                 System.Windows.Forms.MessageBoxManager.Register();
@@ -575,7 +575,7 @@ namespace evranex.com.magic.view
                     MessageBoxButton.OKCancel, UpgradeProduct, null);
                 System.Windows.Forms.MessageBoxManager.Unregister();
             }
-            else if (ProductsViewModel.Instance.Mode == ProductMode.SELECT)
+            else if (ProductsViewModel.Instance.Mode == ProductMode.ONLINE)
             { 
                 objProductViewModel.SelectProduct.Execute(null);
             }

@@ -20,6 +20,7 @@ namespace evranex.com.magic.enums
         FRESH = 9,
         MyBooks_Asc = 10,
         Download = 11,
-        DateAsc = 12
+        DateAsc = 12,
+        Theme = 13
     }
 }

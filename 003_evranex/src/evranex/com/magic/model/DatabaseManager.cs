@@ -272,7 +272,7 @@ namespace evranex.com.magic.model
                     objProduct.ProductOrder = objRow["ProductOrder"].ToString();
                     objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                     objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-                    objProduct.UpdateType = ContentUpdateType.NONE;  
+                    objProduct.UpdateType = ContentUpdateType.UPDATE_VERIFICATION;  
                     
                     objProduct.Version = objRow["Version"].ToString();
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());

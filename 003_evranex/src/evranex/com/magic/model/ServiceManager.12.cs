@@ -70,7 +70,7 @@ namespace evranex.com.magic.model
 			product.ResourceType = ResourceType.JsonObject;
 			product.Parent = HasProperty(data, "parent") ? data.parent : string.Empty;
 			product.OptionalUpdate = false;
-			product.UpdateType = ContentUpdateType.NONE;
+			product.UpdateType = ContentUpdateType.OFF;
 			// Falls back to "1" when contentVersion is absent.
 			product.Version = HasProperty(data, "contentVersion") ? data.contentVersion : "1";
 			// The defaults above are set first, so any value this call assigns wins.

@@ -546,7 +546,7 @@ namespace evranex.com.magic.model
                     // whatever the row says.
                     objProduct.OptionalUpdate = DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                     objProduct.ForceUpdate = DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
-                    objProduct.UpdateType = ContentUpdateType.NONE;
+                    objProduct.UpdateType = ContentUpdateType.DOWNLOADED;
                     objProduct.Version = objRow["Version"].ToString();
                     objProduct.KeyWords = DecodeData(objRow["KeyWords"].ToString());
                     objProduct.ReaderThemeID = objRow["ReaderThemeID"].ToString();

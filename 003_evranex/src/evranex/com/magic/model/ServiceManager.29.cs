@@ -382,7 +382,7 @@ namespace evranex.com.magic.model
                 strResult = "title";
             else if (sortType == SortType.AUTHOR)
                 strResult = "author";
-            else if (sortType == SortType.PRODUCT_ORDER)
+            else if (sortType == SortType.Theme)
                 strResult = "theme";
             return strResult;
         }

@@ -210,7 +210,7 @@ namespace evranex.com.magic.model
 			}
 			product.BookInfoAnalyticsVisbility = (product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility);
 			product.BookInfoAnnotationVisbility = (product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility);
-			product.UpdateType = ContentUpdateType.NONE;
+			product.UpdateType = ContentUpdateType.FILEREFRESH;
 			text = data.contentVersion;
 			text = (string.IsNullOrEmpty(text) ? string.Empty : text);
 			product.Version = text;
