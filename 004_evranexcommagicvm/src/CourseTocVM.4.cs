@@ -35,6 +35,7 @@ namespace evranex.com.magic.vm
                 cou.Locked = isCourseLocked;
                 cou.IsPrintable = Convert.ToBoolean(courseData.isPrintable);
                 cou.IsDownloadable = Convert.ToBoolean(courseData.isDownloadable);
+                cou.Color = Convert.ToString(courseData.color);
                 int iFirstEntry = NavigationList.Count;
                 foreach (var itemToc in courseData.courseTocs)
                 {
