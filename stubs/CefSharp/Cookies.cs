@@ -8,10 +8,7 @@ namespace CefSharp.Enums
 {
     public enum CookieSameSite
     {
-        Unspecified,
-        NoRestriction,
-        LaxMode,
-        StrictMode
+        Unspecified
     }
 }
 

@@ -97,10 +97,7 @@ namespace CefSharp
     [Flags]
     public enum CefEventFlags
     {
-        None = 0,
-        ShiftDown = 2,
-        ControlDown = 4,
-        AltDown = 8
+        None = 0
     }
 
     public interface IKeyboardHandler

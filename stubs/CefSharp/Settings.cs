@@ -14,9 +14,7 @@ namespace CefSharp
 
     public enum CefTerminationStatus
     {
-        AbnormalTermination,
-        ProcessWasKilled,
-        ProcessCrashed
+        ProcessWasKilled
     }
 
     public class BrowserSettings

@@ -1,6 +1,6 @@
 // Stand-in for the MessageBoxManager library (not served by any registry here), which hooks the
-// system message box to give its buttons the texts set here. It keeps the texts and whether it is
-// registered; a plain stand-in for the window hook.
+// system message box to give its buttons the texts set here. It keeps the texts; a plain
+// stand-in for the window hook.
 namespace System.Windows.Forms
 {
     public static class MessageBoxManager
@@ -10,16 +10,12 @@ namespace System.Windows.Forms
         public static string Yes = "Yes";
         public static string No = "No";
 
-        public static bool IsRegistered { get; private set; }
-
         public static void Register()
         {
-            IsRegistered = true;
         }
 
         public static void Unregister()
         {
-            IsRegistered = false;
         }
     }
 }
