@@ -292,6 +292,7 @@ namespace evranex.com.magic.view
                         // The status is reset so an earlier course's assessment state does not
                         // carry over.
                         SetCourseId(objProduct.CourseId);
+                        trvMenu.ItemsSource = course.CourseTocs;
                         assessmentStatus = "";
                         ObservableCollection<ProductViewModel> productlist = new ObservableCollection<ProductViewModel>();
                         int totalCourseComplete = 0;
