@@ -13,6 +13,7 @@ using evranex.com.CefSharpHelper;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
+using evranex.com.magic.model;
 using evranex.com.magic.vm;
 using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.WindowFormAndBrowser;
@@ -50,6 +51,7 @@ namespace evranex.com.magic.view.externalComponents
             MainViewModel.Instance.InternalBrowserManager.NavigateToURLEvent += Navigate;
             ProductsViewModel.SetPDFTronCookiesAndLaunch += SetPDFTronCookies;
             ProductsViewModel.SetScormAndActivityCookiesAndLaunch += SetScormAndActivityCookiesAndLaunch;
+            ServiceManager.OnWhiteListURLsReceived += ServiceManager_OnWhiteListURLsReceived;
         }
 
         private void SetScormAndActivityCookiesAndLaunch(object sender, EventArgs e)
