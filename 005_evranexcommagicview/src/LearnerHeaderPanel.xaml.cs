@@ -7,7 +7,8 @@ using evranex.com.utils;
 namespace evranex.com.magic.view
 {
     /// <summary>
-    /// A learner's header: back to the library, assessments, notifications, sync and the user menu.
+    /// A learner's header: back to the library, assessments, assignments, notifications, sync and
+    /// the user menu.
     /// </summary>
     public partial class LearnerHeaderPanel : UserControl
     {
@@ -19,6 +20,7 @@ namespace evranex.com.magic.view
         {
             InitializeComponent();
             BtnAssessment.Content = CommonUtil.GetActualText("TAB_BAR_ASSESSMENT_OPTION_TEXT");
+            BtnAssignment.Content = CommonUtil.GetActualText("TAB_BAR_HOMEWORK_OPTION_TEXT");
             BtnSync.Content = CommonUtil.GetActualText("SYNC_TOOLTIP");
         }
 
@@ -36,7 +38,22 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// Shown while the library's place is taken by an assessment; goes back to the library.
+        /// The homework pages of the student portal, as a notification's assignment opens them.
+        /// </summary>
+        private void BtnAssignment_Click(object sender, RoutedEventArgs e)
+        {
+            CloseOpenedPopUps?.Invoke(null, EventArgs.Empty);
+            if (Network.IsAvailable)
+            {
+                DeselectLibraryIcon?.Invoke(null, EventArgs.Empty);
+                BtnHome.Visibility = Visibility.Visible;
+            }
+            MainViewModel.Instance.AssignmentsManager.AssignmentHeaderIconClicked(null, null);
+        }
+
+        /// <summary>
+        /// Shown while the library's place is taken by assessments or assignments; goes back to the
+        /// library.
         /// </summary>
         private void BtnHome_Click(object sender, RoutedEventArgs e)
         {
