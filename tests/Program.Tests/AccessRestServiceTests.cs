@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using evranex.com.magic.backgroundTasks;
 using evranex.com.magic.enums;
@@ -16,10 +15,7 @@ namespace Program.Tests
         // the path and query, and the request body.
         private static string Serve(int iStatus, string strBody, string[] asked)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string strPrefix = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-            free.Stop();
+            string strPrefix = Loopback.FreeBaseUrl();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(strPrefix);
             listener.Start();

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using evranex.com.magic.model;
 using model.com.magic.model;
@@ -18,11 +17,7 @@ namespace Program.Tests
         // Serves one request; holdAfter > 0 sends that many bytes, then waits for release.
         private static string Serve(ManualResetEventSlim release = null, int holdAfter = 0)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string prefix = "http://127.0.0.1:" + port + "/";
+            string prefix = Loopback.FreeBaseUrl();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(prefix);
             listener.Start();
