@@ -80,7 +80,7 @@ namespace evranex.com.magic.vm
                     // The attempt is recorded before the launch, so it counts even if the launch
                     // fails.
                     SetAttempted("product");
-                    CommonUtil.StartWithShell(strFile);
+                    CommonUtil.StartWithShell(SecurityVM.Instance.CreateDecryptedFile(strFile, strKey));
                 }
             }
             catch(System.Exception objException)

@@ -1660,6 +1660,8 @@ namespace evranex.com.magic.vm
                             sb.Append(CommonUtil.ConcatenateString(".", "pdf"));
                             if (File.Exists(sb.ToString()))
                             {
+                                // The downloaded PDF is decrypted to a file, as for video.
+                                string fileUrl = SecurityVM.Instance.CreateDecryptedFile(sb.ToString(), product.Key, product.IsRedownloaded);
                                 product.IsRedownloaded = false;
                                 product.IsArchived = false;
 
@@ -1670,12 +1672,11 @@ namespace evranex.com.magic.vm
                                 if (ComponentVisibilityManager.Instance.PdfTronViewVisibility)
                                 {
                                     CustomDataEventArgs args = new CustomDataEventArgs();
-                                    args.Data = sb.ToString();
+                                    args.Data = fileUrl;
                                     NavigateToDOCEvent?.Invoke(product, args);
                                 }
                                 else
                                 {
-                                    string fileUrl = sb.ToString();
                                     HideHeaderButtons();
                                     InternalBrowserManager.Instance.NavigateToURL(fileUrl);
                                 }
@@ -2032,7 +2033,7 @@ namespace evranex.com.magic.vm
                                 {
                                     isLaunched = true;
                                     CustomDataEventArgs args = new CustomDataEventArgs();
-                                    args.Data = files[0];
+                                    args.Data = SecurityVM.Instance.CreateDecryptedFile(files[0], product.Key, product.IsRedownloaded);
                                     NavigateToDOCEvent?.Invoke(product, args);
                                     DocumentManager.Instance.SendTinCan(product.ID, product.Name);
                                 }
