@@ -22,6 +22,7 @@ namespace evranex.com.magic.vm.externalComponents
 
         private static VideoManager _objInstance = null;
         private DateTime _objStartDateTime;
+        private string _strSource;
         #endregion
 
         #region CTOR
@@ -57,7 +58,7 @@ namespace evranex.com.magic.vm.externalComponents
             }
         }
 
-        public string Source { get; private set; }
+        public string Source { get { return _strSource; } private set { _strSource = value; RaisePropertyChanged("Source"); } }
 
         #endregion
 
@@ -79,8 +80,8 @@ namespace evranex.com.magic.vm.externalComponents
 
             Thread thread = new Thread(delegate()
             {
-                // Source raises no change notification, so it is assigned before Visible is set
-                // true. Unlike PDF and audio, nothing slow runs here and there is no pause.
+                // Source is assigned before Visible is set true, so the player has it when it
+                // shows. Unlike PDF and audio, nothing slow runs here and there is no pause.
                 Source = strVideoFileToLaunch;
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
                 {
