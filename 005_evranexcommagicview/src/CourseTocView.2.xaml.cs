@@ -289,6 +289,11 @@ namespace evranex.com.magic.view
                 var course = CourseTocVM.Instance.GetCourse(objProduct.CourseId, objProduct.Name);
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Loaded, new Action(() =>
                     {
+                        // The view shows in place of the shelf and ShelfView's please-wait popup
+                        // closes; BackButton_MouseDown sets both flags back.
+                        Config.IsCourseTocOpen = true;
+                        ComponentVisibilityManager.Instance.CourseTocViewVisibility = true;
+                        PopupViewModel.Instance.DisplayMessagePopup = false;
                         // The status is reset so an earlier course's assessment state does not
                         // carry over.
                         SetCourseId(objProduct.CourseId);
