@@ -2161,7 +2161,7 @@ namespace evranex.com.magic.vm
                             var userGUID = LoginVM.Instance.UserInfo.GUID;
                             var assessmentId = product.ProductServerPath;
                             isLaunched = true;
-                            ServiceManager.Instance.GetAssessmentV2Feedback(LoginVM.Instance.JWTToken, assessmentId, userGUID);
+                            AssessmentManager.Instance.GetAssessmentV2Feedback(LoginVM.Instance.JWTToken, assessmentId, userGUID);
                         }
                         else if(!string.IsNullOrEmpty(product.ProductServerPath))
                         {
