@@ -2138,6 +2138,13 @@ namespace evranex.com.magic.vm
                         }
                         break;
                     }
+                case ProductType.Help:
+                    {
+                        // The help book is the page shipped in the help folder.
+                        isLaunched = true;
+                        InternalBrowserManager.Instance.NavigateToURL(Config.HelpReaderPath);
+                        break;
+                    }
                 case ProductType.INVALID:
                     {
                         SendProductLaunchingEvent(false);
@@ -2765,8 +2772,9 @@ namespace evranex.com.magic.vm
 
         private void OnProductsAdded(object sender, EventArgs e)
         {
-            // Recounts visible products and refreshes the student tab and the offline grid
-            // whenever products are added.
+            // The help tile joins the library (once: AddProduct keeps one product an ID), then
+            // visible products are recounted and the student tab and the offline grid refreshed.
+            MainViewModel.Instance.LoadHelpBook();
             TotalVisibleProductsOnShelf();
             ShowHideStudentResourcesTab();
             ShowHideOfflineContentGrid();

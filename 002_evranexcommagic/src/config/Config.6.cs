@@ -162,6 +162,7 @@ namespace evranex.com.magic.config
         public static string URLErrorHTML { get { return _strURLErrorPath; } }
         public static string MReadPath { get { return _str_mReadDirectory; } }
         public static string MreadReaderPath { get { return _strMreadReaderDirectory; } }
+        public static string HelpReaderPath { get { return _strHelpReaderDirectory; } }
         public static string NucleiBundlePath { get { return _strNucleiBundlePath; } }
         public static string ReaderConfigFilePath { get { return _strReaderConfigFilePath; } }
         public static string ReaderThemePath { get { return _strReaderThemePath; } }
