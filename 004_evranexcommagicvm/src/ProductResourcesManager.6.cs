@@ -598,6 +598,7 @@ namespace evranex.com.magic.vm
                 }
 
                 _bProductResourcesDataSent = false;
+                _bProductClosing = objProductVM == null;
 
                 BlockReaderUI();
 

@@ -84,6 +84,11 @@ namespace evranex.com.magic.vm
         public string ProductResourcesTeacherSubmissionDataResponseMethod { get; set; } = string.Empty;
         #region Private Variables
         private bool _bProductResourcesDataSent;
+        /// <summary>
+        /// Set while the sync runs for a closing product (SyncProductResources without a view
+        /// model), whose end closes the reader.
+        /// </summary>
+        private bool _bProductClosing;
         private int _iCount;
         /// <summary>
         /// Counts both uploads and deletions, since both report completion through
@@ -274,8 +279,13 @@ namespace evranex.com.magic.vm
             // refresh saved resources, then refresh teacher submissions, then rebuild the JSON for
             // the open product, and with no product view model only clean up temp files and
             // unblock the reader. If more calls arrive than expected, the counts never match again
-            // and nothing further runs.
-            if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded && _objProductViewModel != null && Network.IsAvailable && Config.SyncProductResources)
+            // and nothing further runs. A closing product's uploads end by closing the reader.
+            if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded && _bProductClosing)
+            {
+                DeleteTempFiles(_strProductID);
+                UnblockReaderUI(true);
+            }
+            else if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded && _objProductViewModel != null && Network.IsAvailable && Config.SyncProductResources)
             {
                 ServiceManager.Instance.GetProductResourcesInfo(GetValidID(_objProductViewModel), LoginVM.Instance.Token);
             }

@@ -24,6 +24,10 @@ namespace evranex.com.magic.view.externalComponents
             ShowWhileVisible(MReadManager.Instance);
             Loaded += OnLoaded;
             MReadManager.Instance.LaunchBookEvent += OnLaunchBook;
+            // At exit (MainView.OnApplicationExiting) the manager asks the open book to save and
+            // for the processes that hold its files; the answers go back through the manager.
+            MReadManager.Instance.SaveDataEvent += (sender, e) => _objBrowser.ForcefullySaveData();
+            MReadManager.Instance.CheckForProblematicProcessesEvent += (sender, e) => MReadManager.Instance.SendGetProblematicProcessesList(new ProblematicProcessesEventArgs { ProblematicProcessNames = _objBrowser.FindProblematicProcesses() });
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

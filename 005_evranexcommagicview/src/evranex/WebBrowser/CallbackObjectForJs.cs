@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using CefSharp.WinForms;
 using EvdaVo.Wasp3D.Designer;
 using evranex.com.magic.events;
+using evranex.com.magic.WindowFormAndBrowser;
 
 namespace evranex.WebBrowser
 {
@@ -46,6 +47,9 @@ namespace evranex.WebBrowser
 
         public void backToLibrary()
         {
+            // The reader's page closes its book first: the recordings' upload, the final
+            // annotation push and the page blanking follow in MReadBrowser.CloseBrowser.
+            (_objHost as MReadBrowser)?.CloseBrowser();
             BackToLibrary?.Invoke(null, EventArgs.Empty);
         }
 

@@ -313,6 +313,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
     
     protected void SendDataSavedForceFullyEvent()
     {
+      MReadManager.Instance.SendDataForcefullySavedEvent(new DataSavedForceFullyEventArgs { DataSavingWasRequired = _bExitAfterSaving });
     }
     
     protected void ClearProcessList()
