@@ -1660,6 +1660,8 @@ namespace evranex.com.magic.vm
                             sb.Append(CommonUtil.ConcatenateString(".", "pdf"));
                             if (File.Exists(sb.ToString()))
                             {
+                                // The downloaded PDF is decrypted to a file, as for video.
+                                string fileUrl = SecurityVM.Instance.CreateDecryptedFile(sb.ToString(), product.Key, product.IsRedownloaded);
                                 product.IsRedownloaded = false;
                                 product.IsArchived = false;
 
@@ -1670,12 +1672,11 @@ namespace evranex.com.magic.vm
                                 if (ComponentVisibilityManager.Instance.PdfTronViewVisibility)
                                 {
                                     CustomDataEventArgs args = new CustomDataEventArgs();
-                                    args.Data = sb.ToString();
+                                    args.Data = fileUrl;
                                     NavigateToDOCEvent?.Invoke(product, args);
                                 }
                                 else
                                 {
-                                    string fileUrl = sb.ToString();
                                     HideHeaderButtons();
                                     InternalBrowserManager.Instance.NavigateToURL(fileUrl);
                                 }
@@ -2032,7 +2033,7 @@ namespace evranex.com.magic.vm
                                 {
                                     isLaunched = true;
                                     CustomDataEventArgs args = new CustomDataEventArgs();
-                                    args.Data = files[0];
+                                    args.Data = SecurityVM.Instance.CreateDecryptedFile(files[0], product.Key, product.IsRedownloaded);
                                     NavigateToDOCEvent?.Invoke(product, args);
                                     DocumentManager.Instance.SendTinCan(product.ID, product.Name);
                                 }
@@ -2137,6 +2138,13 @@ namespace evranex.com.magic.vm
                         }
                         break;
                     }
+                case ProductType.Help:
+                    {
+                        // The help book is the page shipped in the help folder.
+                        isLaunched = true;
+                        InternalBrowserManager.Instance.NavigateToURL(Config.HelpReaderPath);
+                        break;
+                    }
                 case ProductType.INVALID:
                     {
                         SendProductLaunchingEvent(false);
@@ -2160,7 +2168,7 @@ namespace evranex.com.magic.vm
                             var userGUID = LoginVM.Instance.UserInfo.GUID;
                             var assessmentId = product.ProductServerPath;
                             isLaunched = true;
-                            ServiceManager.Instance.GetAssessmentV2Feedback(LoginVM.Instance.JWTToken, assessmentId, userGUID);
+                            AssessmentManager.Instance.GetAssessmentV2Feedback(LoginVM.Instance.JWTToken, assessmentId, userGUID);
                         }
                         else if(!string.IsNullOrEmpty(product.ProductServerPath))
                         {
@@ -2764,8 +2772,9 @@ namespace evranex.com.magic.vm
 
         private void OnProductsAdded(object sender, EventArgs e)
         {
-            // Recounts visible products and refreshes the student tab and the offline grid
-            // whenever products are added.
+            // The help tile joins the library (once: AddProduct keeps one product an ID), then
+            // visible products are recounted and the student tab and the offline grid refreshed.
+            MainViewModel.Instance.LoadHelpBook();
             TotalVisibleProductsOnShelf();
             ShowHideStudentResourcesTab();
             ShowHideOfflineContentGrid();
