@@ -1553,6 +1553,14 @@ namespace evranex.com.magic.view
         {
             DisplayCopyrightPopUp();
         }
+
+        private void CopyrightGrid_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return || e.Key == Key.Space)
+            {
+                DisplayCopyrightPopUp();
+            }
+        }
         private void DisplayCopyrightPopUp()
         {
             if (Network.IsAvailable)
@@ -1809,10 +1817,13 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// The event is raised with a null sender.
+        /// The event is raised with a null sender. Wired to the name's MouseLeftButtonDown and
+        /// handled there, so the menu's ToggleButton around it neither captures the mouse nor
+        /// opens the menu.
         /// </summary>
         private void OnProfileMouseUp(object sender, MouseButtonEventArgs e)
         {
+            e.Handled = true;
             DisplayProfileView?.Invoke(null, EventArgs.Empty);
         }
 
