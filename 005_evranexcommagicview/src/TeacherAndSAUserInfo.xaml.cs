@@ -123,6 +123,8 @@ namespace evranex.com.magic.view
             CopyrightGrid.ToolTip = CommonUtil.GetActualText("TITLE_ACTIVITY_COPYRIGHT");
             copyrightTxtBlock.Text = CommonUtil.GetActualText("TITLE_ACTIVITY_COPYRIGHT");
             AboutUsBox.Text = CommonUtil.GetActualText("NAVIGATION_MENU_ABOUT_US_TEXT");
+            ServerDetailsTxt.Text = CommonUtil.GetActualText("SERVER_DETAILS_TEXT");
+            ServerDetails.ToolTip = ServerDetailsTxt.Text;
 
         }
         #endregion Constructor
