@@ -22,6 +22,7 @@ namespace evranex.com.magic.view
         private void BtnNotifications_Click(object sender, RoutedEventArgs e)
         {
             CloseOpenedPopUps?.Invoke(null, EventArgs.Empty);
+            NotificationItemsVM.Instance.NotificationPopUpVisibility = true;
             NotificationItemsVM.Instance.NotificationPopUpIsOpen = true;
         }
     }
