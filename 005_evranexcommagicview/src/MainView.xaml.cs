@@ -581,8 +581,8 @@ namespace evranex.com.magic.view
 
             if (File.Exists(Config.PersistentLogIn) && Network.IsAvailable && LoginVM.Instance.AllowLogin)
             {
-                // The getter is the whole action; its value is discarded.
-                _ = SyncVM.Instance.SyncFlag;
+                // Syncs when the last one is over 24 hours old (timer-based sync).
+                SyncVM.Instance.CheckLastSync();
             }
         }
 
