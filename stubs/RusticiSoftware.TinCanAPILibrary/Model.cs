@@ -1,6 +1,6 @@
 // Stand-in for the model classes of the TinCan (xAPI) library RusticiSoftware.TinCanAPILibrary (not
-// served by any registry here): a learning-activity statement (actor, verb, object, context) held as
-// plain objects; TinCanJsonConverter writes it as xAPI JSON with these property names.
+// served by any registry here): a learning-activity statement (id, actor, verb, object, context) held
+// as plain objects; TinCanJsonConverter writes it as xAPI JSON with these property names.
 using System;
 using System.Collections.Generic;
 
@@ -10,12 +10,17 @@ namespace RusticiSoftware.TinCanAPILibrary.Model
     {
         public Statement(Actor actor, StatementVerb verb, Activity activity, Context context)
         {
+            Id = Guid.NewGuid();
             Actor = actor;
             Verb = verb;
             Object = activity;
             Context = context;
         }
 
+        /// <summary>
+        /// The statement's UUID, new for each statement, as xAPI identifies a statement.
+        /// </summary>
+        public Guid Id { get; set; }
         public Actor Actor { get; set; }
         public StatementVerb Verb { get; set; }
         public Activity Object { get; set; }
