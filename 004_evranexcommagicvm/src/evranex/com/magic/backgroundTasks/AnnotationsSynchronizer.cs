@@ -38,5 +38,15 @@ namespace evranex.com.magic.backgroundTasks
                 }));
             }            
         }
+
+        /// <summary>
+        /// The run has ended: the handler gets a string, as AnalyticsSynchronizer's does, and
+        /// AnnotationsManager.OnCallBack starts its timer again on it.
+        /// </summary>
+        protected override void OnExecutionComplete()
+        {
+            if (_onCompleteHandler != null)
+                _onCompleteHandler.DynamicInvoke("SyncComplete");
+        }
     }
 }
