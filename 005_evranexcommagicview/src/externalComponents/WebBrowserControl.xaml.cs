@@ -7,9 +7,11 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Forms.Integration;
 using System.Windows.Input;
 using evranex.com.CefSharpHelper;
+using evranex.com.magic.converter;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.events;
@@ -45,6 +47,8 @@ namespace evranex.com.magic.view.externalComponents
         public WebBrowserControl()
         {
             InitializeComponent();
+            // The browser's host is drawn over all WPF content in its area, so it is shown only while a page is.
+            SetBinding(VisibilityProperty, new Binding("BrowserVisibility") { Source = ComponentVisibilityManager.Instance, Converter = new BoolToVisibilityConverter() });
             //Subscribe to the logout event to delete specific cookies
             LoginVM.Instance.OnLogout += OnLogout;
 
