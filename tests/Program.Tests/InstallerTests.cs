@@ -20,6 +20,8 @@ namespace Program.Tests
             Installer.InstallMissingFiles(strShipped, strData, strDb);
             Assert.Equal(File.ReadAllText(Path.Combine(strShipped, "TenantInfo.json")), File.ReadAllText(Path.Combine(strData, "TenantInfo.json")));
             Assert.True(File.Exists(Path.Combine(strData, "managers", "TinCan_Wrapper", "TinCanindex.html")));
+            // The reader engine's stand-in, where Reader.Update unzips it from on a first start.
+            Assert.True(Ionic.Zip.ZipFile.CheckZip(Path.Combine(strData, "downloadedData", "reader.zip")));
             using (SQLiteConnection objConnection = new SQLiteConnection("Data Source=" + strDb))
             {
                 objConnection.Open();
