@@ -375,7 +375,7 @@ namespace evranex.com.magic.vm
             if(!string.IsNullOrEmpty(CompanyName))
             {
                 // CompanyName is encoded for the same reason as the user name in OnCampionLogin.
-                string CompanyURL = "http://config.distribution.example/services/configuration/getDeviceConfigInfo.json?deviceType=desktop&companyName=" + HttpUtility.UrlEncode(CompanyName);
+                string CompanyURL = Config.CompanyConfigURL + "services/configuration/getDeviceConfigInfo.json?deviceType=desktop&companyName=" + HttpUtility.UrlEncode(CompanyName);
 
                 if (Network.IsAvailable)
                 {

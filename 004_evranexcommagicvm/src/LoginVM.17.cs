@@ -46,6 +46,8 @@ namespace evranex.com.magic.vm
 
                 // Set only after the file is written, so a failed write leaves login disabled.
                 this.AllowLogin = true;
+                // The tenant's configuration (server address, reader update) is fetched as at a start with TenantInfo.json.
+                _objServiceManager.GetTenantDomainConfigInfo("");
                 
             }
 

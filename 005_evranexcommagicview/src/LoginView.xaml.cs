@@ -25,6 +25,7 @@ namespace evranex.com.magic.view
             BtnGoogle.Content = CommonUtil.GetActualText("BUTTON_LOGIN_GOOGLE_CLASSROOM");
             BtnClassLink.Content = CommonUtil.GetActualText("LOGIN_SCREEN_LOGIN_WITH_CLASSLINK_TEXT");
             BtnCompanyNext.Content = CommonUtil.GetActualText("USER_LOGIN_SCREEN_NEXT_TEXT");
+            TxtCompanyError.Text = CommonUtil.GetActualText("ALERT_INVALID_COMPANY_NAME_MSG");
             TxtForgotPasswordHeader.Text = CommonUtil.GetActualText("RESETPASSWORD_HEADER_TEXT");
             BtnForgotPasswordSubmit.Content = CommonUtil.GetActualText("USER_LOGIN_SCREEN_NEXT_TEXT");
         }

@@ -135,6 +135,8 @@ namespace evranex.com.magic.config
         public static string TermsOfUseUrl { get; private set; }
         public static string CopyrightUrl { get; private set; }
         public static string PrivacyPolicyUrl { get; private set; }
+        // The host the company screen asks for a company's configuration; TenantUISettings.json's companyConfig.Link replaces it.
+        public static string CompanyConfigURL { get; private set; } = "http://config.distribution.example/";
         public static bool IsUwpApp { get { return _isUwpApp; } }
         public static string KeaTenantName { get { return _strKeaTenantName; } }
         public static string KeaTenantID { get { return _strKeaTenantID; } }
