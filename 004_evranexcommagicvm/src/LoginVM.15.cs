@@ -279,13 +279,13 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// Anonymous use runs with the PAID_USER type. AllowLogin stays false because the sign-in
+        /// Anonymous use runs with the ANONYMOUS type. AllowLogin stays false because the sign-in
         /// screen is closed rather than used.
         /// </summary>
         private void SkipLoginProcess()
         {
             AllowLogin = false;
-            UserInfo.Type = UserType.PAID_USER;
+            UserInfo.Type = UserType.ANONYMOUS;
             HideLoginScreen();
             // Replacing BaseUserManager with AnonymousUserVM happens after the screen is hidden
             // and before product events are wired for the session.

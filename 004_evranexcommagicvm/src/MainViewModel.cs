@@ -59,6 +59,8 @@ namespace evranex.com.magic.vm
             {
                 throw new InvalidOperationException("MainViewModel can only be instantiated once");
             }
+            // Init reaches Instance (read-only mode's sign-in skip), which must find this one.
+            _objInstance = this;
             Init();
         }
         #endregion
