@@ -92,7 +92,7 @@ namespace Program.Tests
             Assert.Equal("t2", Config.Tenant);
             // customerName is missing: it and everything after it keep their values.
             Assert.Equal("LANLARIA Press", Config.CustomerName);
-            Assert.Equal("", Config.AboutUsUrl);
+            Assert.Equal("http://127.0.0.1:5080/static/about-us.html", Config.AboutUsUrl);
         }
     }
 }

@@ -41,6 +41,7 @@ namespace evranex.com.magic.config
                             ClassLinkLogInURL = dynData.classLinkLogIn.Link.Value;
                             _bGG4LLogInVisibility = dynData.gg4lLogIn.Visibility.Value;
                             GG4LLogInURL = dynData.gg4lLogIn.Link.Value;
+                            _bShowTermsOfUse = dynData.termsOfUse.Visibility.Value;
                             CompanyConfigURL = dynData.companyConfig.Link.Value;
                         }
                     }
