@@ -2696,7 +2696,7 @@ namespace evranex.com.magic.vm
                     sb.Append(code.Split('-')[0]);
                 }
 
-                InternalBrowserManager.Instance.NavigateToURL(Config.PlatformLoginURL.Replace("[TENANT]", Config.Tenant), sb.ToString());
+                InternalBrowserManager.Instance.NavigateToURL(Config.PlatformLoginURL.Replace("[TOKEN]", LoginVM.Instance.Token), sb.ToString());
             }
             catch (Exception ex)
             {

@@ -183,7 +183,7 @@ namespace evranex.com.magic.config
         private static string _strReaderURL = "services/reader/getReader.json";
         private static string _strNotificationsReadUpdateURL = "services/notification/updateReadStatus.json";
         private static string _strreadAllUnreadNotifications = "services/notification/readAllNotifications.json?token=[TOKEN]&userName=[userName]";
-        private static string _strPlatformLoginURL = "services/platform/login.htm?token=[TOKEN]&tenant=[TENANT]";
+        private static string _strPlatformLoginURL = "services/platform/login.htm?token=[TOKEN]";
         private static string _strAssignmentsURL = "services/assignment/getAssignments.json";
         private static string _strUploadAssignmentsURL = "services/assignment/uploadAssignment.json";
         private static string _strAssessmentV2CountServiceURL = "services/assessment/v2/getPendingCount.json?jwtToken=[JWTTOKEN]";
