@@ -26,6 +26,15 @@ namespace evranex.com.magic.view
             BtnClassLink.Content = CommonUtil.GetActualText("LOGIN_SCREEN_LOGIN_WITH_CLASSLINK_TEXT");
             BtnCompanyNext.Content = CommonUtil.GetActualText("USER_LOGIN_SCREEN_NEXT_TEXT");
             TxtCompanyError.Text = CommonUtil.GetActualText("ALERT_INVALID_COMPANY_NAME_MSG");
+            TxtGarletixError.Text = CommonUtil.GetActualText("ALERT_USER_DOES_NOT_EXIST_CAMPION_MSG");
+            // LoginVM announces only a cleared password (an error such as 3004, sign-out): the box is emptied too.
+            LoginVM.Instance.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Password")
+                {
+                    Dispatcher.Invoke(() => { if (PwdPassword.Password.Length > 0) PwdPassword.Clear(); });
+                }
+            };
             TxtForgotPasswordHeader.Text = CommonUtil.GetActualText("RESETPASSWORD_HEADER_TEXT");
             BtnForgotPasswordSubmit.Content = CommonUtil.GetActualText("USER_LOGIN_SCREEN_NEXT_TEXT");
         }
@@ -33,6 +42,15 @@ namespace evranex.com.magic.view
         private void PwdPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
             LoginVM.Instance.Password = PwdPassword.Password;
+        }
+
+        /// <summary>
+        /// The company box hands its text on when it loses focus (LoginVM trims it, so on every key
+        /// no space could be typed); Enter on the default button leaves the focus in the box.
+        /// </summary>
+        private void BtnCompanyNext_Click(object sender, RoutedEventArgs e)
+        {
+            TxtCompanyName.GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
     }
 }
