@@ -83,7 +83,9 @@ namespace evranex.com.magic.vm
             {
                 // Only one server request runs at a time; calls made while it is in flight do
                 // nothing, and calls after it finished just raise the completion event again.
-                if (!_bKeySynched && !_bKeySynching)
+                // Calls before the tenant configuration has given the server's address (the
+                // start's) do nothing either: the key is asked for at sign-in.
+                if (!_bKeySynched && !_bKeySynching && !string.IsNullOrEmpty(Config.ServerURL))
                 {
                     // Get the master key from server
                     _bKeySynched = false;
