@@ -128,10 +128,11 @@ namespace evranex.com.magic.vm.externalComponents
         {            
                 if (e.Type != Type && Visible)
                 {
-                    // NavigateToURL sets Visible to true, so it must come before Visible is
-                    // cleared. Reversing the two would leave the browser marked visible.
+                    // NavigateToURL sets Visible and BrowserVisibility to true, so it must come
+                    // before they are cleared. Reversing them would leave the browser shown.
                     NavigateToURL(ABOUT_BLANK);
                     Visible = false;
+                    ComponentVisibilityManager.Instance.BrowserVisibility = false;
                 }
         }
 
