@@ -279,13 +279,13 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// Anonymous use runs with the PAID_USER type. AllowLogin stays false because the sign-in
+        /// Anonymous use runs with the ANONYMOUS type. AllowLogin stays false because the sign-in
         /// screen is closed rather than used.
         /// </summary>
         private void SkipLoginProcess()
         {
             AllowLogin = false;
-            UserInfo.Type = UserType.PAID_USER;
+            UserInfo.Type = UserType.ANONYMOUS;
             HideLoginScreen();
             // Replacing BaseUserManager with AnonymousUserVM happens after the screen is hidden
             // and before product events are wired for the session.
@@ -375,7 +375,7 @@ namespace evranex.com.magic.vm
             if(!string.IsNullOrEmpty(CompanyName))
             {
                 // CompanyName is encoded for the same reason as the user name in OnCampionLogin.
-                string CompanyURL = "http://config.distribution.example/services/configuration/getDeviceConfigInfo.json?deviceType=desktop&companyName=" + HttpUtility.UrlEncode(CompanyName);
+                string CompanyURL = Config.CompanyConfigURL + "services/configuration/getDeviceConfigInfo.json?deviceType=desktop&companyName=" + HttpUtility.UrlEncode(CompanyName);
 
                 if (Network.IsAvailable)
                 {
