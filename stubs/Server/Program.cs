@@ -5,6 +5,8 @@
 using Microsoft.Extensions.FileProviders;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
 
 WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
@@ -58,7 +60,23 @@ string DecryptOrNull(JToken cipher, JToken iv)
     }
 }
 object KeaTokens(JObject u) => new { accessToken = store.Issue(u, "kea-"), refreshToken = store.Issue(u, "ref-") };
-object Hotspots() => new { teacherHotspotVisibility = false, hotspotUserList = new string[0] };
+// Teacher hotspots show for a user who has a list of users whose hotspots they see.
+object Hotspots(JObject u) => new { teacherHotspotVisibility = u["hotspotUsers"] != null, hotspotUserList = u["hotspotUsers"] ?? new JArray() };
+// The user's assignments or assessments (assignments.json); an assessment's status is the one the
+// user's saved order gave it, else its own (none: not started).
+IEnumerable<JToken> Assignments(JObject u, string strType) => store.Data("assignments.json", "").Where(a => (string)a["userName"] == (string)u["userName"] && (string)a["type"] == strType);
+string AssessmentStatus(JObject u, JToken a) => store.State(u).AssessmentOrders.GetValueOrDefault((string)a["assignmentId"]) ?? (string)a["status"];
+int PendingAssignments(JObject u) => Assignments(u, "assignment").Count(a => (string)a["homeworkStatus"] is "assigned" or "draft");
+int PendingAssessments(JObject u) => Assignments(u, "assessment").Count(a => AssessmentStatus(u, a) is null or "NEW" or "IN_PROGRESS");
+IResult AssignmentFeedback(JObject u, string strId) => Assignments(u, "assignment").FirstOrDefault(a => (string)a["assignmentId"] == strId) is JToken a
+    ? Json(new { code = "200", assignmentDetailVOList = new[] { a } })
+    : Json(new { code = "404", diagMessage = "No such assignment" });
+JToken Product(HttpContext c, JObject u) => store.Products(u, Host(c), new[] { Q(c, "productId") }).FirstOrDefault();
+IEnumerable<JToken> ProductAnnotations(JObject u, string strId) => store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == strId);
+// A plain page saying at its top what it stands in for; the values are HTML-encoded.
+IResult Page(string strStandsFor, string strTitle, params string[] lines) => Results.Content("<!-- Stand-in page of the publisher's server: " + strStandsFor + ". -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>"
+    + WebUtility.HtmlEncode(strTitle) + "</title></head>\n<body><p>Stands in for " + strStandsFor + ".</p><h1>" + WebUtility.HtmlEncode(strTitle) + "</h1>"
+    + string.Concat(lines.Select(l => "<p>" + WebUtility.HtmlEncode(l) + "</p>")) + "</body></html>\n", "text/html");
 // #27: the user's recordings of a product, of one resource type (1 own, 2 teacher submission).
 IResult Audio(JObject u, HttpContext c, string strType) => Json(new
 {
@@ -118,12 +136,12 @@ app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
             otherSystemUserId = user["otherSystemUserId"], otherSystemUserRole = user["otherSystemUserRole"], type = user["type"],
             userName = user["userName"], id = user["id"], userAttribute = new { deviceViewName = user["deviceViewName"] }
         },
-        hotspotDetails = Hotspots()
+        hotspotDetails = Hotspots(user)
     });
 });
 // #6: anything but 200 makes the reader sign in again.
 app.MapGet("/services/user/validateToken.json", (HttpContext c) => store.User(Q(c, "token")) is JObject user
-    ? Json(new { code = 200, keaTokenVO = KeaTokens(user), hotspotDetails = Hotspots() })
+    ? Json(new { code = 200, keaTokenVO = KeaTokens(user), hotspotDetails = Hotspots(user) })
     : Json(new { code = 10000, diagMessage = "Session expired" }));
 // #7, #8: JWT for the user named in the body; an empty data means "not valid".
 app.MapPost("/api/jwt/token", async (HttpContext c) =>
@@ -135,8 +153,8 @@ app.MapPost("/api/jwt/token", async (HttpContext c) =>
         : Json(new { code = 401, diagMessage = "Unknown user" });
 });
 app.MapGet("/api/jwt/validate", (HttpContext c) => Json(new { code = 200, data = store.User(Q(c, "token")) is JObject user ? (object)new { userName = user["userName"] } : "" }));
-// #9: no localization file is offered; the reader keeps its own strings.
-app.MapGet("/api/localization", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, data = new[] { new { localizationVersion = 0, resourcePath = "" } } })));
+// #9: the tenant's localization file (English and Spanish), served at /static/.
+app.MapGet("/api/localization", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, data = new[] { Tenant(c)["localization"] } })));
 // #10
 app.MapGet("/services/user/forgotPassword.json", (HttpContext c) => Json(new { userAccSrvRes = new { code = store.FindUser(Q(c, "userName")) != null ? 200 : 705 } }));
 // #11
@@ -300,11 +318,33 @@ app.MapPost("/services/reader/getReader.json", () => Json(new { downloadServiceR
 // #31, #32: reader and school config.
 app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
 app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));
-// #33: LRS details (none to give but the code).
-app.MapGet("/api/admin/scrom/getLRSDetails.json", (HttpContext c) => Auth(Q(c, "userToken"), u => Json(new { code = 200 })));
-app.MapGet("/api/course/lrsDetails", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200 })));
-// #34: no nuclei modules.
-app.MapGet("/nuclei/info.json", () => Json(new { version = "1", module = new object[0] }));
+// #33: LRS details: this server's statements resource, with the user's name and a key of theirs.
+IResult Lrs(HttpContext c, JObject u) => Json(new { code = 200, endpoint = "http://" + Host(c) + "/lrs/", username = u["userName"], password = store.Issue(u, "lrs-") });
+app.MapGet("/api/admin/scrom/getLRSDetails.json", (HttpContext c) => Auth(Q(c, "userToken"), u => Lrs(c, u)));
+app.MapGet("/api/course/lrsDetails", (HttpContext c) => Auth(Header(c, "Authorization"), u => Lrs(c, u)));
+// xAPI statements (one or a list) under Basic user name and key; they join the user's statements.
+app.MapPost("/lrs/statements", async (HttpContext c) =>
+{
+    JToken b = await Body(c);
+    string[] basic = Encoding.UTF8.GetString(Convert.FromBase64String((Header(c, "Authorization") ?? "").Replace("Basic ", ""))).Split(':', 2);
+    return Auth(basic.Length == 2 ? basic[1] : null, u =>
+    {
+        JArray statements = b as JArray ?? new JArray(b);
+        foreach (JToken statement in statements)
+        {
+            statement["id"] ??= Guid.NewGuid().ToString();
+            store.State(u).Statements.Add(statement);
+        }
+        return Json(statements.Select(st => st["id"]));
+    });
+});
+// #34: the nuclei modules held in data/nuclei, each a plain zip.
+app.MapGet("/nuclei/info.json", () => Json(new
+{
+    version = "1",
+    module = store.Modules.Keys.Select(n => new { name = n, version = store.Data(Path.Combine("nuclei", n, "version.json"), "")["version"], path = "/nuclei/" + n + ".zip", structure = n })
+}));
+app.MapGet("/nuclei/{name}.zip", (string name) => store.Modules.ContainsKey(name) ? Results.File(store.Modules[name], "application/zip", name + ".zip") : Results.NotFound());
 // #35: no PDFTron web viewer here.
 app.MapGet("/services/pdftron/getProductWebDetails.json", (HttpContext c) => Auth(Header(c, "token"), u => Json(new { productWebDetailServiceResponse = new { code = "404", diagMessage = "No web viewer" } })));
 // #36: the course (JWT in Authorization, token in the query).
@@ -317,7 +357,8 @@ app.MapGet("/api/course/{courseId}", (HttpContext c, string courseId) => Auth(He
 // #37: notifications and read marks.
 app.MapGet("/services/notification/getNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
-    JToken notifications = store.Data("notifications.json", Host(c));
+    // A notification with a userName goes to that user only.
+    JArray notifications = new JArray(store.Data("notifications.json", Host(c)).Where(n => n["userName"] == null || (string)n["userName"] == (string)u["userName"]));
     foreach (JToken n in notifications)
     {
         n["isread"] = store.State(u).ReadNotifications.Contains((string)n["notificationId"]);
@@ -345,14 +386,35 @@ app.MapPost("/services/notification/readAllNotifications.json", (HttpContext c) 
     store.State(u).ReadNotifications.UnionWith(store.Data("notifications.json", "").Select(n => (string)n["notificationId"]));
     return Json(new { code = 200 });
 }));
-// #38, #39: no assignments or assessments here.
-app.MapGet("/services/assignment/getPendingCount.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, pendingAssessmentCount = 0, pendingAssignmentCount = 0 })));
-app.MapGet("/api/assignment/pendingCount", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, pendingCount = 0 })));
-app.MapPost("/services/assessment/v2/getPendingCount.json", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Json(new { code = 200, pendingAssessmentCount = 0 })));
-app.MapGet("/api/assignment/feedback", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, assignmentDetailVOList = new object[0] })));
-app.MapGet("/services/assignment/getFeedback.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, assignmentDetailVOList = new object[0] })));
-app.MapPost("/services/assessment/v2/getFeedback.json", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Json(new { code = "404", errorCode = "1", diagMessage = "No such assessment" })));
-app.MapPost("/services/assessment/saveAssessmentOrder.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = "200", status = "IN_PROGRESS", assessmentSummaryPageV2 = false })));
+// #38, #39: the user's pending assignments (assigned or draft) and assessments (not submitted or
+// graded), feedback of an assignment, and an assessment's status; one not started answers
+// errorCode 2, and saving its order starts it.
+app.MapGet("/services/assignment/getPendingCount.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, pendingAssessmentCount = PendingAssessments(u), pendingAssignmentCount = PendingAssignments(u) })));
+app.MapGet("/api/assignment/pendingCount", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, pendingCount = PendingAssignments(u) })));
+app.MapPost("/services/assessment/v2/getPendingCount.json", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Json(new { code = 200, pendingAssessmentCount = PendingAssessments(u) })));
+app.MapGet("/api/assignment/feedback", (HttpContext c) => Auth(Header(c, "Authorization"), u => AssignmentFeedback(u, Q(c, "assignmentId"))));
+app.MapGet("/services/assignment/getFeedback.json", (HttpContext c) => Auth(Q(c, "token"), u => AssignmentFeedback(u, Q(c, "assignmentId"))));
+app.MapPost("/services/assessment/v2/getFeedback.json", async (HttpContext c) =>
+{
+    string strId = (string)(await Body(c))["object"]?["assignmentId"];
+    return Auth(Q(c, "jwtToken"), u => Assignments(u, "assessment").FirstOrDefault(a => (string)a["assignmentId"] == strId) is not JToken a
+        ? Json(new { code = "404", errorCode = "1", diagMessage = "No such assessment" })
+        : AssessmentStatus(u, a) is string strStatus ? Json(new { code = "200", status = strStatus, title = a["title"], assessmentSummaryPageV2 = false })
+        : Json(new { code = "404", errorCode = "2", diagMessage = "Assessment not started" }));
+});
+app.MapPost("/services/assessment/saveAssessmentOrder.json", async (HttpContext c) =>
+{
+    JToken o = (await Body(c))["object"];
+    return Auth(Q(c, "token"), u =>
+    {
+        if (!Assignments(u, "assessment").Any(a => (string)a["assignmentId"] == (string)o?["assignmentId"]))
+        {
+            return Json(new { code = "404", diagMessage = "No such assessment" });
+        }
+        store.State(u).AssessmentOrders[(string)o["assignmentId"]] = (string)o["status"];
+        return Json(new { code = "200", status = (string)o["status"], assessmentSummaryPageV2 = false });
+    });
+});
 // #40: the privacy choice.
 app.MapGet("/services/user/getUserPrivacy.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
@@ -470,7 +532,9 @@ app.MapMethods("/api/pdftron/userConfig", new[] { "GET", "POST" }, async (HttpCo
         return Json(new { code = 200, data = new { userConfigurations = new { configurationObject = store.State(u).PdfUserConfig } } });
     });
 });
-app.MapGet("/services/pdftron/getFeatures.json", () => Json(new { code = 200, enabledElements = new string[0] }));
+app.MapGet("/services/pdftron/getFeatures.json", (HttpContext c) => Q(c, "tenantId") == (string)Tenant(c)["keaTenantConfig"]["tenantId"]
+    ? Json(new { code = 200, enabledElements = Tenant(c)["pdftronFeatures"] })
+    : Json(new { code = 404, diagMessage = "Unknown tenant" }));
 // #44: reader annotations, kept by transactionId.
 app.MapPost("/services/annotation/syncAnnotations.json", async (HttpContext c) =>
 {
@@ -488,25 +552,40 @@ app.MapGet("/services/annotation/getAnnotations.json", (HttpContext c) => Auth(Q
 {
     annotations = new { code = 200, @object = store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == Q(c, "contentId")) }
 })));
-// #45: analytics statements are kept; read status and counts are empty; heartbeat tells whether the token stands.
+// #45: analytics statements are kept (one whose id is already held is a duplicate); the read
+// status of a product is the pages of its totalPages that the user's annotations are on and the
+// timeSpent of its statements; its details count the user's annotations by type; heartbeat tells
+// whether the token stands.
 app.MapPost("/services/analytics/saveStatements.json", async (HttpContext c) =>
 {
     JToken b = await Body(c);
     return Auth(Q(c, "token"), u =>
     {
+        if (b["id"] != null && store.State(u).Statements.Any(st => (string)st["id"] == (string)b["id"]))
+        {
+            return Json(new { @object = new { code = 1305, diagMessage = "Duplicate statement" } });
+        }
         store.State(u).Statements.Add(b);
         return Json(new { @object = new { code = 200, diagMessage = "Statement saved" } });
     });
 });
-app.MapGet("/services/analytics/getBookReadStatus.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+app.MapGet("/services/analytics/getBookReadStatus.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
-    status = new { code = 200 },
-    data = new { productInfo = new[] { new { totalpagesread = 0, totalpages = 0, percentcompletion = 0, timespentonpages = 0 } } }
-})));
+    string strId = Q(c, "productId");
+    int iTotal = (int?)Product(c, u)?["totalPages"] ?? 0;
+    int iRead = Math.Min(iTotal, ProductAnnotations(u, strId).Select(a => (string)a["object_id"]).Distinct().Count());
+    int iSeconds = store.State(u).Statements.Where(st => ((string)st["object"]?["id"] ?? "").EndsWith("/" + strId))
+        .Sum(st => (st["object"]["definition"]?["extensions"] as JObject)?.Properties().Where(p => p.Name.EndsWith("/timeSpent")).Sum(p => (int)p.Value) ?? 0);
+    return Json(new
+    {
+        status = new { code = 200 },
+        data = new { productInfo = new[] { new { totalpagesread = iRead, totalpages = iTotal, percentcompletion = iTotal == 0 ? 0 : iRead * 100m / iTotal, timespentonpages = iSeconds } } }
+    });
+}));
 app.MapGet("/services/analytics/getDetails.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
     status = new { code = 200 },
-    data = new[] { new { productInfo = new { bookmarkcount = 0, highlightcount = 0, reflowablebookmarkcount = 0, stickynotecount = 0, tabnotecount = 0 } } }
+    data = new[] { new { productInfo = ProductAnnotations(u, Q(c, "productId")).Where(a => a["type"] != null).GroupBy(a => (string)a["type"]).ToDictionary(g => g.Key + "count", g => g.Count()) } }
 })));
 app.MapGet("/services/user/checkHeartbeat.json", (HttpContext c) => Json(new { checkHeartbeat = new { sessionAlive = store.User(Q(c, "token")) != null } }));
 // #46: redeem code and join class refuse every code.
@@ -519,12 +598,13 @@ app.MapGet("/services/pss/validate.json", (HttpContext c) => Auth(Q(c, "token"),
 app.MapGet("/services/pss/getUser.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
     JToken saved = store.State(u).Pss.GetValueOrDefault(Q(c, "toolId"));
-    return Json(new
+    JToken tool = Tenant(c)["externalTools"].FirstOrDefault(t => (string)t["toolId"] == Q(c, "toolId"));
+    return tool == null ? Json(new { externalToolValueServiceRes = new { code = 404, diagMessage = "Unknown tool" } }) : Json(new
     {
         externalToolValueServiceRes = new
         {
             code = 200,
-            thirdPartyUserInfoVO = new { providerUserName = (string)saved?["providerUserName"] ?? "", providerUserPassword = (string)saved?["providerUserPassword"] ?? "", tenantId = u["tenantId"], toolName = "", toolType = "" }
+            thirdPartyUserInfoVO = new { providerUserName = (string)saved?["providerUserName"] ?? "", providerUserPassword = (string)saved?["providerUserPassword"] ?? "", tenantId = u["tenantId"], toolName = tool["toolName"], toolType = tool["toolType"] }
         }
     });
 }));
@@ -537,7 +617,32 @@ app.MapPost("/services/pss/saveUser.json", async (HttpContext c) =>
         return Json(new { externalToolValueServiceRes = new { code = 200 } });
     });
 });
-// #48
-app.MapGet("/services/mobyRead/getMobyRead.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { mobyRead = new { code = 200, mobyReadEnabled = false, mobyReadLaunchURL = "" } })));
+// #48: MobyRead as the tenant's module config has it, launched at the tenant's page.
+app.MapGet("/services/mobyRead/getMobyRead.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    mobyRead = new { code = 200, mobyReadEnabled = (bool)AppConfig()["configDeviceJson"]["AppSettings"]["APP_OBJECT"]["MobyReadVisibility"]["visibilty"], mobyReadLaunchURL = Tenant(c)["mobyReadLaunchURL"] }
+})));
+
+// Pages the reader opens: the platform's pages (the landing page asked for in the query or in the
+// posted data), sign-up, an LTI tool's launch, a partner tool's content and the assessment app.
+app.MapMethods("/services/platform/login.htm", new[] { "GET", "POST" }, async (HttpContext c) =>
+{
+    string strAsked = c.Request.QueryString.Value.TrimStart('?') + "&" + await new StreamReader(c.Request.Body).ReadToEndAsync();
+    string strLanding = Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(strAsked).GetValueOrDefault("landingPage").ToString();
+    return Auth(Q(c, "token"), u => Page("the publisher's web platform (portal, account, homework, assessment, admin and dashboard pages)", "Platform",
+        "Signed in as " + u["userName"] + " (" + u["type"] + ") of " + Q(c, "tenant") + ".", "Landing page: " + strLanding));
+});
+app.MapGet("/register.htm", () => Page("the publisher's sign-up page", "Register", "Accounts of LANLARIA Press are made by their schools."));
+app.MapGet("/services/lti/launchTool.htm", (HttpContext c) => Auth(Q(c, "token"), u => Product(c, u) is JToken p
+    ? Page("the LTI tool a product launches", (string)p["title"], "Launched for " + u["userName"] + ".") : Results.NotFound()));
+app.MapGet("/services/product/openExternalContent.htm", (HttpContext c) => Auth(Q(c, "token"), u =>
+{
+    JToken p = Product(c, u);
+    JToken tool = Tenant(c)["externalTools"].FirstOrDefault(t => (string)t["toolId"] == (string)p?["launchToolId"]);
+    return tool == null ? Results.NotFound() : Page("the partner tool a product opens", (string)tool["toolName"],
+        (string)p["title"] + " for " + u["userName"] + ".", "Partner account: " + ((string)store.State(u).Pss.GetValueOrDefault((string)tool["toolId"])?["providerUserName"] ?? "none saved"));
+}));
+app.MapGet("/assessment-app/", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Assignments(u, "assessment").FirstOrDefault(a => (string)a["assignmentId"] == Q(c, "assignmentId")) is JToken a
+    ? Page("the online assessment app", (string)a["title"], "Status: " + AssessmentStatus(u, a) + ".") : Results.NotFound()));
 
 app.Run();

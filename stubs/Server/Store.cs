@@ -1,10 +1,12 @@
 // Stands in for the publisher's REST server: its data (the files in data/, see data/README.md),
 // the tokens it issues and what clients post, kept in memory while it runs.
 using Newtonsoft.Json.Linq;
+using System.IO.Compression;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// What one user has posted: favourites, read marks, annotations, filters, choices, recordings.
+/// What one user has posted: favourites, read marks, annotations, filters, choices, recordings,
+/// statements and the assessments they started.
 /// </summary>
 class UserState
 {
@@ -14,6 +16,7 @@ class UserState
     public Dictionary<string, JObject> PdfAnnotations = new Dictionary<string, JObject>();
     public Dictionary<string, JToken> Pss = new Dictionary<string, JToken>();
     public List<JToken> Statements = new List<JToken>();
+    public Dictionary<string, string> AssessmentOrders = new Dictionary<string, string>();
     public JToken UserFilters = new JArray();
     public JToken PersistentFilters = new JArray();
     public string PdfUserConfig = "{\"layoutMode\":\"single\"}";
@@ -27,6 +30,7 @@ class Store
     public readonly List<JObject> Recordings = new List<JObject>();
     public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
     public readonly Dictionary<string, byte[]> Zips = new Dictionary<string, byte[]>();
+    public readonly Dictionary<string, byte[]> Modules = new Dictionary<string, byte[]>();
     private readonly Dictionary<string, JObject> _tokens = new Dictionary<string, JObject>();
     private readonly Dictionary<string, UserState> _states = new Dictionary<string, UserState>();
 
@@ -42,6 +46,13 @@ class Store
             {
                 Zips[strId] = Crypt.BuildZip(strFolder, strId, (string)item["contentAesKey"]);
             }
+        }
+        // Each nuclei module folder gets a plain zip, its version.json at the root.
+        foreach (string strModule in Directory.GetDirectories(Path.Combine(Dir, "nuclei")))
+        {
+            using MemoryStream zip = new MemoryStream();
+            ZipFile.CreateFromDirectory(strModule, zip);
+            Modules[Path.GetFileName(strModule)] = zip.ToArray();
         }
         foreach (JObject seed in Data("resources.json", "").Children<JObject>())
         {
