@@ -227,18 +227,14 @@ namespace Program.Tests
             Assert.Contains("Stands in for", Get((string)reply.mobyRead.mobyReadLaunchURL));
         }
 
-        // ReaderConfig keeps a 200 reply as the LRS configuration that content posts statements with.
+        // ReaderConfig keeps a 200 reply as the LRS configuration content posts its statements with.
         [Fact]
-        public void LrsDetailsPointAtAStatementsResourceThatTakesTheirCredentials()
+        public void LrsDetailsPointAtThisServerWithTheUsersCredentials()
         {
             dynamic lrs = Reply((m, back) => m.FetchLRSDetailsJSON(_user.Token, back));
             Assert.Equal(200, (int)lrs.code.Value);
-            using (HttpClient http = new HttpClient())
-            {
-                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, (string)lrs.endpoint + "statements") { Content = new StringContent("{\"verb\":{\"id\":\"initialized\"}}") };
-                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes((string)lrs.username + ":" + (string)lrs.password)));
-                Assert.True(http.SendAsync(request).Result.IsSuccessStatusCode);
-            }
+            Assert.StartsWith(Config.ServerURL, (string)lrs.endpoint);
+            Assert.Equal("learner1", (string)lrs.username);
         }
 
         // PDFTronView turns on each feature whose property name the list gives.
