@@ -73,6 +73,8 @@ IResult AssignmentFeedback(JObject u, string strId) => Assignments(u, "assignmen
     : Json(new { code = "404", diagMessage = "No such assignment" });
 JToken Product(HttpContext c, JObject u) => store.Products(u, Host(c), new[] { Q(c, "productId") }).FirstOrDefault();
 IEnumerable<JToken> ProductAnnotations(JObject u, string strId) => store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == strId);
+// #33: LRS details: this server's statements resource, with the user's name and a key of theirs.
+IResult Lrs(HttpContext c, JObject u) => Json(new { code = 200, endpoint = "http://" + Host(c) + "/lrs/", username = u["userName"], password = store.Issue(u, "lrs-") });
 // A plain page saying at its top what it stands in for; the values are HTML-encoded.
 IResult Page(string strStandsFor, string strTitle, params string[] lines) => Results.Content("<!-- Stand-in page of the publisher's server: " + strStandsFor + ". -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>"
     + WebUtility.HtmlEncode(strTitle) + "</title></head>\n<body><p>Stands in for " + strStandsFor + ".</p><h1>" + WebUtility.HtmlEncode(strTitle) + "</h1>"
@@ -318,8 +320,7 @@ app.MapPost("/services/reader/getReader.json", () => Json(new { downloadServiceR
 // #31, #32: reader and school config.
 app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
 app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));
-// #33: LRS details: this server's statements resource, with the user's name and a key of theirs.
-IResult Lrs(HttpContext c, JObject u) => Json(new { code = 200, endpoint = "http://" + Host(c) + "/lrs/", username = u["userName"], password = store.Issue(u, "lrs-") });
+// #33: LRS details for the library's and the course's content.
 app.MapGet("/api/admin/scrom/getLRSDetails.json", (HttpContext c) => Auth(Q(c, "userToken"), u => Lrs(c, u)));
 app.MapGet("/api/course/lrsDetails", (HttpContext c) => Auth(Header(c, "Authorization"), u => Lrs(c, u)));
 // xAPI statements (one or a list) under Basic user name and key; they join the user's statements.
