@@ -13,7 +13,8 @@ namespace evranex.com.magic.backgroundTasks
     /// Deletes the content (the product's folder and a zip not yet extracted) and the thumbnail
     /// of every product in the Products table whose SubExpiryDate is before the server date.
     /// Dates are "MM-dd-yyyy HH:mm:ss" text; with no server date yet nothing is deleted. The
-    /// products' rows stay; opening one still meets the expiry check.
+    /// products' rows stay, marked not downloaded as an archived product is; opening one still
+    /// meets the expiry check.
     /// </summary>
     public class DeleteExpiredProducts : BackgroundTask<DeleteExpiredProductsTaskVO>
     {
@@ -54,6 +55,7 @@ namespace evranex.com.magic.backgroundTasks
                         CommonUtil.DeleteAllFilesAndSubDirectoriesAtGivenDirectoryPath(new DirectoryInfo(_objData.ProductPath + strID));
                         File.Delete(_objData.ProductPath + strID + CommonUtil.ConcatenateString(".", "zip"));
                         File.Delete(_objData.ThumbnailPath + strID + CommonUtil.ConcatenateString(".", "png"));
+                        DatabaseManager.Instance.UpdateIsProductDownloaded(strID, "NO", -1, -1);
                     }
                 }
                 catch (Exception ex)
