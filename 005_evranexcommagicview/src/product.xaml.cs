@@ -71,7 +71,7 @@ namespace evranex.com.magic.view
         private void OnDonwloadClick()
         {
             ProductViewModel objProduct = (this.DataContext as ProductViewModel);
-            if (objProduct.Type == ProductType.BOOK)
+            if (objProduct.Type == ProductType.EBOOK)
             {
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("FEATURE_AVAILABILITY_TEXT"));
                 return;
@@ -157,13 +157,13 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// Order matters: course media always goes to its table of contents, even when extracted.
+        /// Order matters: a course always goes to its table of contents, even when extracted.
         /// Links launch without being extracted, and anything else not yet extracted shows book
         /// info.
         /// </summary>
         private void PerformAction(ProductViewModel objProduct)
         {
-            if (objProduct.Type == ProductType.COURSEMEDIA)
+            if (objProduct.Type == ProductType.COURSE)
             {
                 OnCourseClick();
             }
@@ -312,12 +312,12 @@ namespace evranex.com.magic.view
                     || objProduct.Type == ProductType.ASSESSMENT_TOOL
                     || objProduct.Type == ProductType.COMPONENT_MEDIA
                     || objProduct.LaunchToolType.ToLower().Equals("sso tile")
-                    || objProduct.Type == ProductType.COURSEMEDIA)
+                    || objProduct.Type == ProductType.COURSE)
                 {
                     fvrtGrid.Visibility = Visibility.Collapsed;
                 }
 
-                if (objProduct.Type == ProductType.COURSEMEDIA)
+                if (objProduct.Type == ProductType.COURSE)
                 {
                     // Assigning a local Visibility replaces the FavouriteVisibility binding set
                     // above on this button.
@@ -325,7 +325,7 @@ namespace evranex.com.magic.view
                 }
 
                 if (objProduct.Type == ProductType.LINK ||
-                    objProduct.Type == ProductType.COURSEMEDIA ||
+                    objProduct.Type == ProductType.COURSE ||
                     objProduct.Type == ProductType.RESOURCE ||
                     objProduct.Type == ProductType.ASSESSMENT_TOOL ||
                     objProduct.Type == ProductType.COMPONENT_MEDIA ||

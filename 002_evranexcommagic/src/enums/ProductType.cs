@@ -71,7 +71,6 @@ namespace evranex.com.magic.enums
         EPUB_G2 = 58,
         EPUB_TCM = 59,
         RECIPE = 60,
-        COURSEMEDIA = 61,
         RESOURCE = 62,
         ASSESSMENT_TOOL = 63,
         COMPONENT_MEDIA = 64,
@@ -99,6 +98,7 @@ namespace evranex.com.magic.enums
         ENRICHMENT_RESOURCE = 86,
         LEARNING_CATALYTICS = 87,
         KALTURA_VIDEO = 88,
-        ECHO360_VIDEO = 89
+        ECHO360_VIDEO = 89,
+        EBOOK = 90
     }
 }
