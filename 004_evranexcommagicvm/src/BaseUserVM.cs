@@ -323,17 +323,17 @@ namespace evranex.com.magic.vm
         /// </summary>
         private void FetchResouceType(DataRow objRow, Product objProduct)
         {
-            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.RESOURCEROOM.ToString()))
+            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.RESOURCEROOM;
+                objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.SMARTONLINE.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.SMARTONLINE;
+                objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.EXTERNALLINK.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.MY_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.EXTERNALLINK;
+                objProduct.ResourceType = ResourceType.MY_RESOURCE;
             }
         }
 

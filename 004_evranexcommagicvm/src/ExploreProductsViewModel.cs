@@ -339,9 +339,9 @@ namespace evranex.com.magic.vm
 
                 CollectionsViewModel.Instance.AddProductToAllProductsCollection(product.ID);
 
-                // Folders hold no package, so only other items go through the unzip and theme
+                // My resources hold no package, so only other items go through the unzip and theme
                 // checks.
-                if (product.ResourceType != ResourceType.FOLDER)
+                if (product.ResourceType != ResourceType.MY_RESOURCE)
                     UnzipProduct(product);
 
                 product.ProductSelectionForCollectionMovementChanged += new EventHandler(OnProductSelectionForCollectionMovementChanged);
@@ -399,7 +399,7 @@ namespace evranex.com.magic.vm
 
                     CollectionsViewModel.Instance.AddProductToAllProductsCollection(product.ID);
 
-                    if (product.ResourceType != ResourceType.FOLDER)
+                    if (product.ResourceType != ResourceType.MY_RESOURCE)
                         UnzipProduct(product);
 
                     product.ProductSelectionForCollectionMovementChanged += new EventHandler(OnProductSelectionForCollectionMovementChanged);
@@ -914,8 +914,8 @@ namespace evranex.com.magic.vm
         public void DownloadReaderThemes()
         {
             // Only downloaded items take part; external resources, web links, link resources, LTI
-            // tools and folders are left out.
-            foreach (ExploreProductViewModel objProduct in _lstAllProducts.FindAll(objTemp => (objTemp.IsDownloaded && !objTemp.Type.Equals(ProductType.EXT_RESOURCE) && !objTemp.Type.Equals(ProductType.WEB_LINK) && !objTemp.Type.Equals(ProductType.LINK) && !objTemp.Type.Equals(ProductType.LTI_TOOL) && !objTemp.ResourceType.Equals(ResourceType.FOLDER))))
+            // tools and my resources are left out.
+            foreach (ExploreProductViewModel objProduct in _lstAllProducts.FindAll(objTemp => (objTemp.IsDownloaded && !objTemp.Type.Equals(ProductType.EXT_RESOURCE) && !objTemp.Type.Equals(ProductType.WEB_LINK) && !objTemp.Type.Equals(ProductType.LINK) && !objTemp.Type.Equals(ProductType.LTI_TOOL) && !objTemp.ResourceType.Equals(ResourceType.MY_RESOURCE))))
             {
                 AddReaderThemesToList(objProduct);
             }
@@ -1587,16 +1587,16 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// Shows only the folder-type items whose Parent is parentID, collapses everything else,
-        /// then switches the toolbar to folder mode. Non-folder items are never shown by this
-        /// method. With no such children, the current visibility is left unchanged and a message is
+        /// Shows only the my-resource items whose Parent is parentID, collapses everything else,
+        /// then switches the toolbar to folder mode. Other items are never shown by this method.
+        /// With no such children, the current visibility is left unchanged and a message is
         /// shown.
         /// </summary>
         public void ShowChildProduct(string parentID)
         {
             if (_objAllProducts != null && _objAllProducts.Count > 0)
             {
-                List<ExploreProductViewModel> objChildProducts = _objAllProducts.ToList<ExploreProductViewModel>().FindAll(objProduct => (objProduct.ResourceType == ResourceType.FOLDER && objProduct.Parent == parentID));
+                List<ExploreProductViewModel> objChildProducts = _objAllProducts.ToList<ExploreProductViewModel>().FindAll(objProduct => (objProduct.ResourceType == ResourceType.MY_RESOURCE && objProduct.Parent == parentID));
                 if (objChildProducts != null && objChildProducts.Count > 0)
                 {
                     foreach (ExploreProductViewModel objProduct in _objAllProducts)
@@ -2502,13 +2502,13 @@ namespace evranex.com.magic.vm
             {
                 objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.STUDENTS_RESOURCE.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.STUDENTS_RESOURCE;
+                objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.FOLDER.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.MY_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.FOLDER;
+                objProduct.ResourceType = ResourceType.MY_RESOURCE;
             }
         }
 

@@ -354,7 +354,7 @@ namespace evranex.com.magic.vm
 
         private static void SetResourceOnSyncComplete()
         {
-            ResourceVM.Instance.SetResource(ResourceType.QD, true);
+            ResourceVM.Instance.SetResource(ResourceType.CLASS_RESOURCE, true);
         }
 
         /// <summary>

@@ -467,9 +467,9 @@ namespace evranex.com.magic.vm
                     // have all finished. Until then it stays blank.
                     if (BaseUserVM.SynchronizeComplete && ReaderUpdater.Instance.ReaderUpdateProcessCompleted && !SyncVM.Instance.SyncFlag && FiltersViewModel.Instance.FilterViewLoaded)
                     {
-                        if (ResourceVM.Instance.SelectedResource == ResourceType.Assigned)
+                        if (ResourceVM.Instance.SelectedResource == ResourceType.CLASS_RESOURCE)
                         {
-                            // In Assigned resources, an empty list with filters or a search active
+                            // In class resources, an empty list with filters or a search active
                             // means nothing matched. Without them, the text depends on whether the
                             // redeem box is offered.
                             if (FiltersViewModel.Instance.SelectedFilters > 0 || SearchFilterApplied)
@@ -631,8 +631,8 @@ namespace evranex.com.magic.vm
 
         private void SendCallToUnzip(ProductViewModel objProduct)
         {
-            // Class resources are never unzipped here.
-            if (objProduct.ResourceType != ResourceType.CLASS_RESOURCE)
+            // My resources are never unzipped here.
+            if (objProduct.ResourceType != ResourceType.MY_RESOURCE)
             {
                 UnzipProduct(objProduct);
             }
@@ -682,7 +682,7 @@ namespace evranex.com.magic.vm
                 CollectionsViewModel.Instance.AddProductToAllProductsCollection(objProduct.ID);
 
 
-                if (objProduct.ResourceType != ResourceType.CLASS_RESOURCE)
+                if (objProduct.ResourceType != ResourceType.MY_RESOURCE)
                 {
                     UnzipProduct(objProduct);
                 }
@@ -1146,13 +1146,13 @@ namespace evranex.com.magic.vm
                 //(Product Reader Theme Update changes)
                 delegate (ProductViewModel objTemp)
                 {
-                    // Link, web-link, external and LTI products and class resources have no reader
+                    // Link, web-link, external and LTI products and my resources have no reader
                     // theme, so they are never queued.
                     return (objTemp.IsDownloaded && !(objTemp.Type.Equals(ProductType.EXT_RESOURCE) ||
                                                     (objTemp.Type.Equals(ProductType.LINK)) ||
                                                     (objTemp.Type.Equals(ProductType.WEB_LINK)) ||
                                                     (objTemp.Type.Equals(ProductType.LTI_TOOL)) ||
-                                                    objTemp.ResourceType.Equals(ResourceType.CLASS_RESOURCE)));
+                                                    objTemp.ResourceType.Equals(ResourceType.MY_RESOURCE)));
                 }
             );
             AddToReaderThemeList(lstDownloadedProducts);
@@ -2264,11 +2264,11 @@ namespace evranex.com.magic.vm
         /// <param name="parentID">ID of the tapped folder</param>
         public void ShowChildProduct(string parentID)
         {
-            // Folder children are class resources whose Parent equals parentID. Only they stay
+            // Folder children are my resources whose Parent equals parentID. Only they stay
             // visible, and every other product is collapsed.
             if (_objAllProducts != null && _objAllProducts.Count > 0)
             {
-                List<ProductViewModel> _products = _objAllProducts.ToList<ProductViewModel>().FindAll(delegate (ProductViewModel objProduct) { return (objProduct.ResourceType == ResourceType.CLASS_RESOURCE && objProduct.Parent == parentID); });
+                List<ProductViewModel> _products = _objAllProducts.ToList<ProductViewModel>().FindAll(delegate (ProductViewModel objProduct) { return (objProduct.ResourceType == ResourceType.MY_RESOURCE && objProduct.Parent == parentID); });
                 if (_products != null && _products.Count > 0)
                 {
                     foreach (ProductViewModel objProductTemp in _objAllProducts)
@@ -3360,16 +3360,16 @@ namespace evranex.com.magic.vm
         /// <param name="objProduct"></param>
         private void UpdateRessourceType(DataRow objRow, Product objProduct)
         {
-            // The decoded value is compared with the enum names TEACHER_RESOURCE, LINK and
+            // The decoded value is compared with the enum names TEACHER_RESOURCE, MY_RESOURCE and
             // CLASS_RESOURCE, case-sensitively. Anything else leaves the default resource type.
             if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
                 objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
 
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.LINK.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.MY_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.LINK;
+                objProduct.ResourceType = ResourceType.MY_RESOURCE;
 
             }
             else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))

@@ -76,14 +76,14 @@ namespace evranex.com.magic.vm
         #region Private Methods
         /// <summary>
         /// Optimized loading needs optimization on, the network up, a sort other than NameReverse
-        /// and no download-status filter. Even then it applies only to Library or Smartshelf: it
+        /// and no download-status filter. Even then it applies only to class or teacher resources: it
         /// clears the shelf, sets Offset to 2 and requests page 1. SetResource runs in every case.
         /// </summary>
         private void OnItemSelected()
         {
             if (Config.LibraryOptimizationEnable && Network.IsAvailable && SortingVM.Instance.SelectedSortType != SortType.NameReverse && !DownloadFilterEnable())
             {
-                if(Type == ResourceType.Library || Type == ResourceType.Smartshelf )
+                if(Type == ResourceType.CLASS_RESOURCE || Type == ResourceType.TEACHER_RESOURCE )
                 {
                     PopupViewModel.Instance.PopupMessage = CommonUtil.GetActualText("LIBRARY_CONTENT_BEING_POPULATED_MSG");
                     PopupViewModel.Instance.DisplayMessagePopup = true;

@@ -464,17 +464,17 @@ namespace evranex.com.magic.vm
                 objPeekboard.ForceUpdate = DecodeData(dataRow["ForceUpdate"].ToString()).ToLower() == "true" && Config.ContentUpdateNotification;
                 objPeekboard.KeyWords = DecodeData(dataRow["KeyWords"].ToString());
                 // A value matching none of these leaves ResourceType at its default.
-                if (DecodeData(dataRow["ResourceType"].ToString()).Equals(ResourceType.Language.ToString()))
+                if (DecodeData(dataRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
                 {
-                    objPeekboard.ResourceType = ResourceType.Language;
+                    objPeekboard.ResourceType = ResourceType.TEACHER_RESOURCE;
                 }
-                else if (DecodeData(dataRow["ResourceType"].ToString()).Equals(ResourceType.Book.ToString()))
+                else if (DecodeData(dataRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))
                 {
-                    objPeekboard.ResourceType = ResourceType.Book;
+                    objPeekboard.ResourceType = ResourceType.CLASS_RESOURCE;
                 }
-                else if (DecodeData(dataRow["ResourceType"].ToString()).Equals(ResourceType.Media.ToString()))
+                else if (DecodeData(dataRow["ResourceType"].ToString()).Equals(ResourceType.MY_RESOURCE.ToString()))
                 {
-                    objPeekboard.ResourceType = ResourceType.Media;
+                    objPeekboard.ResourceType = ResourceType.MY_RESOURCE;
                 }
 
                 products.Add(objPeekboard);

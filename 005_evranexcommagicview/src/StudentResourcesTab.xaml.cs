@@ -104,7 +104,7 @@ namespace evranex.com.magic.view
 
         private void SharedResources_Click(object sender, RoutedEventArgs e)
         {
-            ResourceVM.Instance.SetResource(ResourceType.SharedFiles, true);
+            ResourceVM.Instance.SetResource(ResourceType.MY_RESOURCE, true);
         }
         
         /// <summary>
@@ -126,7 +126,7 @@ namespace evranex.com.magic.view
         {
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
-                ResourceVM.Instance.SetResource(ResourceType.SharedFiles, true);
+                ResourceVM.Instance.SetResource(ResourceType.MY_RESOURCE, true);
                 shared.IsChecked = true;
             }
         }

@@ -313,16 +313,16 @@ namespace evranex.com.magic.model
 
         private void UpdateResourceType(Product objProduct, DataRow objRow)
         {
-            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.Url.ToString()))
+            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.Url;
-            }else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.Local.ToString()))
+                objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
+            }else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.Local;
+                objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
             }
-            else if(DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.Manifest.ToString()))
+            else if(DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.MY_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.Manifest;
+                objProduct.ResourceType = ResourceType.MY_RESOURCE;
             }
         }
 

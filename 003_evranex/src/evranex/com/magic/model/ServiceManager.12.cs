@@ -67,7 +67,7 @@ namespace evranex.com.magic.model
 			// This gives "32767", the largest short value.
 			product.ProductOrder = short.MaxValue.ToString();
 			UpdateProductFiltersList(data, product);
-			product.ResourceType = ResourceType.JsonObject;
+			product.ResourceType = ResourceType.MY_RESOURCE;
 			product.Parent = HasProperty(data, "parent") ? data.parent : string.Empty;
 			product.OptionalUpdate = false;
 			product.UpdateType = ContentUpdateType.OFF;

@@ -617,17 +617,17 @@ namespace evranex.com.magic.model
         private void UpdateProductResourceType(DataRow objRow, Product objProduct)
         {
             // If none of the three names match, ResourceType keeps its existing value.
-            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.DRM.ToString()))
+            if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.CLASS_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.DRM;
+                objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.VDRM.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.TEACHER_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.VDRM;
+                objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
             }
-            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.ENC.ToString()))
+            else if (DecodeData(objRow["ResourceType"].ToString()).Equals(ResourceType.MY_RESOURCE.ToString()))
             {
-                objProduct.ResourceType = ResourceType.ENC;
+                objProduct.ResourceType = ResourceType.MY_RESOURCE;
             }
         }
         private void UpdateDownloadedPercentage(Product objProduct)

@@ -394,12 +394,11 @@ namespace evranex.com.magic.model
         /// <returns></returns>
         int GetResourceType(ResourceType resourceType)
         {
-            // Any resource type other than HomeWork or Recommended maps to 0, the same value
-            // HomeWork sends.
+            // Class resources send 1; every other resource type sends 0.
             int iResult = 0;
-            if (resourceType == ResourceType.HomeWork)
+            if (resourceType == ResourceType.TEACHER_RESOURCE)
                 iResult = 0;
-            else if (resourceType == ResourceType.Recommended)
+            else if (resourceType == ResourceType.CLASS_RESOURCE)
                 iResult = 1;
             return iResult;
         }

@@ -240,7 +240,7 @@ namespace evranex.com.magic.model
 			}
 			else if (text.Equals("1") || text.ToLower().Equals("true"))
 			{
-				product.ResourceType = ResourceType.TeachersParents;
+				product.ResourceType = ResourceType.CLASS_RESOURCE;
 			}
 			else
 			{

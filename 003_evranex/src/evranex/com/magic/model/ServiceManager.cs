@@ -296,7 +296,7 @@ namespace evranex.com.magic.model
                 {
                     // The optimization flow always starts at page 1 of books with the current
                     // sort; strIDs and strUserName are not used on this path.
-                    ProcessLibraryOptimizationFlow(token, 1, ResourceType.Book, SortingType, null);
+                    ProcessLibraryOptimizationFlow(token, 1, ResourceType.CLASS_RESOURCE, SortingType, null);
                 }
                 else
                 {
