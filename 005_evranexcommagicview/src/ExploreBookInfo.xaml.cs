@@ -348,16 +348,16 @@ namespace evranex.com.magic.view
 
             // The animations use the inverse converter and the counts use the normal one, so
             // exactly one of each pair is visible.
-            BookmarksAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            HighlightsAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            NotesAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            BookmarksAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            HighlightsAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            NotesAnimation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", inverseBoolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
 
-            txtBookmarksValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            txtHighlightsValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            txtNotesValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            GrdAnnotation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            GrdAnalytics.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
-            ReadStatus.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("ExploreBookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            txtBookmarksValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            txtHighlightsValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            txtNotesValue.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdAnnotation.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnnotationVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            GrdAnalytics.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
+            ReadStatus.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("BookInfoAnalyticsVisbility", boolToVisibilityConverter, MainViewModel.Instance.ExploreBookInfoVM, PropertyType.OBJECT));
 
             ExploreBookInfoViewModel.Instance.PopulateWrapPanelDynamically += PopulateWrapPanelDynamically;
             // The tooltip is copied from Title once here and does not follow later title changes
