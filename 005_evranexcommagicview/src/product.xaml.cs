@@ -322,6 +322,7 @@ namespace evranex.com.magic.view
                     // Assigning a local Visibility replaces the FavouriteVisibility binding set
                     // above on this button.
                     BtnFavorite.Visibility = Visibility.Collapsed;
+                    KeaCourseGrid.Visibility = Visibility.Visible;
                 }
 
                 if (objProduct.Type == ProductType.LINK ||
@@ -334,6 +335,8 @@ namespace evranex.com.magic.view
                     // The footer is visible in both branches; these types differ only in tab index
                     // and the hidden download and favourite buttons.
                     ProductFooterGrid.Visibility = Visibility.Visible;
+                    // A course opens through its contents label instead.
+                    LinkGrid.Visibility = objProduct.Type == ProductType.COURSE ? Visibility.Collapsed : Visibility.Visible;
 
                     KeyboardNavigation.SetTabIndex(LinkText, 14);
 
