@@ -1396,11 +1396,12 @@ namespace evranex.com.magic.vm
         /// <param name="type"></param>
         private void LaunchOrDownload(ProductType type)
         {
-            // Web content opens without a download. For every other type, a click starts a
-            // download and a second click while downloading pauses it. A click on a downloaded
-            // product opens it unless a forced update is pending.
+            // Web content and folders open without a download. For every other type, a click
+            // starts a download and a second click while downloading pauses it. A click on a
+            // downloaded product opens it unless a forced update is pending.
             switch (type)
             {
+                case ProductType.FOLDER:
                 case ProductType.WEBCONTENT:
                     OpenProduct();
                     break;

@@ -1483,14 +1483,14 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// Course TOC items open directly and are never downloaded. For other items a click starts,
-        /// or pauses, an unfinished download. A downloaded item with a forced update is archived
-        /// first: OPTIONAL marks that origin, and ForceUpdateOnArchiveComplete then downloads it
-        /// again.
+        /// Course TOC items and folders open directly and are never downloaded. For other items a
+        /// click starts, or pauses, an unfinished download. A downloaded item with a forced update
+        /// is archived first: OPTIONAL marks that origin, and ForceUpdateOnArchiveComplete then
+        /// downloads it again.
         /// </summary>
         private void LaunchOrDownload(ProductType type)
         {
-            if(type == ProductType.COURSESTOC)
+            if(type == ProductType.COURSESTOC || type == ProductType.FOLDER)
             {
                 OpenProduct();
                 return;

@@ -9,7 +9,8 @@ namespace evranex.com.magic.view
     public partial class ResourceItem : UserControl
     {
         /// <summary>
-        /// This control has no behaviour beyond loading its XAML, which declares no content.
+        /// This control has no behaviour beyond loading its XAML: a radio button that shows the
+        /// ResourceItemVM's Name and Selected and runs its ItemSelect.
         /// </summary>
         public ResourceItem()
         {
