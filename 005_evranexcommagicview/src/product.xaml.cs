@@ -158,8 +158,8 @@ namespace evranex.com.magic.view
 
         /// <summary>
         /// Order matters: a course always goes to its table of contents, even when extracted.
-        /// Links launch without being extracted, and anything else not yet extracted shows book
-        /// info.
+        /// Links and folders open without being extracted, and anything else not yet extracted
+        /// shows book info.
         /// </summary>
         private void PerformAction(ProductViewModel objProduct)
         {
@@ -167,7 +167,7 @@ namespace evranex.com.magic.view
             {
                 OnCourseClick();
             }
-            else if (objProduct.IsProductExtracted || objProduct.Type == ProductType.LINK)
+            else if (objProduct.IsProductExtracted || objProduct.Type == ProductType.LINK || objProduct.Type == ProductType.FOLDER)
             {
                 Thumbnailclicked();
             }
