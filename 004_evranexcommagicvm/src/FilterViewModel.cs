@@ -341,7 +341,7 @@ namespace evranex.com.magic.vm
         private Visibility FilterSharedResource(ProductViewModel objProduct)
         {
             Visibility result;
-            if (objProduct.ResourceType == ResourceType.Shared)
+            if (objProduct.ResourceType == ResourceType.MY_RESOURCE)
             {
                 result = Visibility.Visible;
             }
@@ -356,7 +356,7 @@ namespace evranex.com.magic.vm
         private Visibility FilterBothResource(ProductViewModel objProduct)
         {
             Visibility result;
-            if (objProduct.ResourceType == ResourceType.CLASS_RESOURCE || objProduct.ResourceType == ResourceType.Shared)
+            if (objProduct.ResourceType == ResourceType.CLASS_RESOURCE || objProduct.ResourceType == ResourceType.MY_RESOURCE)
             {
                 result = Visibility.Visible;
             }
@@ -445,7 +445,7 @@ namespace evranex.com.magic.vm
             // when not on shared resources, and when no download-status filter is set. Otherwise
             // products are filtered from the offline set.
             if (Network.IsAvailable &&
-                SortingVM.Instance.SelectedSortType != SortType.RecentlyAssigned && ResourceVM.Instance.SelectedResource != ResourceType.Shared &&
+                SortingVM.Instance.SelectedSortType != SortType.RecentlyAssigned && ResourceVM.Instance.SelectedResource != ResourceType.MY_RESOURCE &&
                 !DownloadFilterEnable())
             {
 

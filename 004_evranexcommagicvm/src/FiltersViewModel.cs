@@ -190,7 +190,7 @@ namespace evranex.com.magic.vm
                 SelectedFitersCountMessage = string.Empty;
                 ClearAllVisibility = false;
 
-                if (Network.IsAvailable && SortingVM.Instance.SelectedSortType != SortType.FRESH && ResourceVM.Instance.SelectedResource != ResourceType.PENDING_DOWNLOADS && !DownloadFilterEnable())
+                if (Network.IsAvailable && SortingVM.Instance.SelectedSortType != SortType.FRESH && ResourceVM.Instance.SelectedResource != ResourceType.MY_RESOURCE && !DownloadFilterEnable())
                 {
                     PopupViewModel.Instance.PopupMessage = CommonUtil.GetActualText("LIBRARY_CONTENT_BEING_POPULATED_MSG");
                     PopupViewModel.Instance.DisplayMessagePopup = true;

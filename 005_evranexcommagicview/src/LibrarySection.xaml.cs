@@ -1194,7 +1194,7 @@ namespace evranex.com.magic.view
                         selItem.ItemSelect.Execute(null);
                         ProductsViewModel.Instance.UpdateView(ViewUpdateBeginPoint.COLELCTIONS);
                     }
-                    else if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.Offline && !DownloadFilterEnable())
+                    else if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.MY_RESOURCE && !DownloadFilterEnable())
                     {
                         // Page 1 is requested right below, so Offset is set to 2 for the next
                         // scroll to fetch page 2.
@@ -1336,10 +1336,10 @@ namespace evranex.com.magic.view
             DisplayLoadingPopUp(CommonUtil.GetActualText("LIBRARY_CONTENT_BEING_POPULATED_MSG"));
             // Only page 1 is requested here, so the next scrolled page is 2.
             utils.CommonUtil.Offset = 2;
-            // Server-side search needs a network, a resource other than Offline, a sort other than
+            // Server-side search needs a network, a resource other than MY_RESOURCE, a sort other than
             // MyBooks_Asc and no download-status filter. In every other case the search runs over
             // the products held offline.
-            if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.Offline &&
+            if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.MY_RESOURCE &&
                 SortingVM.Instance.SelectedSortType != enums.SortType.MyBooks_Asc && !DownloadFilterEnable())
             {
                 ProductsViewModel.Instance.ClearAllProducts();
@@ -1906,7 +1906,7 @@ namespace evranex.com.magic.view
         {
             if (Config.LibraryOptimizationEnable)
             {
-                if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.Offline &&
+                if (utils.Network.IsAvailable && ResourceVM.Instance.SelectedResource != ResourceType.MY_RESOURCE &&
                     !DownloadFilterEnable() && RequestForMoreProducts(e))
                 {
                     HandleScrollInOnlineMode();

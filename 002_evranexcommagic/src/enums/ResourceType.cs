@@ -12,10 +12,7 @@ namespace evranex.com.magic.enums
         TEACHER_RESOURCE,
         MY_RESOURCE,
         // Values callers name that no value above means.
-        Shared = 4,
-        PENDING_DOWNLOADS = 5,
-        Product = 6,
-        COURSE = 7,
-        Offline = 8
+        Product = 4,
+        COURSE = 5
     }
 }
