@@ -71,7 +71,7 @@ namespace evranex.com.magic.view
         private void OnDonwloadClick()
         {
             ProductViewModel objProduct = (this.DataContext as ProductViewModel);
-            if (objProduct.Type == ProductType.BOOK)
+            if (objProduct.Type == ProductType.EBOOK)
             {
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("FEATURE_AVAILABILITY_TEXT"));
                 return;
@@ -157,17 +157,17 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// Order matters: course media always goes to its table of contents, even when extracted.
-        /// Links launch without being extracted, and anything else not yet extracted shows book
-        /// info.
+        /// Order matters: a course always goes to its table of contents, even when extracted.
+        /// Links and folders open without being extracted, and anything else not yet extracted
+        /// shows book info.
         /// </summary>
         private void PerformAction(ProductViewModel objProduct)
         {
-            if (objProduct.Type == ProductType.COURSEMEDIA)
+            if (objProduct.Type == ProductType.COURSE)
             {
                 OnCourseClick();
             }
-            else if (objProduct.IsProductExtracted || objProduct.Type == ProductType.LINK)
+            else if (objProduct.IsProductExtracted || objProduct.Type == ProductType.LINK || objProduct.Type == ProductType.FOLDER)
             {
                 Thumbnailclicked();
             }
@@ -312,20 +312,21 @@ namespace evranex.com.magic.view
                     || objProduct.Type == ProductType.ASSESSMENT_TOOL
                     || objProduct.Type == ProductType.COMPONENT_MEDIA
                     || objProduct.LaunchToolType.ToLower().Equals("sso tile")
-                    || objProduct.Type == ProductType.COURSEMEDIA)
+                    || objProduct.Type == ProductType.COURSE)
                 {
                     fvrtGrid.Visibility = Visibility.Collapsed;
                 }
 
-                if (objProduct.Type == ProductType.COURSEMEDIA)
+                if (objProduct.Type == ProductType.COURSE)
                 {
                     // Assigning a local Visibility replaces the FavouriteVisibility binding set
                     // above on this button.
                     BtnFavorite.Visibility = Visibility.Collapsed;
+                    KeaCourseGrid.Visibility = Visibility.Visible;
                 }
 
                 if (objProduct.Type == ProductType.LINK ||
-                    objProduct.Type == ProductType.COURSEMEDIA ||
+                    objProduct.Type == ProductType.COURSE ||
                     objProduct.Type == ProductType.RESOURCE ||
                     objProduct.Type == ProductType.ASSESSMENT_TOOL ||
                     objProduct.Type == ProductType.COMPONENT_MEDIA ||
@@ -334,6 +335,8 @@ namespace evranex.com.magic.view
                     // The footer is visible in both branches; these types differ only in tab index
                     // and the hidden download and favourite buttons.
                     ProductFooterGrid.Visibility = Visibility.Visible;
+                    // A course opens through its contents label instead.
+                    LinkGrid.Visibility = objProduct.Type == ProductType.COURSE ? Visibility.Collapsed : Visibility.Visible;
 
                     KeyboardNavigation.SetTabIndex(LinkText, 14);
 
