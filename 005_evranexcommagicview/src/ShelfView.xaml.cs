@@ -534,11 +534,12 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// Appends the view without removing any earlier one. _objBaseView keeps only the last one
-        /// added, and that is the one OnLogout removes.
+        /// Replaces the view shown before (each tab builds a new one), so _objBaseView is the only
+        /// view and the one OnLogout removes.
         /// </summary>
         private void AddPrimaryView(UserControl objView, object objDataContext)
         {
+            UserViewGrid.Children.Clear();
             this._objBaseView = objView;
             objView.DataContext = objDataContext;
             UserViewGrid.Children.Add(objView);
@@ -560,6 +561,8 @@ namespace evranex.com.magic.view
 
         private void AddHeaderControl(UserControl objHeaderControls, object objDataContext)
         {
+            // The anonymous header is added again on every tab, so the one before goes first.
+            Header.Children.Remove(this._objUserHeaderPanel);
             this._objUserHeaderPanel = objHeaderControls;
             objHeaderControls.DataContext = objDataContext;
             // Places the header in the last column of Header: with two columns, 2 - 1 = column 1,
