@@ -203,6 +203,10 @@ namespace evranex.com.magic.view
             FilterScrollViewer.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
             BtnFilterButton.DataContext = (MainViewModel.Instance.FiltersVM);
             SortingVM.RepopulateSortView += new EventHandler(SortingVM_RepopulateSortView);
+            // The options are there from sign-in on; a sync only rebuilds them. As in the library's
+            // explore view, the header's sort is the only one (the library's sort is hidden).
+            SetBindingToSortView(HeaderFilterCmbxSort);
+            GrdSort.Visibility = Visibility.Collapsed;
             BtnSeartchCancel.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", converter, ExploreProductsViewModel.Instance, PropertyType.OBJECT));
             HeaderFilterBtnSearchCancel.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", converter, ExploreProductsViewModel.Instance, PropertyType.OBJECT));
             ShelfView.ShowSearch += ShowSearch;
@@ -857,12 +861,13 @@ namespace evranex.com.magic.view
             // "12,15,20" gives 3. An empty list is treated as 0 rather than as the single empty
             // entry Split would return.
             ExploreProductsPaginationOffset = String.IsNullOrEmpty(CommonUtil._strExploreProducts) ? 0 : CommonUtil._strExploreProducts.Split(',').Count();
-            // Paging reads the search text and sort straight from the header controls.
+            // Paging reads the search text straight from the header box, and keeps the sort the
+            // first page was asked with.
             ExploreProductsViewModel.Instance.GetExploreProducts(ExploreProductsPaginationOffset,
                 CommonUtil.ExploreProductsPaginationCount,
                 txtHeaderFilterSearch.Text,
                 Config.ExploreCurrentTab.ToLower(),
-                Config.SubTab, selectedUserFilter, Convert.ToString(HeaderFilterCmbxSort.Text), null, false);
+                Config.SubTab, selectedUserFilter, CommonUtil.SortBy, null, false);
 
             double dExtraHeight = ProductViewGridExplore.HEIGHT;
             if (ExploreProductsViewModel.Instance.TitleAuthorVisibility)

@@ -403,6 +403,9 @@ namespace evranex.com.magic.view
                     LblNoContent.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("NoContent", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     BaseUserVM.SetSelectedSortText += SortingVM_SetSelectedSortText;
                     SortingVM.RepopulateSortView += SortingVM_RepopulateSortView;
+                    // The options are there from sign-in on; a sync only rebuilds them.
+                    SortingVM_RepopulateSortView(null, EventArgs.Empty);
+                    SortingVM_SetSelectedSortText(null, EventArgs.Empty);
                     BtnSeartchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     HeaderFilterBtnSearchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     ShelfView.ShowSearch += ShowSearch;
@@ -657,6 +660,7 @@ namespace evranex.com.magic.view
         private void SortingVM_RepopulateSortView(object sender, EventArgs e)
         {
             SetBindingToSortView(this.CmbxSort);
+            SetBindingToSortView(this.HeaderFilterCmbxSort);
         }
 
         private void SortingVM_SetSelectedSortText(object sender, EventArgs e)
