@@ -44,6 +44,7 @@ namespace evranex.com.magic.view
         {            
             this.InitializeComponent();
             this.clearBtn.ToolTip = CommonUtil.GetActualText("FILTER_CLEAR_TEXT");
+            this.clearBtn.Content = CommonUtil.GetActualText("FILTER_CLEAR_TEXT");
             this.ImgUpArrow.ToolTip = CommonUtil.GetActualText("FILTERS_COLLAPSE_TOOLTIP");
             this.ImgDownArrow.ToolTip = CommonUtil.GetActualText("FILTERS_EXPAND_TOOLTIP"); ;
         }
@@ -237,26 +238,23 @@ namespace evranex.com.magic.view
             }
             
         }
-        private void filtergrd_PreviewStylusUp(object sender, StylusEventArgs e)
-        {
-            Expand();
-        }
-
         private void selectToggleBtn_PreviewStylusUp(object sender, StylusEventArgs e)
         {
             _objFilterViewModel.OnSelectAllClick();
         }
 
-        private void clearBtn_PreviewStylusUp(object sender, StylusEventArgs e)
+        // A click comes from the mouse, the keyboard and the stylus alike (a stylus tap is also
+        // raised as the mouse's, which is why the group header takes its MouseUp alone).
+        private void clearBtn_Click(object sender, RoutedEventArgs e)
         {
             _objFilterViewModel.OnDeselectAllClick();
         }
 
-        private void selectToggleBtn_StylusUp(object sender, StylusEventArgs e)
+        private void selectToggleBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Flips the check state by hand on stylus release, then applies select-all.
-            selectToggleBtn.IsChecked = !selectToggleBtn.IsChecked;
-            _objFilterViewModel.OnSelectAllClick();
+            // The check state follows DeselectAllFilterVisibility: select all, or deselect all
+            // once every button of the group is selected.
+            SelectToggleBtn_AccessKeyPressed(sender, null);
         }
     }
 }

@@ -25,7 +25,11 @@ namespace evranex.com.magic.view
         {
             Dispose();
         }
-        private void CheckBox_MouseUp(object sender, MouseButtonEventArgs e)
+        /// <summary>
+        /// Click comes from the mouse, the keyboard and the stylus alike (the button handles the
+        /// mouse-up itself, so MouseUp never reaches the page).
+        /// </summary>
+        private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
             // IsChecked is bound OneWay, so the checkbox shows the state only through Selected.
             // The view model is flipped first, then the filter command runs.
@@ -48,12 +52,6 @@ namespace evranex.com.magic.view
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             Filter.DisposeFilterItem -= new EventHandler(DisposeFilterItem);
-        }
-
-        private void FilterCheck_PreviewStylusUp(object sender, StylusEventArgs e)
-        {
-            // Reuses the mouse handler, which reads neither argument, so nulls are passed.
-            CheckBox_MouseUp(null, null);
         }
     }
 }
