@@ -96,6 +96,8 @@ namespace evranex.com.magic.view
             exploreFilterByTxtBlock.Text = CommonUtil.GetActualText("FILTER_SORT_BY_HEADER_TEXT");
             BtnFilterButton.Content = CommonUtil.GetActualText("LIBRARY_CLEAR_ALL_FILTER_LABEL");
             TxtChHeader.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
+            AllBooksToggleBtn.Content = CommonUtil.GetActualText("OPTION_ALL_BOOKS_LABEL");
+            MyFavoritesToggleBtn.Content = CommonUtil.GetActualText("TAB_BAR_MY_FAVORITES_LABEL");
             libraryLabel.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
             PlaceHolderHelper1.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
             PlaceHolderHelper1.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));

@@ -115,6 +115,9 @@ namespace evranex.com.magic.view
             SearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
             offlineBooksLabel.Content = CommonUtil.GetActualText("SUFFIX_TEXT_OFFLINE_BOOKS");
             redeemBtn.Content = CommonUtil.GetActualText("TEXT_REDEEM_EBOOKS_LIBRARY");
+            AllBooksToggleBtn.Content = AllBooksTeacherToggleBtn.Content = CommonUtil.GetActualText("OPTION_ALL_BOOKS_LABEL");
+            AssignedBooksToggleBtn.Content = CommonUtil.GetActualText("OPTION_MY_ASSIGNED_BOOKS_LABEL");
+            MyFavoritesToggleBtn.Content = MyFavoritesTeacherToggleBtn.Content = CommonUtil.GetActualText("TAB_BAR_MY_FAVORITES_LABEL");
         }
 
         private void LibraryInitialize()
@@ -153,6 +156,11 @@ namespace evranex.com.magic.view
                 LibraryLearnerHeaderGrid.ColumnDefinitions.RemoveAt(1);
                 AssignedBooksToggleBtn.Visibility = Visibility.Collapsed;
             }
+            // Both rows of tabs share one cell: a learner sees the learner's row (with Assigned),
+            // every other user the teacher's.
+            bool bLearner = LoginVM.Instance.UserInfo.Type == enums.UserType.LEARNER;
+            LibraryLearnerHeaderGrid.Visibility = bLearner ? Visibility.Visible : Visibility.Collapsed;
+            LibraryTeacherHeaderGrid.Visibility = bLearner ? Visibility.Collapsed : Visibility.Visible;
             // These Completed handlers are the only place the opening and closing flags are
             // cleared.
             doubleAnimationOpen.Completed += FilterViewOpened;
@@ -1789,11 +1797,10 @@ namespace evranex.com.magic.view
 
         private void ButtonSelection(bool allBooks, bool assignedBooks, bool myFavorites)
         {
-            // Only the learner toggles are set here. The teacher toggles keep their own checked
-            // state.
-            AllBooksToggleBtn.IsChecked = allBooks;
+            // The teacher's row has no Assigned tab.
+            AllBooksToggleBtn.IsChecked = AllBooksTeacherToggleBtn.IsChecked = allBooks;
             AssignedBooksToggleBtn.IsChecked = assignedBooks;
-            MyFavoritesToggleBtn.IsChecked = myFavorites;
+            MyFavoritesToggleBtn.IsChecked = MyFavoritesTeacherToggleBtn.IsChecked = myFavorites;
         }
 
         /// <summary>
