@@ -409,6 +409,8 @@ namespace evranex.com.magic.view
                     FilterScrollViewer.SetBinding(ScrollViewer.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
                     BtnFilterButton.DataContext = MainViewModel.Instance.FiltersVM;
                     LblNoContent.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("NoContent", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
+                    RedeemCodeGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("RedeemTabVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
+                    JoinClassGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("JoinClassVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
                     BaseUserVM.SetSelectedSortText += SortingVM_SetSelectedSortText;
                     SortingVM.RepopulateSortView += SortingVM_RepopulateSortView;
                     // The options are there from sign-in on; a sync only rebuilds them.

@@ -51,7 +51,7 @@ namespace evranex.com.magic.view
         {
             // The box is emptied first, so a paste replaces the whole code instead of being
             // inserted into it.
-            txtMessage.Text = string.Empty;
+            RedeemCodeVM.Instance.Message = string.Empty;
             (sender as TextBox).Text = string.Empty;
             string pasteText = e.SourceDataObject.GetData(DataFormats.UnicodeText) as string;
             if (!JoinClassClicked)
@@ -67,14 +67,14 @@ namespace evranex.com.magic.view
             if (!(regex.IsMatch(pasteText))) 
             {
                 e.CancelCommand();
-                txtMessage.Text = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_NOT_ALLOWED"); //"Special characters and space is not allowed";
-                txtMessage.Foreground = Brushes.Red;
+                RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_NOT_ALLOWED"); //"Special characters and space is not allowed";
+                RedeemCodeVM.Instance.MessageForeground = "Red";
             }
             else if (pasteText.Length > 16)
             {
                 e.CancelCommand();
-                txtMessage.Text = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED"); //"You can add create max 16 character code";
-                txtMessage.Foreground = Brushes.Red;
+                RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED"); //"You can add create max 16 character code";
+                RedeemCodeVM.Instance.MessageForeground = "Red";
             }
             else
             {
@@ -83,8 +83,8 @@ namespace evranex.com.magic.view
                     if (pasteText.Length > 8)
                     {
                         e.CancelCommand();
-                        txtMessage.Text = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED_8");
-                        txtMessage.Foreground = Brushes.Red;
+                        RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED_8");
+                        RedeemCodeVM.Instance.MessageForeground = "Red";
                     }
                 }
                 else
@@ -118,15 +118,15 @@ namespace evranex.com.magic.view
         {
             if (!Network.IsAvailable)
             {
-                txtMessage.Text = CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG");
-                txtMessage.Foreground = Brushes.Red;
+                RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG");
+                RedeemCodeVM.Instance.MessageForeground = "Red";
                 return;
             }
 
             if (txtBoxRedeem.Text.Length == 0)
             {
-                txtMessage.Text = CommonUtil.GetActualText("ENTER_VALID_CODE_TEXT");//"Please enter valid code";
-                txtMessage.Foreground = Brushes.Red;
+                RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ENTER_VALID_CODE_TEXT");//"Please enter valid code";
+                RedeemCodeVM.Instance.MessageForeground = "Red";
                 return;
             }
 
@@ -294,11 +294,11 @@ namespace evranex.com.magic.view
                 {
                     txtBoxRedeem.Text = txtBoxRedeem.Text.Remove(8);
                     txtBoxRedeem.Select(8, 0);
-                    txtMessage.Text = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED_8");
-                    txtMessage.Foreground = Brushes.Red;
+                    RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED_8");
+                    RedeemCodeVM.Instance.MessageForeground = "Red";
                 }
                 else
-                    txtMessage.Text = string.Empty;
+                    RedeemCodeVM.Instance.Message = string.Empty;
             }
             else
             {
@@ -306,7 +306,7 @@ namespace evranex.com.magic.view
                 // plus three dashes is 19 characters, so 20 means a 17th character was entered.
                 if (previous == 1 && txtBoxRedeem.Text.Length == 18)
                 {
-                    txtMessage.Text = string.Empty;
+                    RedeemCodeVM.Instance.Message = string.Empty;
                     previous = 0;
                 }
 
@@ -315,8 +315,8 @@ namespace evranex.com.magic.view
                     // The 17th character was typed at the end, so the last character is dropped.
                     txtBoxRedeem.Text = txtBoxRedeem.Text.Remove(19);
                     txtBoxRedeem.Select(19, 0);
-                    txtMessage.Text = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED");
-                    txtMessage.Foreground = Brushes.Red;
+                    RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED");
+                    RedeemCodeVM.Instance.MessageForeground = "Red";
                     previous = 1;
                 }
                 else if (txtBoxRedeem.Text.Length == 20 && txtBoxRedeem.CaretIndex < 20)
@@ -325,8 +325,8 @@ namespace evranex.com.magic.view
                     // caret (the one just typed) is removed.
                     txtBoxRedeem.Text = txtBoxRedeem.Text.Remove(txtBoxRedeem.CaretIndex - 1, 1);
                     txtBoxRedeem.Select(txtBoxRedeem.CaretIndex - 1, 0);
-                    txtMessage.Text = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED");
-                    txtMessage.Foreground = Brushes.Red;
+                    RedeemCodeVM.Instance.Message = CommonUtil.GetActualText("ERROR_SPECIAL_CHARACTER_MAX_LIMIT_REACHED");
+                    RedeemCodeVM.Instance.MessageForeground = "Red";
                     previous = 1;
                 }
                 else
