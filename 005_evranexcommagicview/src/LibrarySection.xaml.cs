@@ -115,6 +115,9 @@ namespace evranex.com.magic.view
             SearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
             offlineBooksLabel.Content = CommonUtil.GetActualText("SUFFIX_TEXT_OFFLINE_BOOKS");
             redeemBtn.Content = CommonUtil.GetActualText("TEXT_REDEEM_EBOOKS_LIBRARY");
+            AllBooksToggleBtn.Content = AllBooksTeacherToggleBtn.Content = CommonUtil.GetActualText("OPTION_ALL_BOOKS_LABEL");
+            AssignedBooksToggleBtn.Content = CommonUtil.GetActualText("OPTION_MY_ASSIGNED_BOOKS_LABEL");
+            MyFavoritesToggleBtn.Content = MyFavoritesTeacherToggleBtn.Content = CommonUtil.GetActualText("TAB_BAR_MY_FAVORITES_LABEL");
         }
 
         private void LibraryInitialize()
@@ -153,6 +156,11 @@ namespace evranex.com.magic.view
                 LibraryLearnerHeaderGrid.ColumnDefinitions.RemoveAt(1);
                 AssignedBooksToggleBtn.Visibility = Visibility.Collapsed;
             }
+            // Both rows of tabs share one cell: a learner sees the learner's row (with Assigned),
+            // every other user the teacher's.
+            bool bLearner = LoginVM.Instance.UserInfo.Type == enums.UserType.LEARNER;
+            LibraryLearnerHeaderGrid.Visibility = bLearner ? Visibility.Visible : Visibility.Collapsed;
+            LibraryTeacherHeaderGrid.Visibility = bLearner ? Visibility.Collapsed : Visibility.Visible;
             // These Completed handlers are the only place the opening and closing flags are
             // cleared.
             doubleAnimationOpen.Completed += FilterViewOpened;
@@ -401,8 +409,13 @@ namespace evranex.com.magic.view
                     FilterScrollViewer.SetBinding(ScrollViewer.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", objBoolToVisibilityConverter, FiltersViewModel.Instance, enums.PropertyType.OBJECT));
                     BtnFilterButton.DataContext = MainViewModel.Instance.FiltersVM;
                     LblNoContent.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("NoContent", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
+                    RedeemCodeGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("RedeemTabVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
+                    JoinClassGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("JoinClassVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
                     BaseUserVM.SetSelectedSortText += SortingVM_SetSelectedSortText;
                     SortingVM.RepopulateSortView += SortingVM_RepopulateSortView;
+                    // The options are there from sign-in on; a sync only rebuilds them.
+                    SortingVM_RepopulateSortView(null, EventArgs.Empty);
+                    SortingVM_SetSelectedSortText(null, EventArgs.Empty);
                     BtnSeartchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     HeaderFilterBtnSearchCancel.SetBinding(Button.VisibilityProperty, CommonUtil.GetBinding("SearchCancelVisibility", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     ShelfView.ShowSearch += ShowSearch;
@@ -657,6 +670,7 @@ namespace evranex.com.magic.view
         private void SortingVM_RepopulateSortView(object sender, EventArgs e)
         {
             SetBindingToSortView(this.CmbxSort);
+            SetBindingToSortView(this.HeaderFilterCmbxSort);
         }
 
         private void SortingVM_SetSelectedSortText(object sender, EventArgs e)
@@ -1785,11 +1799,10 @@ namespace evranex.com.magic.view
 
         private void ButtonSelection(bool allBooks, bool assignedBooks, bool myFavorites)
         {
-            // Only the learner toggles are set here. The teacher toggles keep their own checked
-            // state.
-            AllBooksToggleBtn.IsChecked = allBooks;
+            // The teacher's row has no Assigned tab.
+            AllBooksToggleBtn.IsChecked = AllBooksTeacherToggleBtn.IsChecked = allBooks;
             AssignedBooksToggleBtn.IsChecked = assignedBooks;
-            MyFavoritesToggleBtn.IsChecked = myFavorites;
+            MyFavoritesToggleBtn.IsChecked = MyFavoritesTeacherToggleBtn.IsChecked = myFavorites;
         }
 
         /// <summary>
