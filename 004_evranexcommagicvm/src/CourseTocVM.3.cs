@@ -113,8 +113,6 @@ namespace evranex.com.magic.vm
                     return ProductType.COURSE;
                 case "assessment":
                     return ProductType.ASSESSMENT;
-                case "assessmentv2":
-                    return ProductType.ASSESSMENTV2;
                 case "folder":
                     return ProductType.FOLDER;
                 case "link":

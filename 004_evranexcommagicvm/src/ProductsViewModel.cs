@@ -2151,7 +2151,7 @@ namespace evranex.com.magic.vm
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("FEATURE_AVAILABILITY_TEXT"));
                         return;
                     }
-                case ProductType.ASSESSMENTV2:
+                case ProductType.ASSESSMENT:
                 {
                         if (!Network.IsAvailable)
                         {
@@ -2856,9 +2856,9 @@ namespace evranex.com.magic.vm
             bool found = false;
             foreach (ProductViewModel _objProduct in _objAllProducts)
             {
-                // Version-2 assessments are always collapsed from the shelf and never count as
-                // visible content.
-                if (_objProduct.Type.Equals(ProductType.ASSESSMENTV2))
+                // Assessments are always collapsed from the shelf (the assessment button and
+                // courses open them) and never count as visible content.
+                if (_objProduct.Type.Equals(ProductType.ASSESSMENT))
                 {
                     _objProduct.Visible = System.Windows.Visibility.Collapsed;
                 }

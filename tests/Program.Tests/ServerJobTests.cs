@@ -46,22 +46,10 @@ namespace Program.Tests
         [Fact]
         public void SignInAndProductDetailsBelowServiceManagerThenDownloadUnzipAndDecrypt()
         {
-            DirectoryInfo bin = new DirectoryInfo(AppContext.BaseDirectory);
-            DirectoryInfo root = bin;
-            while (!File.Exists(Path.Combine(root.FullName, "Trove.sln"))) root = root.Parent;
-            string server = Path.Combine(root.FullName, "stubs", "Server", "bin", bin.Parent.Name, "net10.0");
-            string strBase = Loopback.FreeBaseUrl();
-            Process process = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(server, "Server.dll"), "--urls", strBase.TrimEnd('/') }, WorkingDirectory = server, RedirectStandardOutput = true, RedirectStandardError = true });
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
+            Process process = Loopback.StartServer(out string strBase, out string server);
             string dir = Path.Combine(Path.GetTempPath(), "e2e-" + Guid.NewGuid().ToString("N"));
             try
             {
-                using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(2) })
-                {
-                    Assert.True(SpinWait.SpinUntil(() => { try { return http.GetAsync(strBase + "static/blank.png").Result.IsSuccessStatusCode; } catch (Exception) { return false; } }, 20000));
-                }
-
                 // The tenant domain config from the tenant's primary domain, as the reader takes it.
                 Config.DomainURL = strBase;
                 dynamic tenant = Wait<object>(back => { Manager.OnTenantDomainConfigInfoReceived += (s, e) => back(e.Response); Manager.GetTenantDomainConfigInfo(null); });

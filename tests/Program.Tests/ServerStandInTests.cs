@@ -36,15 +36,7 @@ namespace Program.Tests
             // and the JWT through ServiceManager.GetJWTToken.
             public SignedIn()
             {
-                DirectoryInfo bin = new DirectoryInfo(AppContext.BaseDirectory);
-                DirectoryInfo root = bin;
-                while (!File.Exists(Path.Combine(root.FullName, "Trove.sln"))) root = root.Parent;
-                string server = Path.Combine(root.FullName, "stubs", "Server", "bin", bin.Parent.Name, "net10.0");
-                string strBase = Loopback.FreeBaseUrl();
-                _process = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(server, "Server.dll"), "--urls", strBase.TrimEnd('/') }, WorkingDirectory = server, RedirectStandardOutput = true, RedirectStandardError = true });
-                _process.BeginOutputReadLine();
-                _process.BeginErrorReadLine();
-                Assert.True(SpinWait.SpinUntil(() => Get(strBase + "static/blank.png") != null, 20000));
+                _process = Loopback.StartServer(out string strBase, out _);
 
                 Config.DomainURL = strBase;
                 dynamic tenant = Reply((m, back) => { m.OnTenantDomainConfigInfoReceived += (s, e) => back(e.Response); m.GetTenantDomainConfigInfo(null); });

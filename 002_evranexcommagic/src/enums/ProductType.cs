@@ -46,7 +46,6 @@ namespace evranex.com.magic.enums
         AppMediaProduct = 33,
         HTML = 34,
         PDF2SWF = 35,
-        ASSESSMENTV2 = 36,
         Help = 37,
         ECHO_BOOK = 38,
         VIDEO_BOOK = 39,
