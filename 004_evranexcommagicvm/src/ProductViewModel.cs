@@ -1656,12 +1656,12 @@ namespace evranex.com.magic.vm
                 DownloadClient.ProgressUpdateFrequency = DownloadFileAsyncExtended.UpdateFrequency.PERCENTAGE_1;
                 string strFilePath = string.Empty;
                 
-                if (_objProduct.ResourceType == ResourceType.COURSE)
+                if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                 {
                     if (!string.IsNullOrEmpty(_objProduct.ProductServerPath))
                     {
                         string productServerPath = GetProductServerPath();
-                        // Course files keep the server file's extension in a folder named by ID.
+                        // My resources keep the server file's extension in a folder named by ID.
                         // The path stays empty when the server path is not an absolute URI or has
                         // no extension.
                         strFilePath = GetFilePath(productServerPath, bResume);
@@ -1695,9 +1695,9 @@ namespace evranex.com.magic.vm
                     strArg = "&downloadStatus=INPROGRESS";
                 }
                 // The encryption key is fetched once, 100 ms after the start, on the dispatcher.
-                // UpdateEncryption stops the timer on its first tick. Course items have no key
+                // UpdateEncryption stops the timer on its first tick. My resources have no key
                 // step.
-                if (_objProduct.ResourceType != ResourceType.COURSE)
+                if (_objProduct.ResourceType != ResourceType.MY_RESOURCE)
                 {
                     // Download encryption keys after 100 milli seconds
                     DispatcherTimer dispatcherTimer = new DispatcherTimer();
@@ -2291,7 +2291,7 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// Course downloads need no unpacking and are marked "themed" and extracted straight away.
+        /// My resources need no unpacking and are marked "themed" and extracted straight away.
         /// Other items go to Unzip. A failure reports only when the client supplied an error
         /// message: a pause or cancel with no message returns silently.
         /// </summary>
@@ -2299,7 +2299,7 @@ namespace evranex.com.magic.vm
         {
             if (downloaded)
             {
-                if (_objProduct.ResourceType == ResourceType.COURSE)
+                if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                 {
                     UpdateType = ContentUpdateType.THEME;
                     DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed");
@@ -2324,7 +2324,7 @@ namespace evranex.com.magic.vm
                         // handlers instead of a message box.
                         if (Config.IsCourseTocOpen)
                             Download_Error?.Invoke(this, e);
-                        else if (_objProduct.ResourceType == ResourceType.COURSE)
+                        else if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                             CommonUtil.ShowMessage(CommonUtil.GetActualText("PRODUCT_DOWNLOAD_ERROR_COURSE_TOC").Replace("{status_code}", "105").Replace("{product_name}", _objProduct.Name));
                         BookInfoViewModel.Instance.ReadBtnText = CommonUtil.GetActualText("PRODUCT_DOWNLOAD_TITLE_TEXT");
                     }));
@@ -2359,7 +2359,7 @@ namespace evranex.com.magic.vm
 
         /// <summary>
         /// Thread-pool callback; state is not used. Refreshes this item from the server, then
-        /// reports the completed download. Course items have no encryption key to store.
+        /// reports the completed download. My resources have no encryption key to store.
         /// </summary>
         private void UpdateDownloadStatus(object state)
         {           
@@ -2369,7 +2369,7 @@ namespace evranex.com.magic.vm
                 {
                     if (objProduct != null)
                     {
-                        if (objProduct.ResourceType != ResourceType.COURSE)
+                        if (objProduct.ResourceType != ResourceType.MY_RESOURCE)
                         {
                             _objDatabaseManager.UpdateProductEncryptionKey(objProduct);
                         }

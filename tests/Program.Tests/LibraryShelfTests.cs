@@ -21,8 +21,8 @@ namespace Program.Tests
         }
 
         // After a sync the learner's shelf selects the class titles, and the library request then
-        // asks the server for the titles it marks isAvlToTeachers (1), which it hands back as class
-        // resources.
+        // asks the server for the titles it doesn't mark isAvlToTeachers (0), which it hands back
+        // as class resources; the teachers' titles are asked for with 1.
         [Fact]
         public void LearnersSelectionAfterSync_IsTheClassTitlesTheServerIsAskedFor()
         {
@@ -36,8 +36,8 @@ namespace Program.Tests
 
                 Assert.Equal(ResourceType.CLASS_RESOURCE, ResourceVM.Instance.SelectedResource);
                 ServiceManager sm = (ServiceManager)RuntimeHelpers.GetUninitializedObject(typeof(ServiceManager));
-                Assert.Equal(1, Call(typeof(ServiceManager), sm, "GetResourceType", ResourceVM.Instance.SelectedResource));
-                Assert.Equal(0, Call(typeof(ServiceManager), sm, "GetResourceType", ResourceType.TEACHER_RESOURCE));
+                Assert.Equal(0, Call(typeof(ServiceManager), sm, "GetResourceType", ResourceVM.Instance.SelectedResource));
+                Assert.Equal(1, Call(typeof(ServiceManager), sm, "GetResourceType", ResourceType.TEACHER_RESOURCE));
             }
             finally
             {

@@ -12,7 +12,6 @@ namespace evranex.com.magic.enums
         TEACHER_RESOURCE,
         MY_RESOURCE,
         // Values callers name that no value above means.
-        Product = 4,
-        COURSE = 5
+        Product = 4
     }
 }

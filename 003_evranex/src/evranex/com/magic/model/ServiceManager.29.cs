@@ -394,11 +394,11 @@ namespace evranex.com.magic.model
         /// <returns></returns>
         int GetResourceType(ResourceType resourceType)
         {
-            // Class resources send 1; every other resource type sends 0.
+            // Teacher resources (isAvlToTeachers) send 1; every other resource type sends 0.
             int iResult = 0;
-            if (resourceType == ResourceType.TEACHER_RESOURCE)
+            if (resourceType == ResourceType.CLASS_RESOURCE)
                 iResult = 0;
-            else if (resourceType == ResourceType.CLASS_RESOURCE)
+            else if (resourceType == ResourceType.TEACHER_RESOURCE)
                 iResult = 1;
             return iResult;
         }

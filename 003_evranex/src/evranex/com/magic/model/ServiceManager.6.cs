@@ -7,24 +7,24 @@ namespace evranex.com.magic.model
     public partial class ServiceManager
     {
         /// <summary>
-        /// "1" or "true" in any letter case marks a class resource; null, empty and every other value
-        /// mark a teacher resource.
+        /// "1" or "true" in any letter case (available to teachers) marks a teacher resource; null,
+        /// empty and every other value mark a class resource.
         /// </summary>
         private void UpdateResourceType(string str, Product objProduct)
         {
             if (string.IsNullOrEmpty(str))
             {
-                objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
+                objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
             }
             else
             {
                 if(str.Equals("1") || str.ToLower().Equals("true"))
                 {
-                    objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
+                    objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
                 }
                 else
                 {
-                    objProduct.ResourceType = ResourceType.TEACHER_RESOURCE;
+                    objProduct.ResourceType = ResourceType.CLASS_RESOURCE;
                 }
             }           
         }

@@ -236,15 +236,15 @@ namespace evranex.com.magic.model
 			text = data.isAvlToTeachers;
 			if (string.IsNullOrEmpty(text))
 			{
-				product.ResourceType = ResourceType.TEACHER_RESOURCE;
+				product.ResourceType = ResourceType.CLASS_RESOURCE;
 			}
 			else if (text.Equals("1") || text.ToLower().Equals("true"))
 			{
-				product.ResourceType = ResourceType.CLASS_RESOURCE;
+				product.ResourceType = ResourceType.TEACHER_RESOURCE;
 			}
 			else
 			{
-				product.ResourceType = ResourceType.TEACHER_RESOURCE;
+				product.ResourceType = ResourceType.CLASS_RESOURCE;
 			}
 			text = data.thumbnailVersion;
 			product.ThumbnailVersion = (string.IsNullOrEmpty(text) ? "0" : text);
