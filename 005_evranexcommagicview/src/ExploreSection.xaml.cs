@@ -80,6 +80,7 @@ namespace evranex.com.magic.view
             this.IsVisibleChanged += LibraryControl_IsVisibleChanged;
             NotificationIcon.CloseOpenedPopUps += OnCloseOpenedPopUps;
             TeacherAndSAHeaderPanel.CloseOpenedPopUps += OnCloseOpenedPopUps;
+            TeacherAndSAUserInfo.CloseOpenedPopUps += OnCloseOpenedPopUps;
             UcPrivacyPolicy.HidePrivacyPolicy += UcPrivacyPolicy_HidePrivacyPolicy;
             LearnerHeaderPanel.CloseOpenedPopUps += OnCloseOpenedPopUps;
             Filters.CloseOpenedPopUps += OnCloseOpenedPopUps;

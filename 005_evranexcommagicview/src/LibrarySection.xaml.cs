@@ -137,6 +137,7 @@ namespace evranex.com.magic.view
 
             NotificationIcon.CloseOpenedPopUps += OnCloseOpenedPopUps;
             TeacherAndSAHeaderPanel.CloseOpenedPopUps += OnCloseOpenedPopUps;
+            TeacherAndSAUserInfo.CloseOpenedPopUps += OnCloseOpenedPopUps;
             UcPrivacyPolicy.HidePrivacyPolicy += UcPrivacyPolicy_HidePrivacyPolicy;
             LearnerHeaderPanel.CloseOpenedPopUps += OnCloseOpenedPopUps;
             Filters.CloseOpenedPopUps += OnCloseOpenedPopUps;
@@ -1057,6 +1058,7 @@ namespace evranex.com.magic.view
                 BaseUserVM.SetSelectedSortText -= SortingVM_SetSelectedSortText;
                 NotificationIcon.CloseOpenedPopUps -= OnCloseOpenedPopUps;
                 TeacherAndSAHeaderPanel.CloseOpenedPopUps -= OnCloseOpenedPopUps;
+                TeacherAndSAUserInfo.CloseOpenedPopUps -= OnCloseOpenedPopUps;
                 UcPrivacyPolicy.HidePrivacyPolicy -= UcPrivacyPolicy_HidePrivacyPolicy;
                 LearnerHeaderPanel.CloseOpenedPopUps -= OnCloseOpenedPopUps;
                 ShelfView.ShowSearch -= ShowSearch;

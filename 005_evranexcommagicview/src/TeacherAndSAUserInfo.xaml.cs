@@ -233,6 +233,7 @@ namespace evranex.com.magic.view
 
         private void Logout(object sender, MouseButtonEventArgs e)
         {
+            CloseOpenedPopups();
             OnLogout();
         }
 
