@@ -80,11 +80,13 @@ namespace evranex.com.magic.vm.externalComponents
 
             Thread thread = new Thread(delegate()
             {
-                // Source is assigned before Visible is set true, so the player has it when it
-                // shows. Unlike PDF and audio, nothing slow runs here and there is no pause.
-                Source = strVideoFileToLaunch;
+                // Unlike PDF and audio, nothing slow runs here and there is no pause.
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
                 {
+                    // Source changes on the UI thread, before Visible, so the player bound to it
+                    // has the video when it shows and plays (a change from another thread reaches
+                    // the binding only later, at DataBind priority).
+                    Source = strVideoFileToLaunch;
                     _objStartDateTime = DateTime.Now;
 
                     SetAttempted(FunctionOrderMapping.Product.ToLower());
