@@ -354,6 +354,8 @@ namespace evranex.com.magic.vm
                     return new AudioProductViewModel(objProductInfo);
                 case ProductType.EXT_RESOURCE:
                     return new ExternalResourceProductViewModel(objProductInfo);
+                // A course's assessment entry, like its links, has nothing to download.
+                case ProductType.ASSESSMENT:
                 case ProductType.LINK:
                 case ProductType.WEB_LINK:
                     return new LinkTypeProductViewModel(objProductInfo);

@@ -155,7 +155,8 @@ namespace evranex.com.magic.view
                 }
                 else
                 {
-                    AssetCourse assetCourse = selectedTocItem.Item1.AssetCourse[0];
+                    // An assessment or link entry may carry no asset.
+                    AssetCourse assetCourse = selectedTocItem.Item1.AssetCourse?.FirstOrDefault();
                     if ((assetCourse != null))
                     {
                         CourseAliasIdOrKeaCourseId = assetCourse.Id;

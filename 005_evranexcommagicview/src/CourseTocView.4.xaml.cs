@@ -344,7 +344,8 @@ namespace evranex.com.magic.view
             }
             else
             {
-                var art = tuple.Item1.AssetCourse[0];
+                // An assessment or link entry may carry no asset.
+                var art = tuple.Item1.AssetCourse?.FirstOrDefault();
                 if (art != null)
                 {
                     id = art.Id;

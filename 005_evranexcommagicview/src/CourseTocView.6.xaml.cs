@@ -1021,6 +1021,8 @@ namespace evranex.com.magic.view
                 reviewScreenGrid.Visibility = Visibility.Collapsed;
                 mainGrid.Visibility = Visibility.Collapsed;
                 externalViewGrid.Visibility = Visibility.Collapsed;
+                // The feedback reply's save-order and review read the assessment from here.
+                ReviewBtn.Tag = product;
 
                 SetActiveLaunchedProductID(product.ID);
                 activeLaunchedProductIndex = index;
