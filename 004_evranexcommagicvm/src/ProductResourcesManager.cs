@@ -275,12 +275,12 @@ namespace evranex.com.magic.vm
         {
             _iTotalProductResourcesUploaded++;
             // Each finished upload or deletion bumps the counter, and follow-up work runs only on
-            // the call where it equals the expected total. The branches are tried in order:
-            // refresh saved resources, then refresh teacher submissions, then rebuild the JSON for
-            // the open product, and with no product view model only clean up temp files and
-            // unblock the reader. If more calls arrive than expected, the counts never match again
-            // and nothing further runs. A closing product's uploads end by closing the reader.
-            if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded && _bProductClosing)
+            // the call where it equals the expected total. The branches are tried in order: a
+            // closing product, or no product view model, only cleans up temp files and unblocks
+            // (and so closes) the reader; otherwise refresh saved resources, then refresh teacher
+            // submissions, then rebuild the JSON for the open product. If more calls arrive than
+            // expected, the counts never match again and nothing further runs.
+            if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded && (_bProductClosing || _objProductViewModel == null))
             {
                 DeleteTempFiles(_strProductID);
                 UnblockReaderUI(true);
@@ -296,11 +296,6 @@ namespace evranex.com.magic.vm
             else if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded && _objProductViewModel != null)
             {
                 PrepareJSON();
-            }
-            else if (_iTotalProductResourcesToUpload == _iTotalProductResourcesUploaded)
-            {
-                DeleteTempFiles(_strProductID);
-                UnblockReaderUI(true);
             }
         }
         #endregion Event Handler Methods
