@@ -2857,12 +2857,12 @@ namespace evranex.com.magic.vm
             foreach (ProductViewModel _objProduct in _objAllProducts)
             {
                 // Assessments are always collapsed from the shelf (the assessment button and
-                // courses open them) and never count as visible content.
+                // courses open them) and never count as visible content; nor does the help tile.
                 if (_objProduct.Type.Equals(ProductType.ASSESSMENT))
                 {
                     _objProduct.Visible = System.Windows.Visibility.Collapsed;
                 }
-                else if (_objProduct.Visible == System.Windows.Visibility.Visible)
+                else if (_objProduct.Visible == System.Windows.Visibility.Visible && _objProduct.ID != "help")
                 {
                     found = true;
                 }
