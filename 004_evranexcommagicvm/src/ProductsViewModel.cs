@@ -2034,6 +2034,7 @@ namespace evranex.com.magic.vm
                                     isLaunched = true;
                                     CustomDataEventArgs args = new CustomDataEventArgs();
                                     args.Data = SecurityVM.Instance.CreateDecryptedFile(files[0], product.Key, product.IsRedownloaded);
+                                    product.IsRedownloaded = false;
                                     NavigateToDOCEvent?.Invoke(product, args);
                                     DocumentManager.Instance.SendTinCan(product.ID, product.Name);
                                 }
