@@ -52,7 +52,7 @@ namespace evranex.com.magic.vm.externalComponents
 
         public void BlockReaderUI()
         {
-            // This only raises the event; subscribers draw the locking border. Visible is not
+            // This only raises the event; MReadBrowserControl stops taking input. Visible is not
             // touched.
             if (DisplayBorderToLockSapphireScreen != null)
                 {
@@ -62,7 +62,7 @@ namespace evranex.com.magic.vm.externalComponents
 
         public void UnblockReaderUI()
         {
-            // This is the counterpart to BlockReaderUI. With no subscriber it has no effect.
+            // This is the counterpart to BlockReaderUI (MReadBrowserControl takes input again).
             if (HideBorderToLockSapphireScreen != null)
                 {
                     HideBorderToLockSapphireScreen(this, new System.EventArgs());                    

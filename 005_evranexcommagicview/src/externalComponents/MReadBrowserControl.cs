@@ -28,6 +28,10 @@ namespace evranex.com.magic.view.externalComponents
             // for the processes that hold its files; the answers go back through the manager.
             MReadManager.Instance.SaveDataEvent += (sender, e) => _objBrowser.ForcefullySaveData();
             MReadManager.Instance.CheckForProblematicProcessesEvent += (sender, e) => MReadManager.Instance.SendGetProblematicProcessesList(new ProblematicProcessesEventArgs { ProblematicProcessNames = _objBrowser.FindProblematicProcesses() });
+            // While a sync of the book's recordings runs (a close's upload among them) the reader
+            // takes no input; the host passes IsEnabled on to the reader's window.
+            MReadManager.Instance.DisplayBorderToLockSapphireScreen += (sender, e) => Dispatcher.Invoke(new Action(() => IsEnabled = false));
+            MReadManager.Instance.HideBorderToLockSapphireScreen += (sender, e) => Dispatcher.Invoke(new Action(() => IsEnabled = true));
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
