@@ -47,8 +47,10 @@ namespace evranex.com.magic.view.externalComponents
         public WebBrowserControl()
         {
             InitializeComponent();
-            // The browser's host is drawn over all WPF content in its area, so it is shown only while a page is.
+            // The browser's host is drawn over all WPF content in its area, so it is shown only while a page is,
+            // and its manager has not hidden it (a privacy policy over it, a course opened in a dialog).
             SetBinding(VisibilityProperty, new Binding("BrowserVisibility") { Source = ComponentVisibilityManager.Instance, Converter = new BoolToVisibilityConverter() });
+            WFHContainer.SetBinding(VisibilityProperty, new Binding("Visible") { Source = InternalBrowserManager.Instance, Converter = new BoolToVisibilityConverter() });
             //Subscribe to the logout event to delete specific cookies
             LoginVM.Instance.OnLogout += OnLogout;
 
