@@ -55,6 +55,7 @@ namespace evranex.com.magic.vm
             // Codes other than 200 and 3505 change no state here.
             if(objResponse.code.Value == 3505)
             {
+                LogInErrorMsg = ProcessTenantDomainConfigError(objResponse);
                 this.UserErrorCompany = true;
                 InvalidCompanyName?.Invoke(null, EventArgs.Empty);
             }

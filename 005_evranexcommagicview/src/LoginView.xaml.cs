@@ -25,7 +25,6 @@ namespace evranex.com.magic.view
             BtnGoogle.Content = CommonUtil.GetActualText("BUTTON_LOGIN_GOOGLE_CLASSROOM");
             BtnClassLink.Content = CommonUtil.GetActualText("LOGIN_SCREEN_LOGIN_WITH_CLASSLINK_TEXT");
             BtnCompanyNext.Content = CommonUtil.GetActualText("USER_LOGIN_SCREEN_NEXT_TEXT");
-            TxtCompanyError.Text = CommonUtil.GetActualText("ALERT_INVALID_COMPANY_NAME_MSG");
             TxtGarletixError.Text = CommonUtil.GetActualText("ALERT_USER_DOES_NOT_EXIST_CAMPION_MSG");
             // LoginVM announces only a cleared password (an error such as 3004, sign-out): the box is emptied too.
             LoginVM.Instance.PropertyChanged += (sender, e) =>
