@@ -65,12 +65,16 @@ object Hotspots(JObject u) => new { teacherHotspotVisibility = u["hotspotUsers"]
 // The user's assignments or assessments (assignments.json); an assessment's status is the one the
 // user's saved order gave it, else its own (none: not started).
 IEnumerable<JToken> Assignments(JObject u, string strType) => store.Data("assignments.json", "").Where(a => (string)a["userName"] == (string)u["userName"] && (string)a["type"] == strType);
+JToken Assignment(JObject u, string strType, string strId) => Assignments(u, strType).FirstOrDefault(a => (string)a["assignmentId"] == strId);
 string AssessmentStatus(JObject u, JToken a) => store.State(u).AssessmentOrders.GetValueOrDefault((string)a["assignmentId"]) ?? (string)a["status"];
 int PendingAssignments(JObject u) => Assignments(u, "assignment").Count(a => (string)a["homeworkStatus"] is "assigned" or "draft");
 int PendingAssessments(JObject u) => Assignments(u, "assessment").Count(a => AssessmentStatus(u, a) is null or "NEW" or "IN_PROGRESS");
-IResult AssignmentFeedback(JObject u, string strId) => Assignments(u, "assignment").FirstOrDefault(a => (string)a["assignmentId"] == strId) is JToken a
+IResult AssignmentFeedback(JObject u, string strId) => Assignment(u, "assignment", strId) is JToken a
     ? Json(new { code = "200", assignmentDetailVOList = new[] { a } })
     : Json(new { code = "404", diagMessage = "No such assignment" });
+// An assessment's status as AssessmentManager and the course view read it.
+IResult AssessmentReply(JToken a, string strStatus) => Json(new { code = "200", assignmentId = a["assignmentId"], status = strStatus, title = a["title"], assessmentSummaryPageV2 = false });
+JToken Tool(HttpContext c, string strId) => Tenant(c)["externalTools"].FirstOrDefault(t => (string)t["toolId"] == strId);
 JToken Product(HttpContext c, JObject u) => store.Products(u, Host(c), new[] { Q(c, "productId") }).FirstOrDefault();
 IEnumerable<JToken> ProductAnnotations(JObject u, string strId) => store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == strId);
 // #33: LRS details: this server's statements resource, with the user's name and a key of theirs.
@@ -398,9 +402,9 @@ app.MapGet("/services/assignment/getFeedback.json", (HttpContext c) => Auth(Q(c,
 app.MapPost("/services/assessment/v2/getFeedback.json", async (HttpContext c) =>
 {
     string strId = (string)(await Body(c))["object"]?["assignmentId"];
-    return Auth(Q(c, "jwtToken"), u => Assignments(u, "assessment").FirstOrDefault(a => (string)a["assignmentId"] == strId) is not JToken a
+    return Auth(Q(c, "jwtToken"), u => Assignment(u, "assessment", strId) is not JToken a
         ? Json(new { code = "404", errorCode = "1", diagMessage = "No such assessment" })
-        : AssessmentStatus(u, a) is string strStatus ? Json(new { code = "200", status = strStatus, title = a["title"], assessmentSummaryPageV2 = false })
+        : AssessmentStatus(u, a) is string strStatus ? AssessmentReply(a, strStatus)
         : Json(new { code = "404", errorCode = "2", diagMessage = "Assessment not started" }));
 });
 app.MapPost("/services/assessment/saveAssessmentOrder.json", async (HttpContext c) =>
@@ -408,12 +412,12 @@ app.MapPost("/services/assessment/saveAssessmentOrder.json", async (HttpContext 
     JToken o = (await Body(c))["object"];
     return Auth(Q(c, "token"), u =>
     {
-        if (!Assignments(u, "assessment").Any(a => (string)a["assignmentId"] == (string)o?["assignmentId"]))
+        if (Assignment(u, "assessment", (string)o?["assignmentId"]) is not JToken a)
         {
             return Json(new { code = "404", diagMessage = "No such assessment" });
         }
         store.State(u).AssessmentOrders[(string)o["assignmentId"]] = (string)o["status"];
-        return Json(new { code = "200", status = (string)o["status"], assessmentSummaryPageV2 = false });
+        return AssessmentReply(a, (string)o["status"]);
     });
 });
 // #40: the privacy choice.
@@ -599,7 +603,7 @@ app.MapGet("/services/pss/validate.json", (HttpContext c) => Auth(Q(c, "token"),
 app.MapGet("/services/pss/getUser.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
     JToken saved = store.State(u).Pss.GetValueOrDefault(Q(c, "toolId"));
-    JToken tool = Tenant(c)["externalTools"].FirstOrDefault(t => (string)t["toolId"] == Q(c, "toolId"));
+    JToken tool = Tool(c, Q(c, "toolId"));
     return tool == null ? Json(new { externalToolValueServiceRes = new { code = 404, diagMessage = "Unknown tool" } }) : Json(new
     {
         externalToolValueServiceRes = new
@@ -631,7 +635,7 @@ app.MapMethods("/services/platform/login.htm", new[] { "GET", "POST" }, async (H
     string strAsked = c.Request.QueryString.Value.TrimStart('?') + "&" + await new StreamReader(c.Request.Body).ReadToEndAsync();
     string strLanding = Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(strAsked).GetValueOrDefault("landingPage").ToString();
     return Auth(Q(c, "token"), u => Page("the publisher's web platform (portal, account, homework, assessment, admin and dashboard pages)", "Platform",
-        "Signed in as " + u["userName"] + " (" + u["type"] + ") of " + Q(c, "tenant") + ".", "Landing page: " + strLanding));
+        "Signed in as " + u["userName"] + " (" + u["type"] + ").", "Landing page: " + strLanding));
 });
 app.MapGet("/register.htm", () => Page("the publisher's sign-up page", "Register", "Accounts of LANLARIA Press are made by their schools."));
 app.MapGet("/services/lti/launchTool.htm", (HttpContext c) => Auth(Q(c, "token"), u => Product(c, u) is JToken p
@@ -639,11 +643,11 @@ app.MapGet("/services/lti/launchTool.htm", (HttpContext c) => Auth(Q(c, "token")
 app.MapGet("/services/product/openExternalContent.htm", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
     JToken p = Product(c, u);
-    JToken tool = Tenant(c)["externalTools"].FirstOrDefault(t => (string)t["toolId"] == (string)p?["launchToolId"]);
+    JToken tool = Tool(c, (string)p?["launchToolId"]);
     return tool == null ? Results.NotFound() : Page("the partner tool a product opens", (string)tool["toolName"],
         (string)p["title"] + " for " + u["userName"] + ".", "Partner account: " + ((string)store.State(u).Pss.GetValueOrDefault((string)tool["toolId"])?["providerUserName"] ?? "none saved"));
 }));
-app.MapGet("/assessment-app/", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Assignments(u, "assessment").FirstOrDefault(a => (string)a["assignmentId"] == Q(c, "assignmentId")) is JToken a
+app.MapGet("/assessment-app/", (HttpContext c) => Auth(Q(c, "jwtToken"), u => Assignment(u, "assessment", Q(c, "assignmentId")) is JToken a
     ? Page("the online assessment app", (string)a["title"], "Status: " + AssessmentStatus(u, a) + ".") : Results.NotFound()));
 
 app.Run();

@@ -134,6 +134,7 @@ namespace Program.Tests
             Assert.True(next.code == "200");
             Assert.Equal("IN_PROGRESS", next.status.ToString());
             Assert.Equal("Tides Quiz", next.title.ToString());
+            Assert.Equal("S-301", next.assignmentId.ToString());
         }
 
         // A time-spent statement as StatementGenerator writes it and annotations synced through
@@ -246,7 +247,7 @@ namespace Program.Tests
         {
             foreach (string strURL in new[]
             {
-                Config.PlatformLoginURL.Replace("[TOKEN]", _user.Token).Replace("[TENANT]", Config.Tenant), Config.ServerURL + "register.htm",
+                Config.PlatformLoginURL.Replace("[TOKEN]", _user.Token), Config.ServerURL + "register.htm",
                 Config.LTIToolURL.Replace("[PRODUCT_ID]", "1008").Replace("[TOKEN]", _user.Token), Config.ExternalURL.Replace("[TOKEN]", _user.Token).Replace("[PRODUCT_ID]", "1006"),
                 Config.ServerURL + "static/about-us.html", Config.ServerURL + "static/privacy-policy.html", Config.ServerURL + "static/terms-of-use.html", Config.ServerURL + "static/copyright.html"
             })
