@@ -295,6 +295,7 @@ namespace evranex.com.magic.view
             _objSplashScreen.Close();
             _objSplashScreen = null;
             MessagePopUp.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("DisplayMessagePopup", new BoolToVisibilityConverter(), MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
+            TxtMessage.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("PopupMessage", MainViewModel.Instance.PopupManager, PropertyType.OBJECT));
 
             GrdPssView.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("PssPopupVisibility", new BoolToVisibilityConverter(), PssViewModel.Instance, PropertyType.OBJECT));
 
