@@ -1051,13 +1051,15 @@ namespace evranex.com.magic.vm
                 {
                     ID = "help",
                     Name = " Help",
-                    // The library's search reads these and its resource filter this; the tile
-                    // stays among the class resources (the library's tab).
+                    // The library's search reads these, the card its launch tool type, and its
+                    // resource filter this; the tile stays among the class resources (the
+                    // library's tab).
                     Author = string.Empty,
                     Description = string.Empty,
                     ISBN10 = string.Empty,
                     ISBN13 = string.Empty,
                     KeyWords = string.Empty,
+                    LaunchToolType = string.Empty,
                     ResourceType = ResourceType.CLASS_RESOURCE,
                     ThumbnailHeight = 170,
                     ThumbnailWidth = 136,
