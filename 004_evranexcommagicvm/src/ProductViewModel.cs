@@ -1669,7 +1669,7 @@ namespace evranex.com.magic.vm
                 }
                 else
                 {
-                    // Non-course archives go to root + ID + ".zip", the same path Unzip reads
+                    // Other archives go to root + ID + ".zip", the same path Unzip reads
                     // back.
                     strFilePath = _strProductRootPath + ID + CommonUtil.ConcatenateString(".", "zip");
                 }
