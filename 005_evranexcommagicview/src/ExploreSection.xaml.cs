@@ -943,6 +943,7 @@ namespace evranex.com.magic.view
             {
                 ExploreProductsViewModel.Instance.ClearAllProducts();
                 Filters.CloseOpenedPopUps -= OnCloseOpenedPopUps;
+                TeacherAndSAUserInfo.CloseOpenedPopUps -= OnCloseOpenedPopUps;
                 ExploreProductsViewModel.Instance.UpdateLibraryHeight -= BaseUserManager_ProductsAdded;
                 BaseUserVM.SetSelectedSortText -= SortingVM_SetSelectedSortText;
                 ShelfView.ShowSearch -= ShowSearch;
