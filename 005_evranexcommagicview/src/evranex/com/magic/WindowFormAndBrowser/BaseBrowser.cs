@@ -73,6 +73,7 @@ namespace evranex.com.magic.WindowFormAndBrowser
     
     public BaseBrowser()
     {
+      DocumentCompleted += OnDocumentComplete;
     }
     
     public virtual void Open(string strID, string strTitle, string strKey, string strType, string strReaderThemeID, string mbID = null, string libraryType = null)
