@@ -2169,7 +2169,9 @@ namespace evranex.com.magic.vm
                             var userGUID = LoginVM.Instance.UserInfo.GUID;
                             var assessmentId = product.ProductServerPath;
                             isLaunched = true;
-                            AssessmentManager.Instance.GetAssessmentV2Feedback(LoginVM.Instance.JWTToken, assessmentId, userGUID);
+                            // AssessmentManager's feedback reply opens the assessment by this id.
+                            AssessmentManager.AssessmentId = assessmentId;
+                            ServiceManager.Instance.GetAssessmentV2Feedback(LoginVM.Instance.JWTToken, assessmentId, userGUID);
                         }
                         else if(!string.IsNullOrEmpty(product.ProductServerPath))
                         {
