@@ -291,6 +291,8 @@ namespace evranex.com.magic.vm
             // and before product events are wired for the session.
             MainViewModel.Instance.BaseUserManager = new AnonymousUserVM();
             ProductsViewModel.Instance.SetEventsOnLogin();
+            // No reader update runs without a sign-in: the shipped reader is unzipped here when it is not in place.
+            ReaderUpdater.Instance.UpdateDownloadedReader();
         }
 
         /// <summary>
