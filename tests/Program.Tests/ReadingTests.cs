@@ -33,5 +33,13 @@ namespace Program.Tests
                 Directory.Delete(strData, true);
             }
         }
+
+        // F4: the nuclei bundle that MReadBrowser points the reader at (nucleiPath) lies outside the
+        // content folder that NucleiBundleVM unzips into and clears after each move, and the start deletes.
+        [Fact]
+        public void NucleiBundleLiesOutsideTheContentFolderThatIsCleared()
+        {
+            Assert.False(Config.NucleiBundlePath.StartsWith(Config.EvraNexContent + "\\", StringComparison.OrdinalIgnoreCase), Config.NucleiBundlePath);
+        }
     }
 }

@@ -135,7 +135,7 @@ namespace evranex.com.magic.config
 
         private static string _strReaderConfigFilePath = _strEvraNexResourcesPath + "\\resources\\downloadedData\\readerConfig\\";
         private static string _strReaderThemePath = _strEvraNexResourcesPath + "\\resources\\downloadedData\\readerThemes\\";
-        private static string _strNucleiBundlePath = _strEvraNexResourcesPath + "\\resources\\mbCnt\\Nuclei\\";
+        private static string _strNucleiBundlePath = _strEvraNexResourcesPath + "\\resources\\downloadedData\\nuclei\\";
 
         public static string LogFile { get { return _strLogFilePath; } }
         public static string SapphireLogFilePath { get { return _strSapphireLogFilePath; } }
