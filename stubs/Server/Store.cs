@@ -2,7 +2,6 @@
 // the tokens it issues and what clients post, kept in memory while it runs.
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;
-using System.Text.RegularExpressions;
 
 /// <summary>
 /// What one user has posted: favourites, read marks, annotations, filters, choices, recordings,
@@ -69,12 +68,12 @@ class Store
     }
 
     /// <summary>
-    /// Request bodies as the reader writes them: unquoted keys are read as they are, True/False
-    /// are lower-cased first; an empty body is an empty object.
+    /// Request bodies as the reader writes them (unquoted keys are read as they are); an empty
+    /// body is an empty object.
     /// </summary>
     public static JToken Parse(string strBody)
     {
-        return string.IsNullOrWhiteSpace(strBody) ? new JObject() : JToken.Parse(Regex.Replace(strBody, @"(?<=[:,\[]\s*)(True|False)(?=\s*[,}\]])", m => m.Value.ToLower()));
+        return string.IsNullOrWhiteSpace(strBody) ? new JObject() : JToken.Parse(strBody);
     }
 
     public IEnumerable<JObject> AllUsers => Users["users"].Children<JObject>();

@@ -40,9 +40,33 @@ namespace Program.Tests
             return Wait<object>(back => new AccessRestService(method).StartTask(new AccessRestServiceVO { URL = strURL, Params = strParams, ContentType = "application/json" }, back));
         }
 
+        // The tenant domain config from the tenant's primary domain, through
+        // ServiceManager.GetTenantDomainConfigInfo as the reader takes it; then learner1's sign-in.
         // ServiceManager.GetToken builds its keys and ciphers through CommonUtil, whose type needs WPF:
         // the same request goes here with CryptLib (what CommonUtil wraps) through AccessRestService.
-        // The tenant domain config goes through ServiceManager.GetTenantDomainConfigInfo itself.
+        private static string SignIn(string strBase)
+        {
+            Config.DomainURL = strBase;
+            dynamic tenant = Wait<object>(back => { Manager.OnTenantDomainConfigInfoReceived += (s, e) => back(e.Response); Manager.GetTenantDomainConfigInfo(null); });
+            // No content meta filters: that list lives in CommonUtil (see ConfigTests).
+            Config.UpdateTenantDomainConfigInfo((string)tenant.tenantPrimaryDomain, (string)tenant.homeWorkS3Path, (string)tenant.consumerKey, (string)tenant.tenatName, (string)tenant.nucleiDomain, (bool)tenant.httpsEnabled, false,
+                null, (string)tenant.apiHostName, (string)tenant.apiAccessToken, tenant.keaTenantConfig, tenant.serviceUrls, (string)tenant.amzS3UrlPath, false, "", "");
+            Assert.Equal(strBase, Config.ServerURL);
+
+            string strIV = CryptLib.GenerateRandomIV(16);
+            string strKey = CryptLib.getHashSha256(strIV, 32);
+            CryptLib lib = new CryptLib();
+            dynamic signIn = Rest(HttpRequestMethods.POST, Config.GetTokenURL, "{\"object\": {\"userName\":\"" + lib.encrypt("learner1", strKey, strIV) + "\",\"password\":\"" + lib.encrypt("Learner#1", strKey, strIV)
+                + "\",\"tenant\":\"" + Config.Tenant + "\",\"key\":\"" + strIV + "\",\"device\":\"" + Config.DeviceType + "\"}}");
+            Assert.Equal(200, (int)signIn.code);
+            return signIn.token;
+        }
+
+        private static dynamic ProductDetail(string strId, string strToken)
+        {
+            return Rest(HttpRequestMethods.GET, Config.ProductDetailURL.Replace("[productids]", strId).Replace("[tenant]", Config.Tenant).Replace("[USERNAME]", "learner1").Replace("[TOKEN]", strToken)).productdetail[0];
+        }
+
         [Fact]
         public void SignInAndProductDetailsBelowServiceManagerThenDownloadUnzipAndDecrypt()
         {
@@ -50,25 +74,11 @@ namespace Program.Tests
             string dir = Path.Combine(Path.GetTempPath(), "e2e-" + Guid.NewGuid().ToString("N"));
             try
             {
-                // The tenant domain config from the tenant's primary domain, as the reader takes it.
-                Config.DomainURL = strBase;
-                dynamic tenant = Wait<object>(back => { Manager.OnTenantDomainConfigInfoReceived += (s, e) => back(e.Response); Manager.GetTenantDomainConfigInfo(null); });
-                // No content meta filters: that list lives in CommonUtil (see ConfigTests).
-                Config.UpdateTenantDomainConfigInfo((string)tenant.tenantPrimaryDomain, (string)tenant.homeWorkS3Path, (string)tenant.consumerKey, (string)tenant.tenatName, (string)tenant.nucleiDomain, (bool)tenant.httpsEnabled, false,
-                    null, (string)tenant.apiHostName, (string)tenant.apiAccessToken, tenant.keaTenantConfig, tenant.serviceUrls, (string)tenant.amzS3UrlPath, false, "", "");
-                Assert.Equal(strBase, Config.ServerURL);
-
-                string strIV = CryptLib.GenerateRandomIV(16);
-                string strKey = CryptLib.getHashSha256(strIV, 32);
-                CryptLib lib = new CryptLib();
-                dynamic signIn = Rest(HttpRequestMethods.POST, Config.GetTokenURL, "{\"object\": {\"userName\":\"" + lib.encrypt("learner1", strKey, strIV) + "\",\"password\":\"" + lib.encrypt("Learner#1", strKey, strIV)
-                    + "\",\"tenant\":\"" + Config.Tenant + "\",\"key\":\"" + strIV + "\",\"device\":\"" + Config.DeviceType + "\"}}");
-                Assert.Equal(200, (int)signIn.code);
-                string strToken = signIn.token;
+                string strToken = SignIn(strBase);
 
                 // GetProductData makes a Product, whose Visibility member needs WPF: its URL goes here
                 // through AccessRestService, the download address through ServiceManager's own builder.
-                dynamic detail = Rest(HttpRequestMethods.GET, Config.ProductDetailURL.Replace("[productids]", "1001").Replace("[tenant]", Config.Tenant).Replace("[USERNAME]", "learner1").Replace("[TOKEN]", strToken)).productdetail[0];
+                dynamic detail = ProductDetail("1001", strToken);
                 Assert.Equal("The Lantern Keeper", (string)detail.title);
                 string strContentKey = detail.contentAesKey;
                 Assert.Equal("ck-1001-lantern-keeper-7f3a", strContentKey);
@@ -96,6 +106,27 @@ namespace Program.Tests
                 process.Kill(true);
                 process.WaitForExit(10000);
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
+
+        // The favourite request as ServiceManager writes it is JSON the server takes (its bool was
+        // written True/False): the next product details carry the favourite.
+        [Fact]
+        public void AFavouriteMarkedThroughServiceManagerComesBackInTheProductDetails()
+        {
+            Process process = Loopback.StartServer(out string strBase, out _);
+            try
+            {
+                string strToken = SignIn(strBase);
+                dynamic reply = Wait<object>(back => { Manager.AddFavoriteResponseReceived += (s, e) => back(e.Response); Manager.AddUpdateFavoriteToProduct(1002, "FAVOURITE", true, "1767225600000", "learner1", Config.Tenant, strToken); });
+
+                Assert.Equal(200, (int)reply.code);
+                Assert.True((bool)ProductDetail("1002", strToken).favourite);
+            }
+            finally
+            {
+                process.Kill(true);
+                process.WaitForExit(10000);
             }
         }
     }

@@ -62,7 +62,7 @@ namespace evranex.com.magic.model
                 strReqData.Append(",\"action\":\"");
                 strReqData.Append(EscapeJsonString(action));
                 strReqData.Append("\",\"actionValue\":");
-                strReqData.Append(actionValue);
+                strReqData.Append(actionValue.ToString().ToLower());
                 strReqData.Append(",\"activityDate\":");
                 // The date is inserted verbatim without quotes, so the caller must pass text that
                 // is already a valid JSON value.

@@ -321,7 +321,7 @@ namespace evranex.com.magic.model
                 sbResult.Append("\",\"userFilters\":");
                 sbResult.Append((strUserFilters));
                 sbResult.Append(",\"isDevice\":");
-                sbResult.Append(true);
+                sbResult.Append("true");
                 sbResult.Append(",\"orderBy\":\"");
                 sbResult.Append((GetSorting(sortType)));
                 // The orderBy string is left open above. Every branch must write its closing quote
@@ -353,7 +353,7 @@ namespace evranex.com.magic.model
                     sbResult.Append("[" + Ids + "]");
                 }
                 sbResult.Append(",\"notPersistUserFilter\":");
-                sbResult.Append(false);
+                sbResult.Append("false");
                 sbResult.Append("}");
                 //Request Object End.
                 sbResult.Append("}");
