@@ -83,6 +83,10 @@ IResult Lrs(HttpContext c, JObject u) => Json(new { code = 200, endpoint = "http
 IResult Page(string strStandsFor, string strTitle, params string[] lines) => Results.Content("<!-- Stand-in page of the publisher's server: " + strStandsFor + ". -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>"
     + WebUtility.HtmlEncode(strTitle) + "</title></head>\n<body><p>Stands in for " + strStandsFor + ".</p><h1>" + WebUtility.HtmlEncode(strTitle) + "</h1>"
     + string.Concat(lines.Select(l => "<p>" + WebUtility.HtmlEncode(l) + "</p>")) + "</body></html>\n", "text/html");
+// The school sign-in page (SAML), with a message above its form.
+IResult SamlPage(string strMessage, int iStatus = 200) => Results.Content("<!-- Stand-in page of a school's identity provider (SAML). -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>School sign-in</title></head>\n"
+    + "<body><p>Stands in for a school's identity provider (SAML).</p><h1>School sign-in</h1><p>" + strMessage + "</p><form method=\"post\"><p><label>User name <input name=\"username\"></label></p>"
+    + "<p><label>Password <input name=\"password\" type=\"password\"></label></p><p><button type=\"submit\">Sign in</button></p></form></body></html>\n", "text/html", null, iStatus);
 // #27: the user's recordings of a product, of one resource type (1 own, 2 teacher submission).
 IResult Audio(JObject u, HttpContext c, string strType) => Json(new
 {
@@ -118,16 +122,19 @@ app.MapGet("/services/configuration/getDeviceConfigAppInfo.json", () =>
 });
 // #4: no single sign-on user here.
 app.MapGet("/api/campionsso/security/usercheck.json", () => Json(new { Code = 2, diagMessage = "User not found" }));
-// #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key".
+// #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key"; or, from a
+// school's sign-in (SAML), the plain user name with the code the sign-in page issued to that user.
 app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
 {
     JToken o = (await Body(c))["object"];
-    JObject user = store.FindUser(DecryptOrNull(o?["userName"], o?["key"]));
+    string strCode = (string)o?["samlSO"]?["code"];
+    JObject user = strCode == null ? store.FindUser(DecryptOrNull(o?["userName"], o?["key"]))
+        : strCode.StartsWith("saml-") && store.User(strCode) is JObject named && (string)named["userName"] == (string)o["userName"] ? named : null;
     if (user == null)
     {
         return Json(new { code = 3003, diagMessage = "User name not found" });
     }
-    if (DecryptOrNull(o["password"], o["key"]) != (string)user["password"])
+    if (strCode == null && DecryptOrNull(o["password"], o["key"]) != (string)user["password"])
     {
         return Json(new { code = 3004, diagMessage = "Password is not correct" });
     }
@@ -638,6 +645,19 @@ app.MapMethods("/services/platform/login.htm", new[] { "GET", "POST" }, async (H
         "Signed in as " + u["userName"] + " (" + u["type"] + ").", "Landing page: " + strLanding));
 });
 app.MapGet("/register.htm", () => Page("the publisher's sign-up page", "Register", "Accounts of LANLARIA Press are made by their schools."));
+// A school's identity provider (SAML), opened from the sign-in screen: a user of users.json with
+// the right password goes on to an address whose path holds "saml", with ?username=...&code=..., as
+// the reader's browser spots it; getToken takes that code as samlSO for that user.
+app.MapGet("/school/idpSchool.htm", () => SamlPage(""));
+app.MapPost("/school/idpSchool.htm", async (HttpContext c) =>
+{
+    IFormCollection form = await c.Request.ReadFormAsync();
+    JObject user = store.FindUser(form["username"]);
+    return user != null && (string)user["password"] == form["password"]
+        ? Results.Redirect("/school/saml/signedIn.htm?username=" + Uri.EscapeDataString((string)user["userName"]) + "&code=" + store.Issue(user, "saml-"))
+        : SamlPage("The user name or password is not correct.", 401);
+});
+app.MapGet("/school/saml/signedIn.htm", (HttpContext c) => Page("a school's identity provider (SAML)", "Signed in", Q(c, "username") + " is signed in to LANLARIA Press."));
 app.MapGet("/services/lti/launchTool.htm", (HttpContext c) => Auth(Q(c, "token"), u => Product(c, u) is JToken p
     ? Page("the LTI tool a product launches", (string)p["title"], "Launched for " + u["userName"] + ".") : Results.NotFound()));
 app.MapGet("/services/product/openExternalContent.htm", (HttpContext c) => Auth(Q(c, "token"), u =>
