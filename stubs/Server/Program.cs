@@ -59,6 +59,8 @@ string DecryptOrNull(JToken cipher, JToken iv)
         return null;
     }
 }
+// A version of data/ is newer than the one asked about, or none was asked about (such as "0").
+bool Newer(string strData, string strAsked) => !Version.TryParse(strAsked, out Version asked) || Version.Parse(strData) > asked;
 object KeaTokens(JObject u) => new { accessToken = store.Issue(u, "kea-"), refreshToken = store.Issue(u, "ref-") };
 // Teacher hotspots show for a user who has a list of users whose hotspots they see.
 object Hotspots(JObject u) => new { teacherHotspotVisibility = u["hotspotUsers"] != null, hotspotUserList = u["hotspotUsers"] ?? new JArray() };
@@ -325,9 +327,23 @@ foreach (string strDelete in new[] { "/services/productResource/delete.json", "/
     }));
 }
 
-// #29, #30: no app update, no reader download.
-app.MapGet("/services/app/checkUpgrade.json", () => Json(new { status = new { code = 200 }, data = new { updaterequire = "false", downloadurl = "" } }));
-app.MapPost("/services/reader/getReader.json", () => Json(new { downloadServiceResponse = new { code = 200, isDownloadable = false, readerPath = "" } }));
+// #29, #30: an app update or a reader engine download when the version tenant.json holds for the
+// app or the reader type is newer than the one the reader sends (kept equal to what ships); the
+// reader engine downloads as the stand-in that ships, and no installer is served.
+app.MapGet("/services/app/checkUpgrade.json", (HttpContext c) =>
+{
+    JToken release = Tenant(c)["appVersion"];
+    bool bNewer = Q(c, "appId") == (string)Tenant(c)["appId"] && Newer((string)release["version"], Q(c, "version"));
+    return Json(new { status = new { code = 200 }, data = new { updaterequire = bNewer.ToString().ToLower(), downloadurl = bNewer ? (string)release["downloadurl"] : "" } });
+});
+app.MapPost("/services/reader/getReader.json", async (HttpContext c) =>
+{
+    JToken a = (await Body(c))["downloadSrvArg"];
+    string strType = (string)a?["readerType"] ?? "";
+    bool bNewer = Tenant(c)["readerVersions"][strType] != null && store.Readers.ContainsKey(strType) && Newer((string)Tenant(c)["readerVersions"][strType], (string)a["readerVersion"]);
+    return Json(new { downloadServiceResponse = new { code = 200, isDownloadable = bNewer, readerPath = bNewer ? "http://" + Host(c) + "/services/reader/download/" + strType + ".zip" : "" } });
+});
+app.MapGet("/services/reader/download/{name}.zip", (string name) => store.Readers.ContainsKey(name) ? Results.File(store.Readers[name], "application/zip", name + ".zip") : Results.NotFound());
 // #31, #32: reader and school config.
 app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
 app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));

@@ -29,7 +29,8 @@ class Store
     public readonly List<JObject> Recordings = new List<JObject>();
     public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
     public readonly Dictionary<string, byte[]> Zips = new Dictionary<string, byte[]>();
-    public readonly Dictionary<string, byte[]> Modules = new Dictionary<string, byte[]>();
+    public readonly Dictionary<string, byte[]> Modules;
+    public readonly Dictionary<string, byte[]> Readers;
     private readonly Dictionary<string, JObject> _tokens = new Dictionary<string, JObject>();
     private readonly Dictionary<string, UserState> _states = new Dictionary<string, UserState>();
 
@@ -46,17 +47,26 @@ class Store
                 Zips[strId] = Crypt.BuildZip(strFolder, strId, (string)item["contentAesKey"]);
             }
         }
-        // Each nuclei module folder gets a plain zip, its version.json at the root.
-        foreach (string strModule in Directory.GetDirectories(Path.Combine(Dir, "nuclei")))
-        {
-            using MemoryStream zip = new MemoryStream();
-            ZipFile.CreateFromDirectory(strModule, zip);
-            Modules[Path.GetFileName(strModule)] = zip.ToArray();
-        }
+        // Each nuclei module gets a plain zip of its folder (its version.json at the root); each
+        // reader engine a zip that holds its folder, as the reader unzips it.
+        Modules = FolderZips("nuclei", false);
+        Readers = FolderZips("readers", true);
         foreach (JObject seed in Data("resources.json", "").Children<JObject>())
         {
             AddRecording(seed, File.ReadAllBytes(Path.Combine(Dir, (string)seed["file"])));
         }
+    }
+
+    private Dictionary<string, byte[]> FolderZips(string strDir, bool bWithFolder)
+    {
+        Dictionary<string, byte[]> zips = new Dictionary<string, byte[]>();
+        foreach (string strFolder in Directory.GetDirectories(Path.Combine(Dir, strDir)))
+        {
+            using MemoryStream zip = new MemoryStream();
+            ZipFile.CreateFromDirectory(strFolder, zip, CompressionLevel.Optimal, bWithFolder);
+            zips[Path.GetFileName(strFolder)] = zip.ToArray();
+        }
+        return zips;
     }
 
     /// <summary>
