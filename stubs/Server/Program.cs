@@ -284,10 +284,11 @@ app.MapPost("/services/product/removeFavourite.json", async (HttpContext c) =>
     });
 });
 
-// #25: product zips (token in the query), course artifacts, reader themes (none here).
+// #25: product zips (token in the query), course artifacts, the reader themes of data/themes.
 app.MapGet("/services/download/product", (HttpContext c) => Auth(Q(c, "token"), u => ContentZip(Q(c, "productId"))));
 app.MapGet("/api/course/artifact/{id}/download", (string id) => ContentZip(id));
-app.MapGet("/services/reader/downloadTheme.json", () => Results.NotFound());
+app.MapGet("/services/reader/downloadTheme.json", (HttpContext c) => store.Themes.TryGetValue(Q(c, "readerThemeId") ?? "", out byte[] theme)
+    ? Results.File(theme, "application/zip", Q(c, "readerThemeId") + ".zip") : Results.NotFound());
 // #26
 app.MapPost("/services/download/updateStatus.json", async (HttpContext c) =>
 {

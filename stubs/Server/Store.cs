@@ -30,6 +30,7 @@ class Store
     public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
     public readonly Dictionary<string, byte[]> Zips = new Dictionary<string, byte[]>();
     public readonly Dictionary<string, byte[]> Modules;
+    public readonly Dictionary<string, byte[]> Themes;
     public readonly Dictionary<string, byte[]> Readers;
     private readonly Dictionary<string, JObject> _tokens = new Dictionary<string, JObject>();
     private readonly Dictionary<string, UserState> _states = new Dictionary<string, UserState>();
@@ -47,9 +48,10 @@ class Store
                 Zips[strId] = Crypt.BuildZip(strFolder, strId, (string)item["contentAesKey"]);
             }
         }
-        // Each nuclei module gets a plain zip of its folder (its version.json at the root); each
-        // reader engine a zip that holds its folder, as the reader unzips it.
+        // Each nuclei module and reader theme gets a plain zip of its folder (a module's version.json
+        // at the root); each reader engine a zip that holds its folder, as the reader unzips it.
         Modules = FolderZips("nuclei", false);
+        Themes = FolderZips("themes", false);
         Readers = FolderZips("readers", true);
         foreach (JObject seed in Data("resources.json", "").Children<JObject>())
         {
