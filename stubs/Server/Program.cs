@@ -89,6 +89,8 @@ IResult Page(string strStandsFor, string strTitle, params string[] lines) => Res
 IResult SamlPage(string strMessage, int iStatus = 200) => Results.Content("<!-- Stand-in page of a school's identity provider (SAML). -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>School sign-in</title></head>\n"
     + "<body><p>Stands in for a school's identity provider (SAML).</p><h1>School sign-in</h1><p>" + strMessage + "</p><form method=\"post\"><p><label>User name <input name=\"username\"></label></p>"
     + "<p><label>Password <input name=\"password\" type=\"password\"></label></p><p><button type=\"submit\">Sign in</button></p></form></body></html>\n", "text/html", null, iStatus);
+// The user's notifications: a notification with a userName goes to that user only.
+IEnumerable<JToken> Notifications(JObject u, string strHost) => store.Data("notifications.json", strHost).Where(n => n["userName"] == null || (string)n["userName"] == (string)u["userName"]);
 // #27: the user's recordings of a product, of one resource type (1 own, 2 teacher submission).
 IResult Audio(JObject u, HttpContext c, string strType) => Json(new
 {
@@ -122,8 +124,10 @@ app.MapGet("/services/configuration/getDeviceConfigAppInfo.json", () =>
     JToken config = AppConfig();
     return Json(new { code = 200, gdprEnabled = config["gdprEnabled"], ignore781and783 = config["ignore781and783"], configDeviceJson = config["configDeviceJson"].ToString(Formatting.None) });
 });
-// #4: no single sign-on user here.
-app.MapGet("/api/campionsso/security/usercheck.json", () => Json(new { Code = 2, diagMessage = "User not found" }));
+// #4: the Campion sign-in's first check: a user of users.json signs in here with the password form
+// (3); any other name is not found (2).
+app.MapGet("/api/campionsso/security/usercheck.json", (HttpContext c) => store.FindUser(Q(c, "username")) != null
+    ? Json(new { Code = 3, diagMessage = "Sign in with your password" }) : Json(new { Code = 2, diagMessage = "User not found" }));
 // #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key"; or, from a
 // school's sign-in (SAML), the plain user name with the code the sign-in page issued to that user.
 app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
@@ -172,8 +176,11 @@ app.MapGet("/api/jwt/validate", (HttpContext c) => Json(new { code = 200, data =
 app.MapGet("/api/localization", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, data = new[] { Tenant(c)["localization"] } })));
 // #10
 app.MapGet("/services/user/forgotPassword.json", (HttpContext c) => Json(new { userAccSrvRes = new { code = store.FindUser(Q(c, "userName")) != null ? 200 : 705 } }));
-// #11
-app.MapGet("/services/user/getExternalLinks.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { userTypeUrlLinkSrvRes = new { code = 200, menuNameAndUrl = new object[0] } })));
+// #11: the menu links of the user's type (tenant.json's userTypeLinks).
+app.MapGet("/services/user/getExternalLinks.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    userTypeUrlLinkSrvRes = new { code = 200, menuNameAndUrl = Tenant(c)["userTypeLinks"][(string)u["type"]] ?? new JArray() }
+})));
 // #12: the master key is this server's own data key; 7004 for another tenant or app.
 app.MapGet("/services/security/getMasterKey.json", (HttpContext c) =>
 {
@@ -193,8 +200,11 @@ app.MapGet("/services/configuration/getWhiteListUrls.json", (HttpContext c) => A
 app.MapPost("/services/licensing/activateProducts.json", () => Json(new { licensingSrvRes = new { code = 779, diagMessage = "The stand-in server grants no licences" } }));
 // #15: details of known products.
 app.MapGet("/services/product/getProductDetails.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, productdetail = store.Products(u, Host(c), (Q(c, "productIds") ?? "").Split(',')) })));
-// #16: the user has no uploads of their own.
-app.MapGet("/services/product/getMyResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { productLibraryServResponse = new { code = 200, products = new object[0] } })));
+// #16: the user's own uploads (products.json's uploads they created).
+app.MapGet("/services/product/getMyResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    productLibraryServResponse = new { code = 200, products = store.Data("products.json", Host(c))["uploads"].Where(p => (string)p["createdBy"] == (string)u["userName"]) }
+})));
 // #17: the library list holds only the products asked for by id; no licence adds any.
 app.MapPost("/services/product/filterProductList.json", async (HttpContext c) =>
 {
@@ -386,8 +396,7 @@ app.MapGet("/api/course/{courseId}", (HttpContext c, string courseId) => Auth(He
 // #37: notifications and read marks.
 app.MapGet("/services/notification/getNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
-    // A notification with a userName goes to that user only.
-    JArray notifications = new JArray(store.Data("notifications.json", Host(c)).Where(n => n["userName"] == null || (string)n["userName"] == (string)u["userName"]));
+    JArray notifications = new JArray(Notifications(u, Host(c)));
     foreach (JToken n in notifications)
     {
         n["isread"] = store.State(u).ReadNotifications.Contains((string)n["notificationId"]);
@@ -412,7 +421,7 @@ app.MapPost("/services/notification/updateReadStatus.json", async (HttpContext c
 });
 app.MapPost("/services/notification/readAllNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
-    store.State(u).ReadNotifications.UnionWith(store.Data("notifications.json", "").Select(n => (string)n["notificationId"]));
+    store.State(u).ReadNotifications.UnionWith(Notifications(u, "").Select(n => (string)n["notificationId"]));
     return Json(new { code = 200 });
 }));
 // #38, #39: the user's pending assignments (assigned or draft) and assessments (not submitted or
