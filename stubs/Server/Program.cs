@@ -59,6 +59,8 @@ string DecryptOrNull(JToken cipher, JToken iv)
         return null;
     }
 }
+// A version of data/ is newer than the one asked about, or none was asked about (such as "0").
+bool Newer(string strData, string strAsked) => !Version.TryParse(strAsked, out Version asked) || Version.Parse(strData) > asked;
 object KeaTokens(JObject u) => new { accessToken = store.Issue(u, "kea-"), refreshToken = store.Issue(u, "ref-") };
 // Teacher hotspots show for a user who has a list of users whose hotspots they see.
 object Hotspots(JObject u) => new { teacherHotspotVisibility = u["hotspotUsers"] != null, hotspotUserList = u["hotspotUsers"] ?? new JArray() };
@@ -83,6 +85,12 @@ IResult Lrs(HttpContext c, JObject u) => Json(new { code = 200, endpoint = "http
 IResult Page(string strStandsFor, string strTitle, params string[] lines) => Results.Content("<!-- Stand-in page of the publisher's server: " + strStandsFor + ". -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>"
     + WebUtility.HtmlEncode(strTitle) + "</title></head>\n<body><p>Stands in for " + strStandsFor + ".</p><h1>" + WebUtility.HtmlEncode(strTitle) + "</h1>"
     + string.Concat(lines.Select(l => "<p>" + WebUtility.HtmlEncode(l) + "</p>")) + "</body></html>\n", "text/html");
+// The school sign-in page (SAML), with a message above its form.
+IResult SamlPage(string strMessage, int iStatus = 200) => Results.Content("<!-- Stand-in page of a school's identity provider (SAML). -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>School sign-in</title></head>\n"
+    + "<body><p>Stands in for a school's identity provider (SAML).</p><h1>School sign-in</h1><p>" + strMessage + "</p><form method=\"post\"><p><label>User name <input name=\"username\"></label></p>"
+    + "<p><label>Password <input name=\"password\" type=\"password\"></label></p><p><button type=\"submit\">Sign in</button></p></form></body></html>\n", "text/html", null, iStatus);
+// The user's notifications: a notification with a userName goes to that user only.
+IEnumerable<JToken> Notifications(JObject u, string strHost) => store.Data("notifications.json", strHost).Where(n => n["userName"] == null || (string)n["userName"] == (string)u["userName"]);
 // #27: the user's recordings of a product, of one resource type (1 own, 2 teacher submission).
 IResult Audio(JObject u, HttpContext c, string strType) => Json(new
 {
@@ -116,18 +124,23 @@ app.MapGet("/services/configuration/getDeviceConfigAppInfo.json", () =>
     JToken config = AppConfig();
     return Json(new { code = 200, gdprEnabled = config["gdprEnabled"], ignore781and783 = config["ignore781and783"], configDeviceJson = config["configDeviceJson"].ToString(Formatting.None) });
 });
-// #4: no single sign-on user here.
-app.MapGet("/api/campionsso/security/usercheck.json", () => Json(new { Code = 2, diagMessage = "User not found" }));
-// #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key".
+// #4: the Campion sign-in's first check: a user of users.json signs in here with the password form
+// (3); any other name is not found (2).
+app.MapGet("/api/campionsso/security/usercheck.json", (HttpContext c) => store.FindUser(Q(c, "username")) != null
+    ? Json(new { Code = 3, diagMessage = "Sign in with your password" }) : Json(new { Code = 2, diagMessage = "User not found" }));
+// #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key"; or, from a
+// school's sign-in (SAML), the plain user name with the code the sign-in page issued to that user.
 app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
 {
     JToken o = (await Body(c))["object"];
-    JObject user = store.FindUser(DecryptOrNull(o?["userName"], o?["key"]));
+    string strCode = (string)o?["samlSO"]?["code"];
+    JObject user = strCode == null ? store.FindUser(DecryptOrNull(o?["userName"], o?["key"]))
+        : strCode.StartsWith("saml-") && store.User(strCode) is JObject named && (string)named["userName"] == (string)o["userName"] ? named : null;
     if (user == null)
     {
         return Json(new { code = 3003, diagMessage = "User name not found" });
     }
-    if (DecryptOrNull(o["password"], o["key"]) != (string)user["password"])
+    if (strCode == null && DecryptOrNull(o["password"], o["key"]) != (string)user["password"])
     {
         return Json(new { code = 3004, diagMessage = "Password is not correct" });
     }
@@ -163,8 +176,11 @@ app.MapGet("/api/jwt/validate", (HttpContext c) => Json(new { code = 200, data =
 app.MapGet("/api/localization", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, data = new[] { Tenant(c)["localization"] } })));
 // #10
 app.MapGet("/services/user/forgotPassword.json", (HttpContext c) => Json(new { userAccSrvRes = new { code = store.FindUser(Q(c, "userName")) != null ? 200 : 705 } }));
-// #11
-app.MapGet("/services/user/getExternalLinks.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { userTypeUrlLinkSrvRes = new { code = 200, menuNameAndUrl = new object[0] } })));
+// #11: the menu links of the user's type (tenant.json's userTypeLinks).
+app.MapGet("/services/user/getExternalLinks.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    userTypeUrlLinkSrvRes = new { code = 200, menuNameAndUrl = Tenant(c)["userTypeLinks"][(string)u["type"]] ?? new JArray() }
+})));
 // #12: the master key is this server's own data key; 7004 for another tenant or app.
 app.MapGet("/services/security/getMasterKey.json", (HttpContext c) =>
 {
@@ -184,8 +200,11 @@ app.MapGet("/services/configuration/getWhiteListUrls.json", (HttpContext c) => A
 app.MapPost("/services/licensing/activateProducts.json", () => Json(new { licensingSrvRes = new { code = 779, diagMessage = "The stand-in server grants no licences" } }));
 // #15: details of known products.
 app.MapGet("/services/product/getProductDetails.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, productdetail = store.Products(u, Host(c), (Q(c, "productIds") ?? "").Split(',')) })));
-// #16: the user has no uploads of their own.
-app.MapGet("/services/product/getMyResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { productLibraryServResponse = new { code = 200, products = new object[0] } })));
+// #16: the user's own uploads (products.json's uploads they created).
+app.MapGet("/services/product/getMyResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
+{
+    productLibraryServResponse = new { code = 200, products = store.Data("products.json", Host(c))["uploads"].Where(p => (string)p["createdBy"] == (string)u["userName"]) }
+})));
 // #17: the library list holds only the products asked for by id; no licence adds any.
 app.MapPost("/services/product/filterProductList.json", async (HttpContext c) =>
 {
@@ -275,10 +294,11 @@ app.MapPost("/services/product/removeFavourite.json", async (HttpContext c) =>
     });
 });
 
-// #25: product zips (token in the query), course artifacts, reader themes (none here).
+// #25: product zips (token in the query), course artifacts, the reader themes of data/themes.
 app.MapGet("/services/download/product", (HttpContext c) => Auth(Q(c, "token"), u => ContentZip(Q(c, "productId"))));
 app.MapGet("/api/course/artifact/{id}/download", (string id) => ContentZip(id));
-app.MapGet("/services/reader/downloadTheme.json", () => Results.NotFound());
+app.MapGet("/services/reader/downloadTheme.json", (HttpContext c) => store.Themes.TryGetValue(Q(c, "readerThemeId") ?? "", out byte[] theme)
+    ? Results.File(theme, "application/zip", Q(c, "readerThemeId") + ".zip") : Results.NotFound());
 // #26
 app.MapPost("/services/download/updateStatus.json", async (HttpContext c) =>
 {
@@ -318,9 +338,23 @@ foreach (string strDelete in new[] { "/services/productResource/delete.json", "/
     }));
 }
 
-// #29, #30: no app update, no reader download.
-app.MapGet("/services/app/checkUpgrade.json", () => Json(new { status = new { code = 200 }, data = new { updaterequire = "false", downloadurl = "" } }));
-app.MapPost("/services/reader/getReader.json", () => Json(new { downloadServiceResponse = new { code = 200, isDownloadable = false, readerPath = "" } }));
+// #29, #30: an app update or a reader engine download when the version tenant.json holds for the
+// app or the reader type is newer than the one the reader sends (kept equal to what ships); the
+// reader engine downloads as the stand-in that ships, and no installer is served.
+app.MapGet("/services/app/checkUpgrade.json", (HttpContext c) =>
+{
+    JToken release = Tenant(c)["appVersion"];
+    bool bNewer = Q(c, "appId") == (string)Tenant(c)["appId"] && Newer((string)release["version"], Q(c, "version"));
+    return Json(new { status = new { code = 200 }, data = new { updaterequire = bNewer.ToString().ToLower(), downloadurl = bNewer ? (string)release["downloadurl"] : "" } });
+});
+app.MapPost("/services/reader/getReader.json", async (HttpContext c) =>
+{
+    JToken a = (await Body(c))["downloadSrvArg"];
+    string strType = (string)a?["readerType"] ?? "";
+    bool bNewer = Tenant(c)["readerVersions"][strType] != null && store.Readers.ContainsKey(strType) && Newer((string)Tenant(c)["readerVersions"][strType], (string)a["readerVersion"]);
+    return Json(new { downloadServiceResponse = new { code = 200, isDownloadable = bNewer, readerPath = bNewer ? "http://" + Host(c) + "/services/reader/download/" + strType + ".zip" : "" } });
+});
+app.MapGet("/services/reader/download/{name}.zip", (string name) => store.Readers.ContainsKey(name) ? Results.File(store.Readers[name], "application/zip", name + ".zip") : Results.NotFound());
 // #31, #32: reader and school config.
 app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
 app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));
@@ -362,8 +396,7 @@ app.MapGet("/api/course/{courseId}", (HttpContext c, string courseId) => Auth(He
 // #37: notifications and read marks.
 app.MapGet("/services/notification/getNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
-    // A notification with a userName goes to that user only.
-    JArray notifications = new JArray(store.Data("notifications.json", Host(c)).Where(n => n["userName"] == null || (string)n["userName"] == (string)u["userName"]));
+    JArray notifications = new JArray(Notifications(u, Host(c)));
     foreach (JToken n in notifications)
     {
         n["isread"] = store.State(u).ReadNotifications.Contains((string)n["notificationId"]);
@@ -388,7 +421,7 @@ app.MapPost("/services/notification/updateReadStatus.json", async (HttpContext c
 });
 app.MapPost("/services/notification/readAllNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
-    store.State(u).ReadNotifications.UnionWith(store.Data("notifications.json", "").Select(n => (string)n["notificationId"]));
+    store.State(u).ReadNotifications.UnionWith(Notifications(u, "").Select(n => (string)n["notificationId"]));
     return Json(new { code = 200 });
 }));
 // #38, #39: the user's pending assignments (assigned or draft) and assessments (not submitted or
@@ -638,6 +671,19 @@ app.MapMethods("/services/platform/login.htm", new[] { "GET", "POST" }, async (H
         "Signed in as " + u["userName"] + " (" + u["type"] + ").", "Landing page: " + strLanding));
 });
 app.MapGet("/register.htm", () => Page("the publisher's sign-up page", "Register", "Accounts of LANLARIA Press are made by their schools."));
+// A school's identity provider (SAML), opened from the sign-in screen: a user of users.json with
+// the right password goes on to an address whose path holds "saml", with ?username=...&code=..., as
+// the reader's browser spots it; getToken takes that code as samlSO for that user.
+app.MapGet("/school/idpSchool.htm", () => SamlPage(""));
+app.MapPost("/school/idpSchool.htm", async (HttpContext c) =>
+{
+    IFormCollection form = await c.Request.ReadFormAsync();
+    JObject user = store.FindUser(form["username"]);
+    return user != null && (string)user["password"] == form["password"]
+        ? Results.Redirect("/school/saml/signedIn.htm?username=" + Uri.EscapeDataString((string)user["userName"]) + "&code=" + store.Issue(user, "saml-"))
+        : SamlPage("The user name or password is not correct.", 401);
+});
+app.MapGet("/school/saml/signedIn.htm", (HttpContext c) => Page("a school's identity provider (SAML)", "Signed in", Q(c, "username") + " is signed in to LANLARIA Press."));
 app.MapGet("/services/lti/launchTool.htm", (HttpContext c) => Auth(Q(c, "token"), u => Product(c, u) is JToken p
     ? Page("the LTI tool a product launches", (string)p["title"], "Launched for " + u["userName"] + ".") : Results.NotFound()));
 app.MapGet("/services/product/openExternalContent.htm", (HttpContext c) => Auth(Q(c, "token"), u =>

@@ -2,7 +2,6 @@
 // the tokens it issues and what clients post, kept in memory while it runs.
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;
-using System.Text.RegularExpressions;
 
 /// <summary>
 /// What one user has posted: favourites, read marks, annotations, filters, choices, recordings,
@@ -30,7 +29,9 @@ class Store
     public readonly List<JObject> Recordings = new List<JObject>();
     public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
     public readonly Dictionary<string, byte[]> Zips = new Dictionary<string, byte[]>();
-    public readonly Dictionary<string, byte[]> Modules = new Dictionary<string, byte[]>();
+    public readonly Dictionary<string, byte[]> Modules;
+    public readonly Dictionary<string, byte[]> Themes;
+    public readonly Dictionary<string, byte[]> Readers;
     private readonly Dictionary<string, JObject> _tokens = new Dictionary<string, JObject>();
     private readonly Dictionary<string, UserState> _states = new Dictionary<string, UserState>();
 
@@ -47,17 +48,27 @@ class Store
                 Zips[strId] = Crypt.BuildZip(strFolder, strId, (string)item["contentAesKey"]);
             }
         }
-        // Each nuclei module folder gets a plain zip, its version.json at the root.
-        foreach (string strModule in Directory.GetDirectories(Path.Combine(Dir, "nuclei")))
-        {
-            using MemoryStream zip = new MemoryStream();
-            ZipFile.CreateFromDirectory(strModule, zip);
-            Modules[Path.GetFileName(strModule)] = zip.ToArray();
-        }
+        // Each nuclei module and reader theme gets a plain zip of its folder (a module's version.json
+        // at the root); each reader engine a zip that holds its folder, as the reader unzips it.
+        Modules = FolderZips("nuclei", false);
+        Themes = FolderZips("themes", false);
+        Readers = FolderZips("readers", true);
         foreach (JObject seed in Data("resources.json", "").Children<JObject>())
         {
             AddRecording(seed, File.ReadAllBytes(Path.Combine(Dir, (string)seed["file"])));
         }
+    }
+
+    private Dictionary<string, byte[]> FolderZips(string strDir, bool bWithFolder)
+    {
+        Dictionary<string, byte[]> zips = new Dictionary<string, byte[]>();
+        foreach (string strFolder in Directory.GetDirectories(Path.Combine(Dir, strDir)))
+        {
+            using MemoryStream zip = new MemoryStream();
+            ZipFile.CreateFromDirectory(strFolder, zip, CompressionLevel.Optimal, bWithFolder);
+            zips[Path.GetFileName(strFolder)] = zip.ToArray();
+        }
+        return zips;
     }
 
     /// <summary>
@@ -69,12 +80,12 @@ class Store
     }
 
     /// <summary>
-    /// Request bodies as the reader writes them: unquoted keys are read as they are, True/False
-    /// are lower-cased first; an empty body is an empty object.
+    /// Request bodies as the reader writes them (unquoted keys are read as they are); an empty
+    /// body is an empty object.
     /// </summary>
     public static JToken Parse(string strBody)
     {
-        return string.IsNullOrWhiteSpace(strBody) ? new JObject() : JToken.Parse(Regex.Replace(strBody, @"(?<=[:,\[]\s*)(True|False)(?=\s*[,}\]])", m => m.Value.ToLower()));
+        return string.IsNullOrWhiteSpace(strBody) ? new JObject() : JToken.Parse(strBody);
     }
 
     public IEnumerable<JObject> AllUsers => Users["users"].Children<JObject>();
