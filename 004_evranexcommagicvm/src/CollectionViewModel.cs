@@ -655,11 +655,13 @@ namespace evranex.com.magic.vm
                     objProductView.AllowVisibilityChange = false;
                 }
             }
-            // First throws InvalidOperationException on an empty sequence, so the list must hold
-            // at least one item. The first item is always shown, whether or not it is in the
-            // collection.
-            objListToFilter.First<ProductViewModel>().AllowVisibilityChange = true;
-            objListToFilter.First<ProductViewModel>().Visible = Visibility.Visible;
+            // The first item, if any, is always shown, whether or not it is in the collection. An
+            // empty list (a library nothing has arrived in yet) is left as it is.
+            if (objListToFilter.Any())
+            {
+                objListToFilter.First<ProductViewModel>().AllowVisibilityChange = true;
+                objListToFilter.First<ProductViewModel>().Visible = Visibility.Visible;
+            }
         }
 
         public void ExploreFilterList(IEnumerable<ExploreProductViewModel> objListToFilter)
@@ -682,10 +684,12 @@ namespace evranex.com.magic.vm
                     objProductView.AllowVisibilityChange = false;
                 }
             }
-            // Same rule as FilterList: the list must not be empty, and its first item is always
-            // shown.
-            objListToFilter.First<ExploreProductViewModel>().AllowVisibilityChange = true;
-            objListToFilter.First<ExploreProductViewModel>().Visible = Visibility.Visible;
+            // Same rule as FilterList: the first item, if any, is always shown.
+            if (objListToFilter.Any())
+            {
+                objListToFilter.First<ExploreProductViewModel>().AllowVisibilityChange = true;
+                objListToFilter.First<ExploreProductViewModel>().Visible = Visibility.Visible;
+            }
         }
         #endregion
 
