@@ -102,7 +102,7 @@ namespace evranex.com.magic.view
             libraryLabel.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
             PlaceHolderHelper1.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
             PlaceHolderHelper1.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
-            FilterToggleButton.ToolTip = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
+            FilterToggleButton.ToolTip = FilterToggleButton.Content = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
             HeaderFilterCmbxSort.Text = CommonUtil.GetActualText("OPTION_TITLE_LABEL");
             HeaderFilterSearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
             SearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
@@ -204,6 +204,8 @@ namespace evranex.com.magic.view
             BrdrFilterButton.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("FilterCloseBtnVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
             GridScrollableFilterClearAll.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
             FilterScrollViewer.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("ClearAllVisibility", converter, FiltersViewModel.Instance, PropertyType.OBJECT));
+            StudentResourcesTabView.SetBinding(UIElement.VisibilityProperty, CommonUtil.GetBinding("StudentResourceTabVisibility", converter, ComponentVisibilityManager.Instance, PropertyType.OBJECT));
+            SelectedFilterCount.SetBinding(ContentControl.ContentProperty, CommonUtil.GetBinding("SelectedFitersCountMessage", FiltersViewModel.Instance, PropertyType.OBJECT));
             BtnFilterButton.DataContext = (MainViewModel.Instance.FiltersVM);
             SortingVM.RepopulateSortView += new EventHandler(SortingVM_RepopulateSortView);
             // The options are there from sign-in on; a sync only rebuilds them. As in the library's

@@ -110,7 +110,7 @@ namespace evranex.com.magic.view
             libraryLabel.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
             PlaceHolderHelper1.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
             PlaceHolderHelper1.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
-            FilterToggleButton.ToolTip = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
+            FilterToggleButton.ToolTip = FilterToggleButton.Content = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
             HeaderFilterSearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
             SearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
             offlineBooksLabel.Content = CommonUtil.GetActualText("SUFFIX_TEXT_OFFLINE_BOOKS");
@@ -412,6 +412,12 @@ namespace evranex.com.magic.view
                     LblNoContent.SetBinding(TextBlock.VisibilityProperty, CommonUtil.GetBinding("NoContent", objBoolToVisibilityConverter, ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     RedeemCodeGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("RedeemTabVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
                     JoinClassGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("JoinClassVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
+                    StudentResourcesTabView.SetBinding(UserControl.VisibilityProperty, CommonUtil.GetBinding("StudentResourceTabVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
+                    OfflineContentGrid.SetBinding(StackPanel.VisibilityProperty, CommonUtil.GetBinding("OfflineContentGridVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
+                    GetAllContentGrid.SetBinding(Grid.VisibilityProperty, CommonUtil.GetBinding("GetAllContentGridVisibility", objBoolToVisibilityConverter, ComponentVisibilityManager.Instance, enums.PropertyType.OBJECT));
+                    getAllContentLbl.SetBinding(Label.ContentProperty, CommonUtil.GetBinding("OfflineContentCount", ProductsViewModel.Instance, enums.PropertyType.OBJECT));
+                    SelectedFilterCount.SetBinding(Label.ContentProperty, CommonUtil.GetBinding("SelectedFitersCountMessage", FiltersViewModel.Instance, enums.PropertyType.OBJECT));
+                    LblNoContent.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("NoTitleFoundMessage", ProductsViewModel.Instance, enums.PropertyType.OBJECT));
                     BaseUserVM.SetSelectedSortText += SortingVM_SetSelectedSortText;
                     SortingVM.RepopulateSortView += SortingVM_RepopulateSortView;
                     // The options are there from sign-in on; a sync only rebuilds them.
