@@ -32,6 +32,7 @@ namespace evranex.com.magic.vm
         bool _bInEditCollectionsMode;
         bool _bShowSelectAll;
         bool _bShowSelectNone;
+        ProductMode _objModeBeforeMove;
         const String ALL_BOOKS = "All Books";
 
         public static CollectionsViewModel Instance
@@ -322,6 +323,13 @@ namespace evranex.com.magic.vm
 
         private void OnEditCollectionClick()
         {
+            // Until Done, a card click selects the book for the move (ProductMode.SELECT); Done
+            // puts back the mode the products had.
+            if (!InEditCollectionsMode)
+            {
+                _objModeBeforeMove = ProductsViewModel.Instance.Mode;
+                ProductsViewModel.Instance.SetToMode(ProductMode.SELECT);
+            }
             InEditCollectionsMode = true;
             ShowSelectAll = true;
         }
@@ -343,6 +351,10 @@ namespace evranex.com.magic.vm
 
         private void OnDoneEditCollectionClick()
         {
+            if (InEditCollectionsMode)
+            {
+                ProductsViewModel.Instance.SetToMode(_objModeBeforeMove);
+            }
             InEditCollectionsMode = false;
             ShowSelectAll = false;
             ShowSelectNone = false;
