@@ -112,10 +112,10 @@ namespace evranex.com.magic.view
 
         private void OnShowComponentEvent(object sender, ShowComponentEventArgs e)
         {
-            // The admin button is shown only on the homework shelf, only when the user type is
+            // The admin button is shown only on the teacher's shelf, only when the user type is
             // neither IND_USER nor ECOM_USER, and only when Config.AdminButtonVisible is set.
             // Every other component hides it.
-            if (e.Type == evranex.com.magic.enums.Component.ASSIGNMENT_VIEW)
+            if (e.Type == evranex.com.magic.enums.Component.SHELF)
             {
                 ComponentVisibilityManager.Instance.AdminButtonVisible = LoginVM.Instance.UserTypeInJSON != "IND_USER" &&
                                                                             LoginVM.Instance.UserTypeInJSON != "ECOM_USER" &&
