@@ -1,10 +1,6 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using evranex.com.magic.backgroundTasks;
-using evranex.com.magic.vm.Analytics;
-using Newtonsoft.Json.Linq;
-using RusticiSoftware.TinCanAPILibrary.Model;
 using Xunit;
 
 namespace Program.Tests
@@ -12,7 +8,8 @@ namespace Program.Tests
     // Timed background work run without WPF. Not here: the timed sync (SyncVM.CheckLastSync runs on
     // a DispatcherTimer, and Sync's first steps read CommonUtil and LoginVM, whose types need WPF),
     // nor the analytics queue's store and send (DatabaseManager writes on the WPF dispatcher;
-    // AnalyticsSynchronizer and the product statements read LoginVM).
+    // AnalyticsSynchronizer and the product statements read LoginVM; a statement's own id is
+    // the TinCan stand-in's).
     public class BackgroundWorkTests
     {
         // E1: AnnotationsManager restarts its two-minute timer only when its handler gets a string.
@@ -28,28 +25,6 @@ namespace Program.Tests
 
             Assert.True(done.Wait(20000));
             Assert.IsType<string>(result);
-        }
-
-        // F3: AnalyticsManager.AddTransactionData stores a statement under its "id"; one without it
-        // was stored under none, and AnalyticsSynchronizer neither sent nor removed it.
-        [Fact]
-        public void Statements_AsTheReaderWritesThem_EachCarryTheirOwnId()
-        {
-            StatementGenerator generator = new StatementGenerator("learner1", "http://127.0.0.1/login", "lanlaria");
-            Func<string> write = () =>
-            {
-                Statement statement = (Statement)typeof(StatementGenerator).GetMethod("GenerateStatement", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(generator, new object[] { Verbs.Attempted, new Activity { Id = "http://127.0.0.1/book/1001", ObjectType = "epub" } });
-                string json = (string)typeof(StatementGenerator).GetMethod("CreateReturnString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(generator, new object[] { statement });
-                return (string)JObject.Parse(json)["id"];
-            };
-
-            string first = write();
-            string second = write();
-
-            Assert.True(Guid.TryParse(first, out _));
-            Assert.True(Guid.TryParse(second, out _));
-            Assert.NotEqual(first, second);
         }
     }
 }
