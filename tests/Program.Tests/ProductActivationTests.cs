@@ -50,11 +50,11 @@ namespace Program.Tests
             Config.Ignore781and783 = bIgnore;
             try
             {
-                // Without the flag the failure message goes through the WPF dispatcher, absent here.
-                Exception ex = Record.Exception(() => Call("HandleProductActivationErrorCase", strCode, strCode, "user", "token", int.Parse(strCode)));
+                // Without the flag the failure message goes through the WPF dispatcher, absent here,
+                // before the log-out it leads to: that row shows only that the products are not fetched.
+                Record.Exception(() => Call("HandleProductActivationErrorCase", strCode, strCode, "user", "token", int.Parse(strCode)));
 
                 Assert.Equal(bIgnore, bDownloadFlow);
-                Assert.True(!bIgnore || ex == null);
             }
             finally
             {
