@@ -31,10 +31,11 @@ namespace Program.Tests
             using (SQLiteConnection c = new SQLiteConnection("Data Source=" + db))
             {
                 c.Open();
-                // The expired product is the last row, so once its thumbnail is gone the task
-                // has been past the others.
-                new SQLiteCommand("create table Products (ProductId, SubExpiryDate);" +
-                    "insert into Products values ('2', '01-01-2099 00:00:00'), ('3', ''), ('1', '01-31-2020 10:00:00');", c).ExecuteNonQuery();
+                // The shipped schema. The expired product is the last row, so once its thumbnail
+                // is gone the task has been past the others. Its row's mark (not downloaded) is
+                // written on the WPF dispatcher, absent here, so it can't be read back.
+                new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "resources", "db", "schema.sql"))
+                    + "insert into Products (ProductId, SubExpiryDate) values ('2', '01-01-2099 00:00:00'), ('3', ''), ('1', '01-31-2020 10:00:00');", c).ExecuteNonQuery();
             }
             typeof(Config).GetField("_strDatabasePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
             DatabaseManager.Instance.OpenConnection();
