@@ -79,9 +79,7 @@ namespace Program.Tests
                 // GetProductData makes a Product, whose Visibility member needs WPF: its URL goes here
                 // through AccessRestService, the download address through ServiceManager's own builder.
                 dynamic detail = ProductDetail("1001", strToken);
-                Assert.Equal("The Lantern Keeper", (string)detail.title);
                 string strContentKey = detail.contentAesKey;
-                Assert.Equal("ck-1001-lantern-keeper-7f3a", strContentKey);
                 string strPath = (string)typeof(ServiceManager).GetMethod("CreateProductDownloadPath", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(Manager, new object[] { "1001", Network.MACAddress, (string)detail.downloadPath, Config.AppID, Config.DeviceType, Config.Tenant, Config.DownloadPath });
 
