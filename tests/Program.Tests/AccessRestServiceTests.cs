@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Threading;
 using evranex.com.magic.backgroundTasks;
@@ -9,11 +8,12 @@ using Xunit;
 
 namespace Program.Tests
 {
+    // A JSON reply to a GET or a POST is read in ServerJobTests (the reader's calls against the
+    // server stand-in); here the failure path.
     public class AccessRestServiceTests
     {
-        // Answers one request on 127.0.0.1 with the status and body given; asked gets the method,
-        // the path and query, and the request body.
-        private static string Serve(int iStatus, string strBody, string[] asked)
+        // Answers one request on 127.0.0.1 with the status and body given.
+        private static string Serve(int iStatus, string strBody)
         {
             string strPrefix = Loopback.FreeBaseUrl();
             HttpListener listener = new HttpListener();
@@ -22,9 +22,6 @@ namespace Program.Tests
             new Thread(() =>
             {
                 HttpListenerContext ctx = listener.GetContext();
-                asked[0] = ctx.Request.HttpMethod;
-                asked[1] = ctx.Request.Url.PathAndQuery;
-                asked[2] = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                 ctx.Response.StatusCode = iStatus;
                 byte[] body = System.Text.Encoding.UTF8.GetBytes(strBody);
                 ctx.Response.OutputStream.Write(body, 0, body.Length);
@@ -44,34 +41,9 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GetReadsTheJsonReply()
-        {
-            string[] asked = new string[3];
-            dynamic reply = Run(HttpRequestMethods.GET, new AccessRestServiceVO { URL = Serve(200, "{\"code\":200,\"ids\":[3,5]}", asked) + "products.json?user=a b", ContentType = "application/json" });
-
-            Assert.Equal(200, (int)reply.code);
-            Assert.Equal(5, (int)reply.ids[1]);
-            Assert.Equal("GET", asked[0]);
-            Assert.Equal("/products.json?user=a%20b", asked[1]);
-        }
-
-        [Fact]
-        public void PostSendsTheParamsAndReadsTheJsonReply()
-        {
-            string[] asked = new string[3];
-            dynamic reply = Run(HttpRequestMethods.POST, new AccessRestServiceVO { URL = Serve(200, "{\"licensingSrvRes\":{\"code\":200}}", asked) + "activate.json", Params = "{\"userName\":\"u\"}" });
-
-            Assert.Equal(200, (int)reply.licensingSrvRes.code);
-            Assert.Equal("POST", asked[0]);
-            Assert.Equal("{\"userName\":\"u\"}", asked[2]);
-        }
-
-        [Fact]
         public void AFailedGetGivesTheEmptyString()
         {
-            string[] asked = new string[3];
-
-            Assert.Equal(string.Empty, Run(HttpRequestMethods.GET, new AccessRestServiceVO { URL = Serve(500, "{}", asked) + "products.json", ContentType = "application/json" }));
+            Assert.Equal(string.Empty, Run(HttpRequestMethods.GET, new AccessRestServiceVO { URL = Serve(500, "{}") + "products.json", ContentType = "application/json" }));
         }
     }
 }

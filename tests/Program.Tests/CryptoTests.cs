@@ -1,8 +1,5 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 using csecure.com.security;
 using evranex.com.utils;
 using Xunit;
@@ -10,7 +7,8 @@ using Xunit;
 namespace Program.Tests
 {
     // CommonUtil.EncryptString/DecryptString are CryptLib wrapped in a try; CommonUtil itself
-    // cannot load here (its type initializer needs WPF), so CryptLib is tested directly.
+    // cannot load here (its type initializer needs WPF), so CryptLib is tested directly. A
+    // product's content is decrypted in ServerJobTests.
     public class CryptoTests
     {
         private static void AssertWrongKeyFails(Func<string> decrypt, string plain)
@@ -44,7 +42,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void SecurityManagerUsesTheMasterKeyAndDecryptsContent()
+        public void SecurityManagerUsesTheMasterKey()
         {
             SecurityManager manager = new SecurityManager(SecurityType.REPOSITORY);
             Assert.Equal("plain", manager.EncryptString("plain"));
@@ -55,19 +53,6 @@ namespace Program.Tests
             SecurityManager other = new SecurityManager(SecurityType.REPOSITORY);
             other.SetMasterKey(other.EncryptKey("another"), true);
             AssertWrongKeyFails(() => other.DecryptString(cipher), "product title");
-
-            // Content as the server sends it: a 16-byte IV, then AES-256-CBC with SHA-256 of the product key.
-            string input = Path.GetTempFileName(), output = Path.GetTempFileName();
-            using (Aes aes = Aes.Create())
-            {
-                aes.GenerateIV();
-                byte[] data = aes.CreateEncryptor(SHA256.HashData(Encoding.UTF8.GetBytes("contentKey")), aes.IV).TransformFinalBlock(new byte[] { 80, 75, 3, 4 }, 0, 4);
-                File.WriteAllBytes(input, aes.IV.Concat(data).ToArray());
-            }
-            manager.DeccryptFile(input, output, "contentKey");
-            Assert.Equal(new byte[] { 80, 75, 3, 4 }, File.ReadAllBytes(output));
-            File.Delete(input);
-            File.Delete(output);
         }
     }
 }

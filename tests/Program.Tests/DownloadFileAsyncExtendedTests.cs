@@ -84,22 +84,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DownloadsTheWholeFileAndReportsAllBytes()
-        {
-            string file = TempFile();
-            DownloadParams token = new DownloadParams { Path = file };
-
-            FileDownloadCompletedEventArgs e = Download(new DownloadFileAsyncExtended(), Serve(), file, token, false);
-
-            Assert.Null(e.ErrorMessage);
-            Assert.False(e.Cancelled);
-            Assert.Same(token, e.UserToken);
-            Assert.Equal(Content, File.ReadAllBytes(file));
-            Assert.True(SpinWait.SpinUntil(() => token.ReceivedByte == Content.Length, 5000));
-            Assert.Equal(Content.Length, token.TotalByte);
-        }
-
-        [Fact]
         public void ResumeAppendsToThePartOnDiskAndCountsIt()
         {
             string file = TempFile();
@@ -109,6 +93,7 @@ namespace Program.Tests
             FileDownloadCompletedEventArgs e = Download(new DownloadFileAsyncExtended(), Serve(), file, token, true);
 
             Assert.Null(e.ErrorMessage);
+            Assert.Same(token, e.UserToken);
             Assert.Equal(Content, File.ReadAllBytes(file));
             Assert.True(SpinWait.SpinUntil(() => token.ReceivedByte == Content.Length, 5000));
             Assert.Equal(Content.Length, token.TotalByte);

@@ -95,6 +95,7 @@ namespace Program.Tests
                 Assert.Null(downloaded.ErrorMessage);
 
                 Assert.True(Wait<bool>(back => new Unzip().StartTask(new UnzipTaskVO { ZipFilePath = zip, UnzipPath = dir, DeleteZipAfterExtraction = true }, () => back(true))));
+                Assert.False(File.Exists(zip));
                 string plain = Path.Combine(dir, "index.html");
                 new SecurityManager(SecurityType.REPOSITORY).DeccryptFile(Path.Combine(dir, "1001", "index.html"), plain, strContentKey);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(server, "data", "content", "1001", "index.html")), File.ReadAllBytes(plain));
