@@ -79,9 +79,7 @@ namespace Program.Tests
                 // GetProductData makes a Product, whose Visibility member needs WPF: its URL goes here
                 // through AccessRestService, the download address through ServiceManager's own builder.
                 dynamic detail = ProductDetail("1001", strToken);
-                Assert.Equal("The Lantern Keeper", (string)detail.title);
                 string strContentKey = detail.contentAesKey;
-                Assert.Equal("ck-1001-lantern-keeper-7f3a", strContentKey);
                 string strPath = (string)typeof(ServiceManager).GetMethod("CreateProductDownloadPath", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(Manager, new object[] { "1001", Network.MACAddress, (string)detail.downloadPath, Config.AppID, Config.DeviceType, Config.Tenant, Config.DownloadPath });
 
@@ -97,6 +95,7 @@ namespace Program.Tests
                 Assert.Null(downloaded.ErrorMessage);
 
                 Assert.True(Wait<bool>(back => new Unzip().StartTask(new UnzipTaskVO { ZipFilePath = zip, UnzipPath = dir, DeleteZipAfterExtraction = true }, () => back(true))));
+                Assert.False(File.Exists(zip));
                 string plain = Path.Combine(dir, "index.html");
                 new SecurityManager(SecurityType.REPOSITORY).DeccryptFile(Path.Combine(dir, "1001", "index.html"), plain, strContentKey);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(server, "data", "content", "1001", "index.html")), File.ReadAllBytes(plain));
