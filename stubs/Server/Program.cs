@@ -108,7 +108,8 @@ IResult Audio(JObject u, HttpContext c, string strType) => Json(new
             })
     }
 });
-IResult ContentZip(string strId) => store.Zips.ContainsKey(strId) ? Results.File(store.Zips[strId], "application/zip", strId + ".zip", enableRangeProcessing: true) : Results.NotFound();
+// A zip of the store by its name (a product's content, a theme, a reader engine, a nuclei module); 404 for one it doesn't hold.
+IResult Zip(Dictionary<string, byte[]> zips, string strName) => zips.TryGetValue(strName ?? "", out byte[] zip) ? Results.File(zip, "application/zip", strName + ".zip", enableRangeProcessing: true) : Results.NotFound();
 
 // #1, #3: tenant domain config, by appId or by company name.
 app.MapGet("/services/configuration/getDeviceConfigInfo.json", (HttpContext c) =>
@@ -295,10 +296,9 @@ app.MapPost("/services/product/removeFavourite.json", async (HttpContext c) =>
 });
 
 // #25: product zips (token in the query), course artifacts, the reader themes of data/themes.
-app.MapGet("/services/download/product", (HttpContext c) => Auth(Q(c, "token"), u => ContentZip(Q(c, "productId"))));
-app.MapGet("/api/course/artifact/{id}/download", (string id) => ContentZip(id));
-app.MapGet("/services/reader/downloadTheme.json", (HttpContext c) => store.Themes.TryGetValue(Q(c, "readerThemeId") ?? "", out byte[] theme)
-    ? Results.File(theme, "application/zip", Q(c, "readerThemeId") + ".zip") : Results.NotFound());
+app.MapGet("/services/download/product", (HttpContext c) => Auth(Q(c, "token"), u => Zip(store.Zips, Q(c, "productId"))));
+app.MapGet("/api/course/artifact/{id}/download", (string id) => Zip(store.Zips, id));
+app.MapGet("/services/reader/downloadTheme.json", (HttpContext c) => Zip(store.Themes, Q(c, "readerThemeId")));
 // #26
 app.MapPost("/services/download/updateStatus.json", async (HttpContext c) =>
 {
@@ -354,7 +354,7 @@ app.MapPost("/services/reader/getReader.json", async (HttpContext c) =>
     bool bNewer = Tenant(c)["readerVersions"][strType] != null && store.Readers.ContainsKey(strType) && Newer((string)Tenant(c)["readerVersions"][strType], (string)a["readerVersion"]);
     return Json(new { downloadServiceResponse = new { code = 200, isDownloadable = bNewer, readerPath = bNewer ? "http://" + Host(c) + "/services/reader/download/" + strType + ".zip" : "" } });
 });
-app.MapGet("/services/reader/download/{name}.zip", (string name) => store.Readers.ContainsKey(name) ? Results.File(store.Readers[name], "application/zip", name + ".zip") : Results.NotFound());
+app.MapGet("/services/reader/download/{name}.zip", (string name) => Zip(store.Readers, name));
 // #31, #32: reader and school config.
 app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
 app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));
@@ -383,7 +383,7 @@ app.MapGet("/nuclei/info.json", () => Json(new
     version = "1",
     module = store.Modules.Keys.Select(n => new { name = n, version = store.Data(Path.Combine("nuclei", n, "version.json"), "")["version"], path = "/nuclei/" + n + ".zip", structure = n })
 }));
-app.MapGet("/nuclei/{name}.zip", (string name) => store.Modules.ContainsKey(name) ? Results.File(store.Modules[name], "application/zip", name + ".zip") : Results.NotFound());
+app.MapGet("/nuclei/{name}.zip", (string name) => Zip(store.Modules, name));
 // #35: no PDFTron web viewer here.
 app.MapGet("/services/pdftron/getProductWebDetails.json", (HttpContext c) => Auth(Header(c, "token"), u => Json(new { productWebDetailServiceResponse = new { code = "404", diagMessage = "No web viewer" } })));
 // #36: the course (JWT in Authorization, token in the query).

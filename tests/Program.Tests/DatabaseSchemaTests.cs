@@ -25,13 +25,14 @@ namespace Program.Tests
     {
         private static string _strDb;
 
-        // A database made from the shipped schema.sql in a temporary folder, opened by DatabaseManager.
-        private static void OpenSchemaDatabase()
+        // A database made from the shipped schema.sql and the rows given in a temporary folder,
+        // opened by DatabaseManager (the other "Database" tests' too).
+        internal static void OpenSchemaDatabase(string strRows = "")
         {
             string dir = Path.Combine(Path.GetTempPath(), "db-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             _strDb = Path.Combine(dir, "db.sqlite");
-            Execute(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "resources", "db", "schema.sql")));
+            Execute(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "resources", "db", "schema.sql")) + strRows);
             typeof(Config).GetField("_strDatabasePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, _strDb);
             DatabaseManager.Instance.OpenConnection();
         }

@@ -1,10 +1,7 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using evranex.com.magic.backgroundTasks;
-using evranex.com.magic.config;
 using evranex.com.magic.model;
 using evranex.com.magic.vo.backgroundTasks;
 using Xunit;
@@ -27,18 +24,10 @@ namespace Program.Tests
                 File.WriteAllText(Path.Combine(content + id, "book.html"), "x");
                 File.WriteAllText(thumbs + id + ".png", "x");
             }
-            string db = Path.Combine(dir, "db.sqlite");
-            using (SQLiteConnection c = new SQLiteConnection("Data Source=" + db))
-            {
-                c.Open();
-                // The shipped schema. The expired product is the last row, so once its thumbnail
-                // is gone the task has been past the others. Its row's mark (not downloaded) is
-                // written on the WPF dispatcher, absent here, so it can't be read back.
-                new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "resources", "db", "schema.sql"))
-                    + "insert into Products (ProductId, SubExpiryDate) values ('2', '01-01-2099 00:00:00'), ('3', ''), ('1', '01-31-2020 10:00:00');", c).ExecuteNonQuery();
-            }
-            typeof(Config).GetField("_strDatabasePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
-            DatabaseManager.Instance.OpenConnection();
+            // The shipped schema. The expired product is the last row, so once its thumbnail is gone
+            // the task has been past the others. Its row's mark (not downloaded) is written on the
+            // WPF dispatcher, absent here, so it can't be read back.
+            DatabaseSchemaTests.OpenSchemaDatabase("insert into Products (ProductId, SubExpiryDate) values ('2', '01-01-2099 00:00:00'), ('3', ''), ('1', '01-31-2020 10:00:00');");
             try
             {
                 DeleteExpiredProducts.Instance.StartTask(new DeleteExpiredProductsTaskVO { SystemDate = "06-01-2024 00:00:00", ProductPath = content, ThumbnailPath = thumbs }, null);

@@ -1,9 +1,6 @@
 using System;
 using System.Data;
-using System.Data.SQLite;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.model;
@@ -51,18 +48,8 @@ namespace Program.Tests
         // and a CollectionsViewModel reading it (a new one: the shared instance may be another database's).
         private static CollectionsViewModel OpenCollections()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "collections-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string db = Path.Combine(dir, "db.sqlite");
-            using (SQLiteConnection c = new SQLiteConnection("Data Source=" + db))
-            {
-                c.Open();
-                new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "resources", "db", "schema.sql"))
-                    + "insert into Product_Collection values (1, 'Grammar', 1), (2, 'Poems', 1);"
-                    + "insert into Product_Collection_Details values (1, '1001'), (2, '1002');", c).ExecuteNonQuery();
-            }
-            typeof(Config).GetField("_strDatabasePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
-            DatabaseManager.Instance.OpenConnection();
+            DatabaseSchemaTests.OpenSchemaDatabase("insert into Product_Collection values (1, 'Grammar', 1), (2, 'Poems', 1);"
+                + "insert into Product_Collection_Details values (1, '1001'), (2, '1002');");
             return (CollectionsViewModel)Activator.CreateInstance(typeof(CollectionsViewModel), true);
         }
 
