@@ -2290,6 +2290,7 @@ namespace evranex.com.magic.vm
                         else
                             objProductTemp.Visible = System.Windows.Visibility.Collapsed;
                     }
+                    ShowVisibleProductsOnLibrary();
                     // Entering a folder hides the library chrome and shows the back button.
                     FolderViewVisibility();
                 }
