@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using evranex.com.magic.converter;
+using evranex.com.magic.enums;
 using evranex.com.magic.vm;
 using evranex.com.utils;
 
@@ -22,6 +24,13 @@ namespace evranex.com.magic.view
             BtnAssessment.Content = CommonUtil.GetActualText("TAB_BAR_ASSESSMENT_OPTION_TEXT");
             BtnAssignment.Content = CommonUtil.GetActualText("TAB_BAR_HOMEWORK_OPTION_TEXT");
             BtnSync.Content = CommonUtil.GetActualText("SYNC_TOOLTIP");
+
+            IntValueToVisibilityConverter converter = new IntValueToVisibilityConverter();
+            converter.SetValues("0", false);
+            lblAssessmentUnreadCount.SetBinding(ContentProperty, CommonUtil.GetBinding("UnreadAssessmentCount", null, MainViewModel.Instance.AssessmentManager, PropertyType.OBJECT));
+            lblAssessmentUnreadCount.SetBinding(VisibilityProperty, CommonUtil.GetBinding("UnreadAssessments", converter, MainViewModel.Instance.AssessmentManager, PropertyType.OBJECT));
+            lblAssignmentUnreadCount.SetBinding(ContentProperty, CommonUtil.GetBinding("UnreadAssignmentsCount", null, MainViewModel.Instance.AssignmentsManager, PropertyType.OBJECT));
+            lblAssignmentUnreadCount.SetBinding(VisibilityProperty, CommonUtil.GetBinding("UnreadAssignments", converter, MainViewModel.Instance.AssignmentsManager, PropertyType.OBJECT));
         }
 
         private void BtnAssessment_Click(object sender, RoutedEventArgs e)
