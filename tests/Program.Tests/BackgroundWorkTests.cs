@@ -6,7 +6,7 @@ using Xunit;
 namespace Program.Tests
 {
     // Timed background work run without WPF. Not here: the timed sync (SyncVM.CheckLastSync runs on
-    // a DispatcherTimer, and Sync's first steps read CommonUtil and LoginVM, whose types need WPF),
+    // a DispatcherTimer, and Sync's first steps read LoginVM, whose type needs WPF),
     // nor the analytics queue's store and send (DatabaseManager writes on the WPF dispatcher;
     // AnalyticsSynchronizer and the product statements read LoginVM; a statement's own id is
     // the TinCan stand-in's).

@@ -16,7 +16,7 @@ namespace Program.Tests
         {
             JArray serviceUrls = JArray.Parse("[{key:'auth-server',value:'127.0.0.1:5080/auth'},{key:'course-service',value:'127.0.0.1:5080/course'},{key:'assignment-service',value:'127.0.0.1:5080/assign'}]");
             JObject kea = JObject.Parse("{tenantName:'kea',tenantUrl:'http://127.0.0.1:5080/kea',tenantId:'7'}");
-            // No content meta filters: that list lives in CommonUtil, whose type needs WPF.
+            // No content meta filters: that list lives in CommonUtil, not in Config.
             Config.UpdateTenantDomainConfigInfo("127.0.0.1:5080", "127.0.0.1:5080/s3", "ck", "lanlaria", "http://127.0.0.1:5080/nuclei", false, false,
                 null, "127.0.0.1:5080/explore", "apitoken", kea, serviceUrls, "s3path", true, "lic", "00ff");
         }

@@ -16,7 +16,6 @@ namespace Program.Tests
     public class LibraryViewsTests
     {
         // B5: the sort box's options are the ones the sign-in's settings allow, in SortType order.
-        // (Their names come through CommonUtil, whose type needs WPF, so only the types are read.)
         [Fact]
         public void SortOptions_AreTheOnesTheSignInSettingsAllow()
         {

@@ -35,15 +35,14 @@ namespace Program.Tests
             return result;
         }
 
-        private static dynamic Rest(HttpRequestMethods method, string strURL, string strParams = null)
+        private static dynamic Rest(string strURL)
         {
-            return Wait<object>(back => new AccessRestService(method).StartTask(new AccessRestServiceVO { URL = strURL, Params = strParams, ContentType = "application/json" }, back));
+            return Wait<object>(back => new AccessRestService(HttpRequestMethods.GET).StartTask(new AccessRestServiceVO { URL = strURL, ContentType = "application/json" }, back));
         }
 
         // The tenant domain config from the tenant's primary domain, through
-        // ServiceManager.GetTenantDomainConfigInfo as the reader takes it; then learner1's sign-in.
-        // ServiceManager.GetToken builds its keys and ciphers through CommonUtil, whose type needs WPF:
-        // the same request goes here with CryptLib (what CommonUtil wraps) through AccessRestService.
+        // ServiceManager.GetTenantDomainConfigInfo as the reader takes it; then learner1's sign-in
+        // through ServiceManager.GetToken, its reply read as LoginVM reads it (code, then token).
         private static string SignIn(string strBase)
         {
             Config.DomainURL = strBase;
@@ -53,18 +52,14 @@ namespace Program.Tests
                 null, (string)tenant.apiHostName, (string)tenant.apiAccessToken, tenant.keaTenantConfig, tenant.serviceUrls, (string)tenant.amzS3UrlPath, false, "", "");
             Assert.Equal(strBase, Config.ServerURL);
 
-            string strIV = CryptLib.GenerateRandomIV(16);
-            string strKey = CryptLib.getHashSha256(strIV, 32);
-            CryptLib lib = new CryptLib();
-            dynamic signIn = Rest(HttpRequestMethods.POST, Config.GetTokenURL, "{\"object\": {\"userName\":\"" + lib.encrypt("learner1", strKey, strIV) + "\",\"password\":\"" + lib.encrypt("Learner#1", strKey, strIV)
-                + "\",\"tenant\":\"" + Config.Tenant + "\",\"key\":\"" + strIV + "\",\"device\":\"" + Config.DeviceType + "\"}}");
-            Assert.Equal(200, (int)signIn.code);
+            dynamic signIn = Wait<object>(back => { Manager.OnGetTokenResponseReceived += (s, e) => back(e.Response); Manager.GetToken("learner1", "Learner#1"); });
+            Assert.Equal("200", signIn.code.ToString());
             return signIn.token;
         }
 
         private static dynamic ProductDetail(string strId, string strToken)
         {
-            return Rest(HttpRequestMethods.GET, Config.ProductDetailURL.Replace("[productids]", strId).Replace("[tenant]", Config.Tenant).Replace("[USERNAME]", "learner1").Replace("[TOKEN]", strToken)).productdetail[0];
+            return Rest(Config.ProductDetailURL.Replace("[productids]", strId).Replace("[tenant]", Config.Tenant).Replace("[USERNAME]", "learner1").Replace("[TOKEN]", strToken)).productdetail[0];
         }
 
         [Fact]
