@@ -6,9 +6,9 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // CommonUtil.EncryptString/DecryptString are CryptLib wrapped in a try; CommonUtil itself
-    // cannot load here (its type initializer needs WPF), so CryptLib is tested directly. A
-    // product's content is decrypted in ServerJobTests.
+    // The reader ciphers the sign-in fields and the persistent login file through
+    // CommonUtil.EncryptString/DecryptString (CryptLib wrapped in a try). A product's content is
+    // decrypted in ServerJobTests.
     public class CryptoTests
     {
         private static void AssertWrongKeyFails(Func<string> decrypt, string plain)
@@ -19,18 +19,18 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CryptLibRoundTripsAndAWrongKeyFails()
+        public void CommonUtilRoundTripsAndAWrongKeyFails()
         {
-            string iv = CryptLib.GenerateRandomIV(16);
-            string key = CryptLib.getHashSha256(iv, 32);
+            string iv = CommonUtil.GenerateReandomIV(16);
+            string key = CommonUtil.GenerateHashSha256(iv, 32);
             Assert.Equal(16, iv.Length);
             Assert.Equal(32, key.Length);
-            CryptLib lib = new CryptLib();
-            string cipher = lib.encrypt("user name", key, iv);
-            Assert.Equal("user name", lib.decrypt(cipher, key, iv));
+            string cipher = CommonUtil.EncryptString("user name", key, iv);
+            Assert.NotEqual("user name", cipher);
+            Assert.Equal("user name", CommonUtil.DecryptString(cipher, key, iv));
             // Keys of other lengths are used as well (the persistent login file's key is short).
-            Assert.Equal("<xml/>", lib.decrypt(lib.encrypt("<xml/>", "short", iv), "short", iv));
-            AssertWrongKeyFails(() => lib.decrypt(cipher, CryptLib.getHashSha256("other", 32), iv), "user name");
+            Assert.Equal("<xml/>", CommonUtil.DecryptString(CommonUtil.EncryptString("<xml/>", "short", iv), "short", iv));
+            AssertWrongKeyFails(() => CommonUtil.DecryptString(cipher, CommonUtil.GenerateHashSha256("other", 32), iv), "user name");
         }
 
         [Fact]
