@@ -21,6 +21,7 @@ namespace ContentDeleter
                         // Every running copy is stopped first, so the reader does not hold files
                         // open in the folder being deleted.
                         procs[i].Kill();
+                        procs[i].WaitForExit();
                     }
                 }
 
