@@ -130,7 +130,7 @@ namespace evranex.com.magic.config
             set
             {
                 _bCustomFilterSortVisibility = value;
-                this.RaisePropertyChanged("CustomFilterSortingBarVisibility");
+                this.RaisePropertyChanged("CustomFilterSortVisibility");
             }
         }
 
