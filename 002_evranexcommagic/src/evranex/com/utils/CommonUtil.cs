@@ -491,6 +491,9 @@ namespace evranex.com.utils
                     md5.TransformBlock(contentBytes, 0, contentBytes.Length, contentBytes, 0);
             }
 
+            if (files.Count == 0)
+                md5.TransformFinalBlock(new byte[0], 0, 0);
+
             return BitConverter.ToString(md5.Hash).Replace("-", "").ToLower();
         }
 
@@ -589,6 +592,11 @@ namespace evranex.com.utils
                             year = int.Parse(i);
                         else if (int.Parse(i) > 12)
                             day = int.Parse(i);
+                        else if (month != 0 && day == 0)
+                        {
+                            day = month;
+                            month = int.Parse(i);
+                        }
                         else
                             month = int.Parse(i);
                     }
