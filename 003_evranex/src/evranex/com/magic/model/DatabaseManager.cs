@@ -136,7 +136,7 @@ namespace evranex.com.magic.model
                 string DML = "Insert into Products (ProductId, ProductType, Title, Author, ListThumbnailPath, GridThumbnailPath, ThumbnailHeight, ThumbnailWidth, MetaData,Version, ISBN10, ISBN13, ReadingLevel, IsProductDownloaded, ProductServerPath, UDID, Downloaded, TotalSize, modified_date,Subject,Subject2, RenderMetadata, SysDate, SubStartDate, SubExpiryDate, ProductOrder, OptionalUpdate, ForceUpdate, KeyWords, ReaderThemeID, ResourceType, ThumbnailVersion, LaunchToolId, LaunchToolType,folder,parent,Favourite,Assigned,Genre,LexileLevel,DraReadingLevel,GuidedReadingLevel,Language,GradeFrom,GradeTo,GradeLevel,BookType,Publisher,ReadingEarly,TCMReadingLevel,AgeFrom,AgeTo,CourseId,IsPrintable,IsDownloadable) Values ('" + objProduct.ID + "' , '" + EncodeString(Convert.ToInt32(objProduct.Type).ToString()) +
                             "', '" + EncodeString(objProduct.Name.Replace("'", "''")) + "' , '" + EncodeString(objProduct.Author.Replace("'", "''")) + "' , '" +
                             EncodeString(objProduct.ListImagePath) + "' , '" + EncodeString(objProduct.GridImagePath) + "' , '" + EncodeString(objProduct.ThumbnailHeight.ToString()) + "' , '" + EncodeString(objProduct.ThumbnailWidth.ToString()) + "' , '" +
-                            EncodeString(objProduct.Description.Replace("'", "''")) + "' , '" + EncodeString(objProduct.Version.ToString()) + "' , '" + EncodeString(objProduct.ISBN10) + "' , '" + EncodeString(objProduct.ISBN13) + "'" +
+                            EncodeString(objProduct.Description.Replace("'", "''")) + "' , '" + objProduct.Version.ToString() + "' , '" + EncodeString(objProduct.ISBN10) + "' , '" + EncodeString(objProduct.ISBN13) + "'" +
                             " , '" + EncodeString(objProduct.ReadingLevel.Replace("'", "''")) + "', 'NO'" +
                             ", '" + EncodeString(objProduct.ProductServerPath) + "', '" + EncodeString(objProduct.UDID) + "'" +
                             ", '" + EncodeString(objProduct.DownloadedSize.ToString()) + "'," + objProduct.TotalSize.ToString() +
@@ -285,23 +285,23 @@ namespace evranex.com.magic.model
                     objProduct.Parent = objRow["Parent"].ToString();
                     objProduct.Favourite = Convert.ToBoolean(objRow["Favourite"]);
                     objProduct.Assigned = Convert.ToBoolean(objRow["Assigned"]);
-                    objProduct.Genre = Convert.ToString(objRow["Genre"]);
-                    objProduct.LexileLevel = Convert.ToString(objRow["LexileLevel"]);
-                    objProduct.DraReadingLevel = Convert.ToString(objRow["DraReadingLevel"]);
-                    objProduct.GuidedReadingLevel = Convert.ToString(objRow["GuidedReadingLevel"]);
-                    objProduct.Language = Convert.ToString(objRow["Language"]);
-                    objProduct.GradeFrom = Convert.ToString(objRow["GradeFrom"]);
-                    objProduct.GradeTo = Convert.ToString(objRow["GradeTo"]);
-                    objProduct.GradeLevel = Convert.ToString(objRow["GradeLevel"]);
-                    objProduct.BookType = Convert.ToString(objRow["BookType"]);
-                    objProduct.Publisher = Convert.ToString(objRow["Publisher"]);
-                    objProduct.ReadingEarly = Convert.ToString(objRow["ReadingEarly"]);
-                    objProduct.TCMReadingLevel = Convert.ToString(objRow["TCMReadingLevel"]);
-                    objProduct.AgeFrom = Convert.ToString(objRow["AgeFrom"]);
-                    objProduct.AgeTo = Convert.ToString(objRow["AgeTo"]);
-                    objProduct.CourseId = Convert.ToString(objRow["CourseId"]);
-                    objProduct.IsPrintable = Convert.ToBoolean(objRow["IsPrintable"]);
-                    objProduct.IsDownloadable = Convert.ToBoolean(objRow["IsDownloadable"]);
+                    objProduct.Genre = DecodeData(Convert.ToString(objRow["Genre"]));
+                    objProduct.LexileLevel = DecodeData(Convert.ToString(objRow["LexileLevel"]));
+                    objProduct.DraReadingLevel = DecodeData(Convert.ToString(objRow["DraReadingLevel"]));
+                    objProduct.GuidedReadingLevel = DecodeData(Convert.ToString(objRow["GuidedReadingLevel"]));
+                    objProduct.Language = DecodeData(Convert.ToString(objRow["Language"]));
+                    objProduct.GradeFrom = DecodeData(Convert.ToString(objRow["GradeFrom"]));
+                    objProduct.GradeTo = DecodeData(Convert.ToString(objRow["GradeTo"]));
+                    objProduct.GradeLevel = DecodeData(Convert.ToString(objRow["GradeLevel"]));
+                    objProduct.BookType = DecodeData(Convert.ToString(objRow["BookType"]));
+                    objProduct.Publisher = DecodeData(Convert.ToString(objRow["Publisher"]));
+                    objProduct.ReadingEarly = DecodeData(Convert.ToString(objRow["ReadingEarly"]));
+                    objProduct.TCMReadingLevel = DecodeData(Convert.ToString(objRow["TCMReadingLevel"]));
+                    objProduct.AgeFrom = DecodeData(Convert.ToString(objRow["AgeFrom"]));
+                    objProduct.AgeTo = DecodeData(Convert.ToString(objRow["AgeTo"]));
+                    objProduct.CourseId = DecodeData(Convert.ToString(objRow["CourseId"]));
+                    objProduct.IsPrintable = Convert.ToBoolean(DecodeData(objRow["IsPrintable"].ToString()));
+                    objProduct.IsDownloadable = Convert.ToBoolean(DecodeData(objRow["IsDownloadable"].ToString()));
                 }
                 catch
                 {
@@ -372,6 +372,11 @@ namespace evranex.com.magic.model
         {
             data = data.Replace("'", "''");
             return data;
+        }
+
+        private static string EscapeQuotes(string data)
+        {
+            return data == null ? null : data.Replace("'", "''");
         }
 
         /// <summary>
@@ -1131,16 +1136,16 @@ namespace evranex.com.magic.model
                 {
                     if (libraryType.Equals("kea_library"))
                     {
-                        strDelete = "delete from PDFTronData where IsDirty = 'True' and LoginId = '" + loginId + "' and CourseId = '" + courseId + "' and CourseArtifactId = '" + artifactId + "' or Action = 'DELETE' ";
+                        strDelete = "delete from PDFTronData where (IsDirty = 'True' or Action = 'DELETE') and LoginId = '" + loginId + "' and CourseId = '" + courseId + "' and CourseArtifactId = '" + artifactId + "' ";
                     }
                     else
                     {
-                        strDelete = "delete from PDFTronData where IsDirty = 'True' and LoginId = '" + loginId + "' and ProductId = '" + productId + "' or Action = 'DELETE' ";
+                        strDelete = "delete from PDFTronData where (IsDirty = 'True' or Action = 'DELETE') and LoginId = '" + loginId + "' and ProductId = '" + productId + "' ";
                     }
                 }
                 else
                 {
-                    strDelete = "delete from PDFTronData where IsDirty = 'True' and LoginId = '" + loginId + "' and ProductId = '" + productId + "' or Action = 'DELETE' ";
+                    strDelete = "delete from PDFTronData where (IsDirty = 'True' or Action = 'DELETE') and LoginId = '" + loginId + "' and ProductId = '" + productId + "' ";
                 }
                 ExecuteCommand(strDelete, true);
             }
@@ -1614,13 +1619,13 @@ namespace evranex.com.magic.model
 
         public void InsertDataInProductsInfoTable(ProductData objData)
         {
-            string strInsert = "Insert into ProductInformation (Transaction_ID, Login_ID, ProductID, Page_Num, Product_Data_Type, Product_Data, CreatedDate, LastModified, Action, isDirty) Values ('" + objData.TransactionID +
-                            "' , '" + objData.LoginID + "' , '" + objData.ProductID +
-                            "' , '" + objData.PageNum + "' , '" + objData.DataType +
-                            "' , '" + objData.Data +
-                            "' , '" + objData.CreatedData + "' , "
-                            + "'" + objData.LastModifiedDate + "' , '" + objData.Action
-                            + "' , '" + objData.IsDirty + "')";
+            string strInsert = "Insert into ProductInformation (Transaction_ID, Login_ID, ProductID, Page_Num, Product_Data_Type, Product_Data, CreatedDate, LastModified, Action, isDirty) Values ('" + EscapeQuotes(objData.TransactionID) +
+                            "' , '" + EscapeQuotes(objData.LoginID) + "' , '" + EscapeQuotes(objData.ProductID) +
+                            "' , '" + EscapeQuotes(objData.PageNum) + "' , '" + EscapeQuotes(objData.DataType) +
+                            "' , '" + EscapeQuotes(objData.Data) +
+                            "' , '" + EscapeQuotes(Convert.ToString(objData.CreatedData)) + "' , "
+                            + "'" + EscapeQuotes(objData.LastModifiedDate) + "' , '" + EscapeQuotes(objData.Action)
+                            + "' , '" + EscapeQuotes(objData.IsDirty) + "')";
             ExecuteCommand(strInsert, true);
         }
 
@@ -1630,15 +1635,15 @@ namespace evranex.com.magic.model
             sbUpdate.Append("update ");
             sbUpdate.Append(PRODUCT_INFORMATION_TABLE);
             sbUpdate.Append(" set Login_ID='[Login_ID]', ProductID='[ProductID]', Page_Num='[Page_Num]', Product_Data_Type='[Product_Data_Type]', Product_Data='[Product_Data]', LastModified='[LastModified]', Action='[Action]', isDirty='[isDirty]' WHERE Transaction_ID='[Transaction_ID]'");
-            sbUpdate.Replace("[Login_ID]", objData.LoginID);
-            sbUpdate.Replace("[ProductID]", objData.ProductID);
-            sbUpdate.Replace("[Page_Num]", objData.PageNum);
-            sbUpdate.Replace("[Product_Data_Type]", objData.DataType);
-            sbUpdate.Replace("[Product_Data]", objData.Data);
-            sbUpdate.Replace("[LastModified]", objData.LastModifiedDate);
-            sbUpdate.Replace("[Action]", objData.Action);
-            sbUpdate.Replace("[isDirty]", objData.IsDirty);
-            sbUpdate.Replace("[Transaction_ID]", objData.TransactionID);
+            sbUpdate.Replace("[Login_ID]", EscapeQuotes(objData.LoginID));
+            sbUpdate.Replace("[ProductID]", EscapeQuotes(objData.ProductID));
+            sbUpdate.Replace("[Page_Num]", EscapeQuotes(objData.PageNum));
+            sbUpdate.Replace("[Product_Data_Type]", EscapeQuotes(objData.DataType));
+            sbUpdate.Replace("[Product_Data]", EscapeQuotes(objData.Data));
+            sbUpdate.Replace("[LastModified]", EscapeQuotes(objData.LastModifiedDate));
+            sbUpdate.Replace("[Action]", EscapeQuotes(objData.Action));
+            sbUpdate.Replace("[isDirty]", EscapeQuotes(objData.IsDirty));
+            sbUpdate.Replace("[Transaction_ID]", EscapeQuotes(objData.TransactionID));
 
             ExecuteCommand(sbUpdate.ToString(), true);
         }
@@ -2154,8 +2159,8 @@ namespace evranex.com.magic.model
         {
             try
             {
-                string strQuery = "insert into " + ANNOTATION_FILES_DATA_TEACHER_SUBMISSION + "(userID, productID, objectID, hotSpotID, transactionID, pageTitle, fileDownloadPath, fileLocalPath, fileChecksum, actionType, resourceType, resourceStatus, isDirty) values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strHotSpotID + "', '" + strtransactionID + "', '" + strPageTitle
-                    + "', '" + strFileDownloadPath + "', '" + strFileLocalPath.Replace("\\", "/") + "', '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strStatus + "', '" + strIsDirty + "')";
+                string strQuery = "insert into " + ANNOTATION_FILES_DATA_TEACHER_SUBMISSION + "(userID, productID, objectID, hotSpotID, transactionID, pageTitle, fileDownloadPath, fileLocalPath, fileChecksum, actionType, resourceType, resourceStatus, isDirty) values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strHotSpotID + "', '" + strtransactionID + "', '" + EscapeQuotes(strPageTitle)
+                    + "', '" + EscapeQuotes(strFileDownloadPath) + "', '" + EscapeQuotes(strFileLocalPath.Replace("\\", "/")) + "', '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strStatus + "', '" + strIsDirty + "')";
 
                 ExecuteCommand(strQuery, true);
             }
@@ -2171,8 +2176,8 @@ namespace evranex.com.magic.model
         {
             try
             {
-                string strQuery = "insert into " + ANNOTATION_FILES_DATA + " values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strtransactionID + "', '" + strPageTitle
-                + "', '" + strFileDownloadPath + "', '" + strFileLocalPath.Replace("\\", "/") + "', '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strIsDirty + "')";
+                string strQuery = "insert into " + ANNOTATION_FILES_DATA + " values('" + EscapeQuotes(strUserID) + "', '" + EscapeQuotes(strProductID) + "', '" + EscapeQuotes(strObjectID) + "', '" + EscapeQuotes(strtransactionID) + "', '" + EscapeQuotes(strPageTitle)
+                + "', '" + EscapeQuotes(strFileDownloadPath) + "', '" + EscapeQuotes(strFileLocalPath.Replace("\\", "/")) + "', '" + EscapeQuotes(strCheckSum) + "', '" + EscapeQuotes(strActionType) + "', '" + EscapeQuotes(strResourceType) + "', '" + EscapeQuotes(strIsDirty) + "')";
 
                 ExecuteCommand(strQuery, true);
             }
@@ -2250,7 +2255,7 @@ namespace evranex.com.magic.model
             string strPageTitle, string strActionType, string strResourceType, string strFileLocalPath, string strObjectID)
         {
             string strUpdate = "update " + ANNOTATION_FILES_DATA + " set isDirty = 'true' where userID = '" + strUserID +
-                "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = '" + strPageTitle +
+                "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = '" + EscapeQuotes(strPageTitle) +
                 "' and actionType = '" + strActionType + "' and resourceType = '" + strResourceType + "'";
 
             ExecuteCommand(strUpdate, true);
@@ -2326,7 +2331,7 @@ namespace evranex.com.magic.model
             {
                 string strUpdate = "update " + ANNOTATION_FILES_DATA + " set isDirty = 'false', actionType = '" + strActionType + "' where userID = '" + strUserID +
 
-                    "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = '" + strPageTitle +
+                    "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = '" + EscapeQuotes(strPageTitle) +
                     "' and resourceType = '" + strResourceType + "'";
 
                 ExecuteCommand(strUpdate, true);
