@@ -28,12 +28,11 @@ namespace evranex.com.magic.model
             this.ResourceType = strResourceType;
             this.FilePath = strFilePath;
             this.ProductID = strProductID;
-
-            ServiceManager.Instance.OnProducteResoureceDelete += OnProducteResoureceDelete;
         }
 
         private void OnProducteResoureceDelete(object sender, RestServiceResponseEventArgs e)
         {
+            ServiceManager.Instance.OnProducteResoureceDelete -= OnProducteResoureceDelete;
             dynamic dynRes = e.Response;
             int nResCode;
             try
@@ -61,6 +60,8 @@ namespace evranex.com.magic.model
         {
             // Nothing is returned here. The result arrives later through
             // OnProducteResoureceDelete.
+            ServiceManager.Instance.OnProducteResoureceDelete -= OnProducteResoureceDelete;
+            ServiceManager.Instance.OnProducteResoureceDelete += OnProducteResoureceDelete;
             ServiceManager.Instance.DeleteProductResourceFromServer(this.URL);
         }
     }
