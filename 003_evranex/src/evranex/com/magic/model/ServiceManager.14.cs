@@ -480,9 +480,9 @@ namespace evranex.com.magic.model
 
         private void UpdateProductFilterInfo(ProductFilters objProductFilters, DataSet objDataSetFilter, KeyValuePair<string, Product> objKP)
         {
-            // string.Equals(object) is true only when the cell holds an equal string, so a DBNull
-            // cell counts as changed and is rewritten.
-            if (!objProductFilters.Range.ToString().Equals(objDataSetFilter.Tables["ProductFilters"].Rows[0]["FilterRange"]))
+            // object.Equals is true only when the cell holds an equal string, so a DBNull cell or a
+            // null range counts as changed and is rewritten.
+            if (!object.Equals(objProductFilters.Range, objDataSetFilter.Tables["ProductFilters"].Rows[0]["FilterRange"]))
             {
                 DatabaseManager.Instance.UpdateProductFilterInfo(objKP.Value.ID, objProductFilters);
             }
