@@ -125,8 +125,8 @@ namespace evranex.com.magic.model
 
                     if (iResponseCode == 200)
                     {
-                        // idx counts only the ids from the server and becomes the request limit,
-                        // so it excludes ids added from the local database.
+                        // idx counts only the ids from the server; the request limit below counts
+                        // the merged ids, including those added from the local database.
                         int idx = 0;
                         // Cleared first so the list holds only the latest server response.
                         _strExploreLibraryProductIds.Clear();
@@ -142,7 +142,8 @@ namespace evranex.com.magic.model
                                 ? CommonUtil.UserSelectedFilters.ToArray()
                                 : null;
                         var productIds = GetUpdatedProductIds(_strExploreLibraryProductIds);
-                        GetExploreLibraryProducts(0, idx, CommonUtil.SearchText,
+                        var iLimit = string.IsNullOrEmpty(productIds) ? idx : productIds.Split(',').Length;
+                        GetExploreLibraryProducts(0, iLimit, CommonUtil.SearchText,
                             "library", Config.SubTab, strToken, userFilters, "Title",
                             productIds, true, strUserName);
                     }
@@ -203,7 +204,7 @@ namespace evranex.com.magic.model
                     strInput.Append(",\"limit\":");
                     strInput.Append(limit.ToString());
                     strInput.Append(",\"searchText\":\"");
-                    strInput.Append(searchText);
+                    strInput.Append(EscapeJsonString(searchText));
                     // With no ids the body carries searchTab and an empty productIds array. With
                     // ids it omits searchTab and wraps the list in brackets unquoted, e.g. "3,5,9"
                     // becomes [3,5,9], so each id must be a numeric literal for the body to parse.
