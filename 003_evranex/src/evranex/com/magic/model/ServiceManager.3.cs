@@ -18,9 +18,9 @@ namespace evranex.com.magic.model
                 {
                     foreach (dynamic data in myResourcesDict)
                     {
-                        // Uploads are merged only when the master list already has entries. An
+                        // Uploads are merged even when the master list is empty. An
                         // upload is skipped when its productId is already a key in the list.
-                        if (_objList.Count > 0 && !_objList.Any(p => p.Key == data.Value.productId))
+                        if (!_objList.Any(p => p.Key == data.Value.productId))
                         {
                             Product product = ConvertJsonMyResourcesToProduct(data.Value);
                             AddToList(product);
