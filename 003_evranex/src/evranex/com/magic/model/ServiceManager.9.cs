@@ -153,11 +153,11 @@ namespace evranex.com.magic.model
 			}
 			if (dataTable.Rows.Count > 0)
 			{
-				if (dataTable.Rows.Count != 0 || !string.IsNullOrEmpty(dataTable.Rows[0]["OptionalUpdate"].ToString()))
+				if (dataTable.Rows.Count != 0 && !string.IsNullOrEmpty(dataTable.Rows[0]["OptionalUpdate"].ToString()))
 				{
 					flag = Convert.ToBoolean(dataSet.Tables["Products"].Rows[0]["OptionalUpdate"]);
 				}
-				if (dataTable.Rows.Count != 0 || !string.IsNullOrEmpty(dataTable.Rows[0]["ForceUpdate"].ToString()))
+				if (dataTable.Rows.Count != 0 && !string.IsNullOrEmpty(dataTable.Rows[0]["ForceUpdate"].ToString()))
 				{
 					flag2 = Convert.ToBoolean(dataSet.Tables["Products"].Rows[0]["ForceUpdate"]);
 				}
