@@ -71,9 +71,10 @@ namespace evranex.com.magic.vm.Analytics
         {
             // After the first start, a later call runs a sync at once instead of building another
             // timer, unless a sync is already running.
-            if (_bProcessStarted && !_bSynchronizeInProgress)
+            if (_bProcessStarted)
             {
-                Synchronize(null, null);
+                if (!_bSynchronizeInProgress)
+                    Synchronize(null, null);
                 return;
             }
 
