@@ -350,12 +350,12 @@ namespace evranex.com.magic.vm
             {
                 _strProductToSync = strID;
 
-                // For "kea_library" the request uses mbID and MBID is set to it, while
-                // _strProductToSync keeps the original id; the later delete therefore uses strID
-                // and the inserted rows get mbID as content_id.
+                // For "kea_library" the request uses mbID and MBID and _strProductToSync are set
+                // to it; the later delete therefore uses mbID, and the inserted rows get mbID as
+                // content_id.
                 if (libraryType == "kea_library")
                 {
-                    MBID = strID = mbID;
+                    MBID = strID = _strProductToSync = mbID;
                 }
                 else
                 {
