@@ -372,12 +372,20 @@ namespace evranex.com.magic.vm
                             }
                         });
                     }
+                    else
+                    {
+                        OnUpdateError("COD500: " + CommonUtil.GetActualText("ID_DEFAULT_SERVER_ERROR_MESSAGE"));
+                    }
                 }
                 catch (Exception e)
                 {
                     OnUpdateError("COD500: " + CommonUtil.GetActualText("ID_DEFAULT_SERVER_ERROR_MESSAGE"));
                     HandleException.ExceptionLogging(Config.LogFile, "AppUpgrade :: Unzip() " + e.Message, e.StackTrace, Config.WriteLog);
                 }
+            }
+            else
+            {
+                OnUpdateError("COD500: " + CommonUtil.GetActualText("ID_DEFAULT_SERVER_ERROR_MESSAGE"));
             }
         }
         private void ExitApplication()
