@@ -76,9 +76,9 @@ namespace evranex.com.magic.vm
             {
                 if (_cmdArchiveClick == null)
                 {
-                    // The command archives the selected products straight away and is always
-                    // enabled.
-                    _cmdArchiveClick = new DelegateCommand(this.ArchiveProducts, () => true);
+                    // The command toggles archive mode and archives the selected products when the
+                    // mode is left. It is always enabled.
+                    _cmdArchiveClick = new DelegateCommand(this.OnArchiveClick, () => true);
                 }
                 return _cmdArchiveClick;
 
@@ -109,12 +109,12 @@ namespace evranex.com.magic.vm
             try
             {
                 List<ProductViewModel> products = new List<ProductViewModel> { objProduct };
-                // Completion looks IDs up only in the list stored most recently. A later call
-                // replaces this reference before the earlier task reports back.
+                // Completion looks IDs up only in the list stored most recently, so the callback
+                // stores this call's list again before it runs.
                 _objProductList = products;
                 // With isProductValid false no callback is passed, so this view model never resets
                 // the Archiving, ShowAnimation or PreProcessingMsg flags it may have set.
-                Action<bool, string> callback = isProductValid ? this.OnArchiveProductsComplete : null;
+                Action<bool, string> callback = isProductValid ? (Action<bool, string>)((bError, strIDs) => { _objProductList = products; this.OnArchiveProductsComplete(bError, strIDs); }) : null;
                 Archive.Instance.StartTask(products, callback);
             }
             catch (Exception ex)
@@ -129,7 +129,7 @@ namespace evranex.com.magic.vm
             {
                 List<ExploreProductViewModel> products = new List<ExploreProductViewModel> { objProduct };
                 _objExploreProductList = products;
-                Action<bool, string> callback = isProductValid ? this.OnArchiveExploreProductsComplete : null;
+                Action<bool, string> callback = isProductValid ? (Action<bool, string>)((bError, strIDs) => { _objExploreProductList = products; this.OnArchiveExploreProductsComplete(bError, strIDs); }) : null;
                 ArchiveExplore.Instance.StartTask(products, callback);
             }
             catch (Exception ex)
@@ -154,7 +154,7 @@ namespace evranex.com.magic.vm
                 }
 
                 _objProductList = objProductList;
-                Action<bool, string> callback = this.OnArchiveProductsComplete;
+                Action<bool, string> callback = (bError, strIDs) => { _objProductList = objProductList; this.OnArchiveProductsComplete(bError, strIDs); };
                 Archive.Instance.StartTask(objProductList, callback);                
             }
             catch (Exception ex)
@@ -195,7 +195,7 @@ namespace evranex.com.magic.vm
 
                     try
                     {                       
-                        Archive.Instance.StartTask(objProductsToArchive, this.OnArchiveProductsComplete);
+                        Archive.Instance.StartTask(objProductsToArchive, new Action<bool, string>((bError, strIDs) => { _objProductList = objProductsToArchive; this.OnArchiveProductsComplete(bError, strIDs); }));
                     }
                     catch (Exception ex)
                     {
