@@ -67,7 +67,7 @@ namespace evranex.com.magic.vm
                     {
                         ReaderResponseEventArgs e = new ReaderResponseEventArgs();
                         e.Data = bDeleteSuccess ? "{\"object\":{\"code\":200,\"diagMessage\":\"Success\"}}" : "{\"object\":{\"code\":404,\"diagMessage\":\"Failure\"}}";
-                        e.ResponseFunction = data.responseFunction;
+                        e.ResponseFunction = data != null ? data.responseFunction : null;
                         InvokeReaderMethodWithProductResourceData(this, e);
                     }
                 }
