@@ -323,9 +323,10 @@ namespace evranex.com.magic.vm
                         // last matching file in GetFiles order wins, and with no match it stays 0.
                         foreach (FileInfo file in files)
                         {
-                            if (Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_") && Path.GetFileNameWithoutExtension(file.FullName).Contains(objDataSet.Tables["AnnotationFilesData"].Rows[iRowCounter]["pageTitle"].ToString()))
+                            string strFile = objDataSet.Tables["AnnotationFilesData"].Rows[iRowCounter]["pageTitle"].ToString() + "_TempFile_";
+                            if (Path.GetFileNameWithoutExtension(file.FullName).StartsWith(strFile, StringComparison.Ordinal))
                             {
-                                iPostfix = Convert.ToInt32(Path.GetFileNameWithoutExtension(file.FullName).Replace(objDataSet.Tables["AnnotationFilesData"].Rows[iRowCounter]["pageTitle"].ToString(), "").Replace("_TempFile_", ""));
+                                iPostfix = Convert.ToInt32(Path.GetFileNameWithoutExtension(file.FullName).Substring(strFile.Length));
                             }
                         }
                         objHashTable.Add("audioPath", "file:///" + objDataSet.Tables["AnnotationFilesData"].Rows[iRowCounter]["fileLocalPath"].ToString().Replace("/", "\\").Replace(".wav", "_TempFile_" + iPostfix.ToString() + ".wav"));
@@ -371,7 +372,7 @@ namespace evranex.com.magic.vm
                             // Teacher temp files are named by page title, a dash and HotSpotID.
                             // For p12, hotspot 7 and file p12-7_TempFile_2.wav, the postfix is 2.
                             string strFile = objDataSet.Tables["AnnotationFilesDataTeacherSubmission"].Rows[iRowCounter]["pageTitle"].ToString() + "-" + objDataSet.Tables["AnnotationFilesDataTeacherSubmission"].Rows[iRowCounter]["HotSpotID"].ToString() + "_TempFile_";
-                            if (Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_") && Path.GetFileNameWithoutExtension(file.FullName).Contains(strFile))
+                            if (Path.GetFileNameWithoutExtension(file.FullName).StartsWith(strFile, StringComparison.Ordinal))
                             {
                                 iPostfix = Convert.ToInt32(Path.GetFileNameWithoutExtension(file.FullName).Replace(strFile, ""));
                             }
