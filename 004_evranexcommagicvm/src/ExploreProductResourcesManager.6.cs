@@ -30,27 +30,18 @@ namespace evranex.com.magic.vm {
                 for (int i = 0; (i < fileInfoArray.Length); i = (i + 1)) {
                     FileInfo file = fileInfoArray[i];
                     if (parsedData.resourceType.Value.Equals(1)
-                            && Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_")
-                            && Path.GetFileNameWithoutExtension(file.FullName).Contains(parsedData.pageTitle.ToString())) {
+                            && TryGetTempFileNumber(Path.GetFileNameWithoutExtension(file.FullName),
+                                        (String)parsedData.pageTitle.ToString() + "_TempFile_", out a)) {
                         Extension = Path.GetExtension(file.FullName);
-                        // Strips the page title and marker to leave the number, e.g.
-                        // "Intro_TempFile_3" gives 3. A remainder that is not a number throws, and
-                        // recording does not start.
-                        a = Convert.ToInt32(Path.GetFileNameWithoutExtension(file.FullName)
-                                    .Replace(parsedData.pageTitle.ToString(), "")
-                                    .Replace("_TempFile_", "")
-                                    .Replace(Path.GetExtension(file.FullName), ""));
+                        // Takes the number after the page title and marker, e.g.
+                        // "Intro_TempFile_3" gives 3. Files of other pages, or whose remainder is not
+                        // a number, are skipped.
                         this._iCount = this.GetCount(a, this._iCount);
                     }
                     else if (parsedData.resourceType.Value.Equals(2)
-                            && Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_")
-                            && Path.GetFileNameWithoutExtension(file.FullName).Contains(
-                                        parsedData.pageTitle.ToString() + "-" + parsedData.hotspotId.ToString())) {
+                            && TryGetTempFileNumber(Path.GetFileNameWithoutExtension(file.FullName),
+                                        (String)(parsedData.pageTitle.ToString() + "-" + parsedData.hotspotId.ToString()) + "_TempFile_", out a)) {
                         Extension = Path.GetExtension(file.FullName);
-                        a = Convert.ToInt32(Path.GetFileNameWithoutExtension(file.FullName)
-                                    .Replace(parsedData.pageTitle.ToString() + "-" + parsedData.hotspotId.ToString(), "")
-                                    .Replace("_TempFile_", "")
-                                    .Replace(Path.GetExtension(file.FullName), ""));
                         this._iCount = this.GetCount(a, this._iCount);
                     }
                 }
@@ -91,6 +82,12 @@ namespace evranex.com.magic.vm {
                 // parsedData is still null if the JSON could not be parsed.
                 this.SendAudioRecordingData(audio_Recording_Start, parsedData);
             }
+        }
+
+        private static Boolean TryGetTempFileNumber(String fileName, String prefix, out int number) {
+            number = 0;
+            return fileName.StartsWith(prefix, StringComparison.Ordinal)
+                && Int32.TryParse(fileName.Substring(prefix.Length), out number);
         }
     }
 }
