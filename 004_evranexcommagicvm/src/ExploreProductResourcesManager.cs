@@ -153,7 +153,6 @@ namespace evranex.com.magic.vm
                     {
                         DownloadResources();
                     }
-                    ServiceManager.Instance.GetProductResourcesSubmitToTeacherInfo(_objExploreProductViewModel.ID, LoginVM.Instance.Token, LoginVM.Instance.UserName);
                 }
             }
         }
