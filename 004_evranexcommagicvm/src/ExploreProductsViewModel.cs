@@ -603,11 +603,11 @@ namespace evranex.com.magic.vm
 
         public void RemoveProducts(string strProducts)
         {
-            // A product is removed when its ID appears anywhere inside strProducts. The loop runs
-            // over a copy, so removing items during it is allowed.
+            // A product is removed when its ID is one of the comma-separated IDs in strProducts.
+            // The loop runs over a copy, so removing items during it is allowed.
             foreach (ExploreProductViewModel product in _lstAllProducts.ToList<ExploreProductViewModel>())
             {
-                if (strProducts.Contains(product.ID))
+                if (strProducts.Split(',').Any(id => id.Trim() == product.ID))
                 {
                     _lstAllProducts.Remove(product);
                     _objAllProducts.Remove(product);
@@ -1221,8 +1221,8 @@ namespace evranex.com.magic.vm
 
         protected void LaunchProduct(object sender, EventArgs e)
         {
-            // The event data must be an ObjectDataEventArgs carrying the ExploreProductViewModel.
-            ExploreProductViewModel product = (e as ObjectDataEventArgs).Data as ExploreProductViewModel;
+            // The product comes from an ObjectDataEventArgs when one is passed, otherwise from the sender.
+            ExploreProductViewModel product = (e as ObjectDataEventArgs)?.Data as ExploreProductViewModel ?? sender as ExploreProductViewModel;
 
             bool bProductLaunched = true;
             switch (product.Type)
