@@ -846,8 +846,11 @@ namespace evranex.com.magic.vm
 
         public void Dispose()
         {
-            objFilterButton.FilterSelectionChanged -= ApplyFilter;
-            objFilterButton.FilterPersistentSelectionChanged -= ApplyPersistentFilter;
+            if (objFilterButton != null)
+            {
+                objFilterButton.FilterSelectionChanged -= ApplyFilter;
+                objFilterButton.FilterPersistentSelectionChanged -= ApplyPersistentFilter;
+            }
             foreach (FilterButtonViewModel filterButton in FilterButtons)
                 filterButton.Dispose();
 
