@@ -152,7 +152,15 @@ namespace evranex.com.magic.vm
             int code = 0;
             // A code that is missing or does not parse stays 0 and falls to the default error
             // branch.
-            int.TryParse(result.userAccSrvRes.code.ToString(), out code);
+            try
+            {
+                int.TryParse(result.userAccSrvRes.code.ToString(), out code);
+            }
+            catch (Exception ex)
+            {
+                code = 0;
+                HandleException.ExceptionLogging(Config.LogFile, "LoginVM ==> OnForgetPasswordResponseReceived() ::: " + ex.Message, string.Empty, Config.WriteLog);
+            }
             switch (code)
             {
                 case 200:
