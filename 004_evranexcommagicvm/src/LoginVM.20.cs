@@ -65,6 +65,7 @@ namespace evranex.com.magic.vm
       }
       else
       {
+        timer.Tick += Timer_Tick;
         timer.Start();
       }
     }
