@@ -104,9 +104,12 @@ namespace evranex.com.magic.vm
         {
             if (!string.IsNullOrEmpty(CommonUtil._strCleverResponseData))
             {
-                // Strips the wrapper, e.g. {"CleverResponse": {"a":1}} becomes {"a":1}. The second
-                // Replace acts on every "}}" in the string, not only the last.
-                ServiceManager.Instance.GetToken(CleverAccessCode, CleverAccessCode, CommonUtil._strCleverResponseData.Replace("{\"CleverResponse\": ", "").Replace("}}", "}"), "", "", "", "", "", "", "", "", "", "");
+                // Strips the wrapper, e.g. {"CleverResponse": {"a":1}} becomes {"a":1}. Only the
+                // last "}}" in the string loses a brace.
+                string cleverData = CommonUtil._strCleverResponseData.Replace("{\"CleverResponse\": ", "");
+                int lastBraces = cleverData.LastIndexOf("}}", StringComparison.Ordinal);
+                if (lastBraces >= 0) cleverData = cleverData.Remove(lastBraces, 1);
+                ServiceManager.Instance.GetToken(CleverAccessCode, CleverAccessCode, cleverData, "", "", "", "", "", "", "", "", "", "");
                 CommonUtil._strCleverResponseData = "";
             }
             else if (!string.IsNullOrEmpty(CommonUtil._strClassLinkResponseData))
