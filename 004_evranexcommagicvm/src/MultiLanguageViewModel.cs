@@ -382,7 +382,7 @@ namespace evranex.com.magic.vm
                     case "dutch":
                         strLanguageCode = "nl-NL";
                         break;
-                    case "gernam":
+                    case "german":
                         strLanguageCode = "de-DE";
                         break;
                     case "hindi":
