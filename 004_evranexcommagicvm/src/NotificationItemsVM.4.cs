@@ -57,6 +57,10 @@ namespace evranex.com.magic.vm
             // converted and shown like any other.
             DateTime.TryParse(dynObj.notifications.createdOn.ToString(), out date);
 
+            if (date.Kind == DateTimeKind.Unspecified)
+            {
+                date = DateTime.SpecifyKind(date, DateTimeKind.Utc);
+            }
             date = TimeZoneInfo.ConvertTime(date, TimeZoneInfo.Local);
             updatedNotification.Created = date;
             // A failure in DisplayDate or in the time formatting leaves an empty string instead of
