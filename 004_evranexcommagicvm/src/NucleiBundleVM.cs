@@ -160,6 +160,7 @@ namespace evranex.com.magic.vm
             catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "NucleiBundleVM :: ProcessResponse() " + ex.Message, ex.StackTrace, Config.WriteLog);
+                OnNucleiBundleDownloadProcessComplete();
             }
         } 
 
@@ -303,7 +304,7 @@ namespace evranex.com.magic.vm
         #region RollBackTransfer
 
         /// <summary>
-        /// Restores the previous version of every transferred Nuclei Bundle module except the given one
+        /// Restores the previous version of every transferred Nuclei Bundle module except the given one, unless its installed folder is missing
         /// </summary>
         void RollBackTransfer(string strNucleiBundleNotToBeRolledBack)
         {
@@ -315,7 +316,8 @@ namespace evranex.com.magic.vm
                 foreach (var item in _lstNucleiElement)
                 {
                     if (Directory.Exists(Config.NucleiBundlePath + item.Value.FolderStruncture + "_old")
-                        && !item.Key.ToString().Equals(strNucleiBundleNotToBeRolledBack))
+                        && (!item.Key.ToString().Equals(strNucleiBundleNotToBeRolledBack)
+                            || !Directory.Exists(Config.NucleiBundlePath + item.Value.FolderStruncture)))
                     {
                         if (Directory.Exists(Config.NucleiBundlePath + item.Value.FolderStruncture))
                             Directory.Delete(Config.NucleiBundlePath + item.Value.FolderStruncture, true);
@@ -407,7 +409,10 @@ namespace evranex.com.magic.vm
             catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "NucleiBundleVM :: StartNucleiBundleDownload() " + ex.Message, ex.StackTrace, Config.WriteLog);
+                _objNucleiDownloadClient.DownloadProgressChanged -= new EventHandler<FileDownloadProgressChangedEventArgs>(NucleiBundleDownloadProgressChanged);
+                _objNucleiDownloadClient.DownloadCompleted -= new EventHandler<FileDownloadCompletedEventArgs>(NucleiBundleDownloadCompleted);
                 ClearTempDirectories();
+                OnNucleiBundleDownloadProcessComplete();
             }
         }
 
@@ -536,6 +541,8 @@ namespace evranex.com.magic.vm
             catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "NucleiBundleVM :: OnNucleiBundleUnzipComplete() " + ex.Message, ex.StackTrace, Config.WriteLog);
+                _lstKeyValuePair.Clear();
+                UpdateNucleiBundleInProductResources();
                 ClearTempDirectories();
             }
 
