@@ -24,6 +24,7 @@ namespace evranex.com.magic.vm
         {
             var isDataDeleted = false;
             var strFileName = String.Empty;
+            var audioFolder = String.Empty;
             string sessionPath;
             if (Config.ReadOnlyMode)
             {
@@ -35,11 +36,14 @@ namespace evranex.com.magic.vm
             }
             if (String.IsNullOrEmpty(LoginVM.Instance.UserName))
             {
+                audioFolder = sessionPath + _objProductViewModel.ID + "\\UserData\\AudioRecordings\\";
                 strFileName =sessionPath+ _objProductViewModel.ID +
                                  "\\UserData\\AudioRecordings\\" + objDynamic.pageTitle + "." + "wav";
             }
             else
             {
+                audioFolder = sessionPath + _objProductViewModel.ID + "\\UserData\\" + LoginVM.Instance.UserName +
+                              "\\AudioRecordings\\";
                 strFileName = sessionPath + _objProductViewModel.ID+ "\\UserData\\" + LoginVM.Instance.UserName +
                               "\\AudioRecordings\\" +
                               objDynamic.pageTitle + "." + "wav";
@@ -78,7 +82,8 @@ namespace evranex.com.magic.vm
             }
 
             //////////Delete file from the below path(for both reviewer and user type case)
-            if (File.Exists(strFileName))
+            if (File.Exists(strFileName) &&
+                Path.GetFullPath(strFileName).StartsWith(Path.GetFullPath(audioFolder), StringComparison.OrdinalIgnoreCase))
             {
                 File.Delete(strFileName);
             }
