@@ -38,7 +38,7 @@ namespace evranex.com.magic.vm
                     foreach (FileInfo file in RecordingDirectory.GetFiles())
                     {
                         if (objResource.resourceType.Value.Equals(2) && Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_") &&
-                            Path.GetFileNameWithoutExtension(file.FullName).Contains(objResource.pageTitle.ToString() + "-" + objResource.hotspotId.ToString()))
+                            Path.GetFileNameWithoutExtension(file.FullName).StartsWith(objResource.pageTitle.ToString() + "-" + objResource.hotspotId.ToString() + "_TempFile_"))
                         {
                             // Each matching name overwrites _iCount, so the last file listed wins.
                             // For "Page5-3_TempFile_2" the page-hotspot prefix and "_TempFile_"
