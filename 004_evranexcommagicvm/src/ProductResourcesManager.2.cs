@@ -49,7 +49,11 @@ namespace evranex.com.magic.vm
 
                 string newFilePath = Path.GetFileName(item.audioPath.ToString());
                 // Drops anything after ".wav", e.g. "take1.wav?v=2" becomes "take1.wav".
-                newFilePath = newFilePath.Substring(0, newFilePath.IndexOf(".wav")+4);
+                int wavIndex = newFilePath.IndexOf(".wav");
+                if (wavIndex >= 0)
+                {
+                    newFilePath = newFilePath.Substring(0, wavIndex + 4);
+                }
                 objResource.FileLocalPath = config.Config.ProductSessionDataPath + _objProductViewModel.ID + "\\UserData\\" + userFolder + "\\AudioRecordings\\" + newFilePath; //local file path
 
                 // Keyed by the untrimmed audio URL.
