@@ -304,7 +304,7 @@ namespace evranex.com.magic.vm
                         objProductResource.ObjectID = objRow["objectID"].ToString().Trim();
                         objProductResource.HotSpotID = objRow["HotSpotID"].ToString().Trim();
                         objProductResource.Status = objRow["resourceStatus"].ToString().Trim();
-                        var key = (i + 1).ToString();
+                        var key = (_objHashtableToUploadResources.Count + 1).ToString();
                         _objHashtableToUploadResources.Add(key, objProductResource);
                     }
                 }
