@@ -205,7 +205,6 @@ namespace evranex.com.magic.vm
                 catch (Exception)
                 {
                     CallDefaultCase();
-                    ServiceManager.Instance.GetProductResourcesSubmitToTeacherInfo(GetValidID(_objProductViewModel), LoginVM.Instance.Token, LoginVM.Instance.UserName);
                 }
             }
         }
