@@ -619,7 +619,7 @@ namespace evranex.com.magic.vm
             set
             {
                 _objProduct.IsReaderThemeDownloading = value;
-                RaisePropertyChanged("IsReaderThemeDowloading");
+                RaisePropertyChanged("IsReaderThemeDownloading");
             }
         }
 
@@ -2220,11 +2220,11 @@ namespace evranex.com.magic.vm
                     }
                 }
 
-                if (!client.CancelDownload && !Network.IsAvailable)
+                if (!client.CancelDownload)
                 {
                     // The alert appears only when this is the only download running, so several
                     // failing downloads do not stack message boxes.
-                    if (e.ErrorMessage != null && TotalProductsDownloading == 1)
+                    if (e.ErrorMessage != null && !Network.IsAvailable && TotalProductsDownloading == 1)
                     {
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
                     }
@@ -3252,6 +3252,7 @@ namespace evranex.com.magic.vm
                     else
                     {
                         OnInvalidZip();
+                        return;
                     }
 
                     // Proceed with the theme unzip on having valid ProductZipFile to update state
