@@ -418,6 +418,9 @@ namespace evranex.com.magic.vm
                 HandleException.ExceptionLogging(Config.LogFile, "PssViewModel :: OnValidatePssToolIDResponseReceived() " + exc.Message, exc.StackTrace, Config.WriteLog);
             }
 
+            PopupViewModel.Instance.DisplayMessagePopup = false;
+            PopupViewModel.Instance.PopupMessage = "";
+
             // Display error message
             DisplayError(Properties.Resources.PSS_ERROR_MSG);
 
@@ -586,9 +589,9 @@ namespace evranex.com.magic.vm
                 // ?.Value gives null when providerUserName is absent or null, and the next line
                 // turns that into "". The user name and password are read before the code check,
                 // so a reply without thirdPartyUserInfoVO throws and ends in the catch below.
-                string strProviderUserName = objDynamic.thirdPartyUserInfoVO.providerUserName?.Value.ToString();
+                string strProviderUserName = objDynamic.thirdPartyUserInfoVO.providerUserName?.Value?.ToString();
                 strProviderUserName = string.IsNullOrEmpty(strProviderUserName) ? "" : strProviderUserName;
-                string strProviderPassword = objDynamic.thirdPartyUserInfoVO.providerUserPassword?.Value.ToString();
+                string strProviderPassword = objDynamic.thirdPartyUserInfoVO.providerUserPassword?.Value?.ToString();
                 strProviderPassword = string.IsNullOrEmpty(strProviderPassword) ? "" : strProviderPassword;
 
                 if (objDynamic.code.Value.Equals(200))
@@ -750,6 +753,8 @@ namespace evranex.com.magic.vm
                 // displays it first.
                 if (string.IsNullOrEmpty(LaunchToolId))
                 {
+                    PopupViewModel.Instance.DisplayMessagePopup = false;
+                    PopupViewModel.Instance.PopupMessage = "";
                     DisplayError(Properties.Resources.PSS_ERROR_MSG);
                     return;
                 }
@@ -770,6 +775,9 @@ namespace evranex.com.magic.vm
             }
             catch (Exception exc)
             {
+                PopupViewModel.Instance.DisplayMessagePopup = false;
+                PopupViewModel.Instance.PopupMessage = "";
+
                 HandleException.ExceptionLogging(Config.LogFile, "PssViewModel :: GetPssDetails() " + exc.Message, exc.StackTrace, Config.WriteLog);
                 DisplayError(Properties.Resources.PSS_ERROR_MSG);
             }
