@@ -63,8 +63,8 @@ namespace evranex.com.magic.vm
                 }
                 else if (!File.Exists(_strLocalRootContainer + "\\reader.zip"))
                 {
-                    Version = "1.0";
-                    Download();
+                    Version = "0";
+                    CheckForUpdate();
                 }
                 else
                 {
@@ -276,6 +276,9 @@ namespace evranex.com.magic.vm
             }
             catch (Exception ex)
             {
+                _objDownloadClient.DownloadProgressChanged -= DownloadProgressChanged;
+                _objDownloadClient.DownloadCompleted -= DownloadCompleted;
+                OnUpdateComplete();
                 HandleException.ExceptionLogging(Config.LogFile, "Reader :: StartDownload() " + ex.Message, ex.StackTrace, Config.WriteLog);
             }
         }
@@ -361,6 +364,10 @@ namespace evranex.com.magic.vm
                         };
 
                         StartUnzipping(objData, bCheckForUpdateAfterUnzip);
+                    }
+                    else
+                    {
+                        OnUpdateComplete();
                     }
                 }
                 catch (Exception ex)
