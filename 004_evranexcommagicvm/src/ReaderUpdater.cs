@@ -193,6 +193,7 @@ namespace evranex.com.magic.vm
             }
             foreach (Reader objReader in _lstAllReaders)
                 objReader.ReaderUpdateProcessComplete -= OnUpdateComplete;
+            _iNumReadersUpdates = 0;
             if (ReadersUpdated != null)
                 ReadersUpdated(this, new EventArgs());
             HandleException.ExceptionLogging(Config.LogFile, "ReaderUpdater :: OnSynchronizeError() " + e.Message, string.Empty, Config.WriteLog);
