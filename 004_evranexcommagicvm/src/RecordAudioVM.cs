@@ -56,7 +56,7 @@ namespace evranex.com.magic.vm
             set
             {
                 _strCurrentProcess = value;
-                RaisePropertyChanged("CurrentAction");
+                RaisePropertyChanged("CurrentProcess");
             }
         }
 
@@ -648,7 +648,7 @@ namespace evranex.com.magic.vm
                     {
                         CurrentProcess = "play".ToLower();
                         background = new MediaPlayer();
-                        background.Open(new System.Uri(strAudioFilePath));
+                        background.Open(new System.Uri(_strAudioFile));
                         background.Play();
                         background.MediaEnded += background_MediaEnded;
                         StopPauseAudioPlayTimer("play".ToLower());
