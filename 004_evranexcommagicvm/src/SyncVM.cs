@@ -568,22 +568,28 @@ namespace evranex.com.magic.vm
                     Instance.Sync();
                     result = true;
                 }
-                dynamic deviceConfig = JsonConvert.DeserializeObject(CommonUtil._strDeviceConfigInfo);
-                if (deviceConfig == null || deviceConfig.code == 0)
+                else
                 {
-                    Instance.Sync();
-                    result = true;
+                    dynamic deviceConfig = JsonConvert.DeserializeObject(CommonUtil._strDeviceConfigInfo);
+                    if (deviceConfig == null || deviceConfig.code == 0)
+                    {
+                        Instance.Sync();
+                        result = true;
+                    }
                 }
                 if (string.IsNullOrEmpty(CommonUtil._strTenantConfigInfo))
                 {
                     Instance.Sync();
                     result = true;
                 }
-                dynamic tenantDomainConfig = JsonConvert.DeserializeObject(CommonUtil._strTenantConfigInfo);
-                if (tenantDomainConfig == null || tenantDomainConfig.code == 0)
+                else
                 {
-                    Instance.Sync();
-                    result = true;
+                    dynamic tenantDomainConfig = JsonConvert.DeserializeObject(CommonUtil._strTenantConfigInfo);
+                    if (tenantDomainConfig == null || tenantDomainConfig.code == 0)
+                    {
+                        Instance.Sync();
+                        result = true;
+                    }
                 }
 
             }
