@@ -69,10 +69,10 @@ namespace evranex.com.magic.vm
             Source = dyanamicData.source;
 
             this._reader.Dispose();
+            this._reader = new System.Speech.Synthesis.SpeechSynthesizer();
 
             if (!string.IsNullOrEmpty(strText))
             {
-                this._reader = new System.Speech.Synthesis.SpeechSynthesizer();
                 this._reader.SpeakAsync(strText);
                 this._reader.SpeakCompleted +=
                 new EventHandler<System.Speech.Synthesis.SpeakCompletedEventArgs>(reader_SpeakCompleted);
@@ -141,7 +141,7 @@ namespace evranex.com.magic.vm
         }
 
         /// <summary>
-        /// Disposes the synthesizer but keeps the reference, so later calls still take the success
+        /// Disposes the synthesizer and makes a new one, so later calls still take the success
         /// branch.
         /// </summary>
         public void StopSpeech()
@@ -149,6 +149,7 @@ namespace evranex.com.magic.vm
             if (this._reader != null)
             {
                 this._reader.Dispose();
+                this._reader = new System.Speech.Synthesis.SpeechSynthesizer();
 
                 string strFunction = "stopSpeaker";
                 string strResponse = "{\"object\":{\"code\":200,\"diagMessage\":\"Success\", \"source\":\"" + Source + "\"}}";
@@ -170,10 +171,10 @@ namespace evranex.com.magic.vm
         public void ReadText(string strText)
         {
             this._reader.Dispose();
+            this._reader = new System.Speech.Synthesis.SpeechSynthesizer();
 
             if (!string.IsNullOrEmpty(strText))
             {
-                this._reader = new System.Speech.Synthesis.SpeechSynthesizer();
                 this._reader.Rate = -3;
                 this._reader.SpeakAsync(strText);
                 this._reader.SpeakCompleted +=
@@ -190,6 +191,7 @@ namespace evranex.com.magic.vm
             if (this._reader != null)
             {
                 this._reader.Dispose();
+                this._reader = new System.Speech.Synthesis.SpeechSynthesizer();
             }
         }
     }
