@@ -86,8 +86,15 @@ namespace evranex.com.magic.vm.externalComponents
             // Decryption runs on a worker thread so the wait popup stays responsive. Anything
             // touching the UI is marshalled back through Dispatcher.Invoke. The half-second pause
             // delays decryption after the popup is shown.
+            var bAssessmentVisible = magic.config.ComponentVisibilityManager.Instance.AssessmentButtonVisibility;
+            var bSyncVisible = magic.config.ComponentVisibilityManager.Instance.SyncVisibility;
+            var bAssignmentVisible = magic.config.ComponentVisibilityManager.Instance.AssignmentButtonVisibility;
+            var bNotificationVisible = magic.config.ComponentVisibilityManager.Instance.NotificationVisibility;
+            var bTeacherNotificationVisible = magic.config.ComponentVisibilityManager.Instance.TeacherNotificationVisibility;
             Thread thread = new Thread(delegate()
             {
+              try
+              {
                 Thread.Sleep(500);
 
                 string audioPath = SecurityVM.Instance.CreateDecryptedFile(sbProductPath.ToString(), strKey,bRedownloaded);
@@ -103,10 +110,23 @@ namespace evranex.com.magic.vm.externalComponents
                         PopupViewModel.Instance.DisplayMessagePopup = false;
 
                     }));
+              }
+              catch (Exception)
+              {
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
+                    {
+                        PopupViewModel.Instance.DisplayMessagePopup = false;
+                        magic.config.ComponentVisibilityManager.Instance.AssessmentButtonVisibility = bAssessmentVisible;
+                        magic.config.ComponentVisibilityManager.Instance.SyncVisibility = bSyncVisible;
+                        magic.config.ComponentVisibilityManager.Instance.AssignmentButtonVisibility = bAssignmentVisible;
+                        magic.config.ComponentVisibilityManager.Instance.NotificationVisibility = bNotificationVisible;
+                        magic.config.ComponentVisibilityManager.Instance.TeacherNotificationVisibility = bTeacherNotificationVisible;
+                    }));
+              }
 
             });
             // These header items are hidden on the calling thread before the worker starts, and
-            // this method never shows them again.
+            // this method shows them again only if opening the audio fails.
             magic.config.ComponentVisibilityManager.Instance.AssessmentButtonVisibility = false;
             magic.config.ComponentVisibilityManager.Instance.SyncVisibility = false;
             magic.config.ComponentVisibilityManager.Instance.AssignmentButtonVisibility = false;
