@@ -112,6 +112,8 @@ namespace evranex.com.magic.view
         {
             if (BookInfoViewModel.Instance.ForceUpdate)
             {
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
                 BtnRead.Visibility = Visibility.Collapsed;
                 Btnupdate.Visibility = Visibility.Visible;
                 Btnupdate.Focusable = true;
@@ -119,6 +121,7 @@ namespace evranex.com.magic.view
                 BtnArchive.Style = FindResource("ArchivesButtonStyle") as Style;
                 BtnRead.Focusable = false;
                 Btnupdate.Style = FindResource("ReadButtonStyle") as Style;
+                }));
             }
             else{
             // The view model may raise these style events from outside the UI thread. Invoke runs
@@ -634,11 +637,11 @@ namespace evranex.com.magic.view
 
         private void BtnArchive_KeyDown(object sender, KeyEventArgs e)
         {
-            // Enter and Space run the Archive command directly. The download, preprocessing and
-            // permission checks in ArchiveProduct do not run on this path.
+            // Enter and Space archive through ArchiveProduct, so the download, preprocessing and
+            // permission checks also run on this path.
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
-                BookInfoViewModel.Instance.Archive.Execute(null);
+                ArchiveProduct();
                 e.Handled = true;
             }
             else
@@ -734,12 +737,16 @@ namespace evranex.com.magic.view
                         if (!String.IsNullOrEmpty(objProductViewModel.ID))
                         {
                             // The new value is written to the bound view model and to the matching
-                            // entry in Products, so the detail panel and the shelf agree. The
-                            // product must be present in Products.
+                            // entry in Products when one is present, so the detail panel and the
+                            // shelf agree.
                             bool favourite = !objProductViewModel.Favourite;
                             objProductViewModel.Favourite = favourite;
                             objBookInfoViewModel.ProductVM.Favourite = favourite;
-                            ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == objProductViewModel.ID).Favourite = favourite;
+                            ProductViewModel listedProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == objProductViewModel.ID);
+                            if (listedProduct != null)
+                            {
+                                listedProduct.Favourite = favourite;
+                            }
 
                             // The new value is persisted first, then the button is restyled, and
                             // then the explore info and the local database copy are updated.
