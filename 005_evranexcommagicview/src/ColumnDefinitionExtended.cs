@@ -46,7 +46,7 @@ namespace evranex.com.magic.view
             UIElement oElement = null;
             ColumnDefinitionExtended mExtDef = (ColumnDefinitionExtended)obj;
             Grid mGrid = (Grid)mExtDef.Parent;
-            // Without a parent Grid, the width coerces to zero whatever Visible holds.
+            // Without a parent Grid, the width follows Visible alone.
             if (mGrid != null)
             {
                 int nIndex = mGrid.ColumnDefinitions.IndexOf(mExtDef);
@@ -54,9 +54,11 @@ namespace evranex.com.magic.view
                 // Find the element in current column
                 for (int i = 0; i < nCount; i++)
                 {
-                    oElement = mGrid.Children[i];
-                    if (Grid.GetColumn(oElement) == nIndex)
+                    if (Grid.GetColumn(mGrid.Children[i]) == nIndex)
+                    {
+                        oElement = mGrid.Children[i];
                         break;
+                    }
                 }
 
                 // Set visibility for current elemtent, since setting width may not work
@@ -68,7 +70,7 @@ namespace evranex.com.magic.view
                 else
                     return nValue;
             }
-            return new GridLength(0.0);
+            return (mExtDef.Visible) ? nValue : new GridLength(0.0);
         }
     }
 }
