@@ -142,7 +142,7 @@ namespace evranex.com.magic.view
         private void ProductsViewModel_SendInitializeTinCan(object sender, EventArgs e)
         {
             ProductViewModel objProduct = (e as ObjectDataEventArgs).Data as ProductViewModel;
-            Tuple<CourseToc, string> selectedTocItem = CourseTocVM.Instance.NavigationList.First(x => x.Item2.Equals(objProduct.ID));
+            Tuple<CourseToc, string> selectedTocItem = CourseTocVM.Instance.NavigationList.FirstOrDefault(x => x.Item2.Equals(objProduct.ID));
             if (selectedTocItem != null)
             {
                 string CourseAliasIdOrKeaCourseId = string.Empty;
@@ -304,7 +304,10 @@ namespace evranex.com.magic.view
                         int totalCourseComplete = 0;
                         foreach (KeyValuePair<CourseToc, ObservableCollection<ProductViewModel>> item in course.ProductList)
                         {
-                            productlist = item.Value;
+                            foreach (ProductViewModel product in item.Value)
+                            {
+                                productlist.Add(product);
+                            }
                         }
                         totalCourseComplete += productlist.Where(s => s.ProductStatus == ProductStatus.Completed).Count();
                         int coursePercentage;
