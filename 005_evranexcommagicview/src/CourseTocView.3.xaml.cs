@@ -298,7 +298,7 @@ namespace evranex.com.magic.view
         private void PerformImageUpdateOperations(ProductViewModel product, string iD)
         {
             //update the image of assessment
-            var courseToc = CourseTocVM.Instance.NavigationList.First(x => x.Item2.Equals(iD));
+            var courseToc = CourseTocVM.Instance.NavigationList.FirstOrDefault(x => x.Item2.Equals(iD));
             // The assessment image is updated only for unlocked entries; the header colour below
             // is updated either way.
             if (courseToc != null && !CourseTocVM.Instance.GetLockStatus(courseToc.Item1, courseLocked))
