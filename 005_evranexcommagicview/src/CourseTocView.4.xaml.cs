@@ -295,7 +295,7 @@ namespace evranex.com.magic.view
                 product.Type == ProductType.PDFMS || product.Type == ProductType.INTERACTIVEMS || product.Type == ProductType.COOKIE)
                 return;
             // Each NavigationList entry pairs a contents node with the product ID it launched.
-            var tuple = CourseTocVM.Instance.NavigationList.First(x => x.Item2.Equals(product.ID));
+            var tuple = CourseTocVM.Instance.NavigationList.FirstOrDefault(x => x.Item2.Equals(product.ID));
             if (tuple == null)
                 return;
             var artifactId = GetArtifactId(product.Type, tuple);
@@ -677,6 +677,7 @@ namespace evranex.com.magic.view
                     // started.
                     if (objProductVM.Archiving)
                     {
+                        System.Windows.Forms.MessageBoxManager.Unregister();
                         return;
                     }
                     Action p = (() =>
@@ -691,9 +692,9 @@ namespace evranex.com.magic.view
                         objProductVM.Selected = false;
                     });
                     CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_ARCHIVE_CONTENT_MSG"), MessageBoxButton.YesNo, p);
-                    System.Windows.Forms.MessageBoxManager.Unregister();
                 }
             }
+            System.Windows.Forms.MessageBoxManager.Unregister();
         }
 
         private void ArchiveProduct(List<ProductViewModel> products)
