@@ -572,7 +572,7 @@ namespace EvdaVo.Wasp3D.Designer
                 // name is pasted straight into script text and invoked with the audio path as its
                 // one argument. Input like alert(1) or an empty or whitespace-only string fails
                 // the match, is logged and returns without running anything.
-                Browser.ExecuteScriptAsync(callback + "('" + AudioManager.Instance.AudioPath + "')");
+                Browser.ExecuteScriptAsync(callback + "(" + JsonConvert.SerializeObject(AudioManager.Instance.AudioPath ?? string.Empty) + ")");
             }
             catch (Exception ex)
             {
