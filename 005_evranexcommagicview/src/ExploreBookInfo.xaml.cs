@@ -808,7 +808,11 @@ namespace evranex.com.magic.view
                             this.BtnFavorite.Style = (Style)this.FindResource("UnFavoriteButtonsStyle");
                             ExploreBookInfoViewModel.Instance.FavouriteText = CommonUtil.GetActualText("PRODUCT_DETAIL_MARK_AS_FAVORITE_TEXT");
                             ExploreBookInfoViewModel.Instance.FavouriteToolTip = CommonUtil.GetActualText("SELECT_TO_MARK_AS_FAVORITE_TOOLTIP");
-                            ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == productId).Favourite = objProductViewModel.Favourite;
+                            var libraryProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == productId);
+                            if (libraryProduct != null)
+                            {
+                                libraryProduct.Favourite = objProductViewModel.Favourite;
+                            }
                         }
                         // Both stores are saved before listeners are told. The title is only then
                         // removed from the explore list.
