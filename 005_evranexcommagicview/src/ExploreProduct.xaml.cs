@@ -480,12 +480,13 @@ namespace evranex.com.magic.view
            (!Config.AllowIndUserToArchive && LoginVM.Instance.UserTypeInJSON.Equals("IND_USER")))
             {
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ARCHIVE_PERMISSION_MSG"));
+                System.Windows.Forms.MessageBoxManager.Unregister();
                 return;
             }
             ExploreProductViewModel objProductVM = (ExploreProductViewModel)this.DataContext;
 
             // A second request while an archive is already running is ignored.
-            if (objProductVM.Archiving) return;
+            if (objProductVM.Archiving) { System.Windows.Forms.MessageBoxManager.Unregister(); return; }
 
             // OK archives the product and clears its selection. Cancel does nothing.
             Action OkClickAction = () =>
@@ -934,10 +935,12 @@ namespace evranex.com.magic.view
                     }
                     else
                     {
-                        // This expects the product to be in ProductsViewModel.Instance.Products.
-                        // If it is absent, FirstOrDefault yields null and the catch below hides
-                        // the wait popup.
-                        ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == productId).Favourite = objProduct.Favourite;
+                        // A product that is not in ProductsViewModel.Instance.Products is left out.
+                        var libraryProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == productId);
+                        if (libraryProduct != null)
+                        {
+                            libraryProduct.Favourite = objProduct.Favourite;
+                        }
                     }
 
                     objProduct.AddUpdateExploreUserProductInfo(objProduct.Product);
