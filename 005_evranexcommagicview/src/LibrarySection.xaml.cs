@@ -100,6 +100,10 @@ namespace evranex.com.magic.view
             {
                 LibraryInitialize();
             }
+            else
+            {
+                InitializeComponent();
+            }
             imageInfo.ToolTip = CommonUtil.GetActualText("ALERT_PERSISTED_OFFLINE_BOOKS_HELP_INFO");
             BtnBack.ToolTip = CommonUtil.GetActualText("BACK_TO_LIBRARY_TOOLTIP");
             getAllContent.Text = CommonUtil.GetActualText("BUTTON_TEXT_GET_ALL_BOOKS");
@@ -1078,6 +1082,13 @@ namespace evranex.com.magic.view
                 FilterToggleButton.MouseEnter -= FilterToggleButton_MouseEnter;
                 FilterToggleButton.MouseLeave -= FilterToggleButton_MouseLeave;
                 Product.DisplayFolder -= Product_DisplayFolder;
+                Product.DisplayFolderNA -= Product_DisplayFolderNA;
+                ShelfView.CloseOpenedPopUps -= OnCloseOpenedPopUps;
+                ShelfView.OnExploreCalled -= ShelfView_OnExploreCalled;
+                SyncVM.Instance.ResetFilterViewCount -= Instance_ResetFilterViewCount;
+                SyncVM.ExploreLibrarySyncProductsInfo -= SyncVM_ExploreLibrarySyncProductsInfo;
+                ServiceManager.HidePopUp -= ServiceManager_HidePopUp;
+                SortingVM.RepopulateSortView -= SortingVM_RepopulateSortView;
                 ServiceManager.Instance.OnExploreLibraryProductsInfoReceived -= OnExploreLibraryProductsInfoReceived;
                 if (MainViewModel.Instance.BaseUserManager != null)
                 {
