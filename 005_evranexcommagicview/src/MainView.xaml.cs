@@ -472,11 +472,10 @@ namespace evranex.com.magic.view
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
                         _objCloseScreen.UpdateProgressbar(iPercent);
-                        ExitApplication();
+                        TaskComplete();
                     }));
                 }).Start();
             }
-            TaskComplete();
         }
 
         private void TaskComplete()
