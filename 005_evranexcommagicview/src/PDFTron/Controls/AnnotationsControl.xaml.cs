@@ -160,13 +160,8 @@ namespace evranex.com.magic.view.PDFTron.Controls
         }
         private void CurrentToolManager_AnnotationRemoved(Annot annotation)
         {
-            CustomDataEventArgs data_args = new CustomDataEventArgs();
-            // The payload is the XFDF saved in data at the last single selection, not an extract
-            // of the annotation passed in.
-            data_args.Data = data;
-            data_args.Command = "DELETE";
-
-            SendAnnotation?.Invoke(null, data_args);
+            // The payload is an extract of the annotation passed in.
+            SendAnnotationData(annotation, "DELETE");
             LoadAnnotList();
 
             m_appearance.Visibility = Visibility.Collapsed;
@@ -202,8 +197,6 @@ namespace evranex.com.magic.view.PDFTron.Controls
                 ArrayList list = new ArrayList();
                 list.Add(SelectedAnnotation);
                 // The XFDF for a single selected annotation is stored here.
-                // CurrentToolManager_AnnotationRemoved later sends this stored text, so the DELETE
-                // payload is whatever was captured at the last single selection.
                 FDFDoc fdfDoc = CurrentViewer.GetDoc().FDFExtract(list);
                 data = fdfDoc.SaveAsXFDF();
 
@@ -430,7 +423,7 @@ namespace evranex.com.magic.view.PDFTron.Controls
         }
         private void m_subject_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (CurrentMarkup != null)
+            if (CurrentMarkup != null && !m_selection_from_ToolManager)
             {
                 CurrentMarkup.SetSubject(m_subject.Text);
                 SendAnnotationData(SelectedAnnotation, "UPDATE");
@@ -439,7 +432,7 @@ namespace evranex.com.magic.view.PDFTron.Controls
         }
         private void m_author_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (CurrentMarkup != null)
+            if (CurrentMarkup != null && !m_selection_from_ToolManager)
             {
                 CurrentMarkup.SetTitle(m_author.Text);
 
