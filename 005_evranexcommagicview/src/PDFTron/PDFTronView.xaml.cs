@@ -129,14 +129,14 @@ namespace evranex.com.magic.view.PDFTron
             // data.
             if (cmd.Equals("ADD"))
             {
-                annotationData.CreatedAt = DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+                annotationData.CreatedAt = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture);
                 // Reuses the same string so CreatedAt and ModifiedAt are identical on insert.
                 annotationData.ModifiedAt = annotationData.CreatedAt;
                 DatabaseManager.Instance.AddPDFTronAnnotation(annotationData);
             }
             else
             {
-                annotationData.ModifiedAt = DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+                annotationData.ModifiedAt = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture);
                 DatabaseManager.Instance.UpdatePDFTronAnnotation(annotationData);
             }
         }
