@@ -499,11 +499,11 @@ namespace evranex.com.magic.view
             else
             {
                 // This block runs only for optional languages. It shows the count with its dot
-                // when something is chosen and the "nothing selected" text otherwise. Any() needs
-                // a non-null userLanguages, and a null list throws into the caller's catch.
-                languageEllipse.Visibility = langSelectedTxtBlock.Visibility = profileData.userData.userLanguages.Any() ?
+                // when something is chosen and the "nothing selected" text otherwise. A null
+                // userLanguages counts as nothing selected.
+                languageEllipse.Visibility = langSelectedTxtBlock.Visibility = profileData.userData.userLanguages != null && profileData.userData.userLanguages.Any() ?
                     Visibility.Visible: Visibility.Collapsed;
-                noLangSelectedTxtBlock.Visibility = profileData.userData.userLanguages.Any() ?
+                noLangSelectedTxtBlock.Visibility = profileData.userData.userLanguages != null && profileData.userData.userLanguages.Any() ?
                     Visibility.Collapsed : Visibility.Visible;
             }
         }
@@ -520,11 +520,11 @@ namespace evranex.com.magic.view
             }
             else
             {
-                // Same rule as for languages. Required subjects only get the red asterisk, and
-                // userSubjects must be non-null here.
-                subjectEllipse.Visibility = subjectSelectedTxtBlock.Visibility = profileData.userData.userSubjects.Any() ?
+                // Same rule as for languages. Required subjects only get the red asterisk, and a
+                // null userSubjects counts as nothing selected.
+                subjectEllipse.Visibility = subjectSelectedTxtBlock.Visibility = profileData.userData.userSubjects != null && profileData.userData.userSubjects.Any() ?
                     Visibility.Visible : Visibility.Collapsed;
-                noSubjectSelectedTxtBlock.Visibility = profileData.userData.userSubjects.Any() ?
+                noSubjectSelectedTxtBlock.Visibility = profileData.userData.userSubjects != null && profileData.userData.userSubjects.Any() ?
                     Visibility.Collapsed : Visibility.Visible;
             }
         }
@@ -542,11 +542,11 @@ namespace evranex.com.magic.view
             else
             {
 
-                // Same rule as for languages. Required grades only get the red asterisk, and
-                // userGrade must be non-null here.
-                gradeEllipse.Visibility = gradeSelectedTxtBlock.Visibility = profileData.userData.userGrade.Any() ?
+                // Same rule as for languages. Required grades only get the red asterisk, and a
+                // null userGrade counts as nothing selected.
+                gradeEllipse.Visibility = gradeSelectedTxtBlock.Visibility = profileData.userData.userGrade != null && profileData.userData.userGrade.Any() ?
                     Visibility.Visible : Visibility.Collapsed;
-                noGradeSelectedTxtBlock.Visibility = profileData.userData.userGrade.Any() ?
+                noGradeSelectedTxtBlock.Visibility = profileData.userData.userGrade != null && profileData.userData.userGrade.Any() ?
                     Visibility.Collapsed : Visibility.Visible;
             }
         }
@@ -665,6 +665,10 @@ namespace evranex.com.magic.view
                     // The edited ids are copied into userData, which OnProfileUpdateClick sends
                     // later. This must happen before UpdateMandatoryTextAndVisibilities, which
                     // reads userData. Nothing is sent to the server here.
+                    if (profileData.userData.userGrade == null)
+                    {
+                        profileData.userData.userGrade = new List<int>();
+                    }
                     profileData.userData.userGrade.Clear();
                     profileData.userData.userGrade.AddRange(selectedUserGrades);
                 }
@@ -684,6 +688,10 @@ namespace evranex.com.magic.view
                         filterBtn.Visibility = Visibility.Visible;
                     }
 
+                    if (profileData.userData.userSubjects == null)
+                    {
+                        profileData.userData.userSubjects = new List<int>();
+                    }
                     profileData.userData.userSubjects.Clear();
                     profileData.userData.userSubjects.AddRange(selectedUserSubjects);
                 }
@@ -703,6 +711,10 @@ namespace evranex.com.magic.view
                         filterBtn.Visibility = Visibility.Visible;
                     }
 
+                    if (profileData.userData.userLanguages == null)
+                    {
+                        profileData.userData.userLanguages = new List<int>();
+                    }
                     profileData.userData.userLanguages.Clear();
                     profileData.userData.userLanguages.AddRange(selectedUserLanguages);
                 }
