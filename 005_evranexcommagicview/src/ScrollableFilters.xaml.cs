@@ -21,6 +21,11 @@ namespace evranex.com.magic.view
             InitializeComponent();
             Filter.BindScrollableFilterButtonsToView += new EventHandler(setScrollableFilterButtonBindingToView);
             SyncVM.Instance.ResetFilterViewCount += Instance_ResetFilterViewCount;
+            Loaded += (s, args) =>
+            {
+                SyncVM.Instance.ResetFilterViewCount -= Instance_ResetFilterViewCount;
+                SyncVM.Instance.ResetFilterViewCount += Instance_ResetFilterViewCount;
+            };
         }
 
         private void Instance_ResetFilterViewCount(object sender, EventArgs e)
@@ -34,6 +39,7 @@ namespace evranex.com.magic.view
             // filter.
             ResetIFilterVM();
             Filter.BindScrollableFilterButtonsToView -= new EventHandler(setScrollableFilterButtonBindingToView);
+            SyncVM.Instance.ResetFilterViewCount -= Instance_ResetFilterViewCount;
         }
 
         private void setScrollableFilterButtonBindingToView(object sender, EventArgs e)
