@@ -819,7 +819,6 @@ namespace evranex.com.magic.view
                             if (!LoginVM.Instance.AllowLogin)
                             {
                                 OnLogout();
-                                MainViewModel.Instance.LoginManager.Logout(false);
                             }
                         }
                         else
@@ -1322,7 +1321,7 @@ namespace evranex.com.magic.view
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
                 CloseOpenedPopups();
-                MainViewModel.Instance.LoginManager.Logout(false);
+                OnLogout();
             }
         }
         private void Support_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
@@ -1604,6 +1603,8 @@ namespace evranex.com.magic.view
         }
 
         #region Zendesk help
+        private string _zendeskTemplateContent;
+
         private void Zendesk_Help_Grid_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return || e.Key == Key.Space)
@@ -1682,6 +1683,7 @@ namespace evranex.com.magic.view
                 if (File.Exists(Config.ZendeskHelpPath))
                 {
                     string zendeskContent = File.ReadAllText(Config.ZendeskHelpPath);
+                    _zendeskTemplateContent = zendeskContent;
                     string email = CommonUtil.IsValidEmail(LoginVM.Instance.UserInfo.LoginID) ? LoginVM.Instance.UserInfo.LoginID : "";
                     string userName = LoginVM.Instance.UserInfo.FirstName + " " + LoginVM.Instance.UserInfo.LastName;
                     //replace the place holder
@@ -1704,9 +1706,10 @@ namespace evranex.com.magic.view
         }
 
         /// <summary>
-        /// Puts the placeholders back by replacing every occurrence of the email and full-name text
-        /// in the file. An empty email is skipped because String.Replace throws ArgumentException
-        /// on an empty search string.
+        /// Puts the placeholders back by restoring the content read before they were filled. If
+        /// none was kept, every occurrence of the email and full-name text is replaced instead. An
+        /// empty email is skipped because String.Replace throws ArgumentException on an empty
+        /// search string.
         /// </summary>
         private void RevertUserInfoInZendeskHtml()
         {
@@ -1720,11 +1723,19 @@ namespace evranex.com.magic.view
                     string email = CommonUtil.IsValidEmail(LoginVM.Instance.UserInfo.LoginID) ? LoginVM.Instance.UserInfo.LoginID : "";
                     string userName = LoginVM.Instance.UserInfo.FirstName + " " + LoginVM.Instance.UserInfo.LastName;
                     //replace the actual user details to actual place holder
-                    if (!string.IsNullOrEmpty(email))
+                    if (_zendeskTemplateContent != null)
                     {
-                        zendeskContent = zendeskContent.Replace(email, "<UserEmail>");
+                        zendeskContent = _zendeskTemplateContent;
+                        _zendeskTemplateContent = null;
                     }
-                    zendeskContent = zendeskContent.Replace(userName, "<UserName>");
+                    else
+                    {
+                        if (!string.IsNullOrEmpty(email))
+                        {
+                            zendeskContent = zendeskContent.Replace(email, "<UserEmail>");
+                        }
+                        zendeskContent = zendeskContent.Replace(userName, "<UserName>");
+                    }
 
                     HtmlDocument doc = new HtmlDocument();
                     doc.LoadHtml(zendeskContent);
