@@ -274,8 +274,8 @@ namespace evranex.com.magic.WindowFormAndBrowser
         {
           if (!string.IsNullOrEmpty(_strID) && _strID != "help")
           {
-            if (!Directory.Exists(_strBaseSessionDataPath))
-              Directory.CreateDirectory(_strBaseSessionDataPath);
+            if (!Directory.Exists(_strBaseSessionDataPath + "\\" + _strID))
+              Directory.CreateDirectory(_strBaseSessionDataPath + "\\" + _strID);
             var path = _strBaseSessionDataPath + "\\" + _strID + "\\SessionData.txt";
             if (File.Exists(path))
               File.Delete(path);
