@@ -120,7 +120,19 @@ namespace evranex.com.magic.WindowFormAndBrowser
       {
         if (!(WebRequest.Create(e.Uri) is HttpWebRequest httpWebRequest))
           return;
-        if (!(httpWebRequest.GetResponse() is HttpWebResponse response))
+        HttpWebResponse response;
+        try
+        {
+          response = httpWebRequest.GetResponse() as HttpWebResponse;
+        }
+        catch (WebException ex)
+        {
+          ex.Response?.Close();
+          HandleException.ExceptionLogging(Config.LogFile,
+            "BrowserDialog :: Browser_CreateWindow() " + ex.Message, ex.StackTrace, Config.WriteLog);
+          return;
+        }
+        if (response == null)
           return;
         NavigateOrOpen(response, e.Uri);
       }
