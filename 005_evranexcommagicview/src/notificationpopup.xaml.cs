@@ -63,6 +63,8 @@ namespace evranex.com.magic.view
         /// <param name="e"></param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (NotificationPopup == null)
+                NotificationPopup = FindName("NotificationPopup") as Popup;
             DecideMarkAllReadOpacity();
             NotificationItemVM.DisableMarkAllAsRead += NotificationItemVM_DisableMarkAllAsRead;
             NotificationItem.DisableMarkAllAsRead += NotificationItemVM_DisableMarkAllAsRead;
