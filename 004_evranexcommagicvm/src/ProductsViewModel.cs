@@ -3352,16 +3352,16 @@ namespace evranex.com.magic.vm
             // IsFavourite and IsAssigned.
             objProduct.Favourite = Convert.ToBoolean(objRow["Favourite"]);
             objProduct.Assigned = Convert.ToBoolean(objRow["Assigned"]);
-            objProduct.Genre = Convert.ToString(objRow["Genre"]);
-            objProduct.LexileLevel = Convert.ToString(objRow["LexileLevel"]);
-            objProduct.GuidedReadingLevel = Convert.ToString(objRow["GuidedReadingLevel"]);
-            objProduct.Language = Convert.ToString(objRow["Language"]);
+            objProduct.Genre = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Genre"]));
+            objProduct.LexileLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["LexileLevel"]));
+            objProduct.GuidedReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GuidedReadingLevel"]));
+            objProduct.Language = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Language"]));
 
-            objProduct.GradeFrom = Convert.ToString(objRow["GradeFrom"]);
-            objProduct.GradeTo = Convert.ToString(objRow["GradeTo"]);
-            objProduct.GradeLevel = Convert.ToString(objRow["GradeLevel"]);
-            objProduct.BookType = Convert.ToString(objRow["BookType"]);
-            objProduct.CourseId = Convert.ToString(objRow["CourseId"]);
+            objProduct.GradeFrom = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeFrom"]));
+            objProduct.GradeTo = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeTo"]));
+            objProduct.GradeLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeLevel"]));
+            objProduct.BookType = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["BookType"]));
+            objProduct.CourseId = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["CourseId"]));
 
             return objProduct;
         }
@@ -3508,15 +3508,15 @@ namespace evranex.com.magic.vm
                     //code for My Resource
                     objProduct.Favourite = Convert.ToBoolean(objRow["IsFavourite"]);
                     objProduct.Assigned = Convert.ToBoolean(objRow["IsAssigned"]);
-                    objProduct.Genre = Convert.ToString(objRow["Genre"]);
-                    objProduct.LexileLevel = Convert.ToString(objRow["LexileLevel"]);
-                    objProduct.GuidedReadingLevel = Convert.ToString(objRow["GuidedReadingLevel"]);
-                    objProduct.Language = Convert.ToString(objRow["Language"]);
+                    objProduct.Genre = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Genre"]));
+                    objProduct.LexileLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["LexileLevel"]));
+                    objProduct.GuidedReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GuidedReadingLevel"]));
+                    objProduct.Language = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Language"]));
 
-                    objProduct.GradeFrom = Convert.ToString(objRow["GradeFrom"]);
-                    objProduct.GradeTo = Convert.ToString(objRow["GradeTo"]);
-                    objProduct.GradeLevel = Convert.ToString(objRow["GradeLevel"]);
-                    objProduct.BookType = Convert.ToString(objRow["BookType"]);
+                    objProduct.GradeFrom = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeFrom"]));
+                    objProduct.GradeTo = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeTo"]));
+                    objProduct.GradeLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeLevel"]));
+                    objProduct.BookType = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["BookType"]));
                     
 
 
