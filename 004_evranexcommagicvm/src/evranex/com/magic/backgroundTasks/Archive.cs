@@ -18,7 +18,6 @@ namespace evranex.com.magic.backgroundTasks
     /// </summary>
     internal class Archive : BackgroundTask<List<ProductViewModel>>
     {
-        private static Archive _objInstance;
         private bool _bErrorInArchiving;
         StringBuilder sb;
 
@@ -30,11 +29,9 @@ namespace evranex.com.magic.backgroundTasks
         {
             get
             {
-                if (_objInstance == null)
-                {
-                    _objInstance = new Archive();
-                }
-                return _objInstance;
+                // A new task for each archive: the data, handler and ID list of a run that has not
+                // reported back yet are not replaced by the next one.
+                return new Archive();
             }
         }
 
