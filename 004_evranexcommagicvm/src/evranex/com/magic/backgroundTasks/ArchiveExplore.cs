@@ -18,7 +18,6 @@ namespace evranex.com.magic.backgroundTasks
         /// <summary>
         /// Handles explore products the same way as Archive.
         /// </summary>
-        private static ArchiveExplore _objInstance;
         private bool _bErrorInArchiving;
         StringBuilder sb;
 
@@ -31,17 +30,14 @@ namespace evranex.com.magic.backgroundTasks
         {
             get
             {
-                if (_objInstance == null)
-                {
-                    _objInstance = new ArchiveExplore();
-                }
-                return _objInstance;
+                // A new task for each archive: the data, handler and ID list of a run that has not
+                // reported back yet are not replaced by the next one.
+                return new ArchiveExplore();
             }
         }
 
         protected override void Execute(BackgroundWorker worker, DoWorkEventArgs e)
         {
-            // Reset every run, since the singleton keeps state between runs.
             sb = new StringBuilder();
             _bErrorInArchiving = false;
             foreach (ExploreProductViewModel objProduct in _objData)
