@@ -16,6 +16,7 @@ namespace evranex.com.magic.vm
         {
             bool flag = false;
             string wavFilePath = "";            
+            string audioFolder = "";
             string str;
             if (Config.ReadOnlyMode)
             {
@@ -28,10 +29,12 @@ namespace evranex.com.magic.vm
 
             if (string.IsNullOrEmpty(LoginVM.Instance.UserName))
             {
+                audioFolder = str + this._objExploreProductViewModel.ID + "\\UserData\\AudioRecordings\\";
                 wavFilePath = str + this._objExploreProductViewModel.ID + "\\UserData\\AudioRecordings\\" + objDynamic.pageTitle + "." + "wav";
             }
             else
             {
+                audioFolder = str + this._objExploreProductViewModel.ID + "\\UserData\\" + LoginVM.Instance.UserName + "\\AudioRecordings\\";
                 wavFilePath = str + this._objExploreProductViewModel.ID + "\\UserData\\" + LoginVM.Instance.UserName + "\\AudioRecordings\\" + objDynamic.pageTitle + "." + "wav";
             }
 
@@ -58,7 +61,8 @@ namespace evranex.com.magic.vm
                 }
             }
 
-            if (File.Exists(wavFilePath))
+            if (File.Exists(wavFilePath) &&
+                Path.GetFullPath(wavFilePath).StartsWith(Path.GetFullPath(audioFolder), StringComparison.OrdinalIgnoreCase))
             {
                 File.Delete(wavFilePath);
             }
