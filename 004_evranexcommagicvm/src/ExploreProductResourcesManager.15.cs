@@ -36,7 +36,7 @@ namespace evranex.com.magic.vm
                     foreach (FileInfo filteredFile in objDirectory.GetFiles())
                     {
                         if (objJsonData.resourceType.Value.Equals(2) && Path.GetFileNameWithoutExtension(filteredFile.FullName).Contains("_TempFile_")
-                            && Path.GetFileNameWithoutExtension(filteredFile.FullName).Contains(objJsonData.pageTitle.ToString() + "-" + objJsonData.hotspotId.ToString()))
+                            && Path.GetFileNameWithoutExtension(filteredFile.FullName).StartsWith(objJsonData.pageTitle.ToString() + "-" + objJsonData.hotspotId.ToString() + "_TempFile_"))
                         {
                             // _iCount takes its value from the last matching file in GetFiles
                             // order, and keeps its previous value if no file matches. For example,
