@@ -42,7 +42,11 @@ namespace evranex.com.magic.vm
                 string strFileName = Path.GetFileName(item.audioPath.ToString());
                 // Keeps the name up to and including the first ".wav", e.g. "a.wav?x=1" becomes
                 // "a.wav".
-                strFileName = strFileName.Substring(0, strFileName.IndexOf(".wav") + 4);
+                int iWavIndex = strFileName.IndexOf(".wav");
+                if (iWavIndex >= 0)
+                {
+                    strFileName = strFileName.Substring(0, iWavIndex + 4);
+                }
                 string strProductFolder = item.product_id.ToString();
                 string strUserFolder = item.userName.ToString();
                 // Each part must be one path segment so the joined local path stays inside its
