@@ -946,7 +946,7 @@ namespace evranex.com.magic.view
                 ExploreProductsViewModel.Instance.ClearAllProducts();
                 Filters.CloseOpenedPopUps -= OnCloseOpenedPopUps;
                 TeacherAndSAUserInfo.CloseOpenedPopUps -= OnCloseOpenedPopUps;
-                ExploreProductsViewModel.Instance.UpdateLibraryHeight -= BaseUserManager_ProductsAdded;
+                ExploreProductsViewModel.Instance.UpdateLibraryHeight -= Instance_TitleAuthorVisibilityChanged;
                 BaseUserVM.SetSelectedSortText -= SortingVM_SetSelectedSortText;
                 ShelfView.ShowSearch -= ShowSearch;
                 ShelfView.HideSearch -= HideSearch;
@@ -961,6 +961,16 @@ namespace evranex.com.magic.view
                 FilterToggleButton.MouseEnter -= FilterToggleButton_MouseEnter;
                 FilterToggleButton.MouseLeave -= FilterToggleButton_MouseLeave;
                 ExploreProduct.DisplayFolder -= Product_DisplayFolder;
+                ExploreProduct.DisplayFolderNA -= Product_DisplayFolderNA;
+                NotificationIcon.CloseOpenedPopUps -= OnCloseOpenedPopUps;
+                TeacherAndSAHeaderPanel.CloseOpenedPopUps -= OnCloseOpenedPopUps;
+                LearnerHeaderPanel.CloseOpenedPopUps -= OnCloseOpenedPopUps;
+                UcPrivacyPolicy.HidePrivacyPolicy -= UcPrivacyPolicy_HidePrivacyPolicy;
+                ExploreProductsViewModel.FilterProductsInfo -= FilterProductsInfo;
+                SyncVM.ExploreSyncProductsInfo -= SyncVM_ExploreSyncProductsInfo;
+                FiltersViewModel.Instance.OnGetFiltersFromServer -= OnGetFiltersFromServer;
+                SortingVM.RepopulateSortView -= SortingVM_RepopulateSortView;
+                ShelfView.OnLibraryCalled -= ShelfView_OnLibraryCalled;
                 GridScrollViewer.ScrollChanged -= GridScrollViewer_ScrollChanged;
                 if (MainViewModel.Instance.BaseUserManager != null)
                 {
