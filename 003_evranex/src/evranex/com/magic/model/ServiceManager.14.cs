@@ -569,23 +569,23 @@ namespace evranex.com.magic.model
                     objProduct.Parent = objRow["Parent"].ToString();
                     objProduct.Favourite = Convert.ToBoolean(objRow["Favourite"]);
                     objProduct.Assigned = Convert.ToBoolean(objRow["Assigned"]);
-                    objProduct.Genre = Convert.ToString(objRow["Genre"]);
-                    objProduct.LexileLevel = Convert.ToString(objRow["LexileLevel"]);
-                    objProduct.DraReadingLevel = Convert.ToString(objRow["DraReadingLevel"]);
-                    objProduct.GuidedReadingLevel = Convert.ToString(objRow["GuidedReadingLevel"]);
-                    objProduct.Language = Convert.ToString(objRow["Language"]);
-                    objProduct.GradeFrom = Convert.ToString(objRow["GradeFrom"]);
-                    objProduct.GradeTo = Convert.ToString(objRow["GradeTo"]);
-                    objProduct.GradeLevel = Convert.ToString(objRow["GradeLevel"]);
-                    objProduct.BookType = Convert.ToString(objRow["BookType"]);
-                    objProduct.Publisher = Convert.ToString(objRow["Publisher"]);
-                    objProduct.ReadingEarly = Convert.ToString(objRow["ReadingEarly"]);
-                    objProduct.TCMReadingLevel = Convert.ToString(objRow["TCMReadingLevel"]);
-                    objProduct.AgeFrom = Convert.ToString(objRow["AgeFrom"]);
-                    objProduct.AgeTo = Convert.ToString(objRow["AgeTo"]);
-                    objProduct.CourseId = Convert.ToString(objRow["CourseId"]);
-                    objProduct.IsPrintable = Convert.ToBoolean(objRow["IsPrintable"]);
-                    objProduct.IsDownloadable = Convert.ToBoolean(objRow["IsDownloadable"]);
+                    objProduct.Genre = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Genre"]));
+                    objProduct.LexileLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["LexileLevel"]));
+                    objProduct.DraReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["DraReadingLevel"]));
+                    objProduct.GuidedReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GuidedReadingLevel"]));
+                    objProduct.Language = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Language"]));
+                    objProduct.GradeFrom = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeFrom"]));
+                    objProduct.GradeTo = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeTo"]));
+                    objProduct.GradeLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeLevel"]));
+                    objProduct.BookType = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["BookType"]));
+                    objProduct.Publisher = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Publisher"]));
+                    objProduct.ReadingEarly = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["ReadingEarly"]));
+                    objProduct.TCMReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["TCMReadingLevel"]));
+                    objProduct.AgeFrom = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["AgeFrom"]));
+                    objProduct.AgeTo = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["AgeTo"]));
+                    objProduct.CourseId = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["CourseId"]));
+                    objProduct.IsPrintable = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["IsPrintable"].ToString()));
+                    objProduct.IsDownloadable = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["IsDownloadable"].ToString()));
                 }
                 catch
                 {

@@ -155,11 +155,11 @@ namespace evranex.com.magic.model
 			{
 				if (dataTable.Rows.Count != 0 && !string.IsNullOrEmpty(dataTable.Rows[0]["OptionalUpdate"].ToString()))
 				{
-					flag = Convert.ToBoolean(dataSet.Tables["Products"].Rows[0]["OptionalUpdate"]);
+					flag = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(dataSet.Tables["Products"].Rows[0]["OptionalUpdate"].ToString()));
 				}
 				if (dataTable.Rows.Count != 0 && !string.IsNullOrEmpty(dataTable.Rows[0]["ForceUpdate"].ToString()))
 				{
-					flag2 = Convert.ToBoolean(dataSet.Tables["Products"].Rows[0]["ForceUpdate"]);
+					flag2 = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(dataSet.Tables["Products"].Rows[0]["ForceUpdate"].ToString()));
 				}
 			}
 			// No stored row, a stored download flag of "NO", or content update notification
