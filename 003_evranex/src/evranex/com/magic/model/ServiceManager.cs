@@ -735,9 +735,9 @@ namespace evranex.com.magic.model
         private void VerifyAndUpdate(ProductFilters objProductFilters, DataSet objDataSetFilter,
             KeyValuePair<string, Product> objKP)
         {
-            // Only the first stored row is compared, and Range must be non-null. A DBNull value in
-            // the database never equals the range, so it is always updated.
-            if (!objProductFilters.Range.ToString().Equals(objDataSetFilter.Tables["ProductFilters"].Rows[0]["FilterRange"]))
+            // Only the first stored row is compared. A DBNull value in the database never equals the
+            // range, so it is always updated.
+            if (!object.Equals(objProductFilters.Range, objDataSetFilter.Tables["ProductFilters"].Rows[0]["FilterRange"]))
             {
                 DatabaseManager.Instance.UpdateProductFilterInfo(objKP.Value.ID, objProductFilters);
             }
