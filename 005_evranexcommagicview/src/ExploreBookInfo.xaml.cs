@@ -225,10 +225,10 @@ namespace evranex.com.magic.view
         {
             try
             {
-                // This branch sets controls without the dispatcher, so it must be entered on the
-                // UI thread. The other branch marshals itself.
                 if (ExploreBookInfoViewModel.Instance.ForceUpdate == true)
                 {
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                    {
                     BtnRead.Visibility = Visibility.Collapsed;
                     Btnupdate.Visibility = Visibility.Visible;
                     Btnupdate.Focusable = true;
@@ -236,6 +236,7 @@ namespace evranex.com.magic.view
                     BtnArchive.Style = this.FindResource("ArchivesButtonStyle") as Style;
                     BtnRead.Focusable = false;
                     Btnupdate.Style = this.FindResource("ReadButtonStyle") as Style;
+                    }));
                 }
                 else
                 {
@@ -691,9 +692,10 @@ namespace evranex.com.magic.view
         {
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
-                ExploreBookInfoViewModel.Instance.Archive.Execute(null);
-                // Enter and Space archive here and are marked handled so they do not bubble
-                // further. Other keys are left unhandled for normal navigation.
+                ArchiveProduct();
+                // Enter and Space archive through ArchiveProduct, with the click's checks, and are
+                // marked handled so they do not bubble further. Other keys are left unhandled for
+                // normal navigation.
                 e.Handled = true;
             }
             else
