@@ -279,7 +279,7 @@ namespace evranex.com.magic.vm
                         int totalCopiedFiles = 0;
                         foreach (FileInfo objFileInfoInner in objFileInfo)
                         {
-                            bool blnContain = Path.GetFileNameWithoutExtension(objFileInfoInner.FullName).Contains(Path.GetFileNameWithoutExtension(objFileInfoOutter.FullName));
+                            bool blnContain = Path.GetFileNameWithoutExtension(objFileInfoInner.FullName).StartsWith(Path.GetFileNameWithoutExtension(objFileInfoOutter.FullName) + "_TempFile_", StringComparison.Ordinal);
                             if (Path.GetFileNameWithoutExtension(objFileInfoInner.FullName).Contains("_TempFile_") & blnContain)
                             {
                                 // The count comes from the last matching temp copy in listing
