@@ -719,7 +719,7 @@ namespace evranex.com.magic.vm
             // the loop.
             foreach (ProductViewModel productVM in _lstAllProducts.ToList<ProductViewModel>())
             {
-                if (strProducts.Contains(productVM.ID))
+                if (strProducts.Split(',').Any(id => id.Trim() == productVM.ID))
                 {
                     _lstAllProducts.Remove(productVM);
                     _objAllProducts.Remove(productVM);
