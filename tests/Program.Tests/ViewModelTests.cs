@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using evranex.com.magic.config;
+using evranex.com.magic.enums;
 using evranex.com.magic.vm;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -68,6 +69,17 @@ namespace Program.Tests
             {
                 Assert.False(ok(bad));
             }
+        }
+
+        // A chosen language is saved, and sent to the reader, as the culture code found for the
+        // name of its Languages value (Arebic is so spelled there and in the saved choice).
+        [Fact]
+        public void ChosenLanguage_GetsItsCultureCode()
+        {
+            MultiLanguageViewModel vm = (MultiLanguageViewModel)RuntimeHelpers.GetUninitializedObject(typeof(MultiLanguageViewModel));
+
+            Assert.Equal("de-DE", vm.GetLanguageCode(Languages.German.ToString()));
+            Assert.Equal("ar-SA", vm.GetLanguageCode(Languages.Arebic.ToString()));
         }
 
         // H8: the LAN server settings saved from the popup are read back at start, and only a
