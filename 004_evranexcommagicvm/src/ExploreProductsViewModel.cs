@@ -2419,14 +2419,14 @@ namespace evranex.com.magic.vm
                         objProduct.Favourite = Convert.ToBoolean(objRow["Favourite"]);
                         objProduct.Assigned = Convert.ToBoolean(objRow["Assigned"]);
 
-                        objProduct.Genre = Convert.ToString(objRow["Genre"]);
-                        objProduct.LexileLevel = Convert.ToString(objRow["LexileLevel"]);
-                        objProduct.GuidedReadingLevel = Convert.ToString(objRow["GuidedReadingLevel"]);
-                        objProduct.Language = Convert.ToString(objRow["Language"]);
-                        objProduct.GradeFrom = Convert.ToString(objRow["GradeFrom"]);
-                        objProduct.GradeTo = Convert.ToString(objRow["GradeTo"]);
-                        objProduct.GradeLevel = Convert.ToString(objRow["GradeLevel"]);
-                        objProduct.BookType = Convert.ToString(objRow["BookType"]);
+                        objProduct.Genre = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Genre"]));
+                        objProduct.LexileLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["LexileLevel"]));
+                        objProduct.GuidedReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GuidedReadingLevel"]));
+                        objProduct.Language = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Language"]));
+                        objProduct.GradeFrom = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeFrom"]));
+                        objProduct.GradeTo = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeTo"]));
+                        objProduct.GradeLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeLevel"]));
+                        objProduct.BookType = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["BookType"]));
                         _objInstance.AddProduct(objProduct);
                     }
                     catch (Exception x)
