@@ -616,7 +616,7 @@ namespace evranex.com.magic.vm
             set
             {
                 _objProduct.IsReaderThemeDownloading = value;
-                RaisePropertyChanged("IsReaderThemeDowloading");
+                RaisePropertyChanged("IsReaderThemeDownloading");
             }
         }
 
@@ -2111,11 +2111,11 @@ namespace evranex.com.magic.vm
                     _objDatabaseManager.UpdateIsProductDownloaded(ID, "NO".ToUpper(), param.ReceivedByte, param.TotalByte, null);
                 }
 
-                // Alerts appear only when the download was not cancelled by a pause and the
-                // network is unavailable, and only while this is the single download running.
-                if (!client.CancelDownload && !Network.IsAvailable)
+                // Alerts appear only when the download was not cancelled by a pause, and only while
+                // this is the single download running.
+                if (!client.CancelDownload)
                 {
-                    if ((e.ErrorMessage != null) && (TotalProductsDownloading == 1))
+                    if ((e.ErrorMessage != null) && (!Network.IsAvailable) && (TotalProductsDownloading == 1))
                     {
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
                     }
@@ -3292,10 +3292,10 @@ namespace evranex.com.magic.vm
                     else
                     {
                         OnInvalidZip();
+                        return;
                     }
 
-                    // The theme check runs whether or not the archive was valid, after the
-                    // extraction has been started.
+                    // The theme check runs after the extraction has been started.
                     ValidateAndDownloadReaderTheme();
                 }
                 catch (Exception ex)
@@ -3835,10 +3835,9 @@ namespace evranex.com.magic.vm
 
         private void VerifyAndUpdate(ProductFilters objProductFilters, DataSet objDataSetFilter, string productId)
         {
-            // Compares a string with the cell object, so a DBNull or non-string cell never matches
-            // and triggers an update. A null Range throws here. That aborts the whole loop in
-            // AddProductFiltersInDB, including the pending inserts.
-            if (!objProductFilters.Range.ToString().Equals(objDataSetFilter.Tables["ProductFilters"].Rows[0]["FilterRange"]))
+            // Compares the range with the cell object, so a DBNull or non-string cell, or a null
+            // range, never matches and triggers an update.
+            if (!object.Equals(objProductFilters.Range, objDataSetFilter.Tables["ProductFilters"].Rows[0]["FilterRange"]))
             {
                 DatabaseManager.Instance.UpdateProductFilterInfo(productId, objProductFilters);
             }
