@@ -177,7 +177,7 @@ namespace evranex.com.magic.vm
                         int iTempFileMaxCount = 0;
                         foreach (var file1 in files)
                         {
-                            bool blnTempFileExist = Path.GetFileNameWithoutExtension(file1.FullName).Contains(Path.GetFileNameWithoutExtension(file.FullName));
+                            bool blnTempFileExist = Path.GetFileNameWithoutExtension(file1.FullName).StartsWith(Path.GetFileNameWithoutExtension(file.FullName) + "_TempFile_", StringComparison.Ordinal);
                             if (Path.GetFileNameWithoutExtension(file1.FullName).Contains("_TempFile_") && blnTempFileExist)
                             {
                                 // Takes the number from a matching temp copy. For "rec1.wav"
