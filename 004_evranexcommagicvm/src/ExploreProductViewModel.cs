@@ -1655,7 +1655,7 @@ namespace evranex.com.magic.vm
                 // Exceptions thrown inside that thread are not caught by the handler below.
                 Thread ds = new Thread(delegate ()
                 {
-                    localContentExist = IsLocalContentExist();
+                    localContentExist = IsLocalContentExist(ID);
                     strURL = DownloadContent(bResume, strFilePath, param, strArg, strURL, localContentPath, localContentExist);
                 });
                 ds.Start();
@@ -1750,19 +1750,19 @@ namespace evranex.com.magic.vm
         /// an HTTP HEAD for it on the configured host succeeds. An empty local content path always
         /// gives false.
         /// </summary>
-        private bool IsLocalContentExist()
+        internal static bool IsLocalContentExist(string productId)
         {
             bool isLocalContentExist = false;
             string localContentPath = LanConfigurationInfoViewModel.Instance.LocalContentPath;
             if (!string.IsNullOrEmpty(localContentPath))
             {
-                if (Directory.Exists(localContentPath) && File.Exists(localContentPath + "\\" + ID + "." + "zip"))
+                if (Directory.Exists(localContentPath) && File.Exists(localContentPath + "\\" + productId + "." + "zip"))
                 {
                     isLocalContentExist = true;
                 }
                 else
                 {
-                    isLocalContentExist = CheckIfIntranetContentExist("http://" + localContentPath + "/" + ID + "." + "zip");
+                    isLocalContentExist = CheckIfIntranetContentExist("http://" + localContentPath + "/" + productId + "." + "zip");
                 }
 
             }
