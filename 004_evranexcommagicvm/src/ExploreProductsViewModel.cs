@@ -603,11 +603,11 @@ namespace evranex.com.magic.vm
 
         public void RemoveProducts(string strProducts)
         {
-            // A product is removed when its ID appears anywhere inside strProducts. The loop runs
-            // over a copy, so removing items during it is allowed.
+            // A product is removed when its ID is one of the comma-separated IDs in strProducts.
+            // The loop runs over a copy, so removing items during it is allowed.
             foreach (ExploreProductViewModel product in _lstAllProducts.ToList<ExploreProductViewModel>())
             {
-                if (strProducts.Contains(product.ID))
+                if (strProducts.Split(',').Any(id => id.Trim() == product.ID))
                 {
                     _lstAllProducts.Remove(product);
                     _objAllProducts.Remove(product);
@@ -1221,8 +1221,8 @@ namespace evranex.com.magic.vm
 
         protected void LaunchProduct(object sender, EventArgs e)
         {
-            // The event data must be an ObjectDataEventArgs carrying the ExploreProductViewModel.
-            ExploreProductViewModel product = (e as ObjectDataEventArgs).Data as ExploreProductViewModel;
+            // The product comes from an ObjectDataEventArgs when one is passed, otherwise from the sender.
+            ExploreProductViewModel product = (e as ObjectDataEventArgs)?.Data as ExploreProductViewModel ?? sender as ExploreProductViewModel;
 
             bool bProductLaunched = true;
             switch (product.Type)
@@ -2419,14 +2419,14 @@ namespace evranex.com.magic.vm
                         objProduct.Favourite = Convert.ToBoolean(objRow["Favourite"]);
                         objProduct.Assigned = Convert.ToBoolean(objRow["Assigned"]);
 
-                        objProduct.Genre = Convert.ToString(objRow["Genre"]);
-                        objProduct.LexileLevel = Convert.ToString(objRow["LexileLevel"]);
-                        objProduct.GuidedReadingLevel = Convert.ToString(objRow["GuidedReadingLevel"]);
-                        objProduct.Language = Convert.ToString(objRow["Language"]);
-                        objProduct.GradeFrom = Convert.ToString(objRow["GradeFrom"]);
-                        objProduct.GradeTo = Convert.ToString(objRow["GradeTo"]);
-                        objProduct.GradeLevel = Convert.ToString(objRow["GradeLevel"]);
-                        objProduct.BookType = Convert.ToString(objRow["BookType"]);
+                        objProduct.Genre = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Genre"]));
+                        objProduct.LexileLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["LexileLevel"]));
+                        objProduct.GuidedReadingLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GuidedReadingLevel"]));
+                        objProduct.Language = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["Language"]));
+                        objProduct.GradeFrom = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeFrom"]));
+                        objProduct.GradeTo = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeTo"]));
+                        objProduct.GradeLevel = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["GradeLevel"]));
+                        objProduct.BookType = DatabaseManager.Instance.DecodeData(Convert.ToString(objRow["BookType"]));
                         _objInstance.AddProduct(objProduct);
                     }
                     catch (Exception x)

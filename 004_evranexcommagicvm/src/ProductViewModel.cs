@@ -619,7 +619,7 @@ namespace evranex.com.magic.vm
             set
             {
                 _objProduct.IsReaderThemeDownloading = value;
-                RaisePropertyChanged("IsReaderThemeDowloading");
+                RaisePropertyChanged("IsReaderThemeDownloading");
             }
         }
 
@@ -1727,7 +1727,7 @@ namespace evranex.com.magic.vm
                 // The request itself is issued off the UI thread, so the click returns at once.
                 Thread th = new Thread(() =>
                 {
-                    localContentExist = false;
+                    localContentExist = ExploreProductViewModel.IsLocalContentExist(ID);
 
                     strURL = DownloadContent(bResume, strFilePath, param, strArg, strURL, localContentPath, localContentExist, artifactId);
                 });
@@ -2220,11 +2220,11 @@ namespace evranex.com.magic.vm
                     }
                 }
 
-                if (!client.CancelDownload && !Network.IsAvailable)
+                if (!client.CancelDownload)
                 {
                     // The alert appears only when this is the only download running, so several
                     // failing downloads do not stack message boxes.
-                    if (e.ErrorMessage != null && TotalProductsDownloading == 1)
+                    if (e.ErrorMessage != null && !Network.IsAvailable && TotalProductsDownloading == 1)
                     {
                         CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_INTERNET_UNAVAILABLE_MSG"));
                     }
@@ -3252,6 +3252,7 @@ namespace evranex.com.magic.vm
                     else
                     {
                         OnInvalidZip();
+                        return;
                     }
 
                     // Proceed with the theme unzip on having valid ProductZipFile to update state

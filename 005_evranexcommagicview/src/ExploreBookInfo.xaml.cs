@@ -225,10 +225,10 @@ namespace evranex.com.magic.view
         {
             try
             {
-                // This branch sets controls without the dispatcher, so it must be entered on the
-                // UI thread. The other branch marshals itself.
                 if (ExploreBookInfoViewModel.Instance.ForceUpdate == true)
                 {
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                    {
                     BtnRead.Visibility = Visibility.Collapsed;
                     Btnupdate.Visibility = Visibility.Visible;
                     Btnupdate.Focusable = true;
@@ -236,6 +236,7 @@ namespace evranex.com.magic.view
                     BtnArchive.Style = this.FindResource("ArchivesButtonStyle") as Style;
                     BtnRead.Focusable = false;
                     Btnupdate.Style = this.FindResource("ReadButtonStyle") as Style;
+                    }));
                 }
                 else
                 {
@@ -691,9 +692,10 @@ namespace evranex.com.magic.view
         {
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
-                ExploreBookInfoViewModel.Instance.Archive.Execute(null);
-                // Enter and Space archive here and are marked handled so they do not bubble
-                // further. Other keys are left unhandled for normal navigation.
+                ArchiveProduct();
+                // Enter and Space archive through ArchiveProduct, with the click's checks, and are
+                // marked handled so they do not bubble further. Other keys are left unhandled for
+                // normal navigation.
                 e.Handled = true;
             }
             else
@@ -808,7 +810,11 @@ namespace evranex.com.magic.view
                             this.BtnFavorite.Style = (Style)this.FindResource("UnFavoriteButtonsStyle");
                             ExploreBookInfoViewModel.Instance.FavouriteText = CommonUtil.GetActualText("PRODUCT_DETAIL_MARK_AS_FAVORITE_TEXT");
                             ExploreBookInfoViewModel.Instance.FavouriteToolTip = CommonUtil.GetActualText("SELECT_TO_MARK_AS_FAVORITE_TOOLTIP");
-                            ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == productId).Favourite = objProductViewModel.Favourite;
+                            var libraryProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == productId);
+                            if (libraryProduct != null)
+                            {
+                                libraryProduct.Favourite = objProductViewModel.Favourite;
+                            }
                         }
                         // Both stores are saved before listeners are told. The title is only then
                         // removed from the explore list.
