@@ -34,7 +34,7 @@ namespace evranex.com.magic.vm
                 // since nothing older exists to compare against.
                 if (objDS.Tables["Products"].Rows.Count <= 0)
                 {
-                    // this will ensure back to back launch of products SONG-55
+                    // this will ensure back to back launch of products
                     product.ForceUpdate = false;
                     product.OptionalUpdate = false;
                     // The modified date is stamped at insertion here; on the refresh paths it
@@ -64,10 +64,10 @@ namespace evranex.com.magic.vm
                         // This must run before UpdateProductInDB, which writes back the flags and
                         // version computed here.
                         UpdateForceAndOptionalUpdate(objDS, objProduct, product);
-                        // this will ensure back to back launch of products SONG-55
+                        // this will ensure back to back launch of products
                         UpdateProductInDB(objProduct);
 
-                        // SONG-310 Optional / Force update cases update lost after Library reload
+                        // Keeps the Optional / Force update cases from being lost after a Library reload
                         var foundProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == product.ID);
                         if(foundProduct != null)
                         {
@@ -95,12 +95,12 @@ namespace evranex.com.magic.vm
                         Product objProduct = DatabaseManager.Instance.FetchUpdatedProduct(productId);
                         CopyProductInfo(objProduct, product);
                         UpdateForceAndOptionalUpdate(objDS, objProduct, product);
-                        // this will ensure back to back launch of products SONG-55
+                        // this will ensure back to back launch of products
                         UpdateProductInDB(objProduct);
 
                         
 
-                        // SONG-137 : updating Optional
+                        // updating Optional
                         var foundProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == product.ID);
                         if(foundProduct != null)
                         {
@@ -293,7 +293,7 @@ namespace evranex.com.magic.vm
             }
             else
             {
-                //Song-149 Inconsistent Optional update behaviour after relaunching Magic
+                //Keeps the Optional update behaviour consistent after relaunching Magic
                 oldProduct.Version = newProduct.Version;
 
                 // A forced update overrides an optional one. After this method the two flags are
@@ -309,7 +309,7 @@ namespace evranex.com.magic.vm
                     oldProduct.ForceUpdate = false;
                 }
 
-                // SONG-137- Optional / Force update on app startup + End Song-137 & Song-124 combined
+                // Optional / Force update on app startup
                 var foundProduct = ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == oldProduct.ID);
                 // The library-wide entry is kept in step so a reload shows the same pending
                 // update.
