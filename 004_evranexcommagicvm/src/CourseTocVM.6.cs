@@ -7,8 +7,6 @@ namespace evranex.com.magic.vm
     using Ionic.Zip;
     using MvvmFoundation.Wpf;
     using Newtonsoft.Json;
-    using model = evranex.com.magic.model;
-    using vm = evranex.com.magic.vm;
 
     public partial class CourseTocVM : ObservableObject
     {
