@@ -219,7 +219,7 @@ namespace evranex.com.magic.vm
                         case "added_youtube":
                             item.ActionVisibility = true;
                             // The message is shown only when there is text to show.
-                            item.MessageVisibility = string.IsNullOrEmpty(item.Message) ? false : true;
+                            item.MessageVisibility = !string.IsNullOrEmpty(item.Message);
                             break;
                         case "deleted_collaboration":
                             item.ActionVisibility = false;
