@@ -14,7 +14,7 @@ namespace evranex.com.magic.model
         /// Copies one service title onto objProduct. Missing theme and thumbnail versions become
         /// "0", and missing text fields become empty.
         /// </summary>
-        private void UpdateFewProp1(Product objProduct, dynamic data)
+        private void UpdateContentProperties(Product objProduct, dynamic data)
         {
             string contentAesKey = data.contentAesKey;
             objProduct.Key = string.IsNullOrEmpty(contentAesKey) ? string.Empty : contentAesKey;

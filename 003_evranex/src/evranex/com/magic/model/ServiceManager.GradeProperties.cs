@@ -6,7 +6,7 @@ namespace evranex.com.magic.model {
     /// Every absent field becomes empty text rather than null; present values go through dynamic
     /// binding and are converted to the property's type at run time.
     /// </summary>
-    private void UpdateFewProp2(Product objProduct, dynamic data) {
+    private void UpdateGradeAndSubjectProperties(Product objProduct, dynamic data) {
       objProduct.GradeFrom = HasJsonProperty(data, "gradeFromName") ? data.gradeFromName : string.Empty;
       objProduct.GradeTo = HasJsonProperty(data, "gradeToName") ? data.gradeToName : string.Empty;
       objProduct.GradeLevel = HasJsonProperty(data, "gradeLevel") ? data.gradeLevel : string.Empty;

@@ -51,8 +51,8 @@ namespace evranex.com.magic.model
             string renderMetadata = data.renderMetadata;
             product.RenderMetadata = GetValue(renderMetadata);
             UpdateDateTime(product, data);
-            UpdateFewProp1(product, data);
-            UpdateFewProp2(product, data);
+            UpdateContentProperties(product, data);
+            UpdateGradeAndSubjectProperties(product, data);
             return product;
         }
     }
