@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using evranex.com.magic.config;
+using evranex.com.magic.constants;
 using System.Threading;
 using evranex.com.magic.vo;
 using evranex.com.magic.events;
@@ -177,7 +178,7 @@ namespace evranex.com.magic.model
             else if (!Syncing)
             {
                 SendSynchronizeCompleteEvent();
-                SendServiceError(12, "COD500: ", false);
+                SendServiceError(Errors.ERROR_500, "COD500: ", false);
             }
             else
             {
@@ -386,7 +387,7 @@ namespace evranex.com.magic.model
             if (!Syncing)
             {
                 SendSynchronizeCompleteEvent();
-                SendServiceError(12, "COD500: ", false);
+                SendServiceError(Errors.ERROR_500, "COD500: ", false);
             }
             else
             {

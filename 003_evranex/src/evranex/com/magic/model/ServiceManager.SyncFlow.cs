@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using evranex.com.magic.config;
+using evranex.com.magic.constants;
 using evranex.com.magic.events;
 using evranex.com.magic.vo;
 using evranex.com.utils;
@@ -150,7 +151,7 @@ namespace evranex.com.magic.model
 				OnThumbnailsDownloadComplete();
 				if (!Syncing)
 				{
-					SendServiceError(12, "COD500: ", false);
+					SendServiceError(Errors.ERROR_500, "COD500: ", false);
 				}
 			}
 		}

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using evranex.com.magic.config;
+using evranex.com.magic.constants;
 using evranex.com.utils;
 
 namespace evranex.com.magic.model
@@ -61,7 +62,7 @@ namespace evranex.com.magic.model
 				// The catch only covers building and starting the request. For notification calls
 				// it also raises service error 7 with code "COD105".
 				HandleException.ExceptionLogging(Config.LogFile, "GetNotifications() " + e.Message, e.StackTrace, Config.WriteLog);
-				SendServiceError(7, "COD105: ", true); //Notification Error
+				SendServiceError(Errors.SOME_ERROR_OCCURRED, "COD105: ", true); //Notification Error
 			}
 		}
 		#endregion Notification
@@ -609,7 +610,7 @@ namespace evranex.com.magic.model
 			catch (Exception e)
 			{
 				HandleException.ExceptionLogging(Config.LogFile, "UpdateNotificationItemReadStatus() " + e.Message, e.StackTrace, Config.WriteLog);
-				SendServiceError(7, "COD105: ", true); //Notification Error
+				SendServiceError(Errors.SOME_ERROR_OCCURRED, "COD105: ", true); //Notification Error
 			}
 		}
 
@@ -630,7 +631,7 @@ namespace evranex.com.magic.model
 			catch (Exception e)
 			{
 				HandleException.ExceptionLogging(Config.LogFile, "UpdateNotificationMarkasallReadStatus() " + e.Message, e.StackTrace, Config.WriteLog);
-				SendServiceError(7, "COD105: ", true); //Notification Error
+				SendServiceError(Errors.SOME_ERROR_OCCURRED, "COD105: ", true); //Notification Error
 			}
 		}
 
@@ -755,7 +756,7 @@ namespace evranex.com.magic.model
 				HandleException.ExceptionLogging(Config.LogFile, "DownloadLatestReader() " + e.Message, e.StackTrace, Config.WriteLog);
 				// Unlike the notification errors, this raises service error 7 with the third
 				// argument set to false.
-				SendServiceError(7, "COD105: ", false);
+				SendServiceError(Errors.SOME_ERROR_OCCURRED, "COD105: ", false);
 			}
 		}
 
