@@ -205,7 +205,7 @@ namespace evranex.com.magic.model
 			if (dataSet.Tables["Products"].Rows.Count > 0)
 			{
 				// The stored download flag is compared to "yes" without regard to case.
-				product.IsDownloaded = (dataSet.Tables["Products"].Rows[0]["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
+				product.IsDownloaded = (dataSet.Tables["Products"].Rows[0]["isProductDownloaded"].ToString().ToLower() == "yes");
 				product.ModifiedDate = dataSet.Tables["Products"].Rows[0]["modified_date"].ToString();
 			}
 			product.BookInfoAnalyticsVisbility = (product.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility);

@@ -520,18 +520,18 @@ namespace evranex.com.magic.model
                     objProduct.Subject = DecodeData(objRow["Subject"].ToString());
                     objProduct.Subject2 = DecodeData(objRow["Subject2"].ToString());
                     objProduct.RenderMetadata = DecodeData(objRow["RenderMetadata"].ToString());
-                    objProduct.IsDownloaded = objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower() ? true : false;
-                    objProduct.IsProductExtracted = objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower() ? true : false;
+                    objProduct.IsDownloaded = objRow["isProductDownloaded"].ToString().ToLower() == "yes";
+                    objProduct.IsProductExtracted = objRow["isProductExtracted"].ToString().ToLower() == "yes";
                     objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
-                    objProduct.ProductMenuVisibility = DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped" || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed" ? true : false;
+                    objProduct.ProductMenuVisibility = DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped" || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed";
                     objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
                     objProduct.TotalSize = Convert.ToDouble(objRow["totalSize"]);
                     objProduct.Type = (ProductType)Convert.ToInt32(DecodeData(objRow["ProductType"].ToString()));
                     // This must run before the next line, which reads LaunchToolType.
                     UpdateLaunchToolIdAndType(objProduct, objRow);
-                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.EXT_RESOURCE) && !objProduct.LaunchToolType.ToLower().Equals("sso tile") ? true : false;
-                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility ? true : false;
-                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility ? true : false;
+                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.EXT_RESOURCE) && !objProduct.LaunchToolType.ToLower().Equals("sso tile");
+                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility;
+                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility;
                     objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
                     objProduct.IsArchivable = true;
                     objProduct.ManageSessionData = true;
