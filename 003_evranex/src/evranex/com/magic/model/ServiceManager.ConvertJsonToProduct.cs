@@ -42,8 +42,8 @@ namespace evranex.com.magic.model
 			}
 			product.GridImagePath = (string.IsNullOrEmpty(text) ? string.Empty : text);
 			// Missing thumbnail sizes become 0.
-			product.ThumbnailHeight = (int)(data.thumbnailImgHgt ?? ((object)0));
-			product.ThumbnailWidth = (int)(data.thumbnailImgWdt ?? ((object)0));
+			product.ThumbnailHeight = (int)(data.thumbnailImgHgt ?? 0);
+			product.ThumbnailWidth = (int)(data.thumbnailImgWdt ?? 0);
 			text = data.description;
 			product.Description = (string.IsNullOrEmpty(text) ? string.Empty : text);
 			text = data.isbn10;
