@@ -77,9 +77,9 @@ namespace evranex.com.magic.vm
 
             // A DispatcherTimer repeats every 5 seconds until stopped. It is held in no field, so
             // only the Tick sender can stop it.
-            DispatcherTimer splashTimer1 = new DispatcherTimer() { Interval = new TimeSpan(0, 0, 5) };
-            splashTimer1.Tick += new EventHandler(Timer1_Tick);
-            splashTimer1.Start(); 
+            DispatcherTimer lockScreenTimer = new DispatcherTimer() { Interval = new TimeSpan(0, 0, 5) };
+            lockScreenTimer.Tick += new EventHandler(LockScreenTimer_Tick);
+            lockScreenTimer.Start(); 
         }
 
         private void PrepareView(string view)

@@ -40,7 +40,7 @@ namespace evranex.com.magic.vm
     {
       ProcessPersistentGetTokenResponse();
     }
-    private void Timer1_Tick(object sender, System.EventArgs e)
+    private void LockScreenTimer_Tick(object sender, System.EventArgs e)
     {
       // The screen stays locked while tenant settings are empty or still the "code": 0 response.
       if (string.IsNullOrEmpty(evranex.com.utils.CommonUtil._strTenantConfigInfo) || evranex.com.utils.CommonUtil._strTenantConfigInfo.Equals("{\"code\": 0}"))
@@ -49,14 +49,14 @@ namespace evranex.com.magic.vm
       }
       System.Windows.Threading.DispatcherTimer timer = (System.Windows.Threading.DispatcherTimer)sender;
       timer.Stop();
-      timer.Tick -= Timer1_Tick;
+      timer.Tick -= LockScreenTimer_Tick;
       MainViewModel.Instance.LockScreen = System.Windows.Visibility.Collapsed;
     }
-    private void Timer_Tick(object sender, System.EventArgs e)
+    private void PersistentLogInTimer_Tick(object sender, System.EventArgs e)
     {
       System.Windows.Threading.DispatcherTimer timer = (System.Windows.Threading.DispatcherTimer)sender;
       timer.Stop();
-      timer.Tick -= Timer_Tick;
+      timer.Tick -= PersistentLogInTimer_Tick;
 
       // Saved login runs only once the shelf has loaded and no sync is in progress.
       if (ShelfViewLoaded && !SyncVM.Instance.SyncFlag)
@@ -65,7 +65,7 @@ namespace evranex.com.magic.vm
       }
       else
       {
-        timer.Tick += Timer_Tick;
+        timer.Tick += PersistentLogInTimer_Tick;
         timer.Start();
       }
     }

@@ -53,7 +53,7 @@ namespace evranex.com.magic.vm
         private void ProcessTenantModuleConfigInfo()
         {
             // A persistent login skips populating the config and requesting a token. It only
-            // refreshes stored data when syncing, then hands off to Timer_Tick.
+            // refreshes stored data when syncing, then hands off to PersistentLogInTimer_Tick.
             if (CommonUtil._bPersistentLogIn == true)
             {
                 if (SyncVM.Instance.SyncFlag == true)
@@ -64,7 +64,7 @@ namespace evranex.com.magic.vm
                 DispatcherTimer timer = new DispatcherTimer();
                 // The interval is 100 ms.
                 timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
-                timer.Tick += Timer_Tick;
+                timer.Tick += PersistentLogInTimer_Tick;
                 timer.Start();
             }
             else
