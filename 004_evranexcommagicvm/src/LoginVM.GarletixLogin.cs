@@ -70,8 +70,8 @@ namespace evranex.com.magic.vm
                 case 4:
                     ComponentVisibilityManager.Instance.CampionLogInVisibility = false;
                     GarletixErrorvsibility = true;
-                    if (Garletixcodefour != null)
-                        Garletixcodefour(this, new EventArgs());
+                    if (GarletixLoginRefused != null)
+                        GarletixLoginRefused(this, new EventArgs());
                     ScreenVisibility = Visibility.Visible;
                     ReLogInVisibility = false;
                     // Copy the name before clearing GarletixUserName, or the field would be left

@@ -99,7 +99,7 @@ namespace evranex.com.magic.vm
                 }
                 Instance.GarletixUserName = string.Empty;
                 GarletixErrorvsibility = false;
-                Garletixcodefour1?.Invoke(null, EventArgs.Empty);
+                GarletixLoginCleared?.Invoke(null, EventArgs.Empty);
                 ClearFilters();
                 if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
                 {

@@ -701,9 +701,9 @@ namespace evranex.com.magic.vm
         public static event EventHandler Errfocus;
         public static event EventHandler ForgotErrfocus;
         public static event EventHandler Animationfocus;
-        public static event EventHandler Garletixcodefour;
+        public static event EventHandler GarletixLoginRefused;
         public static event EventHandler InvalidCompanyName;
-        public static event EventHandler Garletixcodefour1;
+        public static event EventHandler GarletixLoginCleared;
         public static event EventHandler Garletixusererror;
 
 
