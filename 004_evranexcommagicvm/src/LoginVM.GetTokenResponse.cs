@@ -281,7 +281,7 @@ namespace evranex.com.magic.vm
                 RaiseMoveFocus("UserName");
                 AllowLogin = true;
                 LogInErrorVisibililty = true;
-                LogInErrorMsg = Errors.GetMessage(29, "COD404: ", UserType.TEACHER);
+                LogInErrorMsg = Errors.GetMessage(Errors.ERROR_404_LOGIN, "COD404: ", UserType.TEACHER);
             }
             else
             {

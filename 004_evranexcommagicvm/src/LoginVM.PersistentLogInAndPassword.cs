@@ -194,7 +194,7 @@ namespace evranex.com.magic.vm
                     break;
                 default:
                     ForgotPasswordSuccessMsg = string.Empty;
-                    ForgotPasswordErrorMsg = Errors.GetMessage(12, "COD500: ", UserType.All);
+                    ForgotPasswordErrorMsg = Errors.GetMessage(Errors.ERROR_500, "COD500: ", UserType.All);
                     ForgotPasswordErrorVisibility = true;
                     ForgotPasswordSuccessVisibility = false;
                     ForgotErrfocus?.Invoke(this, new EventArgs());
