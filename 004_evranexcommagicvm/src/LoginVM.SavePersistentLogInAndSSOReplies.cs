@@ -87,19 +87,19 @@ namespace evranex.com.magic.vm
             sb.Append("\n\t<ProcessingNormalLogin>" + this.ProcessingNormalLogIn.ToString() + "</ProcessingNormalLogin>");
             sb.Append("\n\t<ValidationServiceResponse>" + CommonUtil._strValidationServiceResponse + "</ValidationServiceResponse>");
 
-            //  PDF-136136 - Store Online Library Content List in PersistentLogin xml file
+            // Store Online Library Content List in PersistentLogin xml file
             if (Config.LibraryOptimizationEnable)
             {
                 sb.Append("\n\t<OfflineStoredContentList>" + string.Join(",", _objServiceManager.OfflineContentList) + "</OfflineStoredContentList>");
             }
 
-            // PDF-136926  - Store PDF-TRON Feature Info in PersistentLogin xml file
+            // Store PDF-TRON Feature Info in PersistentLogin xml file
             if (!string.IsNullOrEmpty(CommonUtil._strPdfTronFeatureInfo))
             {
                 sb.Append("\n\t<PdfTronFeatureInfo>" + CommonUtil._strPdfTronFeatureInfo + "</PdfTronFeatureInfo>");
             }
 
-            // PDF-136926  - Store PDF-TRON pdf layout mode in PersistentLogin xml file
+            // Store PDF-TRON pdf layout mode in PersistentLogin xml file
             if (!string.IsNullOrEmpty(Config.PDFTronLayoutMode))
             {
                 sb.Append("\n\t<PDFTronLayoutMode>" + Config.PDFTronLayoutMode + "</PDFTronLayoutMode>");
