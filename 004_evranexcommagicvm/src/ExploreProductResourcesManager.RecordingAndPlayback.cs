@@ -667,11 +667,11 @@ namespace evranex.com.magic.vm
             // nothing. The "end" action also closes the player.
             if (_iPlayAudioResourceType.Equals(1))
             {
-                PlayPauseAudio("", "end".ToLower(), "sapphirePageLevelManipulateRecording");
+                PlayPauseAudio("", "end", "sapphirePageLevelManipulateRecording");
             }
             else if (_iPlayAudioResourceType.Equals(2))
             {
-                PlayPauseAudio("", "end".ToLower(), "sapphireSubmittedManipulateRecording");
+                PlayPauseAudio("", "end", "sapphireSubmittedManipulateRecording");
             }
         }
 

@@ -540,11 +540,11 @@ namespace evranex.com.magic.vm
         {
             if (_iPlayAudioResourceType.Equals(1))
             {
-                PlayPauseAudio(string.Empty, "end".ToLower(), "sapphirePageLevelManipulateRecording");
+                PlayPauseAudio(string.Empty, "end", "sapphirePageLevelManipulateRecording");
             }
             else if (_iPlayAudioResourceType.Equals(2))
             {
-                PlayPauseAudio(string.Empty, "end".ToLower(), "sapphireSubmittedManipulateRecording");
+                PlayPauseAudio(string.Empty, "end", "sapphireSubmittedManipulateRecording");
             }
         }
 
