@@ -2230,7 +2230,7 @@ namespace evranex.com.magic.vm
                     }
                     else if (e.ErrorMessage != null && Network.IsAvailable && TotalProductsDownloading == 1)
                     {
-                        CommonUtil.ShowMessage(Errors.GetMessage(12, "COD106: ", LoginVM.Instance.UserInfo.Type));
+                        CommonUtil.ShowMessage(Errors.GetMessage(Errors.ERROR_500, "COD106: ", LoginVM.Instance.UserInfo.Type));
                         HandleException.ExceptionLogging(Config.LogFile, "DownloadCompleted() " + e.ErrorMessage, string.Empty, Config.WriteLog);
                     }
                 }
