@@ -217,7 +217,7 @@ namespace evranex.com.magic.vm
                     objProduct.ISBN10 = DecodeData(objRow["ISBN10"].ToString());
                     objProduct.ISBN13 = DecodeData(objRow["ISBN13"].ToString());
                     objProduct.ReadingLevel = DecodeData(objRow["ReadingLevel"].ToString()).Replace("''", "'");
-                    objProduct.ShowReadingLevelInfo = objProduct.ReadingLevel != null && objProduct.ReadingLevel.Trim() != string.Empty ? true : false;
+                    objProduct.ShowReadingLevelInfo = objProduct.ReadingLevel != null && objProduct.ReadingLevel.Trim() != string.Empty;
                     objProduct.UDID = DecodeData(objRow["UDID"].ToString());
                     objProduct.ProductServerPath = DecodeData(objRow["ProductServerPath"].ToString());
                     objProduct.Subject = DecodeData(objRow["Subject"].ToString());
@@ -225,12 +225,12 @@ namespace evranex.com.magic.vm
                     objProduct.RenderMetadata = DecodeData(objRow["RenderMetadata"].ToString());
                     // These flags are compared as stored, without decoding, and match "yes" in any
                     // letter case.
-                    objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower()) ? true : false;
-                    objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower()) ? true : false;
+                    objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
+                    objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower());
                     objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
                     // True only when the decoded path is "unzipped" or "themed", compared
                     // case-insensitively.
-                    objProduct.ProductMenuVisibility = ((DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower())|| (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower()))? true : false;
+                    objProduct.ProductMenuVisibility = ((DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower())|| (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower()));
 
                     objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
                     // Read without decoding, unlike DownloadedSize. A value that is not a number
@@ -239,9 +239,9 @@ namespace evranex.com.magic.vm
                     objProduct.Type = (ProductType)Convert.ToInt32(DecodeData(objRow["ProductType"].ToString()));
                     FetchLaunchToolIdAndType(objProduct, objRow);
 
-                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.SSO_APP) ? true : false;
-                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility == true ? true : false;
-                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility == true ? true : false;
+                    objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.SSO_APP);
+                    objProduct.BookInfoAnalyticsVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnalyticsButtonVisibility == true;
+                    objProduct.BookInfoAnnotationVisbility = objProduct.Type.Equals(ProductType.BOOK) && ComponentVisibilityManager.Instance.AnnotationStatsVisibility == true;
                     objProduct.ModifiedDate = DecodeData(objRow["modified_date"].ToString());
 
                     objProduct.IsArchivable = true;
@@ -260,8 +260,8 @@ namespace evranex.com.magic.vm
 
                     // Both update flags need the decoded column to be "true" and content update
                     // notifications enabled in Config.
-                    objProduct.OptionalUpdate = (DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true ? true : false;
-                    objProduct.ForceUpdate = (DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true ? true : false;
+                    objProduct.OptionalUpdate = (DecodeData(objRow["OptionalUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true;
+                    objProduct.ForceUpdate = (DecodeData(objRow["ForceUpdate"].ToString()).ToLower() == "true") && Config.ContentUpdateNotification == true;
                     objProduct.UpdateType = ContentUpdateType.BOTH;
                     objProduct.Version = objRow["Version"].ToString();
 

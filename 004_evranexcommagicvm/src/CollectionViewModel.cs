@@ -74,7 +74,7 @@ namespace evranex.com.magic.vm
             LoadCollectionList();          
             // Editing names is only possible once at least one user collection exists beside All
             // Books.
-            EditCollectionItemEnabled = (_objAllCollectionItems.Count == 1) ? false : true;
+            EditCollectionItemEnabled = _objAllCollectionItems.Count != 1;
         }
 
         private void CreateAllBooksCollection()
@@ -417,7 +417,7 @@ namespace evranex.com.magic.vm
             IsEditButtonVisible = true;
             // Same rule as in the constructor: editing is enabled only when a user collection
             // exists.
-            EditCollectionItemEnabled = (_objAllCollectionItems.Count == 1) ? false : true;
+            EditCollectionItemEnabled = _objAllCollectionItems.Count != 1;
         }
 
         private void UpdateCollectionItems(List<KeyValuePair<int, string>> objList)

@@ -2787,8 +2787,8 @@ namespace evranex.com.magic.vm
         private void ShowHideOfflineContentGrid()
         {
             // Both offline grids follow the library optimisation setting.
-            ComponentVisibilityManager.Instance.OfflineContentGridVisibility = Config.LibraryOptimizationEnable ? true : false;
-            ComponentVisibilityManager.Instance.GetAllContentGridVisibility = Config.LibraryOptimizationEnable ? true : false;
+            ComponentVisibilityManager.Instance.OfflineContentGridVisibility = Config.LibraryOptimizationEnable;
+            ComponentVisibilityManager.Instance.GetAllContentGridVisibility = Config.LibraryOptimizationEnable;
             if (Config.LibraryOptimizationEnable)
             {
                 // The total is the number of comma-separated entries. For example, "4,9,12" gives
@@ -3730,7 +3730,7 @@ namespace evranex.com.magic.vm
                 bool isProductExtracted1 = isProductExtracted.ToLower() == "YES".ToLower();
                 // Only a partly fetched product counts as paused. For example, 300 of 1000 is
                 // paused, while 0 of 1000 and 1000 of 1000 are not.
-                bool isPaused = (DownloadedSize > 0 && DownloadedSize < totalSize) ? true : false;
+                bool isPaused = (DownloadedSize > 0 && DownloadedSize < totalSize);
                 UpdateProductStatus(pID, productPath, false, ref DownloadedSize, ref totalSize, isProductDownloaded, isProductExtracted1, isPaused);
             }
             catch (Exception ex)
