@@ -59,11 +59,11 @@ namespace evranex.com.magic.vm
             // nothing, so no action runs.
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     objActionableObjectMappingItem = _lstActionableObjectMapping.Find(objTemp => objTemp.Key == strMappingName && objTemp.Value is ExploreProductsViewModel);
                 }
-                else if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                else if (Config.ExploreCurrentTab.ToLower() == "library")
                 {
                     objActionableObjectMappingItem = _lstActionableObjectMapping.Find(objTemp => objTemp.Key == strMappingName);
                 }
@@ -90,7 +90,7 @@ namespace evranex.com.magic.vm
                     case "evaluate-prompt":
                         // Prompt actions go through HandleUniqueCase with "inkpad" and the entity
                         // ID. Every other known action uses Open with ID, title and object ID.
-                        objAO.HandleUniqueCase(strID, "inkpad".ToLower(), strEntityID, strTitle);
+                        objAO.HandleUniqueCase(strID, "inkpad", strEntityID, strTitle);
                         break;
                     case "product-assign":
                         objAO.Open(strID, strTitle, strObjectID);

@@ -124,7 +124,7 @@ namespace evranex.com.magic.vm
                     }
 
 
-                    if (value.ToUpper() == "true".ToUpper() && !string.IsNullOrEmpty(ServerPath))
+                    if (value.ToUpper() == "TRUE" && !string.IsNullOrEmpty(ServerPath))
                     {
 
                         _objTimer = new DispatcherTimer

@@ -225,12 +225,12 @@ namespace evranex.com.magic.vm
                     objProduct.RenderMetadata = DecodeData(objRow["RenderMetadata"].ToString());
                     // These flags are compared as stored, without decoding, and match "yes" in any
                     // letter case.
-                    objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
-                    objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower());
+                    objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "yes");
+                    objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "yes");
                     objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
                     // True only when the decoded path is "unzipped" or "themed", compared
                     // case-insensitively.
-                    objProduct.ProductMenuVisibility = ((DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower())|| (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower()));
+                    objProduct.ProductMenuVisibility = ((DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped")|| (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed"));
 
                     objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
                     // Read without decoding, unlike DownloadedSize. A value that is not a number

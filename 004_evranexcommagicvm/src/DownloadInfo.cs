@@ -144,7 +144,7 @@ namespace evranex.com.magic.vm
         private bool IsLibraryProduct()
         {
             var visibility = (ComponentVisibilityManager.Instance.ExploreViewVisibility == false ||
-                              (Config.ExploreCurrentTab.ToLower() == "library".ToLower() &&
+                              (Config.ExploreCurrentTab.ToLower() == "library" &&
                                ProductsViewModel.Instance.Products.Count > 0 &&
                                ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == Id) != null));
 
@@ -157,7 +157,7 @@ namespace evranex.com.magic.vm
         /// </summary>
         private bool IsExploreProduct()
         {
-            return Config.ExploreCurrentTab.ToLower() == "explore".ToLower() &&
+            return Config.ExploreCurrentTab.ToLower() == "explore" &&
                    ExploreProductsViewModel.Instance.Products.Count > 0 &&
                    ExploreProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == Id) != null;
         }
@@ -444,7 +444,7 @@ namespace evranex.com.magic.vm
             // The "themed" path, in any case, also marks the product as extracted and downloaded.
             // Both of those setters forward to the list entry in turn. ProductPath must not be set
             // to null, because ToLower is called on it here.
-            if (_productPath.ToLower() == "themed".ToLower())
+            if (_productPath.ToLower() == "themed")
             {
                 IsProductExtracted = true;
                 IsDownloaded = true;

@@ -1525,7 +1525,7 @@ namespace evranex.com.magic.vm
                 // database row is reset to not downloaded with zero sizes and no path, the root
                 // folder is ensured, and a fresh download starts. Any other pair of sizes resumes.
                 DownloadedPercentage = 0;
-                _objDatabaseManager.UpdateIsProductDownloaded(ID, "NO".ToUpper(), 0, 0, null/*not zipped or unzipped*/);
+                _objDatabaseManager.UpdateIsProductDownloaded(ID, "NO", 0, 0, null/*not zipped or unzipped*/);
                 CommonUtil.CreateDirectory(ProductRootDirectory);
                 StartDownload(false);
             }
@@ -2089,7 +2089,7 @@ namespace evranex.com.magic.vm
                 // total means nothing was received, and the database is left alone.
                 if (param.ReceivedByte == param.TotalByte && param.TotalByte != 0)
                 {
-                    _objDatabaseManager.UpdateIsProductDownloaded(ID, "YES".ToUpper(), param.ReceivedByte, param.TotalByte, "zipped".ToLower());
+                    _objDatabaseManager.UpdateIsProductDownloaded(ID, "YES", param.ReceivedByte, param.TotalByte, "zipped");
 
                     if (IsArchived)
                     {
@@ -2108,7 +2108,7 @@ namespace evranex.com.magic.vm
                 }
                 else if (param.TotalByte != 0)
                 {
-                    _objDatabaseManager.UpdateIsProductDownloaded(ID, "NO".ToUpper(), param.ReceivedByte, param.TotalByte, null);
+                    _objDatabaseManager.UpdateIsProductDownloaded(ID, "NO", param.ReceivedByte, param.TotalByte, null);
                 }
 
                 // Alerts appear only when the download was not cancelled by a pause, and only while
@@ -2190,7 +2190,7 @@ namespace evranex.com.magic.vm
                 if (_objProduct.ResourceType == ResourceType.MY_RESOURCE)
                 {
                     UpdateType = ContentUpdateType.THEME;
-                    DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed".ToLower());
+                    DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed");
                     if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
                     {
                         ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsProductExtracted = true;
@@ -2539,13 +2539,13 @@ namespace evranex.com.magic.vm
 
                 DispatcherTimer dt = (DispatcherTimer)sender;
                 dt.Stop();
-                if (ProductPath.ToLower().Equals("unzipped".ToLower()) || ProductPath.ToLower().Equals("themed".ToLower()))
+                if (ProductPath.ToLower().Equals("unzipped") || ProductPath.ToLower().Equals("themed"))
                 {
                     dt.Tick -= new EventHandler(CheckForContentUnzipComplete);
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)
                      delegate ()
                      {
-                         DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "unzipped".ToLower());
+                         DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "unzipped");
                          if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
                          {
                              ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsProductExtracted = true;
@@ -2780,16 +2780,16 @@ namespace evranex.com.magic.vm
 
                 DispatcherTimer dt = (DispatcherTimer)sender;
                 dt.Stop();
-                if (productPath.ToLower().Equals("unzipped".ToLower()) || productPath.ToLower().Equals("themed".ToLower()))
+                if (productPath.ToLower().Equals("unzipped") || productPath.ToLower().Equals("themed"))
                 {
                     dt.Tick -= new EventHandler(CheckForContentUnzipComplete);
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)
                      delegate ()
                      {
-                         DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed".ToLower());
+                         DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed");
                          if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
                          {
-                             ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ProductPath = "themed".ToLower();
+                             ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ProductPath = "themed";
                              ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsProductExtracted = true;
                              ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsDownloaded = true;
                          }
@@ -2857,16 +2857,16 @@ namespace evranex.com.magic.vm
 
                 DispatcherTimer dt = (DispatcherTimer)sender;
                 dt.Stop();
-                if (productPath.ToLower().Equals("unzipped".ToLower()) || productPath.ToLower().Equals("themed".ToLower()))
+                if (productPath.ToLower().Equals("unzipped") || productPath.ToLower().Equals("themed"))
                 {
                     dt.Tick -= new EventHandler(UpdateThemeDownloaded);
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)
                      delegate ()
                      {
-                         DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed".ToLower());
+                         DatabaseManager.Instance.UpdateIsProductUpzipped(ID, "YES", "themed");
                          if (ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID) != null)
                          {
-                             ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ProductPath = "themed".ToLower();
+                             ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ProductPath = "themed";
                              ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).IsProductExtracted = true;
                          }
                          UpdateThumbnailView();
@@ -3264,7 +3264,7 @@ namespace evranex.com.magic.vm
                     {
                         double dDownloadedSize = ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).DownloadedSize;
                         double dTotalSize = ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).TotalSize;
-                        _objDatabaseManager.UpdateIsProductDownloaded(ID, "YES".ToUpper(), dDownloadedSize, dTotalSize, ("unzipping").ToLower());
+                        _objDatabaseManager.UpdateIsProductDownloaded(ID, "YES", dDownloadedSize, dTotalSize, "unzipping");
                     }
 
                     FileInfo fileinfo;
@@ -3386,8 +3386,8 @@ namespace evranex.com.magic.vm
         public void UpdateThemeDownloadCompleteStatus()
         {
             // Acts on the product shown in the book info panel, not on this view model.
-            DatabaseManager.Instance.UpdateIsProductUpzipped(ExploreBookInfoViewModel.Instance.ProductVM.ID, "YES", ("themed").ToLower());
-            ExploreBookInfoViewModel.Instance.ProductVM.ProductPath = ("themed").ToLower();
+            DatabaseManager.Instance.UpdateIsProductUpzipped(ExploreBookInfoViewModel.Instance.ProductVM.ID, "YES", "themed");
+            ExploreBookInfoViewModel.Instance.ProductVM.ProductPath = "themed";
         }
 
         /// <summary>
@@ -3427,7 +3427,7 @@ namespace evranex.com.magic.vm
                 ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
                 ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).OptionalUpdate = false;
                 ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ForceUpdate = false;
-                ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ProductPath = ("unzipped").ToLower();
+                ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).ProductPath = "unzipped";
                 dlSize = ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).DownloadedSize;
                 tSize = ProductsDownloadManager.Products.FirstOrDefault(p => p.Id == ID).TotalSize;
             }
@@ -3440,7 +3440,7 @@ namespace evranex.com.magic.vm
             // Product info is saved with the update flags before the downloaded row is marked
             // "unzipped".
             _objDatabaseManager.UpdateProductInfo(_objProduct, OptionalUpdate, ForceUpdate);
-            _objDatabaseManager.UpdateIsProductDownloaded(ID, "YES".ToUpper(), dlSize, tSize, ("unzipped").ToLower());
+            _objDatabaseManager.UpdateIsProductDownloaded(ID, "YES", dlSize, tSize, "unzipped");
         }
 
         /// <summary>

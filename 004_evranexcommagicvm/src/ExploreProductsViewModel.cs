@@ -466,8 +466,8 @@ namespace evranex.com.magic.vm
                 string isProductExtracted = !string.IsNullOrEmpty(Convert.ToString(objRow["isProductExtracted"])) ? Convert.ToString(objRow["isProductExtracted"]) : "NO";
                 double downloadedSize = Convert.ToDouble(objRow["Downloaded"]);
                 double totalSize = Convert.ToDouble(objRow["TotalSize"]);
-                bool isProductDownloaded_Bool = isProductDownloaded.ToLower() == "YES".ToLower();
-                bool isProductExtracted_Bool = isProductExtracted.ToLower() == "YES".ToLower();
+                bool isProductDownloaded_Bool = isProductDownloaded.ToLower() == "yes";
+                bool isProductExtracted_Bool = isProductExtracted.ToLower() == "yes";
                 // The DataSet carries no paused flag, so one is inferred from a partial size. 30
                 // of 100 counts as paused; 0 of 100 and 100 of 100 do not. Items read from this
                 // source are never marked as downloading.
@@ -550,7 +550,7 @@ namespace evranex.com.magic.vm
             objProduct.IsProductExtracted = isProductExtracted;
             // The menu is shown only for the finished states "unzipped" and "themed". Every caller
             // passes the path already lowercased, so these comparisons are exact.
-            objProduct.ProductMenuVisibility = (productPath == "unzipped".ToLower() || productPath == "themed".ToLower());
+            objProduct.ProductMenuVisibility = (productPath == "unzipped" || productPath == "themed");
             objProduct.DownloadedSize = downloadedSize;
             objProduct.TotalSize = totalSize;
             objProduct.DownloadedPercentage = downloadedPercentage;
@@ -559,7 +559,7 @@ namespace evranex.com.magic.vm
 
             // A themed product is complete, so every in-progress flag is cleared here. This
             // overrides the IsDownloading value assigned above.
-            if(productPath ==  "themed".ToLower())
+            if(productPath ==  "themed")
             {
                 objProduct.IsPreProcessing = false;
                 objProduct.PreProcessingMsg = "";
@@ -623,23 +623,23 @@ namespace evranex.com.magic.vm
         {
             if (!string.IsNullOrEmpty(objProduct.ProductPath))
             {
-                if (objProduct.ProductPath.ToLower().Equals("unzipping".ToLower()))
+                if (objProduct.ProductPath.ToLower().Equals("unzipping"))
                 {
                     // A product caught mid-extraction has its partial folder removed before
                     // extraction starts over.
                     DeleteDirectory(objProduct.ProductRootDirectory + "\\" + objProduct.ID);
                     objProduct.Unzip();
                 }
-                else if (objProduct.ProductPath.ToLower().Equals("zipped".ToLower()))
+                else if (objProduct.ProductPath.ToLower().Equals("zipped"))
                 {
                     objProduct.Unzip();
                 }
-                else if (objProduct.ProductPath.ToLower().Equals("unzipped".ToLower()) && !SyncVM.Instance.SyncFlag)
+                else if (objProduct.ProductPath.ToLower().Equals("unzipped") && !SyncVM.Instance.SyncFlag)
                 {
                     objProduct.PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
                     objProduct.ValidateAndDownloadReaderTheme();
                 }
-                else if (objProduct.ProductPath.ToLower().Equals("archiving".ToLower()))
+                else if (objProduct.ProductPath.ToLower().Equals("archiving"))
                 {
                     ArchiveVM.Instance.ArchiveProduct(objProduct);
                 }
@@ -656,7 +656,7 @@ namespace evranex.com.magic.vm
                 // update pending.
                 if (product.Selected)
                 {
-                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower()) && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.READER_RESOURCE_FILE)))
+                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped") && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.READER_RESOURCE_FILE)))
                         lstSelectedProducts.Add(product);
                     else
                         product.Selected = false;
@@ -881,30 +881,30 @@ namespace evranex.com.magic.vm
             switch (Type)
             {
                 case ProductType.BOOK:
-                    return "epub".ToLower();
+                    return "epub";
                 case ProductType.AUDIO:
-                    return "audio".ToLower();
+                    return "audio";
                 case ProductType.VIDEO:
-                    return "video".ToLower();
+                    return "video";
                 case ProductType.GAME:
-                    return "game".ToLower();
+                    return "game";
                 case ProductType.SIMULATION:
                 case ProductType.Simulation_online:
-                    return "simulation".ToLower();
+                    return "simulation";
                 case ProductType.PDF:
                     return "pdf";
                 case ProductType.SCORM_COURSE:
                     return "scorm_course";
                 case ProductType.SCORM:
-                    return "scorm".ToLower();
+                    return "scorm";
                 case ProductType.WORD:
-                    return "word".ToLower();
+                    return "word";
                 case ProductType.EXCEL:
-                    return "excel".ToLower();
+                    return "excel";
                 case ProductType.PPT:
-                    return "ppt".ToLower();
+                    return "ppt";
                 case ProductType.FOLDER:
-                    return "folder".ToLower();
+                    return "folder";
             }
             return string.Empty;
         }
@@ -1060,7 +1060,7 @@ namespace evranex.com.magic.vm
 
                     // A book opens only when its reader theme is present. A book not yet themed
                     // whose theme is found is marked complete first.
-                    if (exploreProduct.Type.Equals(ProductType.BOOK) && !exploreProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (exploreProduct.Type.Equals(ProductType.BOOK) && !exploreProduct.ProductPath.ToLower().Equals("themed"))
                     {
                         if (!exploreProduct.CheckTheme())
                         {
@@ -1999,7 +1999,7 @@ namespace evranex.com.magic.vm
             string dUserType = LoginVM.Instance.UserTypeInJSON;
             if (dUserType == "LEARNER" || dUserType == "IND_LEARNER")
             {
-                if (ComponentVisibilityManager.Instance.ClassResourceVisibility == true && ComponentVisibilityManager.Instance.MyResourceVisibility == true && SyncVM.Instance.SyncFlag == false && evranex.com.magic.config.Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                if (ComponentVisibilityManager.Instance.ClassResourceVisibility == true && ComponentVisibilityManager.Instance.MyResourceVisibility == true && SyncVM.Instance.SyncFlag == false && evranex.com.magic.config.Config.ExploreCurrentTab.ToLower() == "library")
                 {
                     evranex.com.magic.config.ComponentVisibilityManager.Instance.StudentResourceTabVisibility = true;
                     StudentResourceTabVM.Instance.SharedReourceSelected = false;
@@ -2084,7 +2084,7 @@ namespace evranex.com.magic.vm
             {
                 foreach (ExploreProductViewModel objProduct in Products)
                 {
-                    if (objProduct.Type.Equals(ProductType.BOOK) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.Type.Equals(ProductType.BOOK) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed"))
                     {
                         objProduct.PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
                         objProduct.ValidateAndDownloadReaderTheme();
@@ -2363,11 +2363,11 @@ namespace evranex.com.magic.vm
                         objProduct.UDID = DecodeData(objRow["UDID"].ToString());
                         objProduct.ProductServerPath = DecodeData(objRow["ProductServerPath"].ToString());
                         objProduct.RenderMetadata = DecodeData(objRow["RenderMetadata"].ToString());
-                        objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
-                        objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower());
+                        objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "yes");
+                        objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "yes");
                         objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
-                        objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower()
-                                                    || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower());
+                        objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped"
+                                                    || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed");
                         objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
                         objProduct.TotalSize = Convert.ToDouble(objRow["totalSize"]);
                         objProduct.Type = (ProductType)Convert.ToInt32(DecodeData(objRow["ProductType"].ToString()));
@@ -2524,8 +2524,8 @@ namespace evranex.com.magic.vm
                 var row = ds.Tables[0].Rows[0];
                 if (row != null)
                 {
-                    pvm.IsDownloaded = (row["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
-                    pvm.IsProductExtracted = (row["isProductExtracted"].ToString().ToLower() == "YES".ToLower());
+                    pvm.IsDownloaded = (row["isProductDownloaded"].ToString().ToLower() == "yes");
+                    pvm.IsProductExtracted = (row["isProductExtracted"].ToString().ToLower() == "yes");
                 }
             }
             return pvm;

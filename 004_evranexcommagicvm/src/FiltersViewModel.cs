@@ -212,7 +212,7 @@ namespace evranex.com.magic.vm
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
                 // Case-insensitive tab comparison. ExploreCurrentTab must not be null here.
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     GetExploreProdutsOnFilter();
                 }
@@ -659,7 +659,7 @@ namespace evranex.com.magic.vm
         public void UpdateFiltersToServerFromLibraryView()
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility
-                && Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                && Config.ExploreCurrentTab.ToLower() == "library")
             {
                 // An empty selection is saved as null. After Clear All with library optimization
                 // enabled, this sends null.

@@ -62,7 +62,7 @@ namespace evranex.com.magic.vm
             else
             {
                 // Both sides are lowercased, so the tab name matches regardless of case.
-                if (ComponentVisibilityManager.Instance.ExploreViewVisibility && (Config.ExploreCurrentTab.ToLower() == "explore".ToLower()))
+                if (ComponentVisibilityManager.Instance.ExploreViewVisibility && (Config.ExploreCurrentTab.ToLower() == "explore"))
                 {
                     ServiceManager.Instance.OnExploreProductsInfoReceived += new EventHandler(OnExploreProductsInfoReceived);
                 }
@@ -71,7 +71,7 @@ namespace evranex.com.magic.vm
 
         private void OnExploreProductsInfoReceived(object sender, EventArgs e)
         {
-            if ((Config.ExploreCurrentTab.ToLower() == "explore".ToLower()) && !CommonUtil._strExploreProducts.Any())
+            if ((Config.ExploreCurrentTab.ToLower() == "explore") && !CommonUtil._strExploreProducts.Any())
             {
                 // This removes the handler that Init added, because delegates with the same target
                 // and method compare equal. It stays subscribed until the tab is explore and no

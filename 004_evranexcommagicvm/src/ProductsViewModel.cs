@@ -737,7 +737,7 @@ namespace evranex.com.magic.vm
             // path, or any other value such as themed, leaves the product untouched.
             if (!string.IsNullOrEmpty(objProduct.ProductPath))
             {
-                if (objProduct.ProductPath.ToLower().Equals("unzipping".ToLower()))
+                if (objProduct.ProductPath.ToLower().Equals("unzipping"))
                 {
                     // A product still marked as unzipping has a partly written folder at
                     // ProductRootDirectory\ID. The folder is deleted first so that extraction
@@ -745,11 +745,11 @@ namespace evranex.com.magic.vm
                     DeleteDirectory(objProduct.ProductRootDirectory + "\\" + objProduct.ID);
                     objProduct.Unzip();
                 }
-                else if (objProduct.ProductPath.ToLower().Equals("zipped".ToLower()))
+                else if (objProduct.ProductPath.ToLower().Equals("zipped"))
                 {
                     objProduct.Unzip();
                 }
-                else if (objProduct.ProductPath.ToLower().Equals("unzipped".ToLower()) && !SyncVM.Instance.SyncFlag)
+                else if (objProduct.ProductPath.ToLower().Equals("unzipped") && !SyncVM.Instance.SyncFlag)
                 {
                     //(Rostering UAT Changes)
                     objProduct.PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
@@ -757,7 +757,7 @@ namespace evranex.com.magic.vm
                     // reader-theme validation and shows the finalising message.
                     objProduct.ValidateAndDownloadReaderTheme();
                 }
-                else if (objProduct.ProductPath.ToLower().Equals("archiving".ToLower()))
+                else if (objProduct.ProductPath.ToLower().Equals("archiving"))
                 {
                     // A product left in the archiving state has its archive run again.
                     ArchiveVM.Instance.ArchiveProduct(objProduct);
@@ -774,7 +774,7 @@ namespace evranex.com.magic.vm
                 {
                     // Only downloaded, archivable, unzipped products can be archived, and not
                     // while a forced normal update is pending.
-                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped".ToLower())
+                    if (product.IsDownloaded && product.IsArchivable && product.ProductPath.ToLower().Equals("unzipped")
                         && !(product.ForceUpdate && product.UpdateType.Equals(ContentUpdateType.Normal)))
                     {
                         products.Add(product);
@@ -901,7 +901,7 @@ namespace evranex.com.magic.vm
             }
             // On the explore library tab, the explore-library filter is reapplied when it is on.
             // Every other view rebuilds the grid filter from product visibility.
-            if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+            if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower() == "library")
             {
                 if (ExploreLibraryFilterApplied)
                 {
@@ -1077,25 +1077,25 @@ namespace evranex.com.magic.vm
             {
                 case ProductType.BOOK:
                     {
-                        return "epub".ToLower();
+                        return "epub";
                     }
                 case ProductType.AUDIO:
                     {
-                        return "audio".ToLower();
+                        return "audio";
                     }
                 case ProductType.VIDEO:
                     {
-                        return "video".ToLower();
+                        return "video";
                     }
                 case ProductType.GAME:
                     {
-                        return "game".ToLower();
+                        return "game";
                     }
                 case ProductType.HTML:
                 // HTML and simulation products share the type name simulation.
                 case ProductType.SIMULATION:
                     {
-                        return "simulation".ToLower();
+                        return "simulation";
                     }
                 case ProductType.PDF:
                     {
@@ -1107,23 +1107,23 @@ namespace evranex.com.magic.vm
                     }
                 case ProductType.SCORM:
                     {
-                        return "scorm".ToLower();
+                        return "scorm";
                     }
                 case ProductType.WORD:
                     {
-                        return "word".ToLower();
+                        return "word";
                     }
                 case ProductType.EXCEL:
                     {
-                        return "excel".ToLower();
+                        return "excel";
                     }
                 case ProductType.PPT:
                     {
-                        return "ppt".ToLower();
+                        return "ppt";
                     }
                 case ProductType.FOLDER:
                     {
-                        return "folder".ToLower();
+                        return "folder";
                     }
                 // Types without a name here give an empty string.
                 default:
@@ -1314,7 +1314,7 @@ namespace evranex.com.magic.vm
                 }
                 // An EPUB that is not themed yet must have its theme available. Otherwise the
                 // launch stops with an alert.
-                if (product.Type.Equals(ProductType.BOOK) && !product.ProductPath.ToLower().Equals("themed".ToLower()))
+                if (product.Type.Equals(ProductType.BOOK) && !product.ProductPath.ToLower().Equals("themed"))
                 {
                     if (!product.CheckTheme())
                     {
@@ -2824,7 +2824,7 @@ namespace evranex.com.magic.vm
                     // with class resources selected.
                     if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
                     {
-                        if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                        if (Config.ExploreCurrentTab.ToLower() == "library")
                         {
                             ComponentVisibilityManager.Instance.StudentResourceTabVisibility = true;
                             StudentResourceTabVM.Instance.SharedReourceSelected = false;
@@ -2897,7 +2897,7 @@ namespace evranex.com.magic.vm
             {
                 foreach (ProductViewModel objProduct in Products)
                 {
-                    if (objProduct.Type.Equals(ProductType.BOOK) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.Type.Equals(ProductType.BOOK) && objProduct.IsDownloaded && !objProduct.ProductPath.ToLower().Equals("themed"))
                     {
                         //(Rostering UAT Changes)
                         objProduct.PreProcessingMsg = CommonUtil.GetActualText("EPUB_PRODUCT_DOWNLOAD_FINALIZING_TEXT");
@@ -3275,11 +3275,11 @@ namespace evranex.com.magic.vm
             objProduct.UDID = DecodeData(objRow["UDID"].ToString());
             objProduct.ProductServerPath = DecodeData(objRow["ProductServerPath"].ToString());
             objProduct.RenderMetadata = DecodeData(objRow["RenderMetadata"].ToString());
-            objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
-            objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower());
+            objProduct.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "yes");
+            objProduct.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "yes");
             objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
-            objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower()
-                || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower());
+            objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped"
+                || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed");
             objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
             objProduct.TotalSize = Convert.ToDouble(objRow["totalSize"]);
             // The stored number is cast straight to ProductType. A value outside the enum matches
@@ -3457,11 +3457,11 @@ namespace evranex.com.magic.vm
                     // The explore row differs from GetProductData: the download flag comes from
                     // EPIsDownloaded, favourite and assigned come from IsFavourite and IsAssigned,
                     // and no CourseId is read.
-                    objProduct.IsDownloaded = (objRow["EPIsDownloaded"].ToString().ToLower() == "YES".ToLower());
-                    objProduct.IsProductExtracted = objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower();
+                    objProduct.IsDownloaded = (objRow["EPIsDownloaded"].ToString().ToLower() == "yes");
+                    objProduct.IsProductExtracted = objRow["isProductExtracted"].ToString().ToLower() == "yes";
                     objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
-                    objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower()
-                        || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower());
+                    objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped"
+                        || DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed");
                     objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
                     objProduct.TotalSize = Convert.ToDouble(objRow["totalSize"]);
 
@@ -3726,8 +3726,8 @@ namespace evranex.com.magic.vm
                 double totalSize = Convert.ToDouble(objRow["TotalSize"]);
                 // The download flag is accepted as either YES or true, in any case. An empty
                 // column counts as NO.
-                bool isProductDownloaded = productDownloaded.ToLower() == "YES".ToLower() || productDownloaded.ToLower() == "true";
-                bool isProductExtracted1 = isProductExtracted.ToLower() == "YES".ToLower();
+                bool isProductDownloaded = productDownloaded.ToLower() == "yes" || productDownloaded.ToLower() == "true";
+                bool isProductExtracted1 = isProductExtracted.ToLower() == "yes";
                 // Only a partly fetched product counts as paused. For example, 300 of 1000 is
                 // paused, while 0 of 1000 and 1000 of 1000 are not.
                 bool isPaused = (DownloadedSize > 0 && DownloadedSize < totalSize);
@@ -3776,8 +3776,8 @@ namespace evranex.com.magic.vm
             Products.FirstOrDefault(p => p.ID == pID).IsProductExtracted = isProductExtracted;
             // The product menu is offered only for content that is unzipped or themed, the same
             // rule GetProductData uses.
-            Products.FirstOrDefault(p => p.ID == pID).ProductMenuVisibility = (productPath == "unzipped".ToLower()
-                || productPath == "themed".ToLower());
+            Products.FirstOrDefault(p => p.ID == pID).ProductMenuVisibility = (productPath == "unzipped"
+                || productPath == "themed");
             Products.FirstOrDefault(p => p.ID == pID).DownloadedSize = downloadedSize;
             Products.FirstOrDefault(p => p.ID == pID).TotalSize = totalSize;
             Products.FirstOrDefault(p => p.ID == pID).DownloadedPercentage = downloadedPercentage;
@@ -3785,7 +3785,7 @@ namespace evranex.com.magic.vm
             Products.FirstOrDefault(p => p.ID == pID).ProductPath = productPath;
             // Themed is the final state. All pre-processing, animation and download flags are
             // cleared so the tile stops showing progress.
-            if (productPath == "themed".ToLower())
+            if (productPath == "themed")
             {
                 Products.FirstOrDefault(p => p.ID == pID).IsPreProcessing = false;
                 Products.FirstOrDefault(p => p.ID == pID).PreProcessingMsg = "";
@@ -3810,8 +3810,8 @@ namespace evranex.com.magic.vm
                         DataRow objRow = dataset.Tables[0].Rows[0];
                         if (objRow != null)
                         {
-                            pvm.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower());
-                            pvm.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower());
+                            pvm.IsDownloaded = (objRow["isProductDownloaded"].ToString().ToLower() == "yes");
+                            pvm.IsProductExtracted = (objRow["isProductExtracted"].ToString().ToLower() == "yes");
                         }
                     }
                 }

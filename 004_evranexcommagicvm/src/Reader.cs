@@ -195,7 +195,7 @@ namespace evranex.com.magic.vm
                 string strIsDownloadable = dynObj.isDownloadable.ToString();
                 ServerPath = dynObj.readerPath.ToString();
 
-                if (strIsDownloadable.ToUpper() == "true".ToUpper())
+                if (strIsDownloadable.ToUpper() == "TRUE")
                 {
                     EventHandler handler = ConfirmReaderDownload;
                     if (handler != null)

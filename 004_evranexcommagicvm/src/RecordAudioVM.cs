@@ -254,7 +254,7 @@ namespace evranex.com.magic.vm
             StopAudioVisibility = false;
             if (!_bAttachedAudio)
                 AttachAudioEnability = true;
-            PlayAudio("stop".ToLower());
+            PlayAudio("stop");
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace evranex.com.magic.vm
                 _objDownloadClient.DownloadProgressChanged -= DownloadProgressChanged;
                 _objDownloadClient.DownloadCompleted -= DownloadCompleted;
                 ShowAnimation = false;
-                PlayAudio("play".ToLower());
+                PlayAudio("play");
             }
             catch (Exception ex)
             {
@@ -424,7 +424,7 @@ namespace evranex.com.magic.vm
                 StopAudioVisibility = true;
                 AttachAudioEnability = false;
                 ShowAnimation = false;
-                PlayAudio("play".ToLower());
+                PlayAudio("play");
             }
             catch (Exception ex)
             {
@@ -445,7 +445,7 @@ namespace evranex.com.magic.vm
                 ShowAnimation = false;
                 if (!_bAttachedAudio)
                     AttachAudioEnability = true;
-                PlayAudio("stop".ToLower());
+                PlayAudio("stop");
             }
             catch (Exception ex)
             {
@@ -462,7 +462,7 @@ namespace evranex.com.magic.vm
                 ShowAnimation = false;
                 if (!_bAttachedAudio)
                     AttachAudioEnability = true;
-                PlayAudio("pause".ToLower());
+                PlayAudio("pause");
             }
             catch (Exception ex)
             {
@@ -478,7 +478,7 @@ namespace evranex.com.magic.vm
                 StopAudioVisibility = true;
                 AttachAudioEnability = false;
                 ShowAnimation = false;
-                PlayAudio("replay".ToLower());
+                PlayAudio("replay");
             }
             catch (Exception ex)
             {
@@ -493,7 +493,7 @@ namespace evranex.com.magic.vm
         {
             try
             {
-                CurrentProcess = "record".ToLower();
+                CurrentProcess = "record";
                 TimeElapsedInRecording = 0;
                 _objWaveInSource = new WaveIn();
                 // 44.1 kHz mono at NAudio's default 16 bits gives 88,200 bytes per second, about
@@ -646,12 +646,12 @@ namespace evranex.com.magic.vm
                     _strAudioFile = _strUserDirectory + @"\" + strAudioFileName;
                     if (File.Exists(_strAudioFile))
                     {
-                        CurrentProcess = "play".ToLower();
+                        CurrentProcess = "play";
                         background = new MediaPlayer();
                         background.Open(new System.Uri(_strAudioFile));
                         background.Play();
                         background.MediaEnded += background_MediaEnded;
-                        StopPauseAudioPlayTimer("play".ToLower());
+                        StopPauseAudioPlayTimer("play");
                     }
                     else
                     {
@@ -660,12 +660,12 @@ namespace evranex.com.magic.vm
                 }
                 else
                 {
-                    CurrentProcess = "play".ToLower();
+                    CurrentProcess = "play";
                     background = new MediaPlayer();
                     background.Open(new System.Uri(strAudioFilePath));
                     background.Play();
                     background.MediaEnded += background_MediaEnded;
-                    StopPauseAudioPlayTimer("play".ToLower());
+                    StopPauseAudioPlayTimer("play");
                 }
             }
             catch (Exception ex)

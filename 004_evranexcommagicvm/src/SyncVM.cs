@@ -124,7 +124,7 @@ namespace evranex.com.magic.vm
                     {
                         ProductsViewModel.Instance.UpdateOfflineUpdatedExploreProduct();
                         FiltersViewModel.Instance.UpdateFiltersToServerFromLibraryView();
-                        if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                        if (Config.ExploreCurrentTab.ToLower() == "library")
                         {
                             PopupViewModel.Instance.PopupMessage = CommonUtil.GetActualText("LIBRARY_CONTENT_BEING_POPULATED_MSG");
                         }
@@ -370,7 +370,7 @@ namespace evranex.com.magic.vm
                     if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
                     {
                         // Both sides are lowercased, so the tab name matches regardless of case.
-                        if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                        if (Config.ExploreCurrentTab.ToLower() == "library")
                         {
                             ComponentVisibilityManager.Instance.StudentResourceTabVisibility = true;
                             StudentResourceTabVM.Instance.SharedReourceSelected = false;

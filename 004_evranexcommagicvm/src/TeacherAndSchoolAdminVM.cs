@@ -59,7 +59,7 @@ namespace evranex.com.magic.vm
             else
             {
                 // Case-insensitive match on the current explore tab name.
-                if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ServiceManager.Instance.OnExploreProductsInfoReceived += OnExploreProductsInfoReceived;
                 }
@@ -70,7 +70,7 @@ namespace evranex.com.magic.vm
         {
             // Acts and unsubscribes only when the explore tab is current and the cached explore
             // product list is empty. Any earlier event leaves the handler subscribed.
-            if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower() && !CommonUtil._strExploreProducts.Any())
+            if (Config.ExploreCurrentTab.ToLower() == "explore" && !CommonUtil._strExploreProducts.Any())
             {
                 ServiceManager.Instance.OnExploreProductsInfoReceived -= OnExploreProductsInfoReceived;
                 MainViewModel.Instance.PopupManager.PopupMessage = string.Empty;

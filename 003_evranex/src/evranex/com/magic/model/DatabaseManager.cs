@@ -248,11 +248,11 @@ namespace evranex.com.magic.model
                     objProduct.Subject = DecodeData(objRow["Subject"].ToString());
                     objProduct.Subject2 = DecodeData(objRow["Subject2"].ToString());
                     objProduct.RenderMetadata = DecodeData(objRow["RenderMetadata"].ToString());
-                    objProduct.IsDownloaded = objRow["isProductDownloaded"].ToString().ToLower() == "YES".ToLower();
-                    objProduct.IsProductExtracted = objRow["isProductExtracted"].ToString().ToLower() == "YES".ToLower();
+                    objProduct.IsDownloaded = objRow["isProductDownloaded"].ToString().ToLower() == "yes";
+                    objProduct.IsProductExtracted = objRow["isProductExtracted"].ToString().ToLower() == "yes";
                     objProduct.ProductPath = DecodeData(objRow["ProductPath"].ToString());
-                    objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped".ToLower() || 
-                        DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed".ToLower());
+                    objProduct.ProductMenuVisibility = (DecodeData(objRow["ProductPath"].ToString()).ToLower() == "unzipped" || 
+                        DecodeData(objRow["ProductPath"].ToString()).ToLower() == "themed");
                     objProduct.DownloadedSize = Convert.ToDouble(DecodeData(objRow["downloaded"].ToString()));
                     objProduct.TotalSize = Convert.ToDouble(objRow["totalSize"]);
                     objProduct.Type = (ProductType)Convert.ToInt32(DecodeData(objRow["ProductType"].ToString()));
@@ -777,7 +777,7 @@ namespace evranex.com.magic.model
 
             string strUpdate = string.Empty;
             if (!string.IsNullOrEmpty(isProductDownloaded) && 
-                isProductDownloaded.ToUpper().Equals("NO".ToUpper()))
+                isProductDownloaded.ToUpper().Equals("NO"))
             {
                 strUpdate = "UPDATE Products set isProductDownloaded = '" + isProductDownloaded
                     + "', Downloaded = '" + EncodeString(Downloaded.ToString())
@@ -1924,7 +1924,7 @@ namespace evranex.com.magic.model
             sbQuery.Replace("[AssignmentID]", strAssignmentID);
             sbQuery.Replace("[LoginID]", strUserName);
             sbQuery.Replace("[AttachmentURL]", strFileName);
-            sbQuery.Replace("[isDirty]", (bIsDirty) ? "false".ToLower() : "true".ToLower());
+            sbQuery.Replace("[isDirty]", (bIsDirty) ? "false" : "true");
             
             ExecuteCommand(sbQuery.ToString());
         }

@@ -74,7 +74,7 @@ namespace evranex.com.magic.backgroundTasks
                     
                     // Database changes run only after the file deletion succeeds. A deletion
                     // exception skips all of them.
-                    DatabaseManager.Instance.UpdateIsProductDownloaded(objProduct.ID, "NO".ToUpper(), -1, -1, "archiving".ToLower());
+                    DatabaseManager.Instance.UpdateIsProductDownloaded(objProduct.ID, "NO", -1, -1, "archiving");
                     // Resource rows use MBID for "kea_library" products and ID otherwise. The
                     // download flag above always uses ID.
                     DatabaseManager.Instance.DeleteProductResources(LoginVM.Instance.UserName, GetValidID(objProduct));

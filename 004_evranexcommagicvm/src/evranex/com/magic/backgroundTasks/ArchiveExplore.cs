@@ -74,7 +74,7 @@ namespace evranex.com.magic.backgroundTasks
                     }
                     // Runs only after the file deletion succeeds. Resource rows are always keyed
                     // by ID here.
-                    DatabaseManager.Instance.UpdateIsProductDownloaded(objProduct.ID, "NO".ToUpper(), -1, -1, "archiving".ToLower());
+                    DatabaseManager.Instance.UpdateIsProductDownloaded(objProduct.ID, "NO", -1, -1, "archiving");
                     DatabaseManager.Instance.DeleteProductResources(LoginVM.Instance.UserName, objProduct.ID);
                     DatabaseManager.Instance.DeleteProductResourcesTeacherSubmission(LoginVM.Instance.UserName, objProduct.ID);
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() =>
