@@ -14,8 +14,6 @@ using evranex.com.magic.model;
 using evranex.com.magic.vm.externalComponents;
 using evranex.com.magic.vo;
 using evranex.com.utils;
-using v = evranex.com.magic.vm;
-using m = evranex.com.magic.model;
 using csecure.com.security;
 using System.Collections.ObjectModel;
 using HtmlAgilityPack;

@@ -11,7 +11,6 @@ using evranex.com.utils;
 using evranex.com.magic.model;
 using evranex.com.magic.config;
 using System.Data;
-using Parent = System.Windows;
 
 namespace evranex.com.magic.vm
 {
@@ -307,7 +306,7 @@ namespace evranex.com.magic.vm
                     // application reopens in the new language. (On .NET the resource assembly is
                     // the .dll, so the path of the running .exe is started.)
                     Process.Start(Environment.ProcessPath);
-                    Parent.Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                 }
             }
         }
