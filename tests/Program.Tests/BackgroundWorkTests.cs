@@ -12,7 +12,7 @@ namespace Program.Tests
     // the TinCan stand-in's).
     public class BackgroundWorkTests
     {
-        // E1: AnnotationsManager restarts its two-minute timer only when its handler gets a string.
+        // AnnotationsManager restarts its two-minute timer only when its handler gets a string.
         [Fact]
         public void AnnotationsSync_HandsItsHandlerAStringOnceTheRunEnds()
         {

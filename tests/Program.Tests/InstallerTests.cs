@@ -23,7 +23,7 @@ namespace Program.Tests
             Assert.True(File.Exists(Path.Combine(strData, "managers", "TinCan_Wrapper", "TinCanindex.html")));
             // The reader engine's stand-in, where Reader.Update unzips it from on a first start.
             Assert.True(Ionic.Zip.ZipFile.CheckZip(Path.Combine(strData, "downloadedData", "reader.zip")));
-            // D13: the page the Help tile opens (Config.HelpReaderPath, a Windows path under the
+            // The page the Help tile opens (Config.HelpReaderPath, a Windows path under the
             // data folder that holds TenantInfo.json).
             string strDataFolder = Config.TenantInfo.Substring(0, Config.TenantInfo.Length - "TenantInfo.json".Length);
             Assert.Contains("<h1>Help</h1>", File.ReadAllText(Path.Combine(strData, Config.HelpReaderPath.Substring(strDataFolder.Length).Replace('\\', Path.DirectorySeparatorChar))));

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // B1: the shelf's resource step keeps the products whose type the selection names; Product and
+    // The shelf's resource step keeps the products whose type the selection names; Product and
     // ProductViewModel need WPF's PresentationCore, so the selection side is run here. ResourceVM's
     // Instance builds its list through LoginVM (WPF): the shared instance is set in
     // place with no user type, so SetResource stores the selection without refreshing the views.

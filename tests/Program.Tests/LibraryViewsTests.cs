@@ -15,7 +15,7 @@ namespace Program.Tests
     [Collection("Database")]
     public class LibraryViewsTests
     {
-        // B5: the sort box's options are the ones the sign-in's settings allow, in SortType order.
+        // The sort box's options are the ones the sign-in's settings allow, in SortType order.
         [Fact]
         public void SortOptions_AreTheOnesTheSignInSettingsAllow()
         {
@@ -52,7 +52,7 @@ namespace Program.Tests
             return (CollectionsViewModel)Activator.CreateInstance(typeof(CollectionsViewModel), true);
         }
 
-        // B14: a collection's Delete (the popup's delete button) removes it and its books from the
+        // A collection's Delete (the popup's delete button) removes it and its books from the
         // database and from the list.
         [Fact]
         public void DeletingACollection_RemovesItsRowsAndItsEntry()
@@ -76,7 +76,7 @@ namespace Program.Tests
             }
         }
 
-        // B14: renaming (Edit, then Save) to a name another collection has (in any case), to an
+        // Renaming (Edit, then Save) to a name another collection has (in any case), to an
         // empty name or to "All Books" writes nothing and puts the stored names back.
         [Fact]
         public void RenamesToATakenOrEmptyName_AreUndoneOnSave()

@@ -30,7 +30,7 @@ namespace Program.Tests
             };
         }
 
-        // G1/I2: the listing part of ProcessNotificationsResponse (its repeater and the
+        // The listing part of ProcessNotificationsResponse (its repeater and the
         // NotificationItemsVM constructor need WPF).
         [Fact]
         public void NotificationsReply_ListsTheExternalOnesAndCountsUnread_BelowProcessNotificationsResponse()
@@ -56,8 +56,8 @@ namespace Program.Tests
             Assert.True(vm.Notifications[0].ActionVisibility);
         }
 
-        // E3: a recording's local path is built from the product, user and file names; each must
-        // be one folder or file name (the copy of IsSinglePathSegment kept, runtime.md A.3).
+        // A recording's local path is built from the product, user and file names; each must
+        // be one folder or file name (the copy of IsSinglePathSegment kept).
         [Fact]
         public void RecordingPathParts_MustEachBeOneName()
         {
@@ -82,7 +82,7 @@ namespace Program.Tests
             Assert.Equal("ar-SA", vm.GetLanguageCode(Languages.Arebic.ToString()));
         }
 
-        // H8: the LAN server settings saved from the popup are read back at start, and only a
+        // The LAN server settings saved from the popup are read back at start, and only a
         // file with all three values replaces them.
         [Fact]
         public void LanSettings_AreReadBackFromTheSavedFile()
@@ -114,7 +114,7 @@ namespace Program.Tests
             }
         }
 
-        // B11: download progress kept per product; the product lists it is passed on to need WPF,
+        // Download progress kept per product; the product lists it is passed on to need WPF,
         // so it runs with neither list shown.
         [Fact]
         public void DownloadProgress_IsTheShareDownloaded_WithoutTheProductLists()
