@@ -79,7 +79,7 @@ IResult AssessmentReply(JToken a, string strStatus) => Json(new { code = "200", 
 JToken Tool(HttpContext c, string strId) => Tenant(c)["externalTools"].FirstOrDefault(t => (string)t["toolId"] == strId);
 JToken Product(HttpContext c, JObject u) => store.Products(u, Host(c), new[] { Q(c, "productId") }).FirstOrDefault();
 IEnumerable<JToken> ProductAnnotations(JObject u, string strId) => store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == strId);
-// #33: LRS details: this server's statements resource, with the user's name and a key of theirs.
+// LRS details: this server's statements resource, with the user's name and a key of theirs.
 IResult Lrs(HttpContext c, JObject u) => Json(new { code = 200, endpoint = "http://" + Host(c) + "/lrs/", username = u["userName"], password = store.Issue(u, "lrs-") });
 // A plain page saying at its top what it stands in for; the values are HTML-encoded.
 IResult Page(string strStandsFor, string strTitle, params string[] lines) => Results.Content("<!-- Stand-in page of the publisher's server: " + strStandsFor + ". -->\n<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>"
@@ -91,7 +91,7 @@ IResult SamlPage(string strMessage, int iStatus = 200) => Results.Content("<!-- 
     + "<p><label>Password <input name=\"password\" type=\"password\"></label></p><p><button type=\"submit\">Sign in</button></p></form></body></html>\n", "text/html", null, iStatus);
 // The user's notifications: a notification with a userName goes to that user only.
 IEnumerable<JToken> Notifications(JObject u, string strHost) => store.Data("notifications.json", strHost).Where(n => n["userName"] == null || (string)n["userName"] == (string)u["userName"]);
-// #27: the user's recordings of a product, of one resource type (1 own, 2 teacher submission).
+// The user's recordings of a product, of one resource type (1 own, 2 teacher submission).
 IResult Audio(JObject u, HttpContext c, string strType) => Json(new
 {
     audio = new
@@ -111,7 +111,7 @@ IResult Audio(JObject u, HttpContext c, string strType) => Json(new
 // A zip of the store by its name (a product's content, a theme, a reader engine, a nuclei module); 404 for one it doesn't hold.
 IResult Zip(Dictionary<string, byte[]> zips, string strName) => zips.TryGetValue(strName ?? "", out byte[] zip) ? Results.File(zip, "application/zip", strName + ".zip", enableRangeProcessing: true) : Results.NotFound();
 
-// #1, #3: tenant domain config, by appId or by company name.
+// Tenant domain config, by appId or by company name.
 app.MapGet("/services/configuration/getDeviceConfigInfo.json", (HttpContext c) =>
 {
     JToken tenant = Tenant(c);
@@ -119,17 +119,17 @@ app.MapGet("/services/configuration/getDeviceConfigInfo.json", (HttpContext c) =
     bool bKnown = strCompany == null || string.Equals(strCompany, (string)tenant["companyName"], StringComparison.OrdinalIgnoreCase) || string.Equals(strCompany, (string)tenant["tenatName"], StringComparison.OrdinalIgnoreCase);
     return bKnown ? Json(tenant) : Json(new { code = 3505, diagMessage = "Company not found" });
 });
-// #2: tenant module config; configDeviceJson goes as a string of JSON.
+// Tenant module config; configDeviceJson goes as a string of JSON.
 app.MapGet("/services/configuration/getDeviceConfigAppInfo.json", () =>
 {
     JToken config = AppConfig();
     return Json(new { code = 200, gdprEnabled = config["gdprEnabled"], ignore781and783 = config["ignore781and783"], configDeviceJson = config["configDeviceJson"].ToString(Formatting.None) });
 });
-// #4: the Campion sign-in's first check: a user of users.json signs in here with the password form
+// The Campion sign-in's first check: a user of users.json signs in here with the password form
 // (3); any other name is not found (2).
 app.MapGet("/api/campionsso/security/usercheck.json", (HttpContext c) => store.FindUser(Q(c, "username")) != null
     ? Json(new { Code = 3, diagMessage = "Sign in with your password" }) : Json(new { Code = 2, diagMessage = "User not found" }));
-// #5: sign-in; user name and password as GetToken encrypts them, the IV sent as "key"; or, from a
+// Sign-in; user name and password as GetToken encrypts them, the IV sent as "key"; or, from a
 // school's sign-in (SAML), the plain user name with the code the sign-in page issued to that user.
 app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
 {
@@ -159,11 +159,11 @@ app.MapPost("/services/user/getToken.json", async (HttpContext c) =>
         hotspotDetails = Hotspots(user)
     });
 });
-// #6: anything but 200 makes the reader sign in again.
+// Anything but 200 makes the reader sign in again.
 app.MapGet("/services/user/validateToken.json", (HttpContext c) => store.User(Q(c, "token")) is JObject user
     ? Json(new { code = 200, keaTokenVO = KeaTokens(user), hotspotDetails = Hotspots(user) })
     : Json(new { code = 10000, diagMessage = "Session expired" }));
-// #7, #8: JWT for the user named in the body; an empty data means "not valid".
+// JWT for the user named in the body; an empty data means "not valid".
 app.MapPost("/api/jwt/token", async (HttpContext c) =>
 {
     JToken b = await Body(c);
@@ -173,16 +173,15 @@ app.MapPost("/api/jwt/token", async (HttpContext c) =>
         : Json(new { code = 401, diagMessage = "Unknown user" });
 });
 app.MapGet("/api/jwt/validate", (HttpContext c) => Json(new { code = 200, data = store.User(Q(c, "token")) is JObject user ? (object)new { userName = user["userName"] } : "" }));
-// #9: the tenant's localization file (English and Spanish), served at /static/.
+// The tenant's localization file (English and Spanish), served at /static/.
 app.MapGet("/api/localization", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new { code = 200, data = new[] { Tenant(c)["localization"] } })));
-// #10
 app.MapGet("/services/user/forgotPassword.json", (HttpContext c) => Json(new { userAccSrvRes = new { code = store.FindUser(Q(c, "userName")) != null ? 200 : 705 } }));
-// #11: the menu links of the user's type (tenant.json's userTypeLinks).
+// The menu links of the user's type (tenant.json's userTypeLinks).
 app.MapGet("/services/user/getExternalLinks.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
     userTypeUrlLinkSrvRes = new { code = 200, menuNameAndUrl = Tenant(c)["userTypeLinks"][(string)u["type"]] ?? new JArray() }
 })));
-// #12: the master key is this server's own data key; 7004 for another tenant or app.
+// The master key is this server's own data key; 7004 for another tenant or app.
 app.MapGet("/services/security/getMasterKey.json", (HttpContext c) =>
 {
     JToken tenant = Tenant(c);
@@ -190,23 +189,23 @@ app.MapGet("/services/security/getMasterKey.json", (HttpContext c) =>
         ? Json(new { code = 200, publicKey = (string)store.Data("security.json", "")["masterKey"] })
         : Json(new { code = 7004, diagMessage = "No key" });
 });
-// #13: version 1 of the white list holds this host.
+// Version 1 of the white list holds this host.
 app.MapGet("/services/configuration/getWhiteListUrls.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
     data = new { code = 200, changed = Q(c, "tenantVersion") != "1" || Q(c, "schoolVersion") != "1", tenantVersion = "1", schoolVersion = "1" },
     urlDetail = new { data = c.Request.Host.Host }
 })));
 
-// #14: product activation always refuses (779: licence suspended / product not available).
+// Product activation always refuses (779: licence suspended / product not available).
 app.MapPost("/services/licensing/activateProducts.json", () => Json(new { licensingSrvRes = new { code = 779, diagMessage = "The stand-in server grants no licences" } }));
-// #15: details of known products.
+// Details of known products.
 app.MapGet("/services/product/getProductDetails.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, productdetail = store.Products(u, Host(c), (Q(c, "productIds") ?? "").Split(',')) })));
-// #16: the user's own uploads (products.json's uploads they created).
+// The user's own uploads (products.json's uploads they created).
 app.MapGet("/services/product/getMyResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
     productLibraryServResponse = new { code = 200, products = store.Data("products.json", Host(c))["uploads"].Where(p => (string)p["createdBy"] == (string)u["userName"]) }
 })));
-// #17: the library list holds only the products asked for by id; no licence adds any.
+// The library list holds only the products asked for by id; no licence adds any.
 app.MapPost("/services/product/filterProductList.json", async (HttpContext c) =>
 {
     JToken ids = (await Body(c))["object"]?["productIds"];
@@ -216,7 +215,7 @@ app.MapPost("/services/product/filterProductList.json", async (HttpContext c) =>
         return Json(new { response = new { code = 200, totalRecord = products.Count, productdetail = products } });
     });
 });
-// #18: explore search over the catalogue (the "library" tab without ids lists nothing).
+// Explore search over the catalogue (the "library" tab without ids lists nothing).
 app.MapPost("/api/explore/search", async (HttpContext c) =>
 {
     JToken b = await Body(c);
@@ -235,13 +234,13 @@ app.MapPost("/api/explore/search", async (HttpContext c) =>
         return Json(new { response = new { responseCode = 200 }, data = iLimit > 0 ? page.Take(iLimit) : page, totalCount = found.Count() });
     });
 });
-// #19: the user's favourites (nothing is assigned here).
+// The user's favourites (nothing is assigned here).
 app.MapPost("/api/explore/favouriteOrAssigned", async (HttpContext c) =>
 {
     JToken b = await Body(c);
     return Auth((string)b["userToken"], u => Json(new { response = new { responseCode = 200, data = store.State(u).Favourites } }));
 });
-// #20, #21: the user's explore filters.
+// The user's explore filters.
 app.MapGet("/api/explore/userFilter", (HttpContext c) => Auth(Q(c, "userToken"), u => Json(new { code = 200, data = store.State(u).UserFilters })));
 app.MapPost("/api/explore/saveUserFilter", async (HttpContext c) =>
 {
@@ -252,9 +251,8 @@ app.MapPost("/api/explore/saveUserFilter", async (HttpContext c) =>
         return Json(new { code = 200 });
     });
 });
-// #22
 app.MapGet("/services/product/getContentFilters.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { userAccSrvRes = new { code = 200, contentFilter = store.Data("products.json", "")["contentFilter"] } })));
-// #23: persistent filters.
+// Persistent filters.
 app.MapGet("/services/product/getPersistentFilter.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, data = store.State(u).PersistentFilters })));
 app.MapPost("/services/product/savePersistentFilter.json", async (HttpContext c) =>
 {
@@ -265,7 +263,7 @@ app.MapPost("/services/product/savePersistentFilter.json", async (HttpContext c)
         return Json(new { code = 200 });
     });
 });
-// #24: favourites.
+// Favourites.
 app.MapPost("/services/product/addUpdateFavourite.json", async (HttpContext c) =>
 {
     JToken b = await Body(c);
@@ -295,17 +293,16 @@ app.MapPost("/services/product/removeFavourite.json", async (HttpContext c) =>
     });
 });
 
-// #25: product zips (token in the query), course artifacts, the reader themes of data/themes.
+// Product zips (token in the query), course artifacts, the reader themes of data/themes.
 app.MapGet("/services/download/product", (HttpContext c) => Auth(Q(c, "token"), u => Zip(store.Zips, Q(c, "productId"))));
 app.MapGet("/api/course/artifact/{id}/download", (string id) => Zip(store.Zips, id));
 app.MapGet("/services/reader/downloadTheme.json", (HttpContext c) => Zip(store.Themes, Q(c, "readerThemeId")));
-// #26
 app.MapPost("/services/download/updateStatus.json", async (HttpContext c) =>
 {
     JToken b = await Body(c);
     return Auth((string)b["object"]?["token"], u => Json(new { code = 200 }));
 });
-// #27, #28: recordings (product resources).
+// Recordings (product resources).
 app.MapGet("/services/productResource/getResources.json", (HttpContext c) => Auth(Q(c, "token"), u => Audio(u, c, "1")));
 app.MapGet("/services/productResource/getTeacherSubmissions.json", (HttpContext c) => Auth(Q(c, "token"), u => Audio(u, c, "2")));
 app.MapGet("/services/productResource/file/{name}", (string name) => store.Files.ContainsKey(name) ? Results.File(store.Files[name], "audio/x-wav") : Results.NotFound());
@@ -338,7 +335,7 @@ foreach (string strDelete in new[] { "/services/productResource/delete.json", "/
     }));
 }
 
-// #29, #30: an app update or a reader engine download when the version tenant.json holds for the
+// An app update or a reader engine download when the version tenant.json holds for the
 // app or the reader type is newer than the one the reader sends (kept equal to what ships); the
 // reader engine downloads as the stand-in that ships, and no installer is served.
 app.MapGet("/services/app/checkUpgrade.json", (HttpContext c) =>
@@ -355,10 +352,10 @@ app.MapPost("/services/reader/getReader.json", async (HttpContext c) =>
     return Json(new { downloadServiceResponse = new { code = 200, isDownloadable = bNewer, readerPath = bNewer ? "http://" + Host(c) + "/services/reader/download/" + strType + ".zip" : "" } });
 });
 app.MapGet("/services/reader/download/{name}.zip", (string name) => Zip(store.Readers, name));
-// #31, #32: reader and school config.
+// Reader and school config.
 app.MapGet("/services/reader/getReaderConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = new { code = 200, configReaderJson = AppConfig()["readerConfig"].ToString(Formatting.None) } })));
 app.MapGet("/services/configuration/getSchoolConfig.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { @object = AppConfig()["schoolConfig"] })));
-// #33: LRS details for the library's and the course's content.
+// LRS details for the library's and the course's content.
 app.MapGet("/api/admin/scrom/getLRSDetails.json", (HttpContext c) => Auth(Q(c, "userToken"), u => Lrs(c, u)));
 app.MapGet("/api/course/lrsDetails", (HttpContext c) => Auth(Header(c, "Authorization"), u => Lrs(c, u)));
 // xAPI statements (one or a list) under Basic user name and key; they join the user's statements.
@@ -377,23 +374,23 @@ app.MapPost("/lrs/statements", async (HttpContext c) =>
         return Json(statements.Select(st => st["id"]));
     });
 });
-// #34: the nuclei modules held in data/nuclei, each a plain zip.
+// The nuclei modules held in data/nuclei, each a plain zip.
 app.MapGet("/nuclei/info.json", () => Json(new
 {
     version = "1",
     module = store.Modules.Keys.Select(n => new { name = n, version = store.Data(Path.Combine("nuclei", n, "version.json"), "")["version"], path = "/nuclei/" + n + ".zip", structure = n })
 }));
 app.MapGet("/nuclei/{name}.zip", (string name) => Zip(store.Modules, name));
-// #35: no PDFTron web viewer here.
+// No PDFTron web viewer here.
 app.MapGet("/services/pdftron/getProductWebDetails.json", (HttpContext c) => Auth(Header(c, "token"), u => Json(new { productWebDetailServiceResponse = new { code = "404", diagMessage = "No web viewer" } })));
-// #36: the course (JWT in Authorization, token in the query).
+// The course (JWT in Authorization, token in the query).
 app.MapGet("/api/course/{courseId}", (HttpContext c, string courseId) => Auth(Header(c, "Authorization"), u => Auth(Q(c, "token"), v =>
 {
     JToken course = store.Data("course.json", Host(c));
     return (string)course["courseId"] == courseId ? Json(new { code = 200, data = new { userCourseRender = course["userCourseRender"] } }) : Json(new { code = 404, data = new { } });
 })));
 
-// #37: notifications and read marks.
+// Notifications and read marks.
 app.MapGet("/services/notification/getNotifications.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
     JArray notifications = new JArray(Notifications(u, Host(c)));
@@ -424,7 +421,7 @@ app.MapPost("/services/notification/readAllNotifications.json", (HttpContext c) 
     store.State(u).ReadNotifications.UnionWith(Notifications(u, "").Select(n => (string)n["notificationId"]));
     return Json(new { code = 200 });
 }));
-// #38, #39: the user's pending assignments (assigned or draft) and assessments (not submitted or
+// The user's pending assignments (assigned or draft) and assessments (not submitted or
 // graded), feedback of an assignment, and an assessment's status; one not started answers
 // errorCode 2, and saving its order starts it.
 app.MapGet("/services/assignment/getPendingCount.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, pendingAssessmentCount = PendingAssessments(u), pendingAssignmentCount = PendingAssignments(u) })));
@@ -453,7 +450,7 @@ app.MapPost("/services/assessment/saveAssessmentOrder.json", async (HttpContext 
         return AssessmentReply(a, (string)o["status"]);
     });
 });
-// #40: the privacy choice.
+// The privacy choice.
 app.MapGet("/services/user/getUserPrivacy.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
     code = 200,
@@ -469,7 +466,7 @@ app.MapPost("/services/user/saveUserPrivacy.json", async (HttpContext c) =>
         return Json(new { code = 200 });
     });
 });
-// #41: profile (Kea token as Bearer), password change (encrypted like sign-in), profile image.
+// Profile (Kea token as Bearer), password change (encrypted like sign-in), profile image.
 app.MapGet("/api/profile/{guid}", (HttpContext c, string guid) => Auth(Header(c, "Authorization"), u => (string)u["guid"] != guid ? Denied() : Json(new
 {
     code = 200,
@@ -516,7 +513,7 @@ app.MapPost("/api/profile/changePassword", async (HttpContext c) =>
     });
 });
 app.MapGet("/services/user/getProfileImage.json", () => Results.File(Path.Combine(store.Dir, "static", "blank.png"), "image/png"));
-// #42: auto-assign keeps the same grade, subject and language choices as the profile.
+// Auto-assign keeps the same grade, subject and language choices as the profile.
 app.MapGet("/services/autoAssign/getData.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { code = 200, success = true, masterData = store.Users["masterData"], userData = UserData(u) })));
 app.MapPost("/services/autoAssign/saveProducts.json", async (HttpContext c) =>
 {
@@ -529,7 +526,7 @@ app.MapPost("/services/autoAssign/saveProducts.json", async (HttpContext c) =>
         return Json(new { code = 200, success = true });
     });
 });
-// #43: PDFTron annotations, user config and features (JWT in Authorization); no licence key anywhere.
+// PDFTron annotations, user config and features (JWT in Authorization); no licence key anywhere.
 app.MapGet("/api/pdftron/annotations", (HttpContext c) => Auth(Header(c, "Authorization"), u => Json(new
 {
     code = 200,
@@ -573,7 +570,7 @@ app.MapMethods("/api/pdftron/userConfig", new[] { "GET", "POST" }, async (HttpCo
 app.MapGet("/services/pdftron/getFeatures.json", (HttpContext c) => Q(c, "tenantId") == (string)Tenant(c)["keaTenantConfig"]["tenantId"]
     ? Json(new { code = 200, enabledElements = Tenant(c)["pdftronFeatures"] })
     : Json(new { code = 404, diagMessage = "Unknown tenant" }));
-// #44: reader annotations, kept by transactionId.
+// Reader annotations, kept by transactionId.
 app.MapPost("/services/annotation/syncAnnotations.json", async (HttpContext c) =>
 {
     JToken b = await Body(c);
@@ -590,7 +587,7 @@ app.MapGet("/services/annotation/getAnnotations.json", (HttpContext c) => Auth(Q
 {
     annotations = new { code = 200, @object = store.State(u).Annotations.Values.Where(a => (string)a["content_id"] == Q(c, "contentId")) }
 })));
-// #45: analytics statements are kept (one whose id is already held is a duplicate); the read
+// Analytics statements are kept (one whose id is already held is a duplicate); the read
 // status of a product is the pages of its totalPages that the user's annotations are on and the
 // timeSpent of its statements; its details count the user's annotations by type; heartbeat tells
 // whether the token stands.
@@ -626,12 +623,12 @@ app.MapGet("/services/analytics/getDetails.json", (HttpContext c) => Auth(Q(c, "
     data = new[] { new { productInfo = ProductAnnotations(u, Q(c, "productId")).Where(a => a["type"] != null).GroupBy(a => (string)a["type"]).ToDictionary(g => g.Key + "count", g => g.Count()) } }
 })));
 app.MapGet("/services/user/checkHeartbeat.json", (HttpContext c) => Json(new { checkHeartbeat = new { sessionAlive = store.User(Q(c, "token")) != null } }));
-// #46: redeem code and join class refuse every code.
+// Redeem code and join class refuse every code.
 foreach (string strCode in new[] { "/services/licensing/redeemCode.json", "/services/licensing/joinClass.json" })
 {
     app.MapPost(strCode, () => Json(new { licensingSrvRes = new { responseCode = 3006, message = "This access code is not valid." } }));
 }
-// #47: personal study space credentials, per tool.
+// Personal study space credentials, per tool.
 app.MapGet("/services/pss/validate.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new { externalToolValueServiceRes = new { code = 200, infoAvailable = store.State(u).Pss.ContainsKey(Q(c, "toolId")) } })));
 app.MapGet("/services/pss/getUser.json", (HttpContext c) => Auth(Q(c, "token"), u =>
 {
@@ -655,7 +652,7 @@ app.MapPost("/services/pss/saveUser.json", async (HttpContext c) =>
         return Json(new { externalToolValueServiceRes = new { code = 200 } });
     });
 });
-// #48: MobyRead as the tenant's module config has it, launched at the tenant's page.
+// MobyRead as the tenant's module config has it, launched at the tenant's page.
 app.MapGet("/services/mobyRead/getMobyRead.json", (HttpContext c) => Auth(Q(c, "token"), u => Json(new
 {
     mobyRead = new { code = 200, mobyReadEnabled = (bool)AppConfig()["configDeviceJson"]["AppSettings"]["APP_OBJECT"]["MobyReadVisibility"]["visibilty"], mobyReadLaunchURL = Tenant(c)["mobyReadLaunchURL"] }
