@@ -16,7 +16,7 @@ using System.Windows.Interop;
 using evranex.com.utils;
 using evranex.com.magic.vm;
 using evranex.com.magic.view.externalComponents;
-using MessageBoxManagerEN = System.Windows.Forms.MessageBoxManager;
+using MessageBoxManager = System.Windows.Forms.MessageBoxManager;
 using evranex.com.magic.vm.externalComponents;
 using model.com.magic.model;
 using ExternalComponent = evranex.com.magic.view.externalComponents.ExternalComponent;
@@ -128,9 +128,9 @@ namespace evranex.com.magic.view
             if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Preview)
             {
                 CommonUtil.SetOkButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"));
-                MessageBoxManagerEN.Register();
+                MessageBoxManager.Register();
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.OKCancel, OkButtonAction);
-                MessageBoxManagerEN.Unregister();
+                MessageBoxManager.Unregister();
             }
         }
 
@@ -167,9 +167,9 @@ namespace evranex.com.magic.view
             if (!objProductViewModel.ShowAnimation && ProductsViewModel.Instance.Mode != ProductMode.Preview)
             {
                 CommonUtil.SetYesNoButtonText(CommonUtil.GetActualText("UPDATE_CONTENT_TEXT"), CommonUtil.GetActualText("ALERT_NOT_NOW_BUTTON_TEXT"));
-                MessageBoxManagerEN.Register();
+                MessageBoxManager.Register();
                 CommonUtil.ShowMessage(CommonUtil.GetActualText("ALERT_OPTIONAL_CONTENT_UPDATE_MSG"), MessageBoxButton.YesNo, OkButtonAction, CancelButtonAction);
-                MessageBoxManagerEN.Unregister();
+                MessageBoxManager.Unregister();
             }
         }
 
@@ -394,7 +394,7 @@ namespace evranex.com.magic.view
         private void DownloadProductDuringNavigation(ProductViewModel product, CourseToc toc, string navMsg)
         {
             CommonUtil.SetOkCancelButtonText(CommonUtil.GetActualText("PRODUCT_DOWNLOAD_TITLE_TEXT"), CommonUtil.GetActualText("CANCEL_BUTTON_TEXT"));
-            MessageBoxManagerEN.Register();
+            MessageBoxManager.Register();
 
             Action OkButtonAction = () =>
             {
@@ -420,7 +420,7 @@ namespace evranex.com.magic.view
             };
 
             CommonUtil.ShowMessage(navMsg, MessageBoxButton.OKCancel, OkButtonAction);
-            MessageBoxManagerEN.Unregister();
+            MessageBoxManager.Unregister();
         }
 
         // CustomMessageBox Events
