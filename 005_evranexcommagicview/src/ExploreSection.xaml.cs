@@ -100,8 +100,8 @@ namespace evranex.com.magic.view
             AllBooksToggleBtn.Content = CommonUtil.GetActualText("OPTION_ALL_BOOKS_LABEL");
             MyFavoritesToggleBtn.Content = CommonUtil.GetActualText("TAB_BAR_MY_FAVORITES_LABEL");
             libraryLabel.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
-            PlaceHolderHelper1.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
-            PlaceHolderHelper1.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
             FilterToggleButton.ToolTip = FilterToggleButton.Content = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
             HeaderFilterCmbxSort.Text = CommonUtil.GetActualText("OPTION_TITLE_LABEL");
             HeaderFilterSearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");

@@ -42,7 +42,7 @@ namespace evranex.com.magic.view
 
             //To set the Label into the LAN text fields
             serverDetailsLabel.Content = CommonUtil.GetActualText("SERVER_DETAILS_TEXT");
-            PlaceHolderHelper1.SetPlaceHolderText(txtIP, CommonUtil.GetActualText("SERVER_PATH_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtIP, CommonUtil.GetActualText("SERVER_PATH_TEXT"));
         }
 
         /// <summary>

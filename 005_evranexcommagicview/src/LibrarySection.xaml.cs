@@ -112,8 +112,8 @@ namespace evranex.com.magic.view
             BtnFilterButton.Content = CommonUtil.GetActualText("LIBRARY_CLEAR_ALL_FILTER_LABEL");
             TxtChHeader.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
             libraryLabel.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
-            PlaceHolderHelper1.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
-            PlaceHolderHelper1.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
             FilterToggleButton.ToolTip = FilterToggleButton.Content = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
             HeaderFilterSearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
             SearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
@@ -1921,7 +1921,7 @@ namespace evranex.com.magic.view
                 joinClassBox.JoinClassClicked = true;
                 // The join-class dialog reuses the redeem dialog. It takes up to 9 characters,
                 // keeps their case and shows its own header and button text.
-                PlaceHolderHelper1.SetPlaceHolderText(joinClassBox.txtBoxRedeem, "xxxxxxxx");
+                PlaceHolderHelper.SetPlaceHolderText(joinClassBox.txtBoxRedeem, "xxxxxxxx");
                 joinClassBox.txtBoxRedeem.CharacterCasing = CharacterCasing.Normal;
                 joinClassBox.txtBoxRedeem.MaxLength = 9;
                 joinClassBox.headerTxtBlock.Text = CommonUtil.GetActualText("TEXT_JOIN_CLASS_POPUP_HEADER");

@@ -33,10 +33,6 @@ namespace evranex.com.magic.view
         }
     }
 
-    public class PlaceHolderHelper1 : PlaceHolderHelper
-    {
-    }
-
     public class WaterMarkTextHelper
     {
         public static void SetWatermarkText(PasswordBox box, string text)

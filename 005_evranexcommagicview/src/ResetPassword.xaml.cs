@@ -26,7 +26,7 @@ namespace evranex.com.magic.view
             confirmNewPasswordValidationMsg.Text = CommonUtil.GetActualText("ALERT_PASSWORD_LENGTH");//"Password must have atleast 6 characters";
             newPasswordValidationMsg.Text = CommonUtil.GetActualText("ALERT_PASSWORD_LENGTH");//"Password must have atleast 6 characters";
             changePasswordTxtBlock.Text = CommonUtil.GetActualText("PROFILE_CHANGE_PASSWORD_TEXT");//"Change Password";
-            PlaceHolderHelper1.SetPlaceHolderText(confirmNewPassword, CommonUtil.GetActualText("PROFILE_CONFIRM_PASSWORD_TEXT"));//"Confirm New Password"
+            PlaceHolderHelper.SetPlaceHolderText(confirmNewPassword, CommonUtil.GetActualText("PROFILE_CONFIRM_PASSWORD_TEXT"));//"Confirm New Password"
             oldPasswordValidationMsg.Text = CommonUtil.GetActualText("ALERT_FIELD_EMPTY");//"This Field can't be left empty";
             WaterMarkTextHelper.SetWatermarkText(newPassword, CommonUtil.GetActualText("PROFILE_NEW_PASSWORD_TEXT"));//"New Password"
             WaterMarkTextHelper.SetWatermarkText(oldPassword, CommonUtil.GetActualText("PROFILE_OLD_PASSWORD_TEXT"));//"Old Password"
