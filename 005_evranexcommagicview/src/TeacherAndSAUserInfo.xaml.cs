@@ -304,7 +304,7 @@ namespace evranex.com.magic.view
             LogoutPopup.IsOpen = false;
             SetIsAboutBoxOpened();
             // The Closed handler clears _isaboutWindowOpened only after a one-second timer.
-            aboutBox.Closed += ObjDialog_Closed2;
+            aboutBox.Closed += AboutBox_Closed;
             SetIsAboutWindowOpened(true);
             aboutBox.ShowDialog();
         }
@@ -313,10 +313,10 @@ namespace evranex.com.magic.view
         /// For one second after the About box closes, OnAboutBoxOpen still refuses, so a repeated
         /// Alt+B in that second doesn't reopen it. Focus goes back to the arrow right away.
         /// </summary>
-        private void ObjDialog_Closed2(object sender, EventArgs e)
+        private void AboutBox_Closed(object sender, EventArgs e)
         {
             var dt = new DispatcherTimer();
-            dt.Tick += dt_Tick3;
+            dt.Tick += AboutBoxReopenTimer_Tick;
             dt.Interval = new TimeSpan(0, 0, 1);
             dt.Start();
            
@@ -325,11 +325,11 @@ namespace evranex.com.magic.view
         /// <summary>
         /// One-shot timer: it stops and unhooks itself on the first tick.
         /// </summary>
-        private void dt_Tick3(object sender, EventArgs e)
+        private void AboutBoxReopenTimer_Tick(object sender, EventArgs e)
         {
             DispatcherTimer dt = (DispatcherTimer)sender;
             dt.Stop();
-            dt.Tick -= dt_Tick3;
+            dt.Tick -= AboutBoxReopenTimer_Tick;
             SetIsAboutWindowOpened(false);
         }
 
