@@ -583,7 +583,7 @@ namespace evranex.com.magic.view
         {
             ReadButtonClicked();
         }
-        private void ImgContainer_MouseUp_1(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void ImgContainer_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ReadButtonClicked();
         }

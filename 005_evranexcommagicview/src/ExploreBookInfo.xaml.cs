@@ -636,7 +636,7 @@ namespace evranex.com.magic.view
         {            
             ReadButtonClicked();
         }
-        private void ImgContainer_MouseUp_1(object sender, MouseButtonEventArgs e)
+        private void ImgContainer_MouseUp(object sender, MouseButtonEventArgs e)
         {
             ReadButtonClicked();
         }
