@@ -16,7 +16,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
-using MessageBoxManagerSpace = System.Windows.Forms.MessageBoxManager;
+using MessageBoxManager = System.Windows.Forms.MessageBoxManager;
 using evranex.com.magic.vo;
 using evranex.com.utils;
 using Newtonsoft.Json;
@@ -915,7 +915,7 @@ namespace evranex.com.utils
         /// </summary>
         public static void SetOkButtonText(string okButtonText)
         {
-            MessageBoxManagerSpace.OK = okButtonText;
+            MessageBoxManager.OK = okButtonText;
         }
 
         /// <summary>
@@ -923,8 +923,8 @@ namespace evranex.com.utils
         /// </summary>
         public static void SetOkCancelButtonText(string okButtonText, string cancelButtonText)
         {
-            MessageBoxManagerSpace.OK = okButtonText;
-            MessageBoxManagerSpace.Cancel = cancelButtonText;
+            MessageBoxManager.OK = okButtonText;
+            MessageBoxManager.Cancel = cancelButtonText;
         }
 
         /// <summary>
@@ -932,8 +932,8 @@ namespace evranex.com.utils
         /// </summary>
         public static void SetYesNoButtonText(string yesButtonText, string noButtonText)
         {
-            MessageBoxManagerSpace.Yes = yesButtonText;
-            MessageBoxManagerSpace.No = noButtonText;
+            MessageBoxManager.Yes = yesButtonText;
+            MessageBoxManager.No = noButtonText;
         }
 
         public static string GetActualText(string resourceName)
