@@ -63,7 +63,7 @@ namespace evranex.com.magic.view
         public ShelfView()
         {            
             InitializeComponent();
-            AccessKeyManager.Register("L", Library); //Trove #428 fix, Libary was getting updated with a random key, hence added this line to chaneg the element
+            AccessKeyManager.Register("L", Library); //Library was getting updated with a random key, hence added this line to change the element
             IsVisibleChanged += ShelfControl_IsVisibleChanged;
         }
 
