@@ -88,8 +88,8 @@ namespace evranex.com.magic.view
         #region User control loaded
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            LblForceUpdate.Content = CommonUtil.GetActualText("UPDATE_CONTENT_TEXT".ToUpper());
-            LblOptionalUpdate.Content = CommonUtil.GetActualText("UPDATE_CONTENT_TEXT".ToUpper());
+            LblForceUpdate.Content = CommonUtil.GetActualText("UPDATE_CONTENT_TEXT");
+            LblOptionalUpdate.Content = CommonUtil.GetActualText("UPDATE_CONTENT_TEXT");
             LibrarySection.SetBookInfoBindings += new EventHandler(LibrarySection_SetBookInfoBindings);
             // The favourite control is shown only in the explore view.
             Favourite.Visibility = ComponentVisibilityManager.Instance.ExploreViewVisibility ? Visibility.Visible : Visibility.Collapsed;
@@ -547,7 +547,7 @@ namespace evranex.com.magic.view
                 }
                 // The "themed" path is compared case-insensitively. Only EVRANEX products on any
                 // other path need the reader theme to be present.
-                if (BookInfoViewModel.Instance.ProductVM.Type == ProductType.BOOK && !BookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed".ToLower()))
+                if (BookInfoViewModel.Instance.ProductVM.Type == ProductType.BOOK && !BookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed"))
                 {
                     if (!BookInfoViewModel.Instance.ProductVM.CheckTheme())
                     {
@@ -757,7 +757,7 @@ namespace evranex.com.magic.view
                             objProductViewModel.AddUpdateProductFavouriteInfoInProductsInDB(objProductViewModel.Product);
                             // The favourite list is rebuilt only while the favourite sub-tab is
                             // active. The comparison ignores case.
-                            if (Config.SubTab.ToLower() == "favourite".ToLower())
+                            if (Config.SubTab.ToLower() == "favourite")
                             {
                                 ProductsViewModel.Instance.FavoriteProduct();
                             }

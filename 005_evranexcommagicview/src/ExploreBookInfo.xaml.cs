@@ -592,7 +592,7 @@ namespace evranex.com.magic.view
 
                 // A BOOK whose ProductPath is not "themed" (compared without case) needs a
                 // reader theme, and opening stops with an alert when CheckTheme fails.
-                if (ExploreBookInfoViewModel.Instance.ProductVM.Type.Equals(ProductType.BOOK) && !ExploreBookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed".ToLower()))
+                if (ExploreBookInfoViewModel.Instance.ProductVM.Type.Equals(ProductType.BOOK) && !ExploreBookInfoViewModel.Instance.ProductVM.ProductPath.ToLower().Equals("themed"))
                 {
                     if (!ExploreBookInfoViewModel.Instance.ProductVM.CheckTheme())
                     {
@@ -835,7 +835,7 @@ namespace evranex.com.magic.view
         {
             // Removal happens only on the favourite sub tab, compared without case, so an
             // unfavourited title leaves that list at once.
-            if (Config.SubTab.ToLower() == "favourite".ToLower())
+            if (Config.SubTab.ToLower() == "favourite")
             {
                 ExploreProductsViewModel.Instance.RemoveProducts(prodVM.ID);
             }

@@ -139,7 +139,7 @@ namespace evranex.com.magic.view
                 // A fully downloaded themed product is refreshed through UpdateDownloadedProduct.
                 // The returned view model replaces objProduct and is the one passed to
                 // PerformAction. Both sides are lowered, so the match ignores case.
-                if (objProduct.DownloadedPercentage == 100 && objProduct.ProductPath != null && objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                if (objProduct.DownloadedPercentage == 100 && objProduct.ProductPath != null && objProduct.ProductPath.ToLower().Equals("themed"))
                 {
                     objProduct = ExploreProductsViewModel.Instance.UpdateDownloadedProduct(objProduct, objProduct.ID);
                 }
@@ -148,7 +148,7 @@ namespace evranex.com.magic.view
 
                     // Only non-themed books need a reader theme. Without one the user sees a
                     // message and the click ends here, with no book info and no launch.
-                    if (objProduct.Type.Equals(ProductType.BOOK) && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.Type.Equals(ProductType.BOOK) && !objProduct.ProductPath.ToLower().Equals("themed"))
                     {
                         if (!objProduct.CheckTheme())
                         {
@@ -947,7 +947,7 @@ namespace evranex.com.magic.view
                     objProduct.AddUpdateProductFavouriteInfoInProductsInDB(objProduct.Product);
                     // In the favourite sub-tab the tile is taken off the explore list once its
                     // favourite state has changed. The comparison ignores case.
-                    if (Config.SubTab.ToLower() == "favourite".ToLower())
+                    if (Config.SubTab.ToLower() == "favourite")
                     {
                         ExploreProductsViewModel.Instance.RemoveProducts(objProduct.ID);
                     }

@@ -62,7 +62,7 @@ namespace evranex.com.magic.view
         {
             // Outside the explore tab InitializeComponent is never called, so every named element
             // stays null.
-            if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+            if (Config.ExploreCurrentTab.ToLower() == "explore")
             {
                 ExploreInitialize();
             }
@@ -137,7 +137,7 @@ namespace evranex.com.magic.view
         {
             try
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     if (!Network.IsAvailable)
                     {
@@ -465,7 +465,7 @@ namespace evranex.com.magic.view
 
         private void SetScrollableFilterItemBindingToView(object sender, EventArgs e)
         {
-            if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower() && MainViewModel.Instance.FiltersVM != null && MainViewModel.Instance.FiltersVM.Filters.Count > 0)
+            if (Config.ExploreCurrentTab.ToLower() == "explore" && MainViewModel.Instance.FiltersVM != null && MainViewModel.Instance.FiltersVM.Filters.Count > 0)
             {
                 FilterButtonsCollection fbCol = new FilterButtonsCollection();
                 fbCol.AllFilterButtons = new List<FilterButtonViewModel>();
@@ -488,7 +488,7 @@ namespace evranex.com.magic.view
             {
                 // Rebinding happens only when at least one filter has buttons. With none, the chip
                 // strip keeps its previous items.
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower() && MainViewModel.Instance.FiltersVM != null &&
+                if (Config.ExploreCurrentTab.ToLower() == "explore" && MainViewModel.Instance.FiltersVM != null &&
                     MainViewModel.Instance.FiltersVM.Filters != null && MainViewModel.Instance.FiltersVM.Filters.Count > 0)
                 {
                     FilterButtonsCollection fbCol = GetFilterButtonCollection();

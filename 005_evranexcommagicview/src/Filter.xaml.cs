@@ -63,7 +63,7 @@ namespace evranex.com.magic.view
                 _objFilterViewModel = (FilterViewModel)DataContext;
                 // Hides the download-status group while the explore tab is shown. The comparisons
                 // ignore case, so "DownloadStatus" also matches.
-                if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower() == "explore".ToLower() && _objFilterViewModel.ID.ToLower() == "downloadstatus")
+                if (ComponentVisibilityManager.Instance.ExploreViewVisibility && Config.ExploreCurrentTab.ToLower() == "explore" && _objFilterViewModel.ID.ToLower() == "downloadstatus")
                 {
                     this.FilterParentGrid.Visibility = Visibility.Collapsed;
                 }

@@ -96,7 +96,7 @@ namespace evranex.com.magic.view
             {
                 LibraryInitialize();
             }
-            else if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+            else if (Config.ExploreCurrentTab.ToLower() == "library")
             {
                 LibraryInitialize();
             }
@@ -752,7 +752,7 @@ namespace evranex.com.magic.view
         {
             try
             {
-                if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "library")
                 {
                     FiltersViewModel objFilterVM = MainViewModel.Instance.FiltersVM;
                     if(objFilterVM != null && objFilterVM.Filters != null && objFilterVM.Filters.Count > 0)                    {
@@ -1171,7 +1171,7 @@ namespace evranex.com.magic.view
                 {
                     if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
                     {
-                        if(Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                        if(Config.ExploreCurrentTab.ToLower() == "library")
                         {
                             PopupViewModel.Instance.PopupMessage = CommonUtil.GetActualText("LIBRARY_CONTENT_BEING_POPULATED_MSG");
                         }
@@ -1262,7 +1262,7 @@ namespace evranex.com.magic.view
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "library")
                 {
                     PopupViewModel.Instance.PopupMessage = CommonUtil.GetActualText("LIBRARY_CONTENT_BEING_POPULATED_MSG");
                 }

@@ -321,14 +321,14 @@ namespace evranex.com.magic.view
             // Always true when the Explore view is hidden. Otherwise it needs the Library tab,
             // compared case-insensitively, and a loaded product with the same ID.
             return !ComponentVisibilityManager.Instance.ExploreViewVisibility ||
-                (Config.ExploreCurrentTab.ToLower() == "library".ToLower()
+                (Config.ExploreCurrentTab.ToLower() == "library"
                     && ProductsViewModel.Instance.Products.Count > 0
                     && ProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == objItem.EntityID) != null);
         }
 
         private bool IsExploreProduct(NotificationItemVM objItem)
         {
-            return (Config.ExploreCurrentTab.ToLower() == "explore".ToLower()
+            return (Config.ExploreCurrentTab.ToLower() == "explore"
                     && ExploreProductsViewModel.Instance.Products.Count > 0
                     && ExploreProductsViewModel.Instance.Products.FirstOrDefault(p => p.ID == objItem.EntityID) != null);
         }

@@ -440,7 +440,7 @@ namespace evranex.com.magic.view
 
                     // Any stored tab other than "library", compared case-insensitively, is
                     // normalised to "explore". ExploreCurrentTab must not be null here.
-                    if (Config.ExploreCurrentTab.ToLower() != "library".ToLower())
+                    if (Config.ExploreCurrentTab.ToLower() != "library")
                     {
                         Config.ExploreCurrentTab = "explore";
 
@@ -785,12 +785,12 @@ namespace evranex.com.magic.view
         private void SelectExplore()
         {
 
-            if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+            if (Config.ExploreCurrentTab.ToLower() == "explore")
             {
                 SelectExploreIcon();
                 Keyboard.Focus(Explore);
             }
-            else if (Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+            else if (Config.ExploreCurrentTab.ToLower() == "library")
             {
                 SelectExploreLibraryIcon();
                 Keyboard.Focus(ExploreLibrary);
@@ -1309,7 +1309,7 @@ namespace evranex.com.magic.view
                 if (ComponentVisibilityManager.Instance.ClassResourceVisibility &&
                     ComponentVisibilityManager.Instance.MyResourceVisibility &&
                     !SyncVM.Instance.SyncFlag &&
-                    Config.ExploreCurrentTab.ToLower() == "library".ToLower())
+                    Config.ExploreCurrentTab.ToLower() == "library")
                 {
                     ComponentVisibilityManager.Instance.StudentResourceTabVisibility = true;
                     StudentResourceTabVM.Instance.SharedReourceSelected = false;

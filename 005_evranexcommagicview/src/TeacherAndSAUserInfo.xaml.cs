@@ -479,7 +479,7 @@ namespace evranex.com.magic.view
                 {
                     LibrarySection.CloseUserLogOutPopUp -= LibrarySection_CloseTeacherAndSAUserLogOutPopUp;
                 }
-                else if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                else if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreSection.CloseUserLogOutPopUp -= LibrarySection_CloseTeacherAndSAUserLogOutPopUp;
                 }

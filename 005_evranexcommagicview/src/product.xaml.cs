@@ -130,11 +130,11 @@ namespace evranex.com.magic.view
                 {
                     // A fully downloaded product whose path is "themed" (any case) is swapped for
                     // the refreshed view model, and the checks below use that object.
-                    if (objProduct.DownloadedPercentage == 100 && objProduct.ProductPath != null && objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.DownloadedPercentage == 100 && objProduct.ProductPath != null && objProduct.ProductPath.ToLower().Equals("themed"))
                     {
                         objProduct = ProductsViewModel.Instance.UpdateDownloadedProduct(objProduct, objProduct.ID);
                     }
-                    if (objProduct.IsDownloaded && objProduct.Type.Equals(ProductType.BOOK) && !objProduct.ProductPath.ToLower().Equals("themed".ToLower()))
+                    if (objProduct.IsDownloaded && objProduct.Type.Equals(ProductType.BOOK) && !objProduct.ProductPath.ToLower().Equals("themed"))
                     {
                         if (!objProduct.CheckTheme())
                         {

@@ -181,7 +181,7 @@ namespace EvdaVo.Wasp3D.Designer
             // handles the call. The other resource and audio calls below route the same way.
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.StartRecording(strData);
                 }
@@ -200,7 +200,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.StopRecording(strData);
                 }
@@ -245,7 +245,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.DeleteResourceFile(strData);
                 }
@@ -265,7 +265,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.GetProductResourcesData(strData);
                 }
@@ -284,7 +284,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.GetResourceTypeData(strData);
                 }
@@ -303,7 +303,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.UpdateResourceSubmitStatus(strData);
                 }
@@ -323,7 +323,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.PlayPauseReplayStopAudio(strData);
                 }
@@ -343,7 +343,7 @@ namespace EvdaVo.Wasp3D.Designer
         {
             if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     ExploreProductResourcesManager.Instance.FindAudioDuration(strData);
                 }
@@ -407,7 +407,7 @@ namespace EvdaVo.Wasp3D.Designer
             {
                 // With the course TOC closed, the raw statement string is stored unparsed, so its
                 // shape is not checked on this path.
-                AnalyticsManager.Instance.AddTransactionData(strData, "product".ToLower());
+                AnalyticsManager.Instance.AddTransactionData(strData, "product");
             }
         }
 
@@ -481,7 +481,7 @@ namespace EvdaVo.Wasp3D.Designer
                     if ( ComponentVisibilityManager.Instance.ExploreViewVisibility)
                     {
                         /*1. Check If current tab is "Explore" then call explore view*/
-                        if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                        if (Config.ExploreCurrentTab.ToLower() == "explore")
                         {
                             // "123/45" opens product 123 at page 45. A value with no slash makes
                             // index 1 throw, which the catch below logs, so no page opens.
@@ -521,7 +521,7 @@ namespace EvdaVo.Wasp3D.Designer
                     if (ComponentVisibilityManager.Instance.ExploreViewVisibility)
                     {
                         /*1. Check If current tab is "Explore" then call explore view*/
-                        if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                        if (Config.ExploreCurrentTab.ToLower() == "explore")
                         {
                             // Same routing as launchPage: the explore view model is used only for
                             // the visible explore tab.
