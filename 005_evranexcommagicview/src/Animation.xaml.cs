@@ -16,7 +16,7 @@ namespace evranex.com.magic.view
         /// Static, so every instance raises this same event, always with a null sender, each time
         /// it becomes visible.
         /// </summary>
-        public static event EventHandler Animationfocus2;
+        public static event EventHandler AnimationShown;
         /// <summary>
         /// Gets or sets the <see cref="SolidColorBrush"/> for particle color animation
         /// </summary>
@@ -43,7 +43,7 @@ namespace evranex.com.magic.view
                 // listeners move focus once the newly shown control has settled.
                 Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(() =>
                 {
-                    Animationfocus2?.Invoke(null, new EventArgs());
+                    AnimationShown?.Invoke(null, new EventArgs());
                 }));
             }
         }
