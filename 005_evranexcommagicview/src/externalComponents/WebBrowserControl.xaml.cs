@@ -39,7 +39,7 @@ namespace evranex.com.magic.view.externalComponents
 
         #region Delegates
 
-        public static event EventHandler Campioncodefour2;
+        public static event EventHandler CampionUserNameReceived;
 
         #endregion
 
@@ -244,7 +244,7 @@ namespace evranex.com.magic.view.externalComponents
                     LoginVM.Instance.processingGarletixSSO = false;
                     ComponentVisibilityManager.Instance.CampionLogInVisibility = false;
                     LoginVM.Instance.GarletixErrorvsibility = true;
-                    Campioncodefour2?.Invoke(null, new EventArgs());
+                    CampionUserNameReceived?.Invoke(null, new EventArgs());
                     LoginVM.Instance.ReLogInVisibility = false;
                     LoginVM.Instance.UserName = str.Split('=')[1];
                     LoginVM.Instance.GarletixUserName = "";
