@@ -22,7 +22,6 @@ namespace evranex.com.magic.view
     using System.Windows.Media;
     using System.Windows.Threading;
     using System.Data;
-    using System.Windows.Markup;
     using System.Diagnostics;
     using System.Collections.ObjectModel;
     using System.Runtime.Remoting;
@@ -30,7 +29,7 @@ namespace evranex.com.magic.view
     /// <summary>
     /// Interaction logic for courseToc.xaml
     /// </summary>
-    public partial class CourseTocView : UserControl, IComponentConnector, IStyleConnector
+    public partial class CourseTocView : UserControl
     {
         /// <summary>
         /// Handles an assessment feedback response. Graded or submitted assessments show the review
