@@ -62,7 +62,7 @@ namespace evranex.com.magic.view
         {
             // Outside the explore tab InitializeComponent is never called, so every named element
             // stays null.
-            if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+            if (Config.ExploreCurrentTab.ToLower() == "explore")
             {
                 ExploreInitialize();
             }
@@ -100,8 +100,8 @@ namespace evranex.com.magic.view
             AllBooksToggleBtn.Content = CommonUtil.GetActualText("OPTION_ALL_BOOKS_LABEL");
             MyFavoritesToggleBtn.Content = CommonUtil.GetActualText("TAB_BAR_MY_FAVORITES_LABEL");
             libraryLabel.Text = CommonUtil.GetActualText("TAB_BAR_MY_LIBRARY_LABEL");
-            PlaceHolderHelper1.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
-            PlaceHolderHelper1.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
+            PlaceHolderHelper.SetPlaceHolderText(txtHeaderFilterSearch, CommonUtil.GetActualText("LIBRARY_SEARCH_BY_PLACEHOLDER_TEXT"));
             FilterToggleButton.ToolTip = FilterToggleButton.Content = CommonUtil.GetActualText("OPTION_FILTER_LABEL");
             HeaderFilterCmbxSort.Text = CommonUtil.GetActualText("OPTION_TITLE_LABEL");
             HeaderFilterSearchGrid.ToolTip = CommonUtil.GetActualText("SEARCH_ICON_TOOLTIP");
@@ -137,7 +137,7 @@ namespace evranex.com.magic.view
         {
             try
             {
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower())
+                if (Config.ExploreCurrentTab.ToLower() == "explore")
                 {
                     if (!Network.IsAvailable)
                     {
@@ -465,7 +465,7 @@ namespace evranex.com.magic.view
 
         private void SetScrollableFilterItemBindingToView(object sender, EventArgs e)
         {
-            if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower() && MainViewModel.Instance.FiltersVM != null && MainViewModel.Instance.FiltersVM.Filters.Count > 0)
+            if (Config.ExploreCurrentTab.ToLower() == "explore" && MainViewModel.Instance.FiltersVM != null && MainViewModel.Instance.FiltersVM.Filters.Count > 0)
             {
                 FilterButtonsCollection fbCol = new FilterButtonsCollection();
                 fbCol.AllFilterButtons = new List<FilterButtonViewModel>();
@@ -488,7 +488,7 @@ namespace evranex.com.magic.view
             {
                 // Rebinding happens only when at least one filter has buttons. With none, the chip
                 // strip keeps its previous items.
-                if (Config.ExploreCurrentTab.ToLower() == "explore".ToLower() && MainViewModel.Instance.FiltersVM != null &&
+                if (Config.ExploreCurrentTab.ToLower() == "explore" && MainViewModel.Instance.FiltersVM != null &&
                     MainViewModel.Instance.FiltersVM.Filters != null && MainViewModel.Instance.FiltersVM.Filters.Count > 0)
                 {
                     FilterButtonsCollection fbCol = GetFilterButtonCollection();
