@@ -328,7 +328,7 @@ namespace evranex.com.magic.vm
             // throws, and the caller's catch handles it.
             if (productsTable.Rows.Count != 0 && !string.IsNullOrEmpty(productsTable.Rows[0]["ForceUpdate"].ToString()))
             {
-                forceUpdate = Convert.ToBoolean(objDataSet.Tables["Products"].Rows[0]["ForceUpdate"]);
+                forceUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objDataSet.Tables["Products"].Rows[0]["ForceUpdate"].ToString()));
             }
             return forceUpdate;
         }
@@ -339,7 +339,7 @@ namespace evranex.com.magic.vm
             if ((productsTable.Rows.Count != 0) &&
                     (!string.IsNullOrEmpty(productsTable.Rows[0]["OptionalUpdate"].ToString())))
             {
-                optionalUpdate = Convert.ToBoolean(objDataSet.Tables["Products"].Rows[0]["OptionalUpdate"]);
+                optionalUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objDataSet.Tables["Products"].Rows[0]["OptionalUpdate"].ToString()));
             }
             return optionalUpdate;
         }

@@ -490,7 +490,7 @@ namespace evranex.com.magic.vm
 
             if (objRow != null)
             {
-                isUpdate = Convert.ToBoolean(objRow["OptionalUpdate"]);
+                isUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["OptionalUpdate"].ToString()));
             }
 
             return isUpdate;
@@ -507,7 +507,7 @@ namespace evranex.com.magic.vm
 
             if (objRow != null)
             {
-                isUpdate = Convert.ToBoolean(objRow["ForceUpdate"]);
+                isUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["ForceUpdate"].ToString()));
             }
 
             return isUpdate;

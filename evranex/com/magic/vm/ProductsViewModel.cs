@@ -3660,8 +3660,8 @@ namespace evranex.com.magic.vm
 
                                         Products.FirstOrDefault(p => p.ID == pID).Assigned = Convert.ToBoolean(objRow["IsAssigned"]);
                                         Products.FirstOrDefault(p => p.ID == pID).Favourite = Convert.ToBoolean(objRow["IsFavourite"]);
-                                        Products.FirstOrDefault(p => p.ID == pID).OptionalUpdate = Convert.ToBoolean(objRow["OptionalUpdate"]);
-                                        Products.FirstOrDefault(p => p.ID == pID).ForceUpdate = Convert.ToBoolean(objRow["ForceUpdate"]);
+                                        Products.FirstOrDefault(p => p.ID == pID).OptionalUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["OptionalUpdate"].ToString()));
+                                        Products.FirstOrDefault(p => p.ID == pID).ForceUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["ForceUpdate"].ToString()));
                                     }
                                     else
                                     {
@@ -3708,8 +3708,8 @@ namespace evranex.com.magic.vm
                 UpdateProductStatus(pID, productPath, isDownloading, ref downloadedSize, ref totalSize, isDownloaded, isProductExtracted, isPaused);
                 Products.FirstOrDefault(p => p.ID == pID).Assigned = Convert.ToBoolean(objRow["IsAssigned"]);
                 Products.FirstOrDefault(p => p.ID == pID).Favourite = Convert.ToBoolean(objRow["IsFavourite"]);
-                Products.FirstOrDefault(p => p.ID == pID).OptionalUpdate = Convert.ToBoolean(objRow["OptionalUpdate"]);
-                Products.FirstOrDefault(p => p.ID == pID).ForceUpdate = Convert.ToBoolean(objRow["ForceUpdate"]);
+                Products.FirstOrDefault(p => p.ID == pID).OptionalUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["OptionalUpdate"].ToString()));
+                Products.FirstOrDefault(p => p.ID == pID).ForceUpdate = Convert.ToBoolean(DatabaseManager.Instance.DecodeData(objRow["ForceUpdate"].ToString()));
 
             }
         }
