@@ -445,7 +445,7 @@ namespace evranex.com.magic.view
                 {
                     // Lock status comes from the navigation entry whose second item equals the id,
                     // not from the header walk.
-                    var element = CourseTocVM.Instance.NavigationList.First(x => x.Item2.Equals(id));
+                    var element = CourseTocVM.Instance.NavigationList.FirstOrDefault(x => x.Item2.Equals(id));
 
                     if (element != null && !CourseTocVM.Instance.GetLockStatus(element.Item1, courseLocked))
                     {
