@@ -1655,7 +1655,7 @@ namespace evranex.com.magic.vm
                 // Exceptions thrown inside that thread are not caught by the handler below.
                 Thread ds = new Thread(delegate ()
                 {
-                    localContentExist = IsLocalContentExist(ID);
+                    localContentExist = ComponentVisibilityManager.Instance.LanPopupVisibility && IsLocalContentExist(ID);
                     strURL = DownloadContent(bResume, strFilePath, param, strArg, strURL, localContentPath, localContentExist);
                 });
                 ds.Start();

@@ -1727,7 +1727,7 @@ namespace evranex.com.magic.vm
                 // The request itself is issued off the UI thread, so the click returns at once.
                 Thread th = new Thread(() =>
                 {
-                    localContentExist = ExploreProductViewModel.IsLocalContentExist(ID);
+                    localContentExist = ComponentVisibilityManager.Instance.LanPopupVisibility && ExploreProductViewModel.IsLocalContentExist(ID);
 
                     strURL = DownloadContent(bResume, strFilePath, param, strArg, strURL, localContentPath, localContentExist, artifactId);
                 });
