@@ -204,7 +204,7 @@ namespace evranex.com.magic.model
                     strInput.Append(",\"limit\":");
                     strInput.Append(limit.ToString());
                     strInput.Append(",\"searchText\":\"");
-                    strInput.Append(EscapeJsonString(searchText));
+                    strInput.Append(searchText);
                     // With no ids the body carries searchTab and an empty productIds array. With
                     // ids it omits searchTab and wraps the list in brackets unquoted, e.g. "3,5,9"
                     // becomes [3,5,9], so each id must be a numeric literal for the body to parse.
