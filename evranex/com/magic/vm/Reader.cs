@@ -198,7 +198,12 @@ namespace evranex.com.magic.vm
                 if (strIsDownloadable.ToUpper() == "TRUE")
                 {
                     EventHandler handler = ConfirmReaderDownload;
-                    if (handler != null)
+                    // With no reader installed yet (version "0") the download starts without asking.
+                    if (Version == "0")
+                    {
+                        Download();
+                    }
+                    else if (handler != null)
                     {
                         handler(this, new EventArgs());
                     }
