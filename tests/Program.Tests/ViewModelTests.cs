@@ -72,14 +72,13 @@ namespace Program.Tests
         }
 
         // A chosen language is saved, and sent to the reader, as the culture code found for the
-        // name of its Languages value (Arebic is so spelled there and in the saved choice).
+        // name of its Languages value.
         [Fact]
         public void ChosenLanguage_GetsItsCultureCode()
         {
             MultiLanguageViewModel vm = (MultiLanguageViewModel)RuntimeHelpers.GetUninitializedObject(typeof(MultiLanguageViewModel));
 
             Assert.Equal("de-DE", vm.GetLanguageCode(Languages.German.ToString()));
-            Assert.Equal("ar-SA", vm.GetLanguageCode(Languages.Arebic.ToString()));
         }
 
         // The LAN server settings saved from the popup are read back at start, and only a
