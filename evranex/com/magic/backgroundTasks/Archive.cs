@@ -21,20 +21,6 @@ namespace evranex.com.magic.backgroundTasks
         private bool _bErrorInArchiving;
         StringBuilder sb;
 
-        private Archive()
-        {
-        }
-
-        public static BackgroundTask<List<ProductViewModel>> Instance
-        {
-            get
-            {
-                // A new task for each archive: the data, handler and ID list of a run that has not
-                // reported back yet are not replaced by the next one.
-                return new Archive();
-            }
-        }
-
         protected override void Execute(BackgroundWorker worker, DoWorkEventArgs e)
         {
             sb = new StringBuilder();

@@ -21,21 +21,6 @@ namespace evranex.com.magic.backgroundTasks
         private bool _bErrorInArchiving;
         StringBuilder sb;
 
-        private ArchiveExplore()
-        {
-
-        }
-
-        public static BackgroundTask<List<ExploreProductViewModel>> Instance
-        {
-            get
-            {
-                // A new task for each archive: the data, handler and ID list of a run that has not
-                // reported back yet are not replaced by the next one.
-                return new ArchiveExplore();
-            }
-        }
-
         protected override void Execute(BackgroundWorker worker, DoWorkEventArgs e)
         {
             sb = new StringBuilder();

@@ -115,7 +115,7 @@ namespace evranex.com.magic.vm
                 // With isProductValid false no callback is passed, so this view model never resets
                 // the Archiving, ShowAnimation or PreProcessingMsg flags it may have set.
                 Action<bool, string> callback = isProductValid ? (Action<bool, string>)((bError, strIDs) => { _objProductList = products; this.OnArchiveProductsComplete(bError, strIDs); }) : null;
-                Archive.Instance.StartTask(products, callback);
+                new Archive().StartTask(products, callback);
             }
             catch (Exception ex)
             {
@@ -130,7 +130,7 @@ namespace evranex.com.magic.vm
                 List<ExploreProductViewModel> products = new List<ExploreProductViewModel> { objProduct };
                 _objExploreProductList = products;
                 Action<bool, string> callback = isProductValid ? (Action<bool, string>)((bError, strIDs) => { _objExploreProductList = products; this.OnArchiveExploreProductsComplete(bError, strIDs); }) : null;
-                ArchiveExplore.Instance.StartTask(products, callback);
+                new ArchiveExplore().StartTask(products, callback);
             }
             catch (Exception ex)
             {
@@ -155,7 +155,7 @@ namespace evranex.com.magic.vm
 
                 _objProductList = objProductList;
                 Action<bool, string> callback = (bError, strIDs) => { _objProductList = objProductList; this.OnArchiveProductsComplete(bError, strIDs); };
-                Archive.Instance.StartTask(objProductList, callback);                
+                new Archive().StartTask(objProductList, callback);                
             }
             catch (Exception ex)
             {
@@ -195,7 +195,7 @@ namespace evranex.com.magic.vm
 
                     try
                     {                       
-                        Archive.Instance.StartTask(objProductsToArchive, new Action<bool, string>((bError, strIDs) => { _objProductList = objProductsToArchive; this.OnArchiveProductsComplete(bError, strIDs); }));
+                        new Archive().StartTask(objProductsToArchive, new Action<bool, string>((bError, strIDs) => { _objProductList = objProductsToArchive; this.OnArchiveProductsComplete(bError, strIDs); }));
                     }
                     catch (Exception ex)
                     {
