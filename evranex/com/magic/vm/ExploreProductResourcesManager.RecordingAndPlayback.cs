@@ -280,7 +280,7 @@ namespace evranex.com.magic.vm
                         foreach (FileInfo objFileInfoInner in objFileInfo)
                         {
                             bool blnContain = Path.GetFileNameWithoutExtension(objFileInfoInner.FullName).StartsWith(Path.GetFileNameWithoutExtension(objFileInfoOutter.FullName) + "_TempFile_", StringComparison.Ordinal);
-                            if (Path.GetFileNameWithoutExtension(objFileInfoInner.FullName).Contains("_TempFile_") & blnContain)
+                            if (blnContain)
                             {
                                 // The count comes from the last matching temp copy in listing
                                 // order. For example, with note_TempFile_2.wav present, note.wav

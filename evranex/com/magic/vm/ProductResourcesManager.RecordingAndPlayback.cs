@@ -178,7 +178,7 @@ namespace evranex.com.magic.vm
                         foreach (var file1 in files)
                         {
                             bool blnTempFileExist = Path.GetFileNameWithoutExtension(file1.FullName).StartsWith(Path.GetFileNameWithoutExtension(file.FullName) + "_TempFile_", StringComparison.Ordinal);
-                            if (Path.GetFileNameWithoutExtension(file1.FullName).Contains("_TempFile_") && blnTempFileExist)
+                            if (blnTempFileExist)
                             {
                                 // Takes the number from a matching temp copy. For "rec1.wav"
                                 // beside "rec1_TempFile_2.wav" the name becomes "_TempFile_2",

@@ -33,7 +33,7 @@ namespace evranex.com.magic.vm
                 foreach (var audio in audioDir.GetFiles())
                 {
 
-                    if (json_params.resourceType.Value.Equals(1) && Path.GetFileNameWithoutExtension(audio.FullName).Contains("_TempFile_") && Path.GetFileNameWithoutExtension(audio.FullName).StartsWith(json_params.pageTitle.ToString() + "_TempFile_", StringComparison.Ordinal))
+                    if (json_params.resourceType.Value.Equals(1) && Path.GetFileNameWithoutExtension(audio.FullName).StartsWith(json_params.pageTitle.ToString() + "_TempFile_", StringComparison.Ordinal))
                     {
                         // The extension of a matched take is kept so the new take uses the same
                         // audio format.
@@ -45,7 +45,7 @@ namespace evranex.com.magic.vm
                         _iCount = GetCount(count, _iCount);
                     }
 
-                    else if (json_params.resourceType.Value.Equals(2) && Path.GetFileNameWithoutExtension(audio.FullName).Contains("_TempFile_") && Path.GetFileNameWithoutExtension(audio.FullName).StartsWith(json_params.pageTitle.ToString() + "-" + json_params.hotspotId.ToString() + "_TempFile_", StringComparison.Ordinal))
+                    else if (json_params.resourceType.Value.Equals(2) && Path.GetFileNameWithoutExtension(audio.FullName).StartsWith(json_params.pageTitle.ToString() + "-" + json_params.hotspotId.ToString() + "_TempFile_", StringComparison.Ordinal))
                     {
                         previousResourceType = Path.GetExtension(audio.FullName);
                         count = Convert.ToInt32(Path.GetFileNameWithoutExtension(audio.FullName).Replace(json_params.pageTitle.ToString() + "-" + json_params.hotspotId.ToString(), "").Replace("_TempFile_", "").Replace(Path.GetExtension(audio.FullName), ""));

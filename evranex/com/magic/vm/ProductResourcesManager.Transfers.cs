@@ -401,8 +401,7 @@ namespace evranex.com.magic.vm
                         System.Collections.Hashtable hashMap = new System.Collections.Hashtable();
                         foreach (FileInfo file in files)
                         {
-                            if (System.IO.Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_")
-                                && System.IO.Path.GetFileNameWithoutExtension(file.FullName).StartsWith(objDataSet.Tables["AnnotationFilesData"].Rows[i]["pageTitle"].ToString() + "_TempFile_", StringComparison.Ordinal))
+                            if (System.IO.Path.GetFileNameWithoutExtension(file.FullName).StartsWith(objDataSet.Tables["AnnotationFilesData"].Rows[i]["pageTitle"].ToString() + "_TempFile_", StringComparison.Ordinal))
                             {
                                 // Whatever remains after stripping the page title and "_TempFile_"
                                 // must be an integer. Example: title "p12" and file
@@ -462,8 +461,7 @@ namespace evranex.com.magic.vm
                         {
                             string strPageTitleAndHotSpotIDFormat = objDataSet.Tables["AnnotationFilesDataTeacherSubmission"].Rows[i]["pageTitle"].ToString()
                                 + "-" + objDataSet.Tables["AnnotationFilesDataTeacherSubmission"].Rows[i]["HotSpotID"].ToString() + "_TempFile_";
-                            if (System.IO.Path.GetFileNameWithoutExtension(file.FullName).Contains("_TempFile_")
-                                && System.IO.Path.GetFileNameWithoutExtension(file.FullName).StartsWith(strPageTitleAndHotSpotIDFormat, StringComparison.Ordinal))
+                            if (System.IO.Path.GetFileNameWithoutExtension(file.FullName).StartsWith(strPageTitleAndHotSpotIDFormat, StringComparison.Ordinal))
                             {
                                 // The prefix "pageTitle-HotSpotID_TempFile_" is stripped, so
                                 // "p12-5_TempFile_2" gives 2. If no file matches, the number stays
