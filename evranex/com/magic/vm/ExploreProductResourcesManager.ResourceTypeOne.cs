@@ -30,12 +30,12 @@ namespace evranex.com.magic.vm
             if (string.IsNullOrEmpty(LoginVM.Instance.UserName))
             {
                 audioFolder = str + this._objExploreProductViewModel.ID + "\\UserData\\AudioRecordings\\";
-                wavFilePath = str + this._objExploreProductViewModel.ID + "\\UserData\\AudioRecordings\\" + objDynamic.pageTitle + "." + "wav";
+                wavFilePath = audioFolder + objDynamic.pageTitle + "." + "wav";
             }
             else
             {
                 audioFolder = str + this._objExploreProductViewModel.ID + "\\UserData\\" + LoginVM.Instance.UserName + "\\AudioRecordings\\";
-                wavFilePath = str + this._objExploreProductViewModel.ID + "\\UserData\\" + LoginVM.Instance.UserName + "\\AudioRecordings\\" + objDynamic.pageTitle + "." + "wav";
+                wavFilePath = audioFolder + objDynamic.pageTitle + "." + "wav";
             }
 
             if (Config.ReadOnlyMode)

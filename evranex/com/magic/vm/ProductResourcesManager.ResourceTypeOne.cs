@@ -37,16 +37,13 @@ namespace evranex.com.magic.vm
             if (String.IsNullOrEmpty(LoginVM.Instance.UserName))
             {
                 audioFolder = sessionPath + _objProductViewModel.ID + "\\UserData\\AudioRecordings\\";
-                strFileName =sessionPath+ _objProductViewModel.ID +
-                                 "\\UserData\\AudioRecordings\\" + objDynamic.pageTitle + "." + "wav";
+                strFileName = audioFolder + objDynamic.pageTitle + "." + "wav";
             }
             else
             {
                 audioFolder = sessionPath + _objProductViewModel.ID + "\\UserData\\" + LoginVM.Instance.UserName +
                               "\\AudioRecordings\\";
-                strFileName = sessionPath + _objProductViewModel.ID+ "\\UserData\\" + LoginVM.Instance.UserName +
-                              "\\AudioRecordings\\" +
-                              objDynamic.pageTitle + "." + "wav";
+                strFileName = audioFolder + objDynamic.pageTitle + "." + "wav";
             }
 
             //////Delete entry from ProductResource table (for user type case only)
