@@ -603,9 +603,10 @@ namespace evranex.com.magic.vm
         {
             // A product is removed when its ID is one of the comma-separated IDs in strProducts.
             // The loop runs over a copy, so removing items during it is allowed.
+            string[] ids = strProducts.Split(',').Select(id => id.Trim()).ToArray();
             foreach (ExploreProductViewModel product in _lstAllProducts.ToList<ExploreProductViewModel>())
             {
-                if (strProducts.Split(',').Any(id => id.Trim() == product.ID))
+                if (ids.Contains(product.ID))
                 {
                     _lstAllProducts.Remove(product);
                     _objAllProducts.Remove(product);

@@ -717,9 +717,10 @@ namespace evranex.com.magic.vm
         {
             // Loops over a copy because matching products are removed from _lstAllProducts inside
             // the loop.
+            string[] ids = strProducts.Split(',').Select(id => id.Trim()).ToArray();
             foreach (ProductViewModel productVM in _lstAllProducts.ToList<ProductViewModel>())
             {
-                if (strProducts.Split(',').Any(id => id.Trim() == productVM.ID))
+                if (ids.Contains(productVM.ID))
                 {
                     _lstAllProducts.Remove(productVM);
                     _objAllProducts.Remove(productVM);
