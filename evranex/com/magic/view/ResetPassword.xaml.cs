@@ -70,7 +70,7 @@ namespace evranex.com.magic.view
         private bool ValidateNewAndConfirmNewPassword()
         {
             bool isValid = false;
-            if (newPassword.Password.Equals(confirmNewPassword.Text))
+            if (newPassword.Password.Equals(confirmNewPassword.Password))
             {
                 isValid = true;
             }
@@ -83,7 +83,7 @@ namespace evranex.com.magic.view
             // The messages are collapsed only after that.
             oldPassword.Password = string.Empty;
             newPassword.Password = string.Empty;
-            confirmNewPassword.Text = string.Empty;
+            confirmNewPassword.Password = string.Empty;
             oldPasswordValidationMsg.Visibility = Visibility.Collapsed;
             newPasswordValidationMsg.Visibility = Visibility.Collapsed;
             confirmNewPasswordValidationMsg.Visibility = Visibility.Collapsed;
@@ -118,7 +118,7 @@ namespace evranex.com.magic.view
         {
             // Only lengths are checked here. Whether the new and confirm passwords match is
             // checked only on click.
-            if ((oldPassword.Password.Length > 0) && (newPassword.Password.Length >= 6) && (confirmNewPassword.Text.Length >= 6))
+            if ((oldPassword.Password.Length > 0) && (newPassword.Password.Length >= 6) && (confirmNewPassword.Password.Length >= 6))
             {
                 updateGrid.IsEnabled = true;
                 updateGrid.Opacity = 1;
@@ -130,13 +130,13 @@ namespace evranex.com.magic.view
             }
         }
 
-        private void OnConfirmPasswordTextChanged(object sender, TextChangedEventArgs e)
+        private void OnConfirmPasswordTextChanged(object sender, RoutedEventArgs e)
         {
-            TextBox inputTextBox = sender as TextBox;
+            PasswordBox inputTextBox = sender as PasswordBox;
             // The length message is set again here because a click may have replaced it with the
             // mismatch text.
             confirmNewPasswordValidationMsg.Text = CommonUtil.GetActualText("ALERT_PASSWORD_LENGTH");//"Password must have atleast 6 characters";
-            confirmNewPasswordValidationMsg.Visibility = inputTextBox.Text.Length >= 6 ? Visibility.Collapsed : Visibility.Visible;
+            confirmNewPasswordValidationMsg.Visibility = inputTextBox.Password.Length >= 6 ? Visibility.Collapsed : Visibility.Visible;
             ValidateUpdateButton();
         }
     }
