@@ -88,11 +88,7 @@ namespace evranex.com.magic.constants
 
         public const int MAX_SIMULTANEOUS_DOWNLOADS = 23;
 
-        /// <summary>
-        /// Shares the value 23 with MAX_SIMULTANEOUS_DOWNLOADS, so GetMessage shows this constant's
-        /// message for either code, since switch labels match by value.
-        /// </summary>
-        public const int NO_ACCESS_CODE_ASSIGNED = 23;
+        public const int NO_ACCESS_CODE_ASSIGNED = 30;
 
         public const int COPPA_ACTIVATION_APPROVAL = 24;
 
