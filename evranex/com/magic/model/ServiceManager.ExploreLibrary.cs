@@ -193,7 +193,7 @@ namespace evranex.com.magic.model
             {
                 if (Network.IsAvailable)
                 {
-                    var filtersList = "[]";
+                    var filtersList = userFilters == null ? "[]" : Newtonsoft.Json.JsonConvert.SerializeObject(userFilters);
      
                     // Empty values fall back to the "all" sub tab and an empty search text.
                     subTab = string.IsNullOrEmpty(subTab) ? "all" : subTab;
