@@ -114,9 +114,9 @@ namespace evranex.com.magic.model
                         if (File.Exists(Config.WhiteListPath))
                         {
                             File.Delete(Config.WhiteListPath);
-                            //Write the downloaded file onto folder.
-                            File.WriteAllText(Config.WhiteListPath, updatedResult);
                         }
+                        //Write the downloaded file onto folder.
+                        File.WriteAllText(Config.WhiteListPath, updatedResult);
                     }
                 }
             }
