@@ -143,7 +143,7 @@ namespace evranex.com.magic.vm
             finally
             {
                 string objResult = (bResult) ? "{\"object\":{\"code\":200,\"diagMessage\":\"Success\"}}" : "{\"object\":{\"code\":404,\"diagMessage\":\"Failure\"}}";
-                msgToSend.Append(objDynamic.responseFunction);
+                msgToSend.Append((object)objDynamic?.responseFunction);
                 msgToSend.Append("(");
                 // Serializing a string yields a quoted, escaped JSON string, so the callback gets
                 // one string argument: fn("{\"object\":{\"code\":200,...}}").
@@ -193,7 +193,7 @@ namespace evranex.com.magic.vm
                 {
                     objResult = "{\"object\":{\"code\":404,\"diagMessage\":\"Failure\"}}";
                 }
-                msgToSend.Append(objDynamic.responseFunction);
+                msgToSend.Append((object)objDynamic?.responseFunction);
                 msgToSend.Append("(");
                 msgToSend.Append(JsonConvert.SerializeObject(objResult));
                 msgToSend.Append(")");
