@@ -75,24 +75,26 @@ namespace evranex.com.magic.vm
                 }
                 else if (strMSG.resourceType.Value.Equals(2))
                 {
+                    strTempFileNameWithExtn = GetRecordingFileName(strRecordingDir, (string)(strMSG.pageTitle.ToString() + "-" + strMSG.hotspotId.ToString() + "_TempFile_" + _iCount + "." + "wav"));
+                    strFinalFileNameWithExtn = GetRecordingFileName(strRecordingDir, (string)(strMSG.pageTitle.ToString() + "-" + strMSG.hotspotId.ToString() + "." + "wav"));
                     if (Config.ReadOnlyMode)
                     {
                         bMappingStatus = true;
                     }
                     else
                     {
-                        strTempFileNameWithExtn = GetRecordingFileName(strRecordingDir, (string)(strMSG.pageTitle.ToString() + "-" + strMSG.hotspotId.ToString() + "_TempFile_" + _iCount + "." + "wav"));
-                        strFinalFileNameWithExtn = GetRecordingFileName(strRecordingDir, (string)(strMSG.pageTitle.ToString() + "-" + strMSG.hotspotId.ToString() + "." + "wav"));
-
                         DataSet dset = DatabaseManager.Instance.FetchProductResourcesTeacherSubmission(LoginVM.Instance.UserName, _objExploreProductViewModel.ID, strMSG.objectID.ToString(), strMSG.hotspotId.ToString(), strMSG.pageTitle.ToString(), strMSG.resourceType.ToString());
                         bMappingStatus = this.UpdateProductResourceTeacherSubmission(strMSG, dset);
                     }
                 }
 
-                // Any earlier file under the final name is removed before the temp file is copied
-                // onto it.
-                DeleteFile(strRecordingDir + strFinalFileNameWithExtn);
-                CopyFile(strRecordingDir + strTempFileNameWithExtn, strRecordingDir + strFinalFileNameWithExtn);
+                // A take to be saved replaces any earlier file under the final name; an unsaved
+                // take leaves it as it was.
+                if (bIsRecordingStopped)
+                {
+                    DeleteFile(strRecordingDir + strFinalFileNameWithExtn);
+                    CopyFile(strRecordingDir + strTempFileNameWithExtn, strRecordingDir + strFinalFileNameWithExtn);
+                }
 
                 // A new row is inserted only when the temp file exists, saving was requested, no
                 // existing row was updated, and the app is not in read-only mode.

@@ -51,7 +51,8 @@ namespace evranex.com.magic.vm
                 // This runs before the temp file is copied to the output name below.
                 waveSource_RecordingStopped(null, null);
 
-                // The page's save flag only decides whether a missing record is inserted.
+                // The page's save flag decides whether the take replaces the saved file and whether
+                // a missing record is inserted.
                 status = (objJSONResult.save);
 
                 if (objJSONResult.resourceType.Value.Equals(1))
@@ -80,29 +81,32 @@ namespace evranex.com.magic.vm
                 }
                 else if (objJSONResult.resourceType.Value.Equals(2))
                 {
+                    fileName = (objJSONResult.pageTitle.ToString() + "-" + objJSONResult.hotspotId.ToString() + "_TempFile_" + _iCount) + "." + "wav";
+
+                    fileName_Out = (objJSONResult.pageTitle.ToString() + "-" + objJSONResult.hotspotId.ToString() + "." + "wav");
+
+                    EnsureRecordingPathInFolder(fullPath, fileName);
+                    EnsureRecordingPathInFolder(fullPath, fileName_Out);
+
                     if (Config.ReadOnlyMode == true)
                     {
                         isFileUploadedToCloud = true;
                     }
                     else
                     {
-                        fileName = (objJSONResult.pageTitle.ToString() + "-" + objJSONResult.hotspotId.ToString() + "_TempFile_" + _iCount) + "." + "wav";
-
-                        fileName_Out = (objJSONResult.pageTitle.ToString() + "-" + objJSONResult.hotspotId.ToString() + "." + "wav");
-
-                        EnsureRecordingPathInFolder(fullPath, fileName);
-                        EnsureRecordingPathInFolder(fullPath, fileName_Out);
-
                         DataSet resourceData = DatabaseManager.Instance.FetchProductResourcesTeacherSubmission(LoginVM.Instance.UserName, GetValidID(_objProductViewModel), objJSONResult.objectID.ToString(), objJSONResult.hotspotId.ToString(), objJSONResult.pageTitle.ToString(), objJSONResult.resourceType.ToString());
 
                         isFileUploadedToCloud = UpdateProductResourceTeacherSubmission(objJSONResult, resourceData);
                     }
                 }
 
-                // The output file is replaced by the newest temp recording.
-                DeleteFile(fullPath + fileName_Out);
+                // A take to be saved replaces the output file; an unsaved take leaves it as it was.
+                if (status == true)
+                {
+                    DeleteFile(fullPath + fileName_Out);
 
-                CopyFile(fullPath + fileName, fullPath + fileName_Out);
+                    CopyFile(fullPath + fileName, fullPath + fileName_Out);
+                }
 
 
                 // A record is inserted only when none was updated above, a save was asked for, and
