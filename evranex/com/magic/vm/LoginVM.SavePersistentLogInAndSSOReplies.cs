@@ -144,9 +144,9 @@ namespace evranex.com.magic.vm
             {
                 objStringBuilder.Append("\n\t" + "<LTIData>" + CommonUtil._strLTIResponseData + "</LTIData>");
             }
-            if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
+            if (!string.IsNullOrEmpty(CommonUtil._strClassLinkResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strGarletixResponseData + "</CampionData>");
+                objStringBuilder.Append("\n\t" + "<ClassLinkData>" + this.EscapeXML(CommonUtil._strClassLinkResponseData) + "</ClassLinkData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strSalesForceSSOResponseData))
             {

@@ -778,6 +778,9 @@ namespace evranex.com.magic.vm
                                     case "cleverdata":
                                         CommonUtil._strCleverResponseData = elementValue;
                                         break;
+                                    case "classlinkdata":
+                                        CommonUtil._strClassLinkResponseData = elementValue;
+                                        break;
                                     case "gg4ldata":
                                         CommonUtil._strGG4LResponseData = elementValue;
                                         break;
