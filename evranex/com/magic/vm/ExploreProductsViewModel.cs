@@ -46,6 +46,7 @@ namespace evranex.com.magic.vm
         private ICommand _cmdSearchCancel;
         private ICommand _cmdFavorite;
         private ICommand _cmdAssigned;
+        private ICommand _cmdExploreLibrary;
         private string _strSearchText;
         private bool searchCancelVisibility = false;
 
@@ -247,11 +248,11 @@ namespace evranex.com.magic.vm
         {
             get
             {
-                if (null == _cmdAssigned)
+                if (null == _cmdExploreLibrary)
                 {
-                    _cmdAssigned = new DelegateCommand(OnExploreLibraryClick, () => { return true; });
+                    _cmdExploreLibrary = new DelegateCommand(OnExploreLibraryClick, () => { return true; });
                 }
-                return _cmdAssigned;
+                return _cmdExploreLibrary;
             }
         }
         #endregion

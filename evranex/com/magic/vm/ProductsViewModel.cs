@@ -88,6 +88,11 @@ namespace evranex.com.magic.vm
         /// </summary>
         private ICommand _cmdAssigned;
 
+        /// <summary>
+        /// Command for the explore library ICON
+        /// </summary>
+        private ICommand _cmdExploreLibrary;
+
         //for search option
 
         /// <summary>
@@ -397,14 +402,14 @@ namespace evranex.com.magic.vm
         {
             get
             {
-                if (_cmdAssigned == null)
+                if (_cmdExploreLibrary == null)
                 {
-                    _cmdAssigned = new DelegateCommand(OnExploreLibraryClick, () =>
+                    _cmdExploreLibrary = new DelegateCommand(OnExploreLibraryClick, () =>
                     {
                         return true;
                     });
                 }
-                return _cmdAssigned;
+                return _cmdExploreLibrary;
             }
         }
 
@@ -549,9 +554,8 @@ namespace evranex.com.magic.vm
         /// <param name="objProductInfo">The product to be added.</param>
         public void AddProduct(Product objProductInfo)
         {
-            if ((objProductInfo.Type == ProductType.EXT_RESOURCE && !ComponentVisibilityManager.Instance.ShowExternalResources)
-                && ((objProductInfo.Type == ProductType.LINK)
-                && (objProductInfo.Type == ProductType.LTI_TOOL)))
+            if ((objProductInfo.Type == ProductType.EXT_RESOURCE || objProductInfo.Type == ProductType.LINK
+                || objProductInfo.Type == ProductType.LTI_TOOL) && !ComponentVisibilityManager.Instance.ShowExternalResources)
             {
 
                 return;
@@ -660,9 +664,8 @@ namespace evranex.com.magic.vm
         /// <param name="objProductInfo">The product to be added.</param>
         public void AddExploreProduct(Product objProductInfo, DataSet libraryProducts)
         {
-            if ((objProductInfo.Type == ProductType.EXT_RESOURCE && !ComponentVisibilityManager.Instance.ShowExternalResources)
-                && ((objProductInfo.Type == ProductType.LINK)
-                && (objProductInfo.Type == ProductType.LTI_TOOL)))
+            if ((objProductInfo.Type == ProductType.EXT_RESOURCE || objProductInfo.Type == ProductType.LINK
+                || objProductInfo.Type == ProductType.LTI_TOOL) && !ComponentVisibilityManager.Instance.ShowExternalResources)
             {
 
                 return;
