@@ -106,6 +106,9 @@ namespace evranex.com.magic.vm.externalComponents
                     // IsAdobeReaderInstalled and AskForReaderDownload let callers check before
                     // opening.
                     CommonUtil.StartWithShell(Source);
+                    // Visible marks the PDF as open, so showing another component reports its
+                    // time and deletes the unencrypted copy.
+                    Visible = true;
                     PopupViewModel.Instance.DisplayMessagePopup = false;
                 }));
             });
@@ -156,8 +159,16 @@ namespace evranex.com.magic.vm.externalComponents
                 TimeSpan objTimespan = DateTime.Now.Subtract(_objStartDateTime);
                 SetTimeSpent(Math.Floor(objTimespan.TotalSeconds).ToString(), Analytics.Verbs.Read, FunctionOrderMapping.Product.ToLower());
                 Visible = false;
-                //deleting unencrypted path
-                File.Delete(Source);
+                //deleting unencrypted path; a viewer still holding the file keeps it, and the
+                //component being shown still opens
+                try
+                {
+                    File.Delete(Source);
+                }
+                catch (Exception ex)
+                {
+                    HandleException.ExceptionLogging(magic.config.Config.LogFile, "PDFManager :: OnShowComponentEvent() " + ex.Message, ex.StackTrace, magic.config.Config.WriteLog);
+                }
             }
         }
 
