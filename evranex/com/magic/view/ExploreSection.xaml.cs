@@ -736,10 +736,12 @@ namespace evranex.com.magic.view
 
             _iNoOfThumbnailsInEachRow = iNoOfThumbnailsInEachRow;
             double dWidthOccupied = iNoOfThumbnailsInEachRow * ProductViewGridExplore.MIN_WIDTH;
-            double dNewFreeSpace = (dWidthAvailable - dWidthOccupied) / iNoOfThumbnailsInEachRow;
+            // With no cell that fits, the cells keep their 200 width.
+            double dNewFreeSpace = iNoOfThumbnailsInEachRow > 0 ? (dWidthAvailable - dWidthOccupied) / iNoOfThumbnailsInEachRow : 0;
 
             ProductViewGridExplore.MIN_WIDTH += dNewFreeSpace;  // Distribute free space among all cells
-            iNoOfThumbnailsInEachRow = Convert.ToInt32(Math.Floor(dWidthOccupied / ProductViewGridExplore.MIN_WIDTH));
+            // The widened cells still fill the available width, so the count stays the same.
+            iNoOfThumbnailsInEachRow = Convert.ToInt32(Math.Round(dWidthAvailable / ProductViewGridExplore.MIN_WIDTH));
 
             _iNoOfThumbnailsInEachRow = iNoOfThumbnailsInEachRow;
             // Keeps the row count division below from dividing by zero when not even one 200-wide

@@ -969,15 +969,16 @@ namespace evranex.com.magic.view
                 int iNoOfProductPerRow = Convert.ToInt32(Math.Floor(dDefinedWidth / MIN_WIDTH));
                 double dSumOfWidth = iNoOfProductPerRow * MIN_WIDTH;
                 // The leftover width is shared among the covers of one row. Continuing the
-                // example, (1100 - 1000) / 5 = 20, so each cover becomes 220 wide.
-                double dRemainingWidth = (dDefinedWidth - dSumOfWidth) / iNoOfProductPerRow;
+                // example, (1100 - 1000) / 5 = 20, so each cover becomes 220 wide. With no cover
+                // that fits, the covers keep their 200 width.
+                double dRemainingWidth = iNoOfProductPerRow > 0 ? (dDefinedWidth - dSumOfWidth) / iNoOfProductPerRow : 0;
                 MIN_WIDTH = MIN_WIDTH + dRemainingWidth;
 
                 //For last row if product are very less the width must be expanded check this
-                iNoOfProductPerRow = Convert.ToInt32(Math.Floor(dSumOfWidth / MIN_WIDTH));
-                // This recount divides the old row sum by the widened width. In the example,
-                // floor(1000 / 220) = 4. A zero result is raised to 1 so the row-count division
-                // below always has a divisor.
+                iNoOfProductPerRow = Convert.ToInt32(Math.Round(dDefinedWidth / MIN_WIDTH));
+                // The widened covers still fill the usable width, so in the example round(1100 /
+                // 220) = 5. A zero result is raised to 1 so the row-count division below always
+                // has a divisor.
                 if (iNoOfProductPerRow.Equals(0))
                 {
                     iNoOfProductPerRow = 1;
