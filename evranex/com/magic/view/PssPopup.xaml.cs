@@ -107,6 +107,7 @@ namespace evranex.com.magic.view
         }
         private void Save(object sender, RoutedEventArgs e)
         {
+            PssViewModel.Instance.UpdateUserName(txtUserName.Text);
             PssViewModel.Instance.UpdatePassword(txtPassword.Password);            
             PssViewModel.Instance.OnSave();
         }
