@@ -32,6 +32,9 @@ namespace evranex.com.magic.model
 
         private void OnProducteResoureceDelete(object sender, RestServiceResponseEventArgs e)
         {
+            // Every deleter hears every reply; each answers only the one its own request tagged.
+            if (!Equals(e.OnCompleteHandler, new EventHandler<RestServiceResponseEventArgs>(OnProducteResoureceDelete)))
+                return;
             ServiceManager.Instance.OnProducteResoureceDelete -= OnProducteResoureceDelete;
             dynamic dynRes = e.Response;
             int nResCode;
@@ -62,7 +65,7 @@ namespace evranex.com.magic.model
             // OnProducteResoureceDelete.
             ServiceManager.Instance.OnProducteResoureceDelete -= OnProducteResoureceDelete;
             ServiceManager.Instance.OnProducteResoureceDelete += OnProducteResoureceDelete;
-            ServiceManager.Instance.DeleteProductResourceFromServer(this.URL);
+            ServiceManager.Instance.DeleteProductResourceFromServer(this.URL, new EventHandler<RestServiceResponseEventArgs>(OnProducteResoureceDelete));
         }
     }
 }

@@ -96,11 +96,15 @@ namespace evranex.com.magic.model
 				HandleException.ExceptionLogging(Config.LogFile, "GetProductResourcesInfo() " + e.Message, e.StackTrace, Config.WriteLog);
 			}
 		}
-		public void DeleteProductResourceFromServer(string strURL)
+		/// <summary>
+		/// OnCompleteHandler comes back in the reply's event arguments, so the caller can tell its
+		/// own reply from the others.
+		/// </summary>
+		public void DeleteProductResourceFromServer(string strURL, Delegate OnCompleteHandler = null)
 		{
 			try
 			{
-				Action<dynamic> dlgDeleteProductResourceResponse = OnResponseReceived(OnProducteResoureceDelete);
+				Action<dynamic> dlgDeleteProductResourceResponse = OnResponseReceived(OnProducteResoureceDelete, OnCompleteHandler);
 				// The delete is sent as a POST with an empty body.
 				GetResponseFromRESTServicesWithPostData(strURL,"", dlgDeleteProductResourceResponse);
 			}
