@@ -33,6 +33,8 @@ namespace evranex.com.magic.model
             string readingLevel = data.readingLevel;
             product.ReadingLevel = GetValue(readingLevel);
             product.UDID = Network.MACAddress;
+            string productType = data.productType;
+            product.Type = GetProductType(GetValue(productType));
             string filePath = data.downloadPath != null ? data.downloadPath.Value : string.Empty;
             // These types get an empty server path and are never rejected over the download
             // address.
