@@ -198,7 +198,7 @@ namespace evranex.com.magic.backgroundTasks
                         dynamic jsonDataResult = JsonConvert.DeserializeObject(result);
 
                         // Send canary response from licensing, methodNotAllowed response
-                        if (jsonDataResult != null && jsonDataResult.licensingSrvRes?.code?.Value == 405)
+                        if (jsonDataResult != null && jsonDataResult.licensingSrvRes?.code?.Value == 405 && _objData.URL.StartsWith("http://"))
                         {
                             _objData.URL = _objData.URL.Replace("http://", "https://");
                             Config.UpdateServicesPrimaryDomain();
@@ -220,9 +220,9 @@ namespace evranex.com.magic.backgroundTasks
         private void Handle405Exception(WebException ex)
         {
             HttpWebResponse errorResponse = ex.Response as HttpWebResponse;
-            // Only an HTTP 405 status is retried, the same way as the JSON 405 above. Any other
-            // WebException ends here with _dynObj still null, so the callback receives null.
-            if (errorResponse != null && errorResponse.StatusCode == HttpStatusCode.MethodNotAllowed)
+            // Only an HTTP 405 status on http is retried, the same way as the JSON 405 above. Any
+            // other WebException ends here with _dynObj still null, so the callback receives null.
+            if (errorResponse != null && errorResponse.StatusCode == HttpStatusCode.MethodNotAllowed && _objData.URL.StartsWith("http://"))
             {
                 _objData.URL = _objData.URL.Replace("http://", "https://");
                 Config.UpdateServicesPrimaryDomain();

@@ -143,10 +143,10 @@ namespace evranex.com.magic.backgroundTasks
 
             if (errorResponse != null)
             {
-                if (errorResponse.StatusCode == HttpStatusCode.MethodNotAllowed)
+                if (errorResponse.StatusCode == HttpStatusCode.MethodNotAllowed && Config.AnalyticsURL.StartsWith("http://"))
                 {
                     // The head record was not removed, so the same record is resent against the
-                    // updated domain.
+                    // updated domain. Once on https a further 405 ends the run.
                     Config.UpdateServicesPrimaryDomain();
                     SendTransactionData();
                 }
