@@ -56,8 +56,13 @@ namespace evranex.com.magic.view
         /// <param name="e"></param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded fires again each time the control re-enters the visual tree; this guard keeps
-            // the subscriptions and bindings from being added twice.
+            // Loaded fires again each time the control re-enters the visual tree. Unloaded drops
+            // the subscriptions, so they are taken again on every load; the guard keeps the
+            // bindings from being set twice.
+            Filters.BindFilterItemsToView -= new EventHandler(SetScrollableFilterItemBindingToView);
+            Filters.BindFilterItemsToView += new EventHandler(SetScrollableFilterItemBindingToView);
+            Filters.Dispose -= new EventHandler(Dispose);
+            Filters.Dispose += new EventHandler(Dispose);
             if (!_bLoaded)
             {
                 _objFilterViewModel = (FilterViewModel)DataContext;
@@ -68,8 +73,6 @@ namespace evranex.com.magic.view
                     this.FilterParentGrid.Visibility = Visibility.Collapsed;
                 }
                 txtFilterName.SetBinding(TextBlock.TextProperty, CommonUtil.GetBinding("FilterBy", null, _objFilterViewModel, PropertyType.OBJECT));
-                Filters.BindFilterItemsToView += new EventHandler(SetScrollableFilterItemBindingToView);
-                Filters.Dispose += new EventHandler(Dispose);
                 SetBindingToView();
                 filtergrd.ToolTip = _objFilterViewModel.Title;
                 AutomationProperties.SetName(filtergrd, _objFilterViewModel.Title);
