@@ -229,10 +229,12 @@ namespace evranex.com.magic.view
                     string fileToOpen = (args as CustomDataEventArgs).Data;
                     if (!string.IsNullOrEmpty(fileToOpen))
                     {
+                        // The document opens before a window takes the viewer, so a failing open
+                        // leaves the viewer free for the next one.
+                        pdfTronView.OpenDoc(fileToOpen, Path.GetFileName(fileToOpen), product.ID, null, null, product.IsPrintable, product.IsDownloadable, "mb_library");
                         // Modal, maximised and not resizable, owned by the window hosting this
                         // shelf; ShowDialog blocks until the window closes.
                         Window view = new Window { Title = "PdfTron View", Content = pdfTronView, WindowState = System.Windows.WindowState.Maximized, ResizeMode = System.Windows.ResizeMode.NoResize, Owner = Window.GetWindow(this) };
-                        pdfTronView.OpenDoc(fileToOpen, Path.GetFileName(fileToOpen), product.ID, null, null, product.IsPrintable, product.IsDownloadable, "mb_library");
                         view.ShowDialog();
                         // Clearing Content detaches pdfTronView from the closed window. A WPF
                         // element can have only one parent, so the next window can take the same
