@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using evranex.com.magic.config;
+using evranex.com.magic.model;
+using evranex.com.magic.vo;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -93,6 +96,32 @@ namespace Program.Tests
             // customerName is missing: it and everything after it keep their values.
             Assert.Equal("LANLARIA Press", Config.CustomerName);
             Assert.Equal("http://127.0.0.1:5080/static/about-us.html", Config.AboutUsUrl);
+        }
+
+        // The server addresses the sign-in brings are kept in the whitelist file, written the
+        // first time too.
+        [Fact]
+        public void WhitelistFileIsWrittenOnTheFirstRun()
+        {
+            FieldInfo path = typeof(Config).GetField("_strWhiteListPath", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo folder = typeof(Config).GetField("_strUserResourcePath", BindingFlags.NonPublic | BindingFlags.Static);
+            object oldPath = path.GetValue(null), oldFolder = folder.GetValue(null);
+            string strFolder = Path.Combine(Path.GetTempPath(), "wl-" + Guid.NewGuid().ToString("N"));
+            path.SetValue(null, Path.Combine(strFolder, "WhiteListURL.txt"));
+            folder.SetValue(null, strFolder);
+            try
+            {
+                ServiceManager manager = (ServiceManager)RuntimeHelpers.GetUninitializedObject(typeof(ServiceManager));
+                manager.CreateUpdatedWhiteListURLFile(new WhiteListURLVO { tenantVersion = "1", schoolVersion = "2", urls = "http://127.0.0.1/" });
+
+                Assert.Contains("http://127.0.0.1/", File.ReadAllText(Config.WhiteListPath));
+            }
+            finally
+            {
+                path.SetValue(null, oldPath);
+                folder.SetValue(null, oldFolder);
+                if (Directory.Exists(strFolder)) Directory.Delete(strFolder, true);
+            }
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using evranex.com.magic.config;
+using evranex.com.magic.constants;
+using evranex.com.magic.enums;
 using evranex.com.magic.model;
 using Newtonsoft.Json;
 using Xunit;
@@ -61,6 +63,13 @@ namespace Program.Tests
                 Manager.HideLogInScreenEvent -= onHide;
                 Config.Ignore781and783 = false;
             }
+        }
+
+        // The device-not-allowed reply (COD783) and the download limit tell the user different things.
+        [Fact]
+        public void NoAccessCodeAndTheDownloadLimitShowDifferentMessages()
+        {
+            Assert.NotEqual(Errors.GetMessage(Errors.ERROR_DEVICE_NOT_ALLOWED, "COD783: ", UserType.LEARNER), Errors.GetMessage(Errors.MAX_SIMULTANEOUS_DOWNLOADS, "COD783: ", UserType.LEARNER));
         }
     }
 }

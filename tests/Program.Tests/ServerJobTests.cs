@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
@@ -11,6 +12,7 @@ using evranex.com.magic.backgroundTasks;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.model;
+using evranex.com.magic.vo;
 using evranex.com.magic.vo.backgroundTasks;
 using evranex.com.utils;
 using model.com.magic.model;
@@ -121,6 +123,74 @@ namespace Program.Tests
             {
                 process.Kill(true);
                 process.WaitForExit(10000);
+            }
+        }
+
+        // Two recordings deleted at once, one refused: each FileDeleter tells only its own outcome.
+        [Fact]
+        public void EachFileDeleterReportsItsOwnReply()
+        {
+            Process process = Loopback.StartServer(out string strBase, out _);
+            FieldInfo instance = typeof(ServiceManager).GetField("_objInstance", BindingFlags.NonPublic | BindingFlags.Static);
+            object old = instance.GetValue(null);
+            instance.SetValue(null, Manager);
+            try
+            {
+                string strURL = strBase + "services/productResource/delete.json?productId=1001&objectId=1&resourceType=1&token=";
+                FileDeleter kept = new FileDeleter(strURL + SignIn(strBase), "1", "", "1", "", "1001");
+                FileDeleter refused = new FileDeleter(strURL + "expired", "1", "", "1", "", "1001");
+                var said = new System.Collections.Concurrent.ConcurrentQueue<string>();
+                ManualResetEventSlim refusedDone = new ManualResetEventSlim();
+                kept.DeleteComplete += (s, e) => said.Enqueue("kept done");
+                kept.DeleteError += (s, e) => said.Enqueue("kept failed");
+                refused.DeleteComplete += (s, e) => { said.Enqueue("refused done"); refusedDone.Set(); };
+                refused.DeleteError += (s, e) => { said.Enqueue("refused failed"); refusedDone.Set(); };
+
+                kept.DeleteFile();
+                refused.DeleteFile();
+
+                Assert.True(refusedDone.Wait(8000));
+                Assert.True(SpinWait.SpinUntil(() => said.Contains("kept done"), 8000));
+                Assert.Equal(new[] { "kept done", "refused failed" }, said.OrderBy(x => x));
+            }
+            finally
+            {
+                instance.SetValue(null, old);
+                process.Kill(true);
+                process.WaitForExit(10000);
+            }
+        }
+
+        // The library search sends the filters the user selected (the stand-in keeps no filter
+        // rules, so the request is read as it arrives).
+        [Fact]
+        public void TheLibrarySearchSendsTheSelectedFilters()
+        {
+            string strPrefix = Loopback.FreeBaseUrl();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(strPrefix);
+            listener.Start();
+            PropertyInfo url = typeof(Config).GetProperty("ExploreURL");
+            object old = url.GetValue(null);
+            bool bOnline = Network.IsAvailable;
+            url.SetValue(null, strPrefix + "api/explore/search?token=[TOKEN]");
+            Network.IsAvailable = true;
+            try
+            {
+                Manager.GetExploreLibraryProducts(0, 10, "", "library", "all", "token", new[] { new UserFilter("grade", new[] { "3" }) }, "Title", "", true, "learner1");
+                System.Threading.Tasks.Task<HttpListenerContext> got = listener.GetContextAsync();
+                Assert.True(got.Wait(8000));
+                string strBody = new StreamReader(got.Result.Request.InputStream).ReadToEnd();
+                got.Result.Response.StatusCode = 500;
+                got.Result.Response.Close();
+
+                Assert.Equal("grade", (string)Newtonsoft.Json.Linq.JObject.Parse(strBody)["userFilters"][0]["categoryid"]);
+            }
+            finally
+            {
+                url.SetValue(null, old);
+                Network.IsAvailable = bOnline;
+                listener.Close();
             }
         }
     }
