@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using csecure.com.security;
 using evranex.com.magic.backgroundTasks;
 using evranex.com.magic.config;
@@ -164,7 +165,7 @@ namespace Program.Tests
         // The library search sends the filters the user selected (the stand-in keeps no filter
         // rules, so the request is read as it arrives).
         [Fact]
-        public void TheLibrarySearchSendsTheSelectedFilters()
+        public async Task TheLibrarySearchSendsTheSelectedFilters()
         {
             string strPrefix = Loopback.FreeBaseUrl();
             HttpListener listener = new HttpListener();
@@ -178,11 +179,12 @@ namespace Program.Tests
             try
             {
                 Manager.GetExploreLibraryProducts(0, 10, "", "library", "all", "token", new[] { new UserFilter("grade", new[] { "3" }) }, "Title", "", true, "learner1");
-                System.Threading.Tasks.Task<HttpListenerContext> got = listener.GetContextAsync();
-                Assert.True(got.Wait(8000));
-                string strBody = new StreamReader(got.Result.Request.InputStream).ReadToEnd();
-                got.Result.Response.StatusCode = 500;
-                got.Result.Response.Close();
+                Task<HttpListenerContext> got = listener.GetContextAsync();
+                Assert.Same(got, await Task.WhenAny(got, Task.Delay(8000)));
+                HttpListenerContext request = await got;
+                string strBody = new StreamReader(request.Request.InputStream).ReadToEnd();
+                request.Response.StatusCode = 500;
+                request.Response.Close();
 
                 Assert.Equal("grade", (string)Newtonsoft.Json.Linq.JObject.Parse(strBody)["userFilters"][0]["categoryid"]);
             }
