@@ -16,9 +16,9 @@ using Newtonsoft.Json;
 namespace evranex.com.magic.backgroundTasks
 {
     /// <summary>
-    /// Sends stored learning-activity records one per request. Each reply triggers the next send,
-    /// so the queue drains one record per round trip. A record leaves the database only when the
-    /// server confirms it.
+    /// Sends stored learning-activity records one per request. The next record goes after each
+    /// reply, so the queue drains one record per round trip. A record leaves the database only
+    /// when the server confirms it.
     /// </summary>
     class AnalyticsSynchronizer : BackgroundTask<object>
     {
@@ -49,8 +49,8 @@ namespace evranex.com.magic.backgroundTasks
         {
             DataSet dsT = DatabaseManager.Instance.FetchAllAnalyticsData();
             AddTinCanDataToTransactionsList(dsT);
-            // Sending recurses through OnResponseReceived until the list is empty or a send stops.
-            // The heartbeat check runs only after that.
+            // Sending loops until the list is empty or a send stops. The heartbeat check runs only
+            // after that.
             SendTransactionData();
             if (Config.HeartbeatCallBackAvailable)
             {
@@ -90,16 +90,26 @@ namespace evranex.com.magic.backgroundTasks
                     // In read-only mode nothing is sent and the completion handler is not invoked.
                     return;
                 }
-                if (_objTransactions.Count > 0)
+                while (_objTransactions.Count > 0)
                 {
                     // Always the head of the list. OnResponseReceived removes it before the next
-                    // call.
+                    // pass; a record with no data, or with data that is not JSON, is skipped here,
+                    // so it cannot hold back the records after it.
                     TinCanTransaction objTransaction = _objTransactions[0];
                     if (objTransaction.Data != "null" && !string.IsNullOrEmpty(objTransaction.Data))
                     {
                         // Parsing twice accepts a JSON object or a JSON string wrapping one. For
                         // example, "{\"a\":1}" becomes {"a":1} after the first pass.
-                        dynamic stuff = JsonConvert.DeserializeObject(JsonConvert.DeserializeObject(objTransaction.Data).ToString());
+                        dynamic stuff;
+                        try
+                        {
+                            stuff = JsonConvert.DeserializeObject(JsonConvert.DeserializeObject(objTransaction.Data).ToString());
+                        }
+                        catch (JsonException)
+                        {
+                            _objTransactions.Remove(objTransaction);
+                            continue;
+                        }
                         byte[] data = Encoding.UTF8.GetBytes(stuff.ToString());
                         // The "[TOKEN]" placeholder is replaced with the session token. An invalid
                         // URI ends this run without sending or signalling completion.
@@ -122,17 +132,21 @@ namespace evranex.com.magic.backgroundTasks
 
                             OnResponseReceived(dynObj);
                         }
+                        else
+                        {
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        _objTransactions.Remove(objTransaction);
                     }
                 }
-                else
-                {
-                    OnTaskComplete();
-                }
+                OnTaskComplete();
             }
             catch (WebException webex)
             {
-                // Only WebException is caught. JSON parse errors in this method propagate out of
-                // Execute.
+                // Only WebException is caught. A reply that is not JSON propagates out of Execute.
                 HandleWebException(webex);
             }
         }
@@ -191,9 +205,6 @@ namespace evranex.com.magic.backgroundTasks
             {
                 HandleException.ExceptionLogging(Config.LogFile, "AnalyticsSynchronizer ==> OnResponseReceived() " + ex.Message.ToString(), string.Empty, Config.WriteLog);
             }
-            // Outside the try, so the chain continues after a bad reply. Stack depth grows with
-            // the number of records.
-            SendTransactionData();
         }
       
         private void OnTaskComplete()
