@@ -16,8 +16,7 @@ namespace evranex.com.magic.model
                     {
                         if (dynObj.data != null)
                         {
-                            // A zero count leaves the previous browse list and total untouched,
-                            // and nothing is handed on for display.
+                            // A zero count leaves the previous browse list and total untouched.
                             if (dynObj.totalCount > 0)
                             {
                                 CommonUtil.ExploreProductsTotalCount = dynObj.totalCount;
@@ -27,11 +26,21 @@ namespace evranex.com.magic.model
                                 AddProductsToExploreList(dynObj);
                                
                                 ExploreProductResponse(dynObj, strUserName);
+                                return;
                             }
                         }
                     }
+                    else
+                    {
+                        // A failed reply ends the sync as ExploreProductResponse ends it on an error.
+                        SendSynchronizeCompleteEvent();
+                        OnSynchronizeFailure(0);
+                        return;
+                    }
                 }
-                
+                // A reply with no products ends the sign-in and the sync as an empty list does.
+                HideLogInScreen();
+                SendSynchronizeCompleteEvent();
             }
             catch (Exception ex)
             {
