@@ -35,14 +35,14 @@ namespace evranex.com.magic.vm
             #region Appending Device Config Info
             sb.Append("\n\t" + "<DeviceConfigInfo>");
             CommonUtil._strDeviceConfigInfo = string.IsNullOrEmpty(CommonUtil._strDeviceConfigInfo) ? "{\"code\": 0}" : CommonUtil._strDeviceConfigInfo;
-            sb.Append(CommonUtil._strDeviceConfigInfo);
+            sb.Append(this.EscapeXML(CommonUtil._strDeviceConfigInfo));
             sb.Append("\n\t" + "</DeviceConfigInfo>");
             #endregion
 
             #region Appending Tenant Config Info
             sb.Append("\n\t" + "<TenantConfigInfo>");
             CommonUtil._strTenantConfigInfo = string.IsNullOrEmpty(CommonUtil._strTenantConfigInfo) ? "{\"code\": 0}" : CommonUtil._strTenantConfigInfo;
-            sb.Append(CommonUtil._strTenantConfigInfo);
+            sb.Append(this.EscapeXML(CommonUtil._strTenantConfigInfo));
             sb.Append("\n\t" + "</TenantConfigInfo>");
             #endregion
 
@@ -51,10 +51,10 @@ namespace evranex.com.magic.vm
             sb.Append(this.EscapeXML(LoginVM.Instance.Password) + "</Password>");
             sb.Append("\n\t" + "<UserDetails>");
             CommonUtil._strUserDetails = string.IsNullOrEmpty(CommonUtil._strUserDetails) ? "{\"code\": 0}" : CommonUtil._strUserDetails;
-            sb.Append(CommonUtil._strUserDetails+ "</UserDetails>");
+            sb.Append(this.EscapeXML(CommonUtil._strUserDetails) + "</UserDetails>");
             sb.Append("\n\t" + "<ExternalLinkInfo>");
             CommonUtil._strExternalLinkInfo = string.IsNullOrEmpty(CommonUtil._strExternalLinkInfo) ? "" : CommonUtil._strExternalLinkInfo;
-            sb.Append(CommonUtil._strExternalLinkInfo + "</ExternalLinkInfo>");
+            sb.Append(this.EscapeXML(CommonUtil._strExternalLinkInfo) + "</ExternalLinkInfo>");
             sb.Append("\n\t" + "<ProductList>");
             sb.Append(CommonUtil._strProducts +"</ProductList>");
             sb.Append("\n\t" + "<Notifications>");
@@ -64,7 +64,7 @@ namespace evranex.com.magic.vm
             if (CommonUtil.UserSelectedFilters != null && CommonUtil.UserSelectedFilters.Count > 0)
             {
                 string userSelectdFilters = JsonConvert.SerializeObject(CommonUtil.UserSelectedFilters);
-                sb.Append("\n\t" + "<UserSelectedFilters>" + userSelectdFilters + "</UserSelectedFilters>");
+                sb.Append("\n\t" + "<UserSelectedFilters>" + this.EscapeXML(userSelectdFilters) + "</UserSelectedFilters>");
             }
            
             AppendThirdPartyResponseData(sb);
@@ -85,7 +85,7 @@ namespace evranex.com.magic.vm
             sb.Append("\n\t<PDFTronLicenseKey>" + Config.PDFTronLicenseKey + "</PDFTronLicenseKey>");
             sb.Append("\n\t<LibraryOptimizationEnable>" + Config.LibraryOptimizationEnable.ToString() + "</LibraryOptimizationEnable>");
             sb.Append("\n\t<ProcessingNormalLogin>" + this.ProcessingNormalLogIn.ToString() + "</ProcessingNormalLogin>");
-            sb.Append("\n\t<ValidationServiceResponse>" + CommonUtil._strValidationServiceResponse + "</ValidationServiceResponse>");
+            sb.Append("\n\t<ValidationServiceResponse>" + this.EscapeXML(CommonUtil._strValidationServiceResponse) + "</ValidationServiceResponse>");
 
             // Store Online Library Content List in PersistentLogin xml file
             if (Config.LibraryOptimizationEnable)
@@ -96,7 +96,7 @@ namespace evranex.com.magic.vm
             // Store PDF-TRON Feature Info in PersistentLogin xml file
             if (!string.IsNullOrEmpty(CommonUtil._strPdfTronFeatureInfo))
             {
-                sb.Append("\n\t<PdfTronFeatureInfo>" + CommonUtil._strPdfTronFeatureInfo + "</PdfTronFeatureInfo>");
+                sb.Append("\n\t<PdfTronFeatureInfo>" + this.EscapeXML(CommonUtil._strPdfTronFeatureInfo) + "</PdfTronFeatureInfo>");
             }
 
             // Store PDF-TRON pdf layout mode in PersistentLogin xml file
@@ -117,32 +117,32 @@ namespace evranex.com.magic.vm
         {
             if (!string.IsNullOrEmpty(CommonUtil._strGG4LResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<GG4LData>" + CommonUtil._strGG4LResponseData + "</GG4LData>");
+                objStringBuilder.Append("\n\t" + "<GG4LData>" + this.EscapeXML(CommonUtil._strGG4LResponseData) + "</GG4LData>");
             }
 
             if (!string.IsNullOrEmpty(CommonUtil._strPluralResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<PluralData>" + CommonUtil._strPluralResponseData + "</PluralData>");
+                objStringBuilder.Append("\n\t" + "<PluralData>" + this.EscapeXML(CommonUtil._strPluralResponseData) + "</PluralData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strCleverResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CleverData>" + CommonUtil._strCleverResponseData + "</CleverData>");
+                objStringBuilder.Append("\n\t" + "<CleverData>" + this.EscapeXML(CommonUtil._strCleverResponseData) + "</CleverData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strGarletixResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<CampionData>" + CommonUtil._strGarletixResponseData + "</CampionData>");
+                objStringBuilder.Append("\n\t" + "<CampionData>" + this.EscapeXML(CommonUtil._strGarletixResponseData) + "</CampionData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strGoogleResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<GoogleData>" + CommonUtil._strGoogleResponseData + "</GoogleData>");
+                objStringBuilder.Append("\n\t" + "<GoogleData>" + this.EscapeXML(CommonUtil._strGoogleResponseData) + "</GoogleData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strSAMLResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<SAMLData>" + CommonUtil._strSAMLResponseData + "</SAMLData>");
+                objStringBuilder.Append("\n\t" + "<SAMLData>" + this.EscapeXML(CommonUtil._strSAMLResponseData) + "</SAMLData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strLTIResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<LTIData>" + CommonUtil._strLTIResponseData + "</LTIData>");
+                objStringBuilder.Append("\n\t" + "<LTIData>" + this.EscapeXML(CommonUtil._strLTIResponseData) + "</LTIData>");
             }
             if (!string.IsNullOrEmpty(CommonUtil._strClassLinkResponseData))
             {
@@ -150,12 +150,12 @@ namespace evranex.com.magic.vm
             }
             if (!string.IsNullOrEmpty(CommonUtil._strSalesForceSSOResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<SalesForceData>" + CommonUtil._strSalesForceSSOResponseData + "</SalesForceData>");
+                objStringBuilder.Append("\n\t" + "<SalesForceData>" + this.EscapeXML(CommonUtil._strSalesForceSSOResponseData) + "</SalesForceData>");
             }
 
             if (!string.IsNullOrEmpty(CommonUtil._strTallySSOResponseData))
             {
-                objStringBuilder.Append("\n\t" + "<TallyData>" + CommonUtil._strTallySSOResponseData + "</TallyData>");
+                objStringBuilder.Append("\n\t" + "<TallyData>" + this.EscapeXML(CommonUtil._strTallySSOResponseData) + "</TallyData>");
             }
         }
 
