@@ -162,6 +162,44 @@ namespace Program.Tests
             }
         }
 
+        // With the LTI sign-in shown, a GG4L sign-in still sends its code, and a password sign-in
+        // sends no LTI token.
+        [Fact]
+        public async Task ShowingTheLtiSignInKeepsTheOtherSignIns()
+        {
+            string strPrefix = Loopback.FreeBaseUrl();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(strPrefix);
+            listener.Start();
+            PropertyInfo url = typeof(Config).GetProperty("GetTokenURL");
+            FieldInfo lti = typeof(Config).GetField("_bKnimbusLtiSSOLogInVisibility", BindingFlags.NonPublic | BindingFlags.Static);
+            object old = url.GetValue(null);
+            url.SetValue(null, strPrefix + "services/user/getToken.json");
+            lti.SetValue(null, true);
+            try
+            {
+                async Task<string> Body(Action signIn)
+                {
+                    Task<HttpListenerContext> got = listener.GetContextAsync();
+                    signIn();
+                    HttpListenerContext request = await got.WaitAsync(TimeSpan.FromSeconds(8));
+                    string strBody = new StreamReader(request.Request.InputStream).ReadToEnd();
+                    request.Response.StatusCode = 500;
+                    request.Response.Close();
+                    return strBody;
+                }
+
+                Assert.Contains("\"gg4lSo\": {\"code\":\"gg4l-code\"}", await Body(() => Manager.GetToken("", "", strGG4L: "gg4l-code")));
+                Assert.DoesNotContain("appLinkSO", await Body(() => Manager.GetToken("learner1", "Learner#1")));
+            }
+            finally
+            {
+                url.SetValue(null, old);
+                lti.SetValue(null, false);
+                listener.Close();
+            }
+        }
+
         // The library search sends the filters the user selected (the stand-in keeps no filter
         // rules, so the request is read as it arrives).
         [Fact]

@@ -114,15 +114,15 @@ namespace evranex.com.magic.model {
                 }
                 else if (!string.IsNullOrEmpty(strDRAROVOClever)) {
                     sbToken.Append("\","+strDRAROVOClever+"}}");
-                } else if(Config.KnimbusLtiSSOLogInVisibility){
-                    Guid guid = Guid.NewGuid();
-                    sbToken.Append("\",\"appLinkSO\": {\"code\":\"lti-device-token-" + guid.ToString() + "\"}}}");
                 }
                 else if(!string.IsNullOrEmpty(strGG4L)) {
                     sbToken.Append("\",\"gg4lSo\": {\"code\":\"" + EscapeJsonValue(strGG4L) + "\"}}}");
                 }
                 else if (!string.IsNullOrEmpty(strPlural)) {
                     sbToken.Append("\",\"ssoDeviceSO\": {\"code\":\"" + EscapeJsonValue(strPlural) + "\"}}}");
+                } else if(Config.KnimbusLtiSSOLogInVisibility && string.IsNullOrEmpty(strPassword)){
+                    Guid guid = Guid.NewGuid();
+                    sbToken.Append("\",\"appLinkSO\": {\"code\":\"lti-device-token-" + guid.ToString() + "\"}}}");
                 }
                 else {
                     sbToken.Append("\"}}");
