@@ -247,7 +247,7 @@ namespace evranex.com.magic.view
         private void ShowInternetNotAvailable()
         {
             // Clearing the bindings also clears the product grid's ItemsSource binding, so the
-            // grid shows nothing. Only another SetBindingToView brings it back.
+            // grid shows nothing until ContentAvailable binds it again.
             BindingOperations.ClearAllBindings(NoContentStack);
             BindingOperations.ClearAllBindings(LblNoContent);
             BindingOperations.ClearAllBindings(LblTryAgain);
@@ -342,6 +342,11 @@ namespace evranex.com.magic.view
             LblNoContent.Visibility = Visibility.Collapsed;
             LblTryAgain.Visibility = Visibility.Collapsed;
 
+            // The offline notice clears the grid's binding; it is bound again once products come back.
+            if (!BindingOperations.IsDataBound(GridViewItemsControl, ItemsControl.ItemsSourceProperty))
+            {
+                SetBindingToView(GridViewItemsControl);
+            }
             UpdateShelfHeight();
         }
         
@@ -1363,7 +1368,7 @@ namespace evranex.com.magic.view
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
                 txtSearch.Focus();
-                ProductsViewModel.Instance.SearchCancel.Execute(null);
+                ExploreProductsViewModel.Instance.SearchCancel.Execute(null);
             }
         }
 
