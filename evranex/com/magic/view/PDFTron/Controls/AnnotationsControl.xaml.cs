@@ -122,7 +122,7 @@ namespace evranex.com.magic.view.PDFTron.Controls
 
             switch (CurrentToolManager.CurrentTool.ToolMode)
             {
-                case ToolManager.ToolType.e_annot_create_sticky_note:
+                case ToolManager.ToolType.e_annot_create_circle:
                     // Indexes refer to the order of the items in listbox_annots in the XAML. Index
                     // -1 clears the list for tools it has no entry for.
                     listbox_annots.SelectedIndex = 0;
