@@ -162,75 +162,70 @@ namespace Program.Tests
             }
         }
 
+        // Points the Config address strProperty at a loopback listener (strPath under it), runs
+        // call, and hands back the body of the request that arrives, answered with a 500. For
+        // requests whose content the stand-in doesn't check.
+        private static async Task<string> RequestBody(string strProperty, string strPath, Action call)
+        {
+            string strPrefix = Loopback.FreeBaseUrl();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(strPrefix);
+            listener.Start();
+            PropertyInfo url = typeof(Config).GetProperty(strProperty);
+            object old = url.GetValue(null);
+            url.SetValue(null, strPrefix + strPath);
+            try
+            {
+                Task<HttpListenerContext> got = listener.GetContextAsync();
+                call();
+                HttpListenerContext request = await got.WaitAsync(TimeSpan.FromSeconds(8));
+                string strBody = new StreamReader(request.Request.InputStream).ReadToEnd();
+                request.Response.StatusCode = 500;
+                request.Response.Close();
+                return strBody;
+            }
+            finally
+            {
+                url.SetValue(null, old);
+                listener.Close();
+            }
+        }
+
         // With the LTI sign-in shown, a GG4L sign-in still sends its code, and a password sign-in
         // sends no LTI token.
         [Fact]
         public async Task ShowingTheLtiSignInKeepsTheOtherSignIns()
         {
-            string strPrefix = Loopback.FreeBaseUrl();
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(strPrefix);
-            listener.Start();
-            PropertyInfo url = typeof(Config).GetProperty("GetTokenURL");
             FieldInfo lti = typeof(Config).GetField("_bKnimbusLtiSSOLogInVisibility", BindingFlags.NonPublic | BindingFlags.Static);
-            object old = url.GetValue(null);
-            url.SetValue(null, strPrefix + "services/user/getToken.json");
             lti.SetValue(null, true);
             try
             {
-                async Task<string> Body(Action signIn)
-                {
-                    Task<HttpListenerContext> got = listener.GetContextAsync();
-                    signIn();
-                    HttpListenerContext request = await got.WaitAsync(TimeSpan.FromSeconds(8));
-                    string strBody = new StreamReader(request.Request.InputStream).ReadToEnd();
-                    request.Response.StatusCode = 500;
-                    request.Response.Close();
-                    return strBody;
-                }
-
-                Assert.Contains("\"gg4lSo\": {\"code\":\"gg4l-code\"}", await Body(() => Manager.GetToken("", "", strGG4L: "gg4l-code")));
-                Assert.DoesNotContain("appLinkSO", await Body(() => Manager.GetToken("learner1", "Learner#1")));
+                Assert.Contains("\"gg4lSo\": {\"code\":\"gg4l-code\"}", await RequestBody("GetTokenURL", "services/user/getToken.json", () => Manager.GetToken("", "", strGG4L: "gg4l-code")));
+                Assert.DoesNotContain("appLinkSO", await RequestBody("GetTokenURL", "services/user/getToken.json", () => Manager.GetToken("learner1", "Learner#1")));
             }
             finally
             {
-                url.SetValue(null, old);
                 lti.SetValue(null, false);
-                listener.Close();
             }
         }
 
         // The library search sends the filters the user selected (the stand-in keeps no filter
-        // rules, so the request is read as it arrives).
+        // rules).
         [Fact]
         public async Task TheLibrarySearchSendsTheSelectedFilters()
         {
-            string strPrefix = Loopback.FreeBaseUrl();
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(strPrefix);
-            listener.Start();
-            PropertyInfo url = typeof(Config).GetProperty("ExploreURL");
-            object old = url.GetValue(null);
             bool bOnline = Network.IsAvailable;
-            url.SetValue(null, strPrefix + "api/explore/search?token=[TOKEN]");
             Network.IsAvailable = true;
             try
             {
-                Manager.GetExploreLibraryProducts(0, 10, "", "library", "all", "token", new[] { new UserFilter("grade", new[] { "3" }) }, "Title", "", true, "learner1");
-                Task<HttpListenerContext> got = listener.GetContextAsync();
-                Assert.Same(got, await Task.WhenAny(got, Task.Delay(8000)));
-                HttpListenerContext request = await got;
-                string strBody = new StreamReader(request.Request.InputStream).ReadToEnd();
-                request.Response.StatusCode = 500;
-                request.Response.Close();
+                string strBody = await RequestBody("ExploreURL", "api/explore/search?token=[TOKEN]",
+                    () => Manager.GetExploreLibraryProducts(0, 10, "", "library", "all", "token", new[] { new UserFilter("grade", new[] { "3" }) }, "Title", "", true, "learner1"));
 
                 Assert.Equal("grade", (string)Newtonsoft.Json.Linq.JObject.Parse(strBody)["userFilters"][0]["categoryid"]);
             }
             finally
             {
-                url.SetValue(null, old);
                 Network.IsAvailable = bOnline;
-                listener.Close();
             }
         }
     }
